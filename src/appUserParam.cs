@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no state.
+/// </summary>
+public class appUserParam
+{
+	public appUserParam()
+	{
+	}
+}

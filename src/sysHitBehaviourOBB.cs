@@ -1,0 +1,102 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// ヒット判定ビヘイビア
+/// </summary>
+[AddComponentMenu("Scripts/System/Hit/sysHitBehaviourOBB")]
+public class sysHitBehaviourOBB : sysHitBehaviour
+{
+	[SerializeField]
+	private List<sysHitObjectOBB>	m_BoxHits = new List<sysHitObjectOBB>();
+
+	//============================================================
+	/// <summary>
+	/// ヒットリスト
+	/// </summary>
+	public List<sysHitObjectOBB>	boxHits { get { return m_BoxHits; } }
+
+	//============================================================
+	/// <summary>
+	/// 初期化
+	/// </summary>
+	public override void Initialize(sysHitController hitController)
+	{
+		// The static array is a snapshot of the box list, taken just before base Initialize.
+		m_HitObjects = m_BoxHits.ToArray();
+		base.Initialize(hitController);
+	}
+	
+	/// <summary>
+	/// 解放
+	/// </summary>
+	public override void Clear()
+	{
+		base.Clear();
+		// Base Clear runs first so the shapes are released before their list is emptied.
+		m_BoxHits.Clear();
+	}
+
+
+	//============================================================
+	/// <summary>
+	/// クラスキー
+	/// </summary>
+	public override string GetClassKey()
+	{
+		return "Hit+OBB";
+	}
+
+	/// <summary>
+	/// 出力
+	/// </summary>
+	/// <returns>The export.</returns>
+	public override sysJson Export()
+	{
+		var json = base.Export();
+		
+		var field = new sysJson(sysJson.Type.ARRAY);
+		for(int i = 0; i < m_BoxHits.Count; i++)
+		{
+			field.Add( m_BoxHits[i].Export() );
+		}
+		json.AddField("obj", field);
+		
+		return json;
+	}
+
+	/// <summary>
+	/// 読込
+	/// </summary>
+	public override bool Import(IDictionary json)
+	{
+		if(base.Import(json) == false)
+		{
+			return false;
+		}
+		
+		// A missing or empty "obj" list leaves the current boxes unchanged rather than clearing
+		// them.
+		var array = MiniJSONUtil.GetSafeList(json, "obj");
+		if(array != null && array.Count > 0)
+		{
+			m_BoxHits.Clear();
+
+			for(int i = 0; i < array.Count; i++)
+			{
+				// A newly made box is never null; each entry is imported and added even when it is
+				// not a dictionary.
+				var item = new sysHitObjectOBB();
+				if(item != null)
+				{
+					item.Import(array[i] as IDictionary);
+					m_BoxHits.Add(item);
+				}
+			}
+		}
+		
+		return true;
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[AddComponentMenu("Scripts/System/sysObject")]
+public class sysObject : sysMonoBehaviour
+{
+	public sysObject(){
+	}
+}
