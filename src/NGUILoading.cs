@@ -50,7 +50,7 @@ public class NGUILoading : NGUIWindowList
     }
   }
   //! インスタンス作成
-  public static NGUIWindowBase Create(string activateName, bool back)
+  public static NGUIWindowBase Create(string activateName, bool back = true)
   {
     Create();
 

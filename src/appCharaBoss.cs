@@ -684,9 +684,9 @@ public class appCharaBoss : appCharaEnemy
         return playKey;
     }
 
-    public void ChangeBattleMode(string nextMode)
+    public void ChangeBattleMode(string nextMode, bool isFlipHH = false)
     {
-        ChangeBattleMode(nextMode, false, 0f, this.GetFall());
+        ChangeBattleMode(nextMode, isFlipHH, 0f, this.GetFall());
     }
 
     public void ChangeBattleMode(string nextMode, bool isFlipHH, float angleOffset, bool isFall)
@@ -1454,11 +1454,11 @@ public class appCharaBoss : appCharaEnemy
 		{
 			if (HasAnim(animList[i]))
 			{
-				AnimationState state = this.animation.GetStateFromName(animList[i]);
-				if (state != null)
+				AnimationState animState = this.animation.GetStateFromName(animList[i]);
+				if (animState != null)
 				{
 					//アニメーション速度は考慮しない
-					interval += state.length;
+					interval += animState.length;
 				}
 			}
 		}

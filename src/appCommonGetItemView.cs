@@ -242,7 +242,7 @@ public class appCommonGetItemView : sysViewBase
 				ReleaseEffect();
 			}
 			
-			m_EffectGetItem = appUiEffectFactory.Create("UI_icon_powerup_flash", m_ObjectEffect.transform);
+			m_EffectGetItem = appUiEffectFactory.Create("UI_icon_powerup_flash", m_ObjectEffect.transform, true, false);
 		}
 
 		string se = "genkiSet";

@@ -1070,7 +1070,7 @@ public class appCommonWindowView : appUIWindowViewBase
 	/// </summary>
 	/// <param name="msg">表示するボタンの文字列</param>
 	/// <param name="index">対象のボタンの位置</param>
-	public void SetButtonLabel(string msg, int index)
+	public void SetButtonLabel(string msg, int index = 0)
 	{
 		if(m_Labels[(int)m_Type].buttons == null)
 		{

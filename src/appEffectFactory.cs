@@ -89,7 +89,7 @@ public static class appEffectFactory
 	}
 
 	// 何かの子供
-	public static sysEffect Create(string effectName, Transform attach, bool syncPos, bool syncRot)
+	public static sysEffect Create(string effectName, Transform attach, bool syncPos, bool syncRot = false)
 	{
 		if (!string.IsNullOrEmpty(effectName))
 		{

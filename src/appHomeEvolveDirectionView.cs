@@ -655,7 +655,7 @@ public class appHomeEvolveDirectionView : sysViewBase
 		{
 			if( m_CharIcon != null )
 			{
-				m_CharIcon.SetCharaParamId( id );
+				m_CharIcon.SetCharaParamId( id, true );
 			}
 			if( m_ItemIcon != null )
 			{

@@ -1017,8 +1017,8 @@ public class appHomeUnitListView : appUIWindowViewBase
         public UIFriendUnitWindow(GameObject root)
         {
             m_Icon = new appUICharaDataIcon(
-                commonObj:  NGUIUtil.FindChildAll(root, "CurrnetCharaButton", true),
-                type:       appUICharaDataIcon.IconType.LIST);
+                root:       NGUIUtil.FindChildAll(root, "CurrnetCharaButton", true),
+                iconType:   appUICharaDataIcon.IconType.LIST);
             if (m_Icon != null)
             {
                 appUICharaIcon charaIcon = m_Icon.charaIcon;
@@ -2373,8 +2373,8 @@ public class appHomeUnitListView : appUIWindowViewBase
             while (button != null)
             {
                 appUICharaDataIcon dataIcon = new appUICharaDataIcon(
-                    commonObj:  button.gameObject,
-                    type:       appUICharaDataIcon.IconType.LIST);
+                    root:       button.gameObject,
+                    iconType:   appUICharaDataIcon.IconType.LIST);
                 if (dataIcon == null)
                 {
                     button = m_BtnContainer.GetSearchButton("Btn_Chara" + (++i).ToString("000"));
@@ -3429,7 +3429,7 @@ public class appHomeUnitListView : appUIWindowViewBase
     {
         m_Requests.Add(GetId(), appAsset.loader.LoadBuiltin(
                                     cache:    true,
-                                    assetid:  PREFAB_NAME,
+                                    name:     PREFAB_NAME,
                                     callback: null));
 
         appUIAtlasContainer.instance.AtlasLoad("atlas_charactericondivision", true);
@@ -5598,43 +5598,43 @@ public class appHomeUnitListView : appUIWindowViewBase
             case appHomeUnitListView.WindowType.ORGANIZE:
                 return m_BtnContainer.BindHoldButtonToEvent(
                     button:     btn,
-                    eventName:  TouchEvent.SELECT_ORGANIZE);
+                    eventId:    TouchEvent.SELECT_ORGANIZE);
 
             case appHomeUnitListView.WindowType.COMPOSITE:
                 return m_BtnContainer.BindHoldButtonToEvent(
                     button: btn, 
-                    eventName:      TouchEvent.SELECT_COMPOSITE);
+                    eventId:        TouchEvent.SELECT_COMPOSITE);
 
             case appHomeUnitListView.WindowType.SELECT_EVOLVE:
                 return m_BtnContainer.BindHoldButtonToEvent(
                     button: btn,
-                    eventName:      TouchEvent.SELECT_EVOLVE);
+                    eventId:        TouchEvent.SELECT_EVOLVE);
 
             case appHomeUnitListView.WindowType.SELECT_MATERIAL:
                 return m_BtnContainer.BindHoldButtonToEvent(
                     button:         btn,
-                    eventName:      TouchEvent.SELECT_MATERIAL);
+                    eventId:        TouchEvent.SELECT_MATERIAL);
 
             case appHomeUnitListView.WindowType.SALE:
                 return m_BtnContainer.BindHoldButtonToEvent(
                     button:         btn,
-                    eventName:      TouchEvent.SELECT_SALE);
+                    eventId:        TouchEvent.SELECT_SALE);
 
             case appHomeUnitListView.WindowType.FRIEND_RENTAL:
                 return m_BtnContainer.BindHoldButtonToEvent(
                     button:         btn, 
-                    eventName:      TouchEvent.SELECT_RENTAL);
+                    eventId:        TouchEvent.SELECT_RENTAL);
 
             // 選択のみの場合はこれ.
             case appHomeUnitListView.WindowType.LIST:
                 return m_BtnContainer.BindHoldButtonToEvent(
                     button:         btn,
-                    eventName:      TouchEvent.SHOW_STATUS);
+                    eventId:        TouchEvent.SHOW_STATUS);
                 
             case appHomeUnitListView.WindowType.COLLECTION:
                 return m_BtnContainer.BindHoldButtonToEvent(
                     button:         btn, 
-                    eventName:      TouchEvent.SHOW_STATUS);
+                    eventId:        TouchEvent.SHOW_STATUS);
         }
 
         return null;

@@ -103,6 +103,8 @@ public static class appLocalMessageParam {
         return null;
     }
 
+    public static appMessageParam.MessageSet GetMessageSet(Category category, string[] keys) { return GetMessageSet(category, keys[0], keys[1]); }
+
     public static appMessageParam.Message GetMessage(Category category, string arrayKey, string setKey, string fieldKey)
     {
         appMessageParam.MessageSet set = GetMessageSet(category, arrayKey, setKey);
@@ -137,6 +139,8 @@ public static class appLocalMessageParam {
 
         return string.Empty;
     }
+
+    public static string GetString(Category category, string[] keys) { return GetString(category, keys[0], keys[1], keys[2]); }
 
     /// <summary>
     /// Error texts live under Category.ERROR, array "System", with one set per error key.

@@ -447,6 +447,8 @@ public static class appMessageParam {
         return null;
     }
 
+    public static MessageSet GetMessageSet(Category category, string[] keys) { return GetMessageSet(category, keys[0], keys[1]); }
+
     public static Message GetMessage(Category category, string arrayKey, string setKey, string fieldKey)
     {
         MessageSet set = GetMessageSet(category, arrayKey, setKey);

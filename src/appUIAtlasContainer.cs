@@ -175,7 +175,7 @@ public class appUIAtlasContainer
         return null;
     }
 
-    public void AtlasLoad(string loadAtlas, bool hasText)
+    public void AtlasLoad(string loadAtlas, bool hasText = true)
     {
         AtlasLoad(loadAtlas, hasText, false);
     }

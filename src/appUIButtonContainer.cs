@@ -242,7 +242,7 @@ public class appUIButtonContainer
 	/// ボタンイベントにバインド
 	/// </summary>
 	public UIButtonViewMessage BindButtonToEvent( string buttonName, object eventId,
-	                                             		string seKey, float volume )
+	                                             		string seKey, float volume = 1.0f )
 	{
 		return BindButtonToEvent( buttonName,eventId,seKey,volume ,
 		                         UIButtonViewMessage.Trigger.OnClick,true );
@@ -373,7 +373,7 @@ public class appUIButtonContainer
 	public UIButtonViewMessage BindButtonToEvent( UIButton button ,
 	                                            object eventId ,
 	                                            string seKey ,
-	                                            float volume  )
+	                                            float volume = 1.0f )
 	{
 		return BindButtonToEvent( button , eventId , seKey , volume , UIButtonViewMessage.Trigger.OnClick );
 	}
@@ -668,7 +668,7 @@ public class appUIButtonContainer
 	/// </summary>
 	public UIButtonViewMessage BindCollider2DToEvent( string name, object eventId , string seKey,
 	                                                 float volume ,
-	                                                 UIButtonViewMessage.Trigger trigger )
+	                                                 UIButtonViewMessage.Trigger trigger = UIButtonViewMessage.Trigger.OnClick )
 	{
 		GameObject objPtr = NGUIUtil.FindChildAll( RootObject , name );
 		

@@ -663,10 +663,10 @@ public abstract class appUICharaIcon
 		string bgSpr,
 		string attrSpr,
 		string weaponSpr,
-		string flashSpr,
-		string frameSpr,
-		string frameRainbowSpr,
-		string empty
+		string flashSpr = null,
+		string frameSpr = null,
+		string frameRainbowSpr = null,
+		string empty = null
 	)
     {
         if (!string.IsNullOrEmpty(mainSpr)) SetMainSprite(mainSpr);

@@ -480,10 +480,10 @@ public class sysAssetDownloader {
 		m_DownloadListRequests.Add(req);
 		return req;
 	}
-	public RequestInfo DownloadList(string[] immidiateFiles, sysAsset.Callback callback) {
+	public RequestInfo DownloadList(string[] immidiateFiles, sysAsset.Callback callback = null) {
 		return this.DownloadList(immidiateFiles, null, callback);
 	}
-	public RequestInfo DownloadList(sysAsset.Callback callback) {
+	public RequestInfo DownloadList(sysAsset.Callback callback = null) {
 		return this.DownloadList(null, null, callback);
 	}
 	/////////////////////////////////////////////////////////////////
@@ -777,7 +777,7 @@ public class sysAssetDownloader {
 		return req;
 	}
 
-	public RequestInfo DownLoad(DownloadFile dlfile, sysAsset.Callback callback) {
+	public RequestInfo DownLoad(DownloadFile dlfile, sysAsset.Callback callback = null) {
 		RequestInfo req = null;
 		for (int i = 0; i < m_DownloadRequests.Count; ++i) {
 			req = m_DownloadRequests[i];
@@ -804,7 +804,7 @@ public class sysAssetDownloader {
 		return req;
 	}
 
-	public RequestInfo DownloadNessesary(string name, sysAsset.Callback callback) {
+	public RequestInfo DownloadNessesary(string name, sysAsset.Callback callback = null) {
 		DownloadFile dlfile = GetDownloadFile(name);
 		if (dlfile != null && dlfile.redownload == true) {
 			return DownLoad(dlfile, callback);

@@ -1224,13 +1224,13 @@ public class sysAssetLoader
 
 		return req;
 	}
-	public RequestInfo Load(bool cache, string name, sysAsset.Callback callback)
+	public RequestInfo Load(bool cache, string name, sysAsset.Callback callback = null)
 	{
 		// Storage names for text and plain files are lower-cased. The asset bundle overloads pass
 		// the name through unchanged.
 		return Load(false, cache, LoadSrc.STORAGE, name.ToLower(), callback);
 	}
-	public RequestInfo Load(string name, sysAsset.Callback callback)
+	public RequestInfo Load(string name, sysAsset.Callback callback = null)
 	{
 		return Load(false, name, callback);
 	}
@@ -1238,7 +1238,7 @@ public class sysAssetLoader
 	{
 		return Load(false, cache, LoadSrc.STORAGE, name, callback);
 	}
-	public RequestInfo LoadAssetBundle(string name, sysAsset.Callback callback)
+	public RequestInfo LoadAssetBundle(string name, sysAsset.Callback callback = null)
 	{
 		return LoadAssetBundle(false, name, callback);
 	}
@@ -1252,11 +1252,11 @@ public class sysAssetLoader
 		return LoadStreamingAsset(false, name, callback);
 	}
 
-    public RequestInfo LoadBuiltin(bool cache, string name, sysAsset.Callback callback)
+    public RequestInfo LoadBuiltin(bool cache, string name, sysAsset.Callback callback = null)
     {
         return Load(false, cache, LoadSrc.BUILTIN, name, callback);
     }
-    public RequestInfo LoadBuiltin(string name, sysAsset.Callback callback)
+    public RequestInfo LoadBuiltin(string name, sysAsset.Callback callback = null)
     {
         return LoadBuiltin(false, name, callback);
     }
@@ -1264,7 +1264,7 @@ public class sysAssetLoader
     /// Loads synchronously through Resources.Load on the calling frame, without using the queue.
     /// The callback runs only on success. On failure it logs, and the returned request has no info.
     /// </summary>
-    public RequestInfo BlockLoadBuiltin(bool cache, string name, sysAsset.Callback callback)
+    public RequestInfo BlockLoadBuiltin(bool cache, string name, sysAsset.Callback callback = null)
     {
 		RequestInfo req = new RequestInfo(this);
         name = name.Replace("%PLATFORM%", sysAsset.GetPlatformString(string.Empty));
@@ -1472,7 +1472,7 @@ public class sysAssetLoader
 	{
 		Unload(info, unloadAllLoadedsObjects, force, true);
 	}
-	public void Unload(LoadedInfo info, bool unloadAllLoadedsObjects)
+	public void Unload(LoadedInfo info, bool unloadAllLoadedsObjects = true)
 	{
 		Unload(info, unloadAllLoadedsObjects, false, true);
 	}

@@ -1108,6 +1108,7 @@ public class sysJson
 	{
 		return Encode(0, MAX_DEPTH, false);
 	}
+	public string Encode() { return Print(); }
 	public string Print(int maxDepth, bool autoIndent)
 	{
 		return Encode(0, maxDepth, autoIndent);

@@ -1,0 +1,2 @@
+// The engine stand-in (UnityEngine.dll).
+namespace UnityEngine { }
