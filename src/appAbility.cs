@@ -7,6 +7,7 @@ public class appAbility
 	public enum Type : int
 	{
 		NONE = 0,
+		INVALID = -1,						//!< 無効
 
 		ACTION_EMPTY_000	= 20,
 		ACTION_EMPTY_001	= 21,
@@ -170,6 +171,8 @@ public class appAbility
 		LEADERACTION_GUARDBUFF = 292,		//!< ガード状態を常時持続
 
 		// ここまでリーダー専用
+		CATEGORY_CHANGE_TOP = 170,			//!< カテゴリ変更の最初
+		CATEGORY_CHANGE_END = 179,			//!< カテゴリ変更の最後
 		MAX = 300
 	};
 	/// <summary>

@@ -100,6 +100,7 @@ public class appAttackParam
         public enum TargetType : int
         {
             DIRC = 0,
+            DIRC_CHARA = DIRC,  // キャラ方向
             DIRC_WORLD,         // ワールド方向
             DIRC_DISP,          // 表示方
             ENEMY,              // 敵
@@ -361,6 +362,7 @@ public class appAttackParam
     /// </summary>
     public enum DamageKind : int
     {
+        NONE = -1,          // 指定なし
         DEFAULT = 0,
         POISON,             // 毒ダメージエフェクト
         EXPLOSION,          // 爆発ダメージエフェクト

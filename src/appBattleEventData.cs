@@ -337,5 +337,6 @@ public class appBattleEventData {
         RESULT,
         BOSS_ACTION,    // ボスの行動.
         GAMEEVENT,      // ゲームイベント.
+        OBJECT_GENERATOR_DEAD,
     };
 }

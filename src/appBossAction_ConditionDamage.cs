@@ -31,6 +31,11 @@ public class appBossAction_ConditionDamage : appBossAction
         MAX,
     }
 
+    /// <summary>
+    /// 壁や空中から落ちる派生用の呼び名. 値は ProcessPhase の START, FALL, LAND, LOOP, END と同じ.
+    /// </summary>
+    protected enum PROC_ID { START_ATK_ANIM, FALL_START, FALL_END, ATK_START, ATK_END }
+
 	protected appCondition.Type m_ConditionType;
     protected int m_Phase;
 

@@ -136,7 +136,7 @@ public class appBossAction_DeadForNineTails : appBossAction_Dead
 				                                                          {
 					if( o.isAlive	)
 					{
-						o.SetLife( 0 );
+						o.SetLife( 0, true );
 						o.SetOption( appObjectElement.OPTION_DROPDISABLE );
 					}
 				} );

@@ -63,6 +63,8 @@ public class appChara : appObject
 	
 	public virtual bool isHero { get { return m_Element.isHero; } }
 	public virtual bool isKobun { get { return m_Element.isKobun; } }
+	// このキャラを先頭にしている子分.
+	public appCharaKobun[] kobuns { get { return appCharaManager.instance.GetList().FindAll( o => o is appCharaKobun && ((appCharaKobun)o).GetLeader() == m_Element ).ConvertAll( o => (appCharaKobun)o ).ToArray(); } }
 	public virtual bool isBoss { get { return m_Element.isBoss; } }
 	public virtual bool isSummon { get { return m_Element.isSummon; } }
 

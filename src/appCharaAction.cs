@@ -34,7 +34,14 @@ public class appCharaAction : sysActionBase
 		AIR_LANDING,
 		JUMP_COMBO_ATTACK,
 		POSRESET,
+		OPEN_GATE,
 		MAX,
+
+		// 別名
+		IDLE = NUT,
+		JUMP_END = FALL,
+		ERASE = DEAD,
+		__END__ = MAX,
 	};
 
 	protected appChara m_Owner;

@@ -10,6 +10,7 @@ public class appCharaBoss : appCharaEnemy
     public enum ANGER_STEP
     {
         START = 0, //アクション開始
+        ZERO = START,
         WAIT,      //アクションまでの待機
         MAIN,      //主アクション
         END,       //怒り解除待ち

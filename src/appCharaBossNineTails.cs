@@ -9,6 +9,19 @@
 [UnityEngine.AddComponentMenu("Scripts/Objects/Chara/Boss/appCharaBossNineTails")]
 public class appCharaBossNineTails : appCharaBossActGrp
 {
+	public enum Type
+	{
+		/// <summary>
+		/// m_Action のキーは appBossAction.Type と共通.
+		/// </summary>
+		MOVE_AIR_SPLINE		= (int)appBossAction.Type.MOVE_AIR_SPLINE,
+		MOVE_AIR_TO_TARGET	= (int)appBossAction.Type.MOVE_AIR_TO_TARGET,
+		CHANGE_MODE			= (int)appBossAction.Type.CHANGE_MODE,
+		STATUS				= (int)appBossAction.Type.STATUS,
+		DEAD				= (int)appBossAction.Type.DEAD,
+		CONDITION_DAMAGE	= (int)appBossAction.Type.CONDITION_DAMAGE,
+	}
+
 	//=========================================================================
 	//	protected methods
 	//=========================================================================

@@ -795,7 +795,7 @@ public class appCharaEnemy : appChara {
                     m_Element.SetOperationType(appObject.OperationType.STOP);
                     // The wait only counts while the NUT action plays, so time spent in other
                     // actions does not shorten the pause.
-                    if (GetActionType() == appCharaAction.Type.NUT)
+                    if (GetActionType() == (int)appCharaAction.Type.NUT)
                     {
                         // Nut状態中のみ計測開始.
                         m_AiTime += sysTimerManager.DeltaTime;
@@ -889,7 +889,7 @@ public class appCharaEnemy : appChara {
                 case 100:
                     // 一定時間経過まで待つ.
                     m_Element.SetOperationType(appObject.OperationType.STOP);
-                    if (GetActionType() == appCharaAction.Type.NUT)
+                    if (GetActionType() == (int)appCharaAction.Type.NUT)
                     {
                         // Nut状態中のみ計測開始.
                         m_AiTime += sysTimerManager.DeltaTime;

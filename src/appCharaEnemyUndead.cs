@@ -185,7 +185,7 @@ public class appCharaEnemyUndead : appCharaEnemy
 	public bool RequestWakeup()
 	{
 		// Assumes m_Action and its current action are set; a request outside DEAD returns false.
-		if (m_Action.current.type == appCharaAction.Type.DEAD)
+		if (m_Action.current.type == (int)appCharaAction.Type.DEAD)
 		{
 			this.m_IsRequestWakeup = true;
 			return true;

@@ -125,7 +125,7 @@ public class appCharaKobunAction_AttackReturn : appCharaKobunAction
 			}
 			
 			// 壁に当たったら下がらない.
-			sysHitController.Result result = m_Owner.CheckHitWall( bodyRadius );
+			sysHitObject result = m_Owner.CheckHitWall( bodyRadius );
 
 			// Any wall hit blocks the change, so the follower keeps backing off.
 			if( result != null ){

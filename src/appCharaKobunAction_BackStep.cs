@@ -115,7 +115,7 @@ public class appCharaKobunAction_BackStep : appCharaKobunAction
 			}
 			
 			// 壁に当たったら下がらない.
-			sysHitController.Result result = m_Owner.CheckHitWall( bodyRadius );
+			sysHitObject result = m_Owner.CheckHitWall( bodyRadius );
 
 			if( result != null ){
 				return	false;

@@ -154,7 +154,7 @@ public class appCharaKobunAction_Run : appCharaKobunAction
 			}
 			
 			// 壁に当たったら下がらない.
-			sysHitController.Result result = m_Owner.CheckHitWall( bodyRadius );
+			sysHitObject result = m_Owner.CheckHitWall( bodyRadius );
 
 			if( result != null ){
 				return	false;

@@ -10,6 +10,13 @@ using MiniJSON;
 
 public static class appCharaParam
 {
+	/// <summary>データが無い時の代替キャラID.</summary>
+	public static class Id
+	{
+		public const long NONE = 11102101;
+		public const long ENEMY_NONE = 11102101;
+	}
+
 	/// <summary>
 	/// One character's master record. It is filled by two passes, DecodeSetting for the UI atlas
 	/// list and Decode for base stats, bomb, evolutions and mutations, and is keyed by the decimal

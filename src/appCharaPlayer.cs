@@ -363,7 +363,7 @@ public class appCharaPlayer : appChara {
     protected override void OnDamageReactionPost(DamageMessageRegister msgReg) {
         base.OnDamageReactionPost(msgReg);
         //怒りダメージ時は押し戻し強化
-        if(GetActionType() == appCharaAction.Type.ANGER) {
+        if(GetActionType() == (int)appCharaAction.Type.ANGER) {
             // In ANGER the hit stop is doubled, e.g. 0.1 becomes 0.2.
             float stop = GetHitStop();
             SetHitStop(stop * 2f);
@@ -530,7 +530,7 @@ public class appCharaPlayer : appChara {
                         } else {
                             //高さ幅を超えていたらジャンプせず歩く
                             if(lastPos.GetPos().y > (floorPos.y + 4f)) {
-                                appCharaAction.Type action = GetActionType();
+                                appCharaAction.Type action = (appCharaAction.Type)GetActionType();
                                 if(action == appCharaAction.Type.JUMP ||
                                    action == appCharaAction.Type.JUMP_ATTACK ||
                                    action == appCharaAction.Type.JUMP_END) {

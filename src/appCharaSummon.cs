@@ -92,7 +92,7 @@ public class appCharaSummon : appChara {
             return;
         }
         
-        if(GetActionType() == appCharaAction.Type.NUT) {
+        if(GetActionType() == (int)appCharaAction.Type.NUT) {
         	// The interval is never reset here. After 0.5s in NUT it requests ATTACK_1 on every
         	// frame NUT is still active.
         	m_AttackInterval += sysTimerManager.DeltaTime;

@@ -3,6 +3,8 @@ using UnityEngine;
 
 public class appCommonMenuView : sysViewBase
 {
+	// 開閉Tweenグループ
+	private static class OpenClose_MainState { public const int OPEN = 0; public const int MOVE = 3; }
 	const long COIN_DISP_MAX = 9999999999; // 所持コインの表示最大値
 
 	public appCommonMenuView(string id)
@@ -722,7 +724,7 @@ public class appCommonMenuView : sysViewBase
 				});
 
 				// 強化成功イベントがある
-				is_great_success = evt != null && appNetworkUtil.IsValidServerId((long)evt.type_id);
+				is_great_success = appNetworkUtil.IsValidServerId((long)evt.type_id);
 			}
 			if(is_great_success)
 			{

@@ -829,7 +829,8 @@ public static class appCommonParam
 		LIGHT,	// 光
 		DARK,	// 闇
 		//
-		MAX
+		MAX,
+		ALL = MAX,	// 全属性
 	};
 
 	public enum WeaponType
@@ -842,7 +843,11 @@ public static class appCommonParam
 		MAGIC,
 		BOW,
 		CANNON,
-		MAX
+		MAX,
+		// 別名
+		SLASHING = AX,
+		BREAKER = THROW,
+		SHOOT = CANNON,
 	};
 
 	public enum JobType
@@ -928,6 +933,7 @@ public static class appCommonParam
 		CRYSTAL_SHARD,	// エレメントの欠片
 		CRYSTAL,		// エレメント
 		FRIEND_POINT,	// フレンドポイント
+		TICKET = QUEST_TICKET,	// チケット
 	};
 
 	/// <summary> 勧誘結果 </summary>
@@ -965,6 +971,7 @@ public static class appCommonParam
 		SINGLE_MULTI,
 		SINGLE,			// 一人用クエスト
 		MULTI,			// マルチプレイクエスト
+		NONE = SINGLE_MULTI,	// 指定なし
 	};
 
 	/// <summary>
@@ -977,6 +984,11 @@ public static class appCommonParam
 		MIST,			// 霧
 		RAIN,			// 雨
 		STORM,			// 嵐
+		// 別名
+		Lightning = THUNDER,
+		Fog = MIST,
+		Rain = RAIN,
+		Storm = STORM,
 	};
 
 	/// <summary>

@@ -20,6 +20,13 @@ public class appCommonWindowView : appUIWindowViewBase
 		ICON,
 		MAX
 	}
+
+	/// <summary>
+	/// SetButtonLabelに渡すボタン位置
+	/// </summary>
+	public enum ButtonIndex { SINGLE_OK = 0, DOUBLE_YES = 0, DOUBLE_NO = 1 }
+	public enum Button { LEFT, RIGHT }
+	public enum WindowButtons { LEFT, RIGHT }
 	/// <summary>
 	/// m_Type sets which window is built and which labels and actions are used. It is assigned only
 	/// in the constructors, and MAX is not a valid window.

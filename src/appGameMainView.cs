@@ -5596,6 +5596,7 @@ public class appGameMainView : sysViewBase
 		START_SETUP,
 		START_SETUPED,
 		START_BOSSACTION,
+		MAIN_REQUEST_LOAD_LOCAL = START_BOSSACTION,	// multi: all players ready, the wait panel closes from here
 		START_BOSSACTION_WAIT,
 		START_ACTION,
 		START_ACTION_WAIT,

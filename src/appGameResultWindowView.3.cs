@@ -315,7 +315,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 						);
 						
 						// コモンアイテムビューへ.
-						appViewBase view = new appCommonGetItemView(
+						sysViewBase view = new appCommonGetItemView(
 							"rareItemGet",
 							item,
 							title
@@ -378,7 +378,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 						);
 						
 						// コモンアイテムビューへ.
-						appViewBase view = new appCommonGetItemView(
+						sysViewBase view = new appCommonGetItemView(
 							"stageComplete",
 							item,
 							title
@@ -443,7 +443,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 	{
 		ResetButtonSE();
 		// ウィンドウ有効化.
-		NGUIWindowBase window = Window.Activate (WINDOW_KEYS[(int)Window.TYPE.RANK_UP]);
+		NGUIWindowBase window = Window.Activate (WINDOW_KEYS[(int)NGUIWindowList.TYPE.RANK_UP]);
 		if (window != null) {
 			if (window.IsOpened ()) {
 				OnInputEnable ();
@@ -488,7 +488,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 	{
 		try
 		{
-			NGUIWindowBase window = Window.GetWindow(WINDOW_KEYS[(int)Window.TYPE.RANK_UP]);
+			NGUIWindowBase window = Window.GetWindow(WINDOW_KEYS[(int)NGUIWindowList.TYPE.RANK_UP]);
 			if (window == null) {
 				return;
 			}
@@ -576,7 +576,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 		{
 			ResetButtonSE();
 			// ウィンドウ有効化.
-			NGUIWindowBase window = Window.Activate (WINDOW_KEYS[(int)Window.TYPE.FRIEND_REQUEST]);
+			NGUIWindowBase window = Window.Activate (WINDOW_KEYS[(int)NGUIWindowList.TYPE.FRIEND_REQUEST]);
 			if (window != null) {
 				if (window.IsOpened ()) {
 					OnInputEnable ();
@@ -740,7 +740,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 						);
 						
 						// コモンアイテムビューへ.
-						appViewBase view = new appCommonGetItemView(
+						sysViewBase view = new appCommonGetItemView(
 							"achievement",
 							m_Achievements[0],
 							title

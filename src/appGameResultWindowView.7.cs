@@ -20,6 +20,8 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 		RANK_UP,				// ランク上昇詳細表示.
         FRIEND_REQUEST,         // フレンド申請表示.
 		MAX,
+		MULTI = MULTI_SCORE,	// マルチ用.
+		SINGLE = SCORE,			// ソロ用.
 	}
 
 	/// <summary>
@@ -45,6 +47,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 	private enum Phase
 	{
 		START = 0,
+		Start = START,
 		// マルチスコア.
         MULTI_SCORE_START,                     // マルチ用スコア表示スタート.
         MULTI_SCORE_WAVE_BONUS_TEXT_IN,        // 討伐王ボーナス文言開始.

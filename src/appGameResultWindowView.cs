@@ -750,8 +750,8 @@ public partial class appGameResultWindowView : appUIWindowViewBase
                     // awardRanks entry at 0.
                     if (areaInfos[j].GetBossElement() != null)
                     {
-                        scoreRates[i] += areas[j].score;
-                        scores += areas[j].score;
+                        scoreRates[i] += (long)areas[j].score;
+                        scores += (long)areas[j].score;
                         continue;
                     }
                     // Non-boss areas keep the rank reported in the player's result; a missing area

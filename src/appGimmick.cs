@@ -14,6 +14,9 @@ public class appGimmick : appObject
 		MAX,
 	}
 	
+	// アクション種別(appGimmickAction.Typeと同じ値)
+	public enum ActionType { DEAD = (int)appGimmickAction.Type.DEAD }
+
 	protected appGimmickElement m_Element;
 	protected appGimmickManager m_Manager;
 

@@ -6,6 +6,9 @@ using System.Collections.Generic;
 [AddComponentMenu("Scripts/Ui/Home/Chara/appHomeCharaManager")]
 public class appHomeCharaManager : sysMonoBehaviour
 {
+	// カットイン種別.
+	public static class CutInType { public const int MAX = 0; }
+
 	private const float ROTATE_ANM_SPEED = 1.5f;	// アニメ速度.
 
 

@@ -47,7 +47,7 @@ public class appHomeConfirmUnitSwitchView : sysViewBase
         tmpObj = NGUIUtil.FindChildAll(m_BtnContainer.RootObject, "UnitBefore");
         if (tmpObj != null) {
             m_Before = new UIChara(tmpObj, true);
-            appNetworkElement.DataChara data = null;
+            appNetworkElement.DataChara data;
             // If the data lookup fails the slot keeps its prefab defaults; the UIChara still
             // exists, so loading still waits for its icon.
             if (appPlayerPrefs.TryGetCharaData(m_BeforeId, out data)) {
@@ -58,7 +58,7 @@ public class appHomeConfirmUnitSwitchView : sysViewBase
         tmpObj = NGUIUtil.FindChildAll(m_BtnContainer.RootObject, "UnitAfter");
         if (tmpObj != null) {
             m_After = new UIChara(tmpObj, false);
-            appNetworkElement.DataChara data = null;
+            appNetworkElement.DataChara data;
             if (appPlayerPrefs.TryGetCharaData(m_AfterId, out data)) {
                 m_After.Setup(data);
             }
@@ -240,7 +240,7 @@ public class appHomeConfirmUnitSwitchView : sysViewBase
             return false;
         }
 
-        appNetworkElement.DataChara data = null;
+        appNetworkElement.DataChara data;
         // Ids with no cached character data open nothing rather than a status view for an unknown
         // character.
         if (!appPlayerPrefs.TryGetCharaData(charaId, out data)) {

@@ -1469,7 +1469,7 @@ public class appHomeDeckSelectView : sysViewBase
 		//------------------------------------------------
 
 		// リーダー指定がない場合は、先頭のキャラをリーダーにする
-		appPlayerPrefs.UserDeckParam.MemberParam sleader = appCommon.instance.playerDesc.GetLeader();
+		appTeamPlayer.Desc.Param sleader = appCommon.instance.playerDesc.GetLeader();
 		// With no leader among the members, the first member becomes the leader.
 		if(sleader == null)
 		{

@@ -1001,7 +1001,7 @@ public class appHomeGachaResultView : sysViewBase
 			if( m_ItemIcon != null )
 			{
 				m_ItemIcon.SetMainSprite("SpriteItemIcon");
-				m_ItemIcon.SetId( (long)id );
+				m_ItemIcon.SetId( id );
 			}
 			
 			//Crystal

@@ -8,6 +8,8 @@ using UnityEngine;
 /// reuses ITEM_MAX row objects while it scrolls instead of making one row per mission.
 /// </summary>
 public class appHomeMissionView : sysViewBase {
+	// Tweenグループ(appUiOpenCloseController.OPEN_TWEEN_GROUP_ID と同じ)
+	private enum AnimeState { OPEN = 0 }
 	private enum TouchEvent {
 		RETURN,
 		SELECT,
@@ -616,7 +618,7 @@ public class appHomeMissionView : sysViewBase {
 		private void SetRemainTimeDisp(bool isDisp) { if (m_RemainTimeRoot != null) { m_RemainTimeRoot.SetActive(isDisp); } }
 
 		private void SetRemainTime(long end_at) {
-			if (m_RemainTime != null) { m_RemainTime.text = appUIUtil.ConvTimeRemainingToString(appNetworkUtil.GetElapsedTime(end_at)); }
+			if (m_RemainTime != null) { m_RemainTime.text = appUIUtil.ConvTimeRemainingToString(appNetworkUtil.GetElapsedTime(end_at), false); }
 		}
 
 		public void SetPos(Vector3 pos) { if (m_Trans != null) { m_Trans.localPosition = pos; } }

@@ -866,7 +866,7 @@ public class appHomeOtherInviteView : appUIWindowViewBase {
 		{
 			SetName(data.name);
 			SetRank(data.rank);
-			SetLoginAt(appUIUtil.ConvTimeAgoToString(appNetworkUtil.GetDifTime(data.login_at)));
+			SetLoginAt(appUIUtil.ConvTimeAgoToString(appNetworkUtil.GetDifTime(data.login_at), false));
 			SetFriendCode(data.friend_code);
 
 			appNetworkElement.DataChara dataChara = data.leader_user_char;

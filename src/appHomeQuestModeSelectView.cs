@@ -10,7 +10,9 @@ public class appHomeQuestModeSelectView : appUIWindowViewBase
 	{
 		MODE_SELECT = 0,    // モード選択
         MULTI_TYPE_SELECT,  // マルチタイプ選択
-		MAX
+		MAX,
+		SINGLE = MODE_SELECT,		// ソロも選べる
+		MULTI = MULTI_TYPE_SELECT,	// マルチのみ
 	};
 
 	// タッチイベント定義.

@@ -29,6 +29,8 @@ public class appHomeQuestMultiView : sysViewBase
 		HOST,
 
 		MAX,
+		COMEBACK = HOST,	// 募集から戻る
+		LOBBYBACK = GUEST,	// ロビーへ戻る
 	}
 
 	/// <summary>

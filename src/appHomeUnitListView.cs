@@ -4203,8 +4203,8 @@ public class appHomeUnitListView : appUIWindowViewBase
         }
 
         viewController.ClosePush(
-            excludeId: "unitEvolve",
-            push: new appHomeUnitEvolveView("unitEvolve", icon.dataId));
+            layerId: "unitEvolve",
+            view: new appHomeUnitEvolveView("unitEvolve", icon.dataId));
         appSoundManager.instance.PlaySE("btnNext");
         return false;
     }

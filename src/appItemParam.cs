@@ -35,9 +35,14 @@ public static class appItemParam
 		MAX
 	}
 
+	/// <summary>アイテム種別(appNetworkElement.DataItem.item_type の値).</summary>
+	public static class ItemType { public const int TICKET = (int)appCommonParam.ItemType.QUEST_TICKET; }
+
 	/// <summary>クエストアイテム移動タイプ.</summary>
 	public enum QuestMoveType : int
 	{
+		/// <summary>未設定.</summary>
+		None = -1,
 		/// <summary>止まったまま.</summary>
 		Stay = 0,
 		/// <summary>左右に移動.</summary>

@@ -7,7 +7,7 @@ public class appNetElm_FriendBuddyList : appNetworkElement
 	public appNetElm_FriendBuddyList() : base(ConnectType.POST)
 	{
 		m_IsAdjustTime = true;
-		m_DefaultWWWErrorStatus = ResultStatus.DefaultWWWErrorOk;
+		m_DefaultWWWErrorStatus = appNetwork.ResultStatus.DefaultWWWErrorOk;
 
 		SetParamDefault();
 	}

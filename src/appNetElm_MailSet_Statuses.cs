@@ -31,7 +31,7 @@ public class appNetElm_MailSet_Statuses : appNetworkElement
 	public appNetElm_MailSet_Statuses(Request req) :
 		base(ConnectType.POST)
 	{
-		m_DefaultWWWErrorStatus = ResultStatus.DefaultWWWErrorOk;
+		m_DefaultWWWErrorStatus = appNetwork.ResultStatus.DefaultWWWErrorOk;
 		SetParamDefault(req.ToJson());
 	}
 

@@ -6,7 +6,7 @@ public class appNetElm_MatchingHosts : appNetworkElement
 	public appNetElm_MatchingHosts() :
 		base(ConnectType.POST)
 	{
-		m_DefaultWWWErrorStatus = ResultStatus.DefaultWWWErrorOk;
+		m_DefaultWWWErrorStatus = appNetwork.ResultStatus.DefaultWWWErrorOk;
 
 		SetParamDefault();
 	}

@@ -29,7 +29,7 @@ public class appNetElm_MatchingLists : appNetworkElement
 	public appNetElm_MatchingLists(Request req) :
 		base(ConnectType.POST)
 	{
-		m_DefaultWWWErrorStatus = ResultStatus.DefaultWWWErrorOk;
+		m_DefaultWWWErrorStatus = appNetwork.ResultStatus.DefaultWWWErrorOk;
 		m_IsAdjustTime = true;
 		SetParamDefault(req.ToJson());
 	}

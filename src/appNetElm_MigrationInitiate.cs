@@ -6,7 +6,7 @@ public class appNetElm_MigrationInitiate : appNetworkElement
 	public appNetElm_MigrationInitiate() :
 		base(ConnectType.POST)
 	{
-		m_DefaultWWWErrorStatus = ResultStatus.DefaultWWWErrorOk;
+		m_DefaultWWWErrorStatus = appNetwork.ResultStatus.DefaultWWWErrorOk;
 		SetParamDefault();
 	}
 

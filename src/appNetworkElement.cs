@@ -643,6 +643,8 @@ public class appNetworkElement : sysNetworkElement {
 	アイテムデータ
 	*/
 	public struct DataItem {
+		/** アイテム種別 */
+		public enum Type { BUILDUP = (int)appCommonParam.ItemType.BUILDUP }
 		/** ユーザーアイテムID */
 		public int item_id;
 		/** アイテム種別 */
@@ -1833,6 +1835,8 @@ public class appNetworkElement : sysNetworkElement {
 			/** 受け取り */
 			Received,
 		}
+		/** 未受け取りの状態 */
+		public static class Status { public const State NOT_ACHIEVED = State.Achieved; }
 		/**
 		*	id：ユーザーごとに割り振られるユニーク値
 		*	archivment_id ：実体のマスターと紐付く機種変時の引継ぎに使用する値 

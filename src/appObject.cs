@@ -72,7 +72,9 @@ public class appObject : sysMonoBehaviour
 	public enum MoveType
 	{
 		DEFAULT,
-		FIXATION
+		FIXATION,
+		GROUND = DEFAULT,	// 地上
+		WALKABLE = DEFAULT	// 歩行
 	}
 
 	public enum OperationType
@@ -88,7 +90,8 @@ public class appObject : sysMonoBehaviour
 		CHARGE,
 		GUARD,
 		JUMP,
-		STOP
+		STOP,
+		NONE
 	}
 
 	/// <summary>

@@ -959,7 +959,7 @@ public class appObjectData : appParamData
 		}
 	}
 
-	protected appGambit.Template				m_GambitTemplate    = null;
+	protected appGambit.Template				m_GambitTemplate    = appGambit.Template.NONE;
 	protected appCommonParam.SpeciesType		m_SpeciesType       = (appCommonParam.SpeciesType)0;
 	protected appCommonParam.WeaponType			m_WeaponType        = (appCommonParam.WeaponType)0;
 	protected appCommonParam.AttrType			m_AttrType          = (appCommonParam.AttrType)0;

@@ -2107,6 +2107,8 @@ public static class appPlayerPrefs
 		OVER_16_LESS_20 = 2,
 		OVER_20 = 3,
 	}
+	// 購入制限なし
+	public static class MoneyLimitType { public const MoneyLimitAge NONE = MoneyLimitAge.NO_SELECT; }
 
 	public enum PlatformId {
 		UNKNOWN = 0,
@@ -2205,6 +2207,7 @@ public static class appPlayerPrefs
             ERROR_CALLBACK_TIMEOUT, //コールバックのタイムアウト
             ERROR_GAME_FATAL, //ゲーム上のエラー
             ERROR_GAME_DUPLICATE_RECEIPT, //レシートが正規であっても何度も通知されてきている場合
+            ERROR_GAME_COMPLETE, //ゲームサーバで処理済み
             ERROR_MAX,
 			REQUEST_BUY_STORE = 0,	// ストアにリクエスト送信前
 			RESPONSE_BUY_WAIT,      // ストアからのレスポンス待ち
@@ -2818,6 +2821,8 @@ public static class appPlayerPrefs
 		Normal,
 		Constraint,
 		Close,
+		None = Normal,
+		Visible = Normal,
 	}
 
 	//==============================================================//

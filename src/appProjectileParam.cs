@@ -876,6 +876,7 @@ public static partial class appProjectileParam
 				None,
 				Chara,		// キャラクター
 				Gimmick,	// ギミック
+				NONE = None,
 			}
 
 			public int createObjLv = 1;

@@ -704,6 +704,7 @@ public static partial class appProjectileParam
 				public bool isOverrideDirection;			//向きを上書きするか
 				public Vector3 targetOffsetMin;				//ターゲットオフセット最小
 				public Vector3 targetOffsetMax;				//ターゲットオフセット最大
+				public static class UIType { public const appProjectile.UITypes NONE = appProjectile.UITypes.NONE; }
 				public appProjectile.UITypes uiType;		//UI種類
 				public Vector3 uiOffset;					//UIオフセット
 

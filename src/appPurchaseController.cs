@@ -713,7 +713,7 @@ public class appPurchaseController : MonoBehaviour
 		// エラーだったら失敗
 		if( appPurchasePlugin.Instance.IsError )
 		{
-			appPlayerPrefs.SetPurchaseInfoStatus( m_LastPurchaseInfoGuid, appPurchasePlugin.Instance.GetStatus() );
+			appPlayerPrefs.SetPurchaseInfoStatus( m_LastPurchaseInfoGuid, (appPlayerPrefs.PurchaseInfo.Status)appPurchasePlugin.Instance.GetStatus() );
 			appPlayerPrefs.SavePlayer();
 			m_State.RequestState( "buyfinished" );
 		}
@@ -973,7 +973,7 @@ public class appPurchaseController : MonoBehaviour
 		// エラーだったら完結だけして失敗
 		if( appPurchasePlugin.Instance.IsError )
 		{
-			appPlayerPrefs.SetPurchaseInfoStatus( m_LastPurchaseInfoGuid, appPurchasePlugin.Instance.GetStatus() );
+			appPlayerPrefs.SetPurchaseInfoStatus( m_LastPurchaseInfoGuid, (appPlayerPrefs.PurchaseInfo.Status)appPurchasePlugin.Instance.GetStatus() );
 			appPlayerPrefs.SavePlayer();
 			m_State.RequestState( "buyfinished" );
 		}

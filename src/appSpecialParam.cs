@@ -8,6 +8,9 @@ using System.Linq;
 /// </summary>
 public class appSpecialParam
 {
+    // 一回だけ撃つ(ジェネレータを作らない)
+    public static class FireType { public const appProjectileParam.Data.GeneratorParam.FireType ONCE = appProjectileParam.Data.GeneratorParam.FireType.NONE; }
+
     public enum ConditionType : int
     {
         NONE = 0,

@@ -644,7 +644,7 @@ public static class appStageParam
             // return different maps.
             if (m_MapIds != null)
             {
-                sysProbSelector<uint> selector = new sysProbSelector<uint>();
+                sysProbSelector<uint> selector = new sysProbSelector<uint>(null);
                 selector.Initialize();
                 selector.SetRandom(appCommon.instance.Random);
                 for (var i = 0; i < m_MapIds.Length; ++i) { selector.Add(m_MapIds[i].mapid, m_MapIds[i].weight); }

@@ -34,6 +34,8 @@ public class appTeamPlayer
 		CONTINUE,      // コンティニューした
 		REVIVE,        // 復活した
 		DEAD,          // 死亡している
+		LOADED_API_Q_P = CALL_START_API,  // クエスト準備API完了
+		GAME_CLEARED = GAMECLEAR,         // ゲームクリアした
 	}
 
 	/// <summary>
@@ -1638,7 +1640,7 @@ public class appTeamPlayer
 			areaResults = tpl.areas;
 			for( int j=0;areaResults != null && j<areaResults.Length;j++ ) 
 			{
-				totalPlayerScore += areaResults[j].score;
+				totalPlayerScore += (long)areaResults[j].score;
 			}
 		}
 		areaResults = result.areas;
@@ -1647,7 +1649,7 @@ public class appTeamPlayer
 			if( setting[j] == null ) continue;
 			if( setting[j].GetBossElement() != null ) 
 			{
-				bossScore += areaResults[j].score;
+				bossScore += (long)areaResults[j].score;
 			}
 		}
 		// Only boss scores above 10 earn the share. A smaller score adds nothing.

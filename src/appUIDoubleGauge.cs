@@ -702,6 +702,10 @@ public class appUIDoubleGauge : appUI3D
         SetMiddleDamageSprite(mdlDamage);
     }
 
+    public void AddFrontAndMiddleDamageSprite(string[] sprites) { AddFrontAndMiddleDamageSprite(sprites[0], sprites[1]); }
+
+    public void AddAllSprite(string[] sprites) { AddAllSprite(sprites[0], sprites[1], sprites[2]); }
+
     public void AddAllSprite(string front, string mdlDamage, string mdlRecover)
     {
         SetFrontSprite(front);

@@ -19,6 +19,9 @@ public class appUiOpenCloseController
 	/// </summary>
 	public static readonly int CLOSE_TWEEN_GROUP_ID = 1;// 1or-1(開閉使用パターンに応じて使う)
 	public static readonly int OPENED_TWEEN_GROUP_ID = 2;
+	public enum TWEEN { OPEN = 0 }
+	public enum TweenID { OPEN = 0 }
+	public enum Type { LIGHT = 3 }
 
 	NGUITweenList	m_TweenList;
 	public NGUITweenList TweenList { get { return m_TweenList; } }

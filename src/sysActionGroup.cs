@@ -9,6 +9,9 @@ using UnityEngine;
 [Serializable]
 public class sysActionGroup
 {
+	public const int ACTIVE_STATE_BIT_NONE = -1;	// 状態ビットなし
+	public const int INVALID_INDEX = -1;			// 遷移先なし
+
 	/// <summary>
 	/// 行動遷移情報
 	/// </summary>

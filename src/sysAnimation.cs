@@ -643,6 +643,7 @@ public class
 
 		return null;
 	}
+	public AnimationState this[ string name ] { get { return GetStateFromName( name ); } }
 
 
 

@@ -817,7 +817,7 @@ public class sysAssetLoader
         int tag = sysFileUtil.GetFileTag(byteArray);
         if(tag == sysFileUtil.PACKING_TAG)
         {
-            sysFileUtil.PackHeader header = sysFileUtil.GetPackHeader(byteArray);
+            sysFileUtil.PackHeader header = sysFileUtil.GetPackHeader(byteArray, true);
             byteArray = null;
             yield return m_Asset.StartCoroutine(ReadAsync(fs, sysFileUtil.PACKING_HEADERSIZE, 1024, sysFileUtil.PACKING_INFOSIZE * header.num, (byte[] data) => {
                 byteArray = data;

@@ -11,6 +11,8 @@ public class sysEffect : sysMonoBehaviour
 	{
 		DRAW_2D,	//!< 2D描画です.
 		DRAW_3D,	//!< 3D描画です.
+		NONE,		//!< 描画しません.
+		TO_PARENT,	//!< 親の空間に置きます.
 	}
 
 	/// <summary>
@@ -27,6 +29,7 @@ public class sysEffect : sysMonoBehaviour
 		STOP,		//!< ストップ. (停止・削除開始)
 		DELETE,		//!< 削除. (演出終了)
 		WAIT,		//!< ウェイト. (未実行)
+		INIT = IDLE,	//!< sysEffectParticle waits in IDLE under this name.
 	}
 
 	/// <summary>

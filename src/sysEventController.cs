@@ -7,6 +7,15 @@ using System.Collections.Generic;
 public class sysEventController
 {
 	//
+	// SetProcessに渡すプライオリティ
+	//
+	public enum Stage { IN }
+	public enum Phase { MAIN }
+	public enum State { MAIN }
+	public enum TouchPhase { Began }
+	public enum EventType { TOUCH }
+
+	//
 	// イベントの種類(中に記述するプロセス)
 	//
 	public class Process

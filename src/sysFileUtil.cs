@@ -18,6 +18,7 @@ public static class sysFileUtil
         NONE = 0,
         ZIP_COMPRESS = 0x0001,			///!< データを圧縮する
         ENCRYPT = 0x0002,			///!< データを暗号化する
+        DEFAULT = ZIP_COMPRESS,		///!< 標準
     }
     
     // 読み込んでバイト配列を返す

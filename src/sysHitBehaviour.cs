@@ -101,7 +101,7 @@ public class sysHitBehaviour : sysJsonBehaviour
 			{
 				// Only the static shapes are initialised here; dynamic shapes are expected to be
 				// initialised by whoever adds them.
-				m_HitObjects[i].Initialize(controller);
+				m_HitObjects[i].Initialize(controller, null);
 			}
 		}
 

@@ -47,6 +47,8 @@ public class sysHitObject
 		EMPTY_30,				// 空き
 		EMPTY_31,				// 空き
 		MAX,					// MAX
+		GIMMICK2 = EMPTY_24,	// ギミック攻撃(ボス向け)
+		GIMMICK2_BODY = EMPTY_25,	// ギミック本体(ボス向け)
 	};
 
 	//-------------------------------------------------------------

@@ -7,6 +7,13 @@ public class sysViewBase
     protected static float    IN_ANM_TIME = 0.1f;									// 開く動作の時間
     protected static float    OUT_ANM_TIME = 0.1f;									// 閉じる動作の時間
 
+    // タッチイベントのプライオリティ
+    public enum State { MAIN }
+    protected enum EventPhase { StateMain }
+    protected enum ProcType { MAIN }
+    protected enum GroupType { DEFAULT }
+    protected enum eEvent { STANDBY }
+
     /********************************************************************************/
     // property
     /********************************************************************************/

@@ -427,7 +427,7 @@ public class BattleInfo {
 			return;
 		}
 
-		List<appTeam> teams = appTeamManager.instance.GetTeams();
+		appTeam[] teams = appTeamManager.instance.GetTeams();
 		foreach( appTeam team in teams )
 		{
 			// Disconnected remote teams are left out; the local team is always included.

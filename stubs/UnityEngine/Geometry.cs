@@ -94,13 +94,12 @@ namespace UnityEngine
 
 	public struct LayerMask
 	{
-		// The names the game's scenes put on their layers; Unity's built-in ones first.
+		// Unity's built-in layers; no project layers are set up, so any other name gives -1.
 		static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI" };
 
 		public static int NameToLayer(string layerName)
 		{
-			int i = Array.IndexOf(s_Names, layerName);
-			return i;
+			return layerName == null ? -1 : Array.IndexOf(s_Names, layerName);
 		}
 	}
 }

@@ -1,0 +1,73 @@
+// Native plug-in stand-in: sysUtilPlugin, the device utilities (bundle version, UUIDs, a monotonic clock, jailbreak check, URL/mail/LINE hand-off).
+using System;
+using System.Diagnostics;
+
+public static class sysUtilPlugin
+{
+	private static readonly Stopwatch s_SystemClock = Stopwatch.StartNew();
+	private static long s_ClockDifference;
+
+	public static string GetBundleVersion(string defaultVersion)
+	{
+		return VersionConst.VERSION;
+	}
+
+	public static string GetDeviceModel()
+	{
+		return "Desktop";
+	}
+
+	public static string GetOsVersion()
+	{
+		return Environment.OSVersion.VersionString;
+	}
+
+	/// <summary>A new UUID on every call; the game keeps the one it uses in PlayerPrefs (appPlayerPrefs.SetUuid).</summary>
+	public static string CreateUUID()
+	{
+		return Guid.NewGuid().ToString();
+	}
+
+	public static void RegistSystemClockAtBoot()
+	{
+		s_SystemClock.Restart();
+		s_ClockDifference = 0;
+	}
+
+	/// <summary>Seconds since RegistSystemClockAtBoot on a clock that the device time does not move.</summary>
+	public static long GetSystemClockElapse()
+	{
+		return (long)s_SystemClock.Elapsed.TotalSeconds + s_ClockDifference;
+	}
+
+	/// <summary>Takes the client's elapsed seconds as the clock's from now on, once a drift has been seen.</summary>
+	public static void SetDifferenceClient(long clientElapse)
+	{
+		s_ClockDifference = clientElapse - (long)s_SystemClock.Elapsed.TotalSeconds;
+	}
+
+	public static bool IsJailBreak()
+	{
+		return false;
+	}
+
+	public static string CheckInputText(string text, bool isMax)
+	{
+		return text;
+	}
+
+	public static void OpenURL(string url)
+	{
+		UnityEngine.Debug.Log("sysUtilPlugin.OpenURL: " + url);
+	}
+
+	public static void SendMail(string subject, string body)
+	{
+		UnityEngine.Debug.Log("sysUtilPlugin.SendMail: " + subject + " / " + body);
+	}
+
+	public static void SendLINE(string message)
+	{
+		UnityEngine.Debug.Log("sysUtilPlugin.SendLINE: " + message);
+	}
+}

@@ -1,2 +1,0 @@
-// The engine stand-in (UnityEngine.dll).
-namespace UnityEngine { }
