@@ -49,8 +49,8 @@ public class appCameraOperator : sysMonoBehaviour
 	/// </summary>
 	public override void Initialize()
 	{
-		base.Initialize();
 		Release();
+		base.Initialize();
 		m_Shaker.Initialize();
 		m_Pos = transform.position;
 	}

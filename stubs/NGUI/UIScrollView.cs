@@ -21,7 +21,6 @@ public class UIScrollView : MonoBehaviour
 	Bounds mBounds;
 	protected bool mCalculatedBounds;
 	protected bool mShouldMove;
-	bool mPressed;
 	protected int mDragID = -10;
 
 	public UIPanel panel { get { Init(); return mPanel; } }
@@ -182,7 +181,6 @@ public class UIScrollView : MonoBehaviour
 	public void Press(bool pressed)
 	{
 		Init();
-		mPressed = pressed;
 		if (pressed) { mMomentum = Vector3.zero; mScroll = 0f; DisableSpring(); }
 		else if (mPanel != null && mPanel.clipping != UIDrawCall.Clipping.None) RestrictWithinBounds(false, canMoveHorizontally, canMoveVertically);
 	}
@@ -198,7 +196,7 @@ public class UIScrollView : MonoBehaviour
 
 	void LateUpdate()
 	{
-		if (mPressed || (mScroll == 0f && mMomentum.sqrMagnitude < 0.0001f)) { mMomentum = Vector3.zero; return; }
+		if (mScroll == 0f && mMomentum.sqrMagnitude < 0.0001f) { mMomentum = Vector3.zero; return; }
 		float dt = Mathf.Min(Time.deltaTime, 1f);
 		if (canMoveVertically) mMomentum.y -= mScroll * 50f * dt; else mMomentum.x -= mScroll * 50f * dt;
 		mScroll = Mathf.Abs(mScroll) < 0.001f ? 0f : mScroll * (1f - Mathf.Clamp01(20f * dt));

@@ -10,7 +10,7 @@ public abstract class UITweener : MonoBehaviour
 	public float delay;
 	public float duration = 1f;
 	public int tweenGroup;
-	List<EventDelegate> onFinished = new List<EventDelegate>();
+	List<EventDelegate> mOnFinished = new List<EventDelegate>();
 
 	bool mStarted;
 	float mWait;
@@ -56,15 +56,15 @@ public abstract class UITweener : MonoBehaviour
 			mFactor = Mathf.Clamp01(mFactor);
 			Sample(mFactor, true);
 			enabled = false;
-			EventDelegate.Execute(onFinished);
+			EventDelegate.Execute(mOnFinished);
 		}
 		else Sample(mFactor, false);
 	}
 
 	public void SetOnFinished(EventDelegate.Callback del) { SetOnFinished(new EventDelegate(del)); }
-	public void SetOnFinished(EventDelegate del) { onFinished.Clear(); onFinished.Add(del); }
+	public void SetOnFinished(EventDelegate del) { mOnFinished.Clear(); mOnFinished.Add(del); }
 	public void AddOnFinished(EventDelegate.Callback del) { AddOnFinished(new EventDelegate(del)); }
-	public void AddOnFinished(EventDelegate del) { onFinished.Add(del); }
+	public void AddOnFinished(EventDelegate del) { mOnFinished.Add(del); }
 
 	public void Sample(float factor, bool isFinished) { OnUpdate(Mathf.Clamp01(factor), isFinished); }
 

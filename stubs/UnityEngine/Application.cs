@@ -9,7 +9,7 @@ namespace UnityEngine
 {
 	public static class Application
 	{
-		static readonly List<string> s_Levels = new List<string>();
+		internal static readonly List<string> s_Levels = new List<string>();
 
 		public static string persistentDataPath { get { return Folder("persistentData"); } }
 		public static string streamingAssetsPath { get { return Path.Combine(Path.GetDirectoryName(EngineHost.resourcesPath.TrimEnd('/', '\\')), "StreamingAssets"); } }
@@ -20,7 +20,7 @@ namespace UnityEngine
 
 		// The level loads at the end of the current frame (EngineHost.loadLevel builds it).
 		public static void LoadLevel(string name) { EngineHost.s_PendingLevel = name; }
-		public static string loadedLevelName { get; internal set; } = "";
+		internal static string loadedLevelName = "";
 		// The index of the loaded level: levels are numbered from 1 in the order they are first loaded.
 		public static int loadedLevel { get { int i = s_Levels.IndexOf(loadedLevelName); if (i < 0) { s_Levels.Add(loadedLevelName); i = s_Levels.Count - 1; } return i + 1; } }
 

@@ -74,7 +74,8 @@ namespace UnityEngine
 		internal static bool s_MakingAsset;
 		internal static string s_PendingLevel;
 
-		internal static GameObject[] SceneObjects() { return s_Objects.FindAll(g => !g.m_Destroyed).ToArray(); }
+		// Every live object, for the host to look through (the player prints and taps from it).
+		public static GameObject[] SceneObjects() { return s_Objects.FindAll(g => !g.m_Destroyed).ToArray(); }
 
 		// Runs one frame: time, finished web requests, pending Start, Update, coroutines, LateUpdate, end-of-frame
 		// coroutines, the destroys of the frame, then a level load that Application.LoadLevel asked for.
@@ -128,6 +129,7 @@ namespace UnityEngine
 			Resources.s_Cache.Clear();
 			PlayerPrefs.s_Prefs = null;
 			Application.loadedLevelName = "";
+			Application.s_Levels.Clear();
 		}
 
 		static bool Runs(MonoBehaviour mb, bool needStarted)

@@ -109,11 +109,10 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
+		public Component[] GetComponentsInChildren(Type type)
 		{
 			List<Component> list = new List<Component>();
-			Collect(type, true, includeInactive, list);
+			Collect(type, true, false, list);
 			return list.ToArray();
 		}
 
@@ -140,8 +139,6 @@ namespace UnityEngine
 		}
 
 		// Calls the method of that name on every MonoBehaviour of this (active) object.
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool received = false;

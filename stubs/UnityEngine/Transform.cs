@@ -61,7 +61,7 @@ namespace UnityEngine
 		}
 
 		// A child by name, or a path of names ("a/b/c") below this transform; inactive children count.
-		public Transform Find(string name)
+		internal Transform Find(string name)
 		{
 			if (string.IsNullOrEmpty(name)) return this;
 			int slash = name.IndexOf('/');

@@ -1,0 +1,147 @@
+// The start: it does the engine's part and no more. It puts appSplashScene on a new GameObject as the first
+// scene, builds the scene each name the game loads stands for, runs frames, takes commands on standard input
+// and prints what is on screen.
+//
+//   mono Player.exe [--api http://127.0.0.1:PORT] [--data DIR]
+// Commands: tap NAME|PATH · type NAME|PATH TEXT · wait N (frames) · wait Ns (seconds) · screen · quit
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public static class Player
+{
+	const float FrameTime = 1f / 30f;
+
+	// The scene classes by the names the game loads, and the scene objects each one expects beside it.
+	static readonly Dictionary<string, Type[]> Scenes = new Dictionary<string, Type[]>
+	{
+		{ "splash", new[] { typeof(appSplashScene) } },
+		{ "title", new[] { typeof(appTitleScene) } },
+		{ "home", new[] { typeof(appHomeScene), typeof(appHomeCharaManager), typeof(appEffectController), typeof(appUiEffectController) } },
+		{ "game", new[] { typeof(appGameScene), typeof(appStageManager), typeof(appCharaManager),
+			typeof(appGimmickManager), typeof(appProjectileManager), typeof(appEffectController), typeof(appUiEffectController),
+			typeof(appItemController), typeof(appTeamManager), typeof(appBattleEvent), typeof(appAttackController) } },
+		{ "viewer", new[] { typeof(appViewerScene) } },
+		{ "empty", new[] { typeof(appEmptyScene) } },
+	};
+
+	public static int Main(string[] args)
+	{
+		for (int i = 0; i + 1 < args.Length; i += 2)
+		{
+			if (args[i] == "--api") appNetwork.ChangeHostApi(args[i + 1]);
+			else if (args[i] == "--data") EngineHost.dataPath = args[i + 1];
+		}
+		Start();
+		string line;
+		while ((line = Console.ReadLine()) != null && !EngineHost.quitRequested)
+		{
+			if (!Command(line.Trim())) break;
+		}
+		return 0;
+	}
+
+	// Sets the scene hook and loads the first scene.
+	public static void Start()
+	{
+		EngineHost.loadLevel = LoadScene;
+		LoadScene("splash");
+	}
+
+	// Builds the scene of that name: its scene class, the UI root with its anchors, a camera, and what the scene waits for.
+	public static void LoadScene(string name)
+	{
+		Type[] types;
+		if (!Scenes.TryGetValue(name, out types)) { Debug.LogError("no scene named " + name); return; }
+		GameObject camera = new GameObject(name == "home" ? "HomeCamera" : "Camera");
+		camera.tag = "MainCamera";
+		camera.AddComponent<Camera>();
+		camera.AddComponent<UICamera>();
+		if (name == "game") camera.AddComponent<appCameraOperator>();
+		GameObject root = new GameObject("UI Root");
+		new GameObject("Anchor2D").transform.parent = root.transform;
+		new GameObject("Anchor3D").transform.parent = root.transform;
+		root.AddComponent<appUIRootContainer>();
+		foreach (Type t in types.Skip(1)) new GameObject(t.Name).AddComponent(t);
+		new GameObject(name).AddComponent(types[0]);
+		Console.WriteLine("scene: " + name);
+	}
+
+	// Runs frames in real time, as a device would: the game's worker threads (table decoding) need it.
+	public static void Frames(int count)
+	{
+		for (int i = 0; i < count && !EngineHost.quitRequested; i++)
+		{
+			EngineHost.Frame(FrameTime);
+			System.Threading.Thread.Sleep((int)(FrameTime * 1000));
+		}
+	}
+
+	static bool Command(string line)
+	{
+		string[] words = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0) return true;
+		switch (words[0])
+		{
+		case "quit":
+			return false;
+		case "wait":
+			string n = words.Length > 1 ? words[1] : "1";
+			Frames(n.EndsWith("s") ? (int)Math.Ceiling(float.Parse(n.TrimEnd('s')) / FrameTime) : int.Parse(n));
+			break;
+		case "tap":
+			GameObject go = Find(words.Length > 1 ? line.Substring(4).Trim() : "");
+			if (go == null) Console.WriteLine("nothing to tap: " + line.Substring(3).Trim());
+			else UICamera.Tap(go);
+			break;
+		case "type":
+			GameObject field = words.Length > 2 ? Find(words[1]) : null;
+			UIInput input = field != null ? field.GetComponentInChildren<UIInput>() : null;
+			if (input == null) Console.WriteLine("no input: " + (words.Length > 1 ? words[1] : ""));
+			else input.value = words[2];
+			break;
+		case "screen":
+			Console.Write(Screen());
+			break;
+		default:
+			Console.WriteLine("commands: tap NAME|PATH, type NAME|PATH TEXT, wait N|Ns, screen, quit");
+			break;
+		}
+		return true;
+	}
+
+	// An active object by its path from a root ("UI Root/Anchor2D/Panel/Button") or by its name alone.
+	public static GameObject Find(string nameOrPath)
+	{
+		IEnumerable<GameObject> active = EngineHost.SceneObjects().Where(g => g.activeInHierarchy);
+		return active.FirstOrDefault(g => Path(g) == nameOrPath || Path(g).EndsWith("/" + nameOrPath))
+			?? active.FirstOrDefault(g => g.name == nameOrPath);
+	}
+
+	static string Path(GameObject go)
+	{
+		return go.transform.parent == null ? go.name : Path(go.transform.parent.gameObject) + "/" + go.name;
+	}
+
+	// What is on screen: the scene, its open layers and views, and the active widgets with their labels and sprites.
+	public static string Screen()
+	{
+		var text = new System.Text.StringBuilder();
+		sysScene scene = sysSceneManager.instance != null ? sysSceneManager.instance.current : null;
+		text.AppendLine("scene: " + (scene != null ? scene.GetType().Name : "-"));
+		sysViewLayer layer = scene != null && scene.viewController != null ? scene.viewController.GetCurrentLayer() : null;
+		if (layer != null)
+			text.AppendLine("layer: " + layer.GetId() + " [" + string.Join(", ", layer.views.Where(v => v != null).Select(v => v.GetId() + ":" + v.GetType().Name)) + "]");
+		foreach (UIWidget w in EngineHost.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<UIWidget>()).Where(w => w.enabled))
+		{
+			UILabel label = w as UILabel;
+			UISprite sprite = w as UISprite;
+			text.AppendLine("  " + Path(w.gameObject) + " (" + w.GetType().Name + ")"
+				+ (label != null ? " \"" + label.text + "\"" : "") + (sprite != null ? " sprite=" + sprite.spriteName : ""));
+		}
+		foreach (UIButton b in EngineHost.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<UIButton>()))
+			text.AppendLine("  [button] " + Path(b.gameObject));
+		return text.ToString();
+	}
+}

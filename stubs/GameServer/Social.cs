@@ -1,0 +1,179 @@
+// The game server stand-in: friends and friend requests, invitations, mail and achievements, kept per user.
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+static partial class Server
+{
+	static JObject FriendJson(User other)
+	{
+		return new JObject
+		{
+			["user_id"] = other.Id, ["buddy_point"] = 0, ["buddy_point_locked"] = false,
+			["next_bonus"] = ItemJson(0, 0, 0), ["friend_user"] = Summary(other),
+		};
+	}
+
+	static JObject FriendLists(User u)
+	{
+		return new JObject
+		{
+			["received_friend_request_list"] = new JArray(u.Requests.Select(FindUser).Where(x => x != null).Select(FriendJson)),
+			["friend_list"] = new JArray(u.Friends.Select(FindUser).Where(x => x != null).Select(FriendJson)),
+		};
+	}
+
+	static User Other(User u, long id)
+	{
+		User t = FindUser(id);
+		if (t == null || t == u) throw new ApiError(30000);
+		return t;
+	}
+
+	static void Befriend(User a, User b)
+	{
+		if (a.Friends.Contains(b.Id)) throw new ApiError(30003);
+		if (a.Friends.Count >= (int)Rules["max_friends"] || b.Friends.Count >= (int)Rules["max_friends"]) throw new ApiError(30002);
+		a.Friends.Add(b.Id);
+		b.Friends.Add(a.Id);
+		a.Requests.Remove(b.Id);
+		b.Requests.Remove(a.Id);
+	}
+
+	[Api("/friend/list")]
+	static JObject FriendList(Req r) { return FriendLists(r.User); }
+
+	/// <summary>The friends, and as helpers server.json's buddy_count other users, the latest logged in first.</summary>
+	[Api("/friend/buddy_list")]
+	static JObject FriendBuddyList(Req r)
+	{
+		User u = r.User;
+		return new JObject
+		{
+			["friend_list"] = FriendLists(u)["friend_list"],
+			["buddy_list"] = new JArray(ById.Values.Where(x => x != u && !u.Friends.Contains(x.Id)).OrderByDescending(x => x.LoginAt).Take((int)Rules["buddy_count"]).Select(FriendJson)),
+		};
+	}
+
+	[Api("/friend/find")]
+	static JObject FriendFind(Req r)
+	{
+		User t = ById.Values.FirstOrDefault(x => x.FriendCode == r.L("friend_code") && x != r.User);
+		if (t == null) throw new ApiError(30000);
+		return new JObject { ["friend_user"] = Summary(t) };
+	}
+
+	/// <summary>A friend request to the user; counted in first_friend_count up to its maximum.</summary>
+	[Api("/friend/apply")]
+	static JObject FriendApply(Req r)
+	{
+		User u = r.User, t = Other(u, r.L("target_user_id"));
+		if (u.Friends.Contains(t.Id)) throw new ApiError(30003);
+		if (t.Requests.Contains(u.Id)) throw new ApiError(30004);
+		if (u.Requests.Contains(t.Id)) throw new ApiError(30006);
+		if (u.Friends.Count >= (int)Rules["max_friends"]) throw new ApiError(30002);
+		t.Requests.Add(u.Id);
+		if (u.FirstFriendCount < (int)Rules["max_first_friend_count"]) u.FirstFriendCount++;
+		return new JObject();
+	}
+
+	/// <summary>Accepts the request the user (friend_id) sent.</summary>
+	[Api("/friend/accept")]
+	static JObject FriendAccept(Req r)
+	{
+		User u = r.User, t = Other(u, r.L("friend_id"));
+		if (!u.Requests.Contains(t.Id) && !u.Friends.Contains(t.Id)) throw new ApiError(30005);
+		Befriend(u, t);
+		return FriendLists(u);
+	}
+
+	/// <summary>Makes the user (friend_id) a friend without a request, as after an invitation or a co-op quest.</summary>
+	[Api("/friend/establish")]
+	static JObject FriendEstablish(Req r)
+	{
+		User u = r.User;
+		Befriend(u, Other(u, r.L("friend_id")));
+		return FriendLists(u);
+	}
+
+	/// <summary>The invitation link (this server's /invitation/CODE) and server.json's text with &lt;code&gt; and &lt;url&gt; filled in.</summary>
+	[Api("/invitation/generate")]
+	static JObject InvitationGenerate(Req r)
+	{
+		string url = r.Host + "/invitation/" + r.User.FriendCode;
+		return new JObject
+		{
+			["invitation_url"] = url,
+			["invitation_message"] = ((string)Rules["invitation_message"]).Replace("<code>", r.User.FriendCode.ToString()).Replace("<url>", url),
+		};
+	}
+
+	/// <summary>Joins by the inviter's friend code, once per user; the client then makes them friends (/friend/establish).</summary>
+	[Api("/invitation/join")]
+	static JObject InvitationJoin(Req r)
+	{
+		User u = r.User, t = ById.Values.FirstOrDefault(x => x.FriendCode == r.L("friend_code") && x != u);
+		if (t == null) throw new ApiError(30000);
+		if (u.Invited) throw new ApiError(30007);
+		u.Invited = true;
+		return new JObject { ["invite_user"] = Summary(t) };
+	}
+
+	static JArray MailsJson(User u, int offset)
+	{
+		return new JArray(u.Mails.Where(m => m.Status != 2).OrderByDescending(m => m.Id).Skip(offset).Take((int)Rules["mail_page"]).Select(m => new JObject
+		{
+			["id"] = m.Id, ["user_id"] = u.Id, ["sender_id"] = m.SenderId, ["title"] = m.Title, ["message"] = m.Message,
+			["status"] = m.Status, ["has_reward"] = m.Reward != null, ["created_at"] = m.CreatedAt,
+		}));
+	}
+
+	[Api("/mail/list")]
+	static JObject MailList(Req r) { return new JObject { ["user_mails"] = MailsJson(r.User, r.I("offset")) }; }
+
+	/// <summary>Sets the mails' status (0 sent, 1 received, 2 deleted); a mail first received hands over its reward.</summary>
+	[Api("/mail/set_statuses")]
+	static JObject MailSetStatuses(Req r)
+	{
+		int status = r.I("status");
+		if (status < 0 || status > 2) throw new ApiError(10006);
+		foreach (long id in r.Ids("user_mail_ids"))
+		{
+			Mail m = r.User.Mails.FirstOrDefault(x => x.Id == id);
+			if (m == null) throw new ApiError(10006);
+			if (status >= 1 && m.Status == 0 && m.Reward != null) Give(r.User, m.Reward);
+			if (m.Status < status) m.Status = status;
+		}
+		return new JObject { ["user"] = UserJson(r.User), ["user_mails"] = MailsJson(r.User, 0) };
+	}
+
+	static JArray AchievementsJson(User u)
+	{
+		return new JArray(u.Achievements.Select(a => new JObject { ["id"] = a.Key, ["achievement_id"] = a.Value[0], ["state"] = a.Value[1] }));
+	}
+
+	[Api("/achievement/list")]
+	static JObject AchievementList(Req r) { return new JObject { ["user_achievements"] = AchievementsJson(r.User) }; }
+
+	/// <summary>Records an achievement of the achievements table as achieved (state 0), once.</summary>
+	[Api("/achievement/achieve")]
+	static JObject AchievementAchieve(Req r)
+	{
+		long id = r.L("achievement_id");
+		if (Row("achievements", id) == null) throw new ApiError(60001);
+		long key = r.User.Achievements.Where(a => a.Value[0] == id).Select(a => a.Key).FirstOrDefault();
+		if (key == 0) r.User.Achievements[key = NewId()] = new[] { (int)id, 0 };
+		return new JObject { ["user_achievement"] = new JObject { ["id"] = key, ["achievement_id"] = id, ["state"] = r.User.Achievements[key][1] } };
+	}
+
+	/// <summary>Hands over the achievement's "rewards" and marks it received (state 1).</summary>
+	[Api("/achievement/receive")]
+	static JObject AchievementReceive(Req r)
+	{
+		int[] a;
+		if (!r.User.Achievements.TryGetValue(r.L("user_achievement_id"), out a)) throw new ApiError(60001);
+		if (a[1] == 1) throw new ApiError(60000);
+		foreach (JToken reward in Row("achievements", a[0])["rewards"] ?? new JArray()) Give(r.User, reward);
+		a[1] = 1;
+		return new JObject { ["user_achievements"] = AchievementsJson(r.User), ["user"] = UserJson(r.User) };
+	}
+}
