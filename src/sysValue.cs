@@ -28,7 +28,9 @@ public class sysValue
 	public bool v_bool;
 	public int v_int;
 	public float v_float;
-	public string v_string = string.Empty;
+	// A UILabel value shows the string set on it, as the windows' "Title"/"Msg" entries expect.
+	public string v_string { get { return m_String; } set { m_String = value; if (type == Type.UILabel && v_UILabel != null) v_UILabel.text = value; } }
+	[SerializeField] string m_String = string.Empty;
 	public Vector2 v_Vector2;
 	public Vector3 v_Vector3;
 	public Vector4 v_Vector4;
@@ -98,7 +100,7 @@ public class sysValue
 	}
 
 	//-------------------------------------------------------------
-	//	値の初期化 (key と type は残る)
+	//	値の初期化 (key と type と、プレハブ内の参照は残る)
 	public void Reset()
 	{
 		v_bool = false;
@@ -108,8 +110,6 @@ public class sysValue
 		v_Vector2 = Vector2.zero;
 		v_Vector3 = Vector3.zero;
 		v_Vector4 = Vector4.zero;
-		v_GameObject = null;
-		v_UILabel = null;
 	}
 
 	//-------------------------------------------------------------

@@ -165,6 +165,7 @@ static partial class Server
 			}
 			catch (ApiError e) { result = e.Code; reply = e.Reply ?? new JObject(); }
 			catch (Exception e) when (e is JsonException || e is FormatException || e is InvalidCastException || e is OverflowException) { result = 10006; reply = new JObject(); }
+			catch (Exception e) { Console.Error.WriteLine(path + ": " + e); result = 10001; reply = new JObject(); }
 			JObject body = new JObject
 			{
 				["result"] = result, ["time"] = Now, ["maintenance_count"] = 0, ["next_maintenance_time"] = 0,

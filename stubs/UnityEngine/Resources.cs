@@ -361,7 +361,9 @@ namespace UnityEngine
 				}
 			if (obj != null)
 			{
-				object o = type.IsValueType ? Activator.CreateInstance(type) : Activator.CreateInstance(type, true);
+				object o;
+				try { o = type.IsValueType ? Activator.CreateInstance(type) : Activator.CreateInstance(type, true); }
+				catch (MissingMethodException) { o = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(type); }   // as Cloner does
 				SetMembers(o, obj, type.IsValueType ? null : refs);
 				return o;
 			}

@@ -1,0 +1,68 @@
+using Xunit;
+
+// sysJson as the network layer reads a response (appNetElm_*.Response.Decode) and writes a request body (Request.ToJson).
+public class JsonTests
+{
+	const string Response =
+		"{ \"result\": 10000, \"session_id\": \"s-1\", \"next_day_at\": 12345678901, \"rate\": -2.5, \"none\": null,\n" +
+		"  \"user\": { \"id\": 7, \"name\": \"player one\", \"flags\": [true, false], \"items\": [1, 2, 3], \"empty\": [], \"obj\": {} },\n" +
+		"  \"list\": [ { \"a\": 1 }, { \"a\": 2 } ] }";
+
+	[Fact]
+	public void ResponseIsReadBackWithNestedObjectsArraysAndExactLongs()
+	{
+		sysJson json = new sysJson(Response);
+		Assert.Equal(10000, json.GetFieldIntSafe("result"));
+		Assert.Equal("s-1", json.GetFieldStringSafe("session_id"));
+		Assert.Equal(12345678901L, json.GetFieldLongSafe("next_day_at"));
+		Assert.Equal(-2.5f, json.GetFieldFloatSafe("rate"));
+		Assert.True(json.GetFieldSafe("none").isNull);
+		Assert.Null(json.GetField("none"));
+
+		sysJson user = json.GetFieldSafe("user");
+		Assert.Equal(7, user.GetFieldIntSafe("id"));
+		Assert.Equal("player one", user.GetFieldStringSafe("name"));
+		Assert.True(user.GetFieldSafe("flags")[0].b);
+		Assert.False(user.GetFieldSafe("flags")[1].b);
+		Assert.Equal(new[] { 1, 2, 3 }, user.GetFieldSafe("items").ToIntArray());
+		Assert.True(user.GetFieldSafe("empty").isArray);
+		Assert.Equal(0, user.GetFieldSafe("empty").count);
+		Assert.True(user.GetFieldSafe("obj").isObject);
+		Assert.Equal(0, user.GetFieldSafe("obj").count);
+
+		sysJson[] list = json.GetFieldSafe("list").ToArray();
+		Assert.Equal(2, list.Length);
+		Assert.Equal(2, list[1].GetFieldIntSafe("a"));
+	}
+
+	// A mandatory key that is missing, or a reply that is not an object, throws sysJsonException: ResponseParse turns
+	// that into UNKNOWN_RESPONSE. The plain getters give their default instead.
+	[Theory]
+	[InlineData("{\"result\":10000}")]
+	[InlineData("[1,2]")]
+	[InlineData("")]
+	[InlineData("<html>error</html>")]
+	public void MissingMandatoryKeyThrows(string text)
+	{
+		sysJson json = new sysJson(text);
+		Assert.Throws<sysJsonException>(() => json.GetFieldSafe("user"));
+		Assert.Throws<sysJsonException>(() => json.GetFieldIntSafe("user"));
+		Assert.Equal(5, json.GetFieldInt("user", 5));
+	}
+
+	[Fact]
+	public void PrintedDocumentParsesBackToTheSameDocument()
+	{
+		sysJson request = new sysJson();
+		request.AddField("uuid", "u-1");
+		request.AddField("count", 3);
+		request.AddField("id", 12345678901L);
+		request.AddField("on", true);
+		Assert.Equal("{\"uuid\":\"u-1\",\"count\":3,\"id\":12345678901,\"on\":true}", request.Print());
+
+		// The saved settings (appPlayerPrefs) are printed and parsed again at the next start.
+		string printed = new sysJson(Response).Print();
+		Assert.Equal(printed, new sysJson(printed).Print());
+		Assert.Equal(12345678901L, new sysJson(printed).GetFieldLongSafe("next_day_at"));
+	}
+}

@@ -1,0 +1,81 @@
+using UnityEngine;
+using Xunit;
+
+// The game's own NGUI code on the NGUI stand-in.
+public class UiTests
+{
+	enum TouchEvent { OK, MAX }
+
+	// A view that listens for one button, set up like the game's views (touchEvent.Initialize + SetProcess).
+	class ButtonView : sysViewBase
+	{
+		public GameObject sender;
+		public ButtonView() : base("ui_test") { }
+		public override void Initialize(sysViewController controller)
+		{
+			base.Initialize(controller);
+			touchEvent.Initialize((int)TouchEvent.MAX);
+			touchEvent.SetProcess(0, TouchEvent.OK, msg => { sender = msg.GetFieldGameObject("sender"); return true; });
+		}
+	}
+
+	// Every button works this way: BindButtonToEvent puts a UIButtonViewMessage on it, a tap sends "view id@event"
+	// to the "view" group, and the view runs the event in its event update once it takes input.
+	[Fact]
+	public void TappedButtonReachesTheViewEvent()
+	{
+		EngineHost.Reset();
+		sysViewController controller = new sysViewController();
+		controller.Initialize();
+		controller.eventPause = false;
+		ButtonView view = new ButtonView();
+		controller.Push("ui_test", view);
+		for (int i = 0; i < 10 && !view.isInput; i++) { EngineHost.Frame(1f / 30f); controller.Update(); }
+		Assert.True(view.isInput);
+
+		GameObject root = new GameObject("Window");
+		GameObject button = new GameObject("OkButton");
+		button.transform.parent = root.transform;
+		button.AddComponent<UIButton>();
+		appUIButtonContainer buttons = new appUIButtonContainer();
+		buttons.Initialize(view.GetId(), root);
+		Assert.NotNull(buttons.BindButtonToEvent("OkButton", TouchEvent.OK));
+
+		UICamera.Tap(button);
+		Assert.Null(view.sender);
+		controller.UpdateEvent();
+		Assert.Same(button, view.sender);
+		controller.Release();
+	}
+
+	// Result windows play one tween group and wait until it has finished; the other groups stay still.
+	[Fact]
+	public void TweenGroupPlaysAloneAndFinishes()
+	{
+		EngineHost.Reset();
+		GameObject root = new GameObject("Window");
+		GameObject a = new GameObject("A"), b = new GameObject("B");
+		a.transform.parent = root.transform;
+		b.transform.parent = root.transform;
+		TweenScale scale = a.AddComponent<TweenScale>();
+		scale.tweenGroup = 1;
+		scale.duration = 0.3f;
+		scale.from = Vector3.zero;
+		scale.to = Vector3.one * 2f;
+		TweenAlpha alpha = b.AddComponent<TweenAlpha>();
+		alpha.tweenGroup = 2;
+		scale.enabled = alpha.enabled = false;
+
+		NGUITweenList tweens = new NGUITweenList();
+		tweens.Initialize(root);
+		NGUITweenList.Group group = tweens.GetGroup(1);
+		group.Play(true);
+		Assert.True(group.IsEnable());
+		Assert.True(tweens.GetGroup(2).IsDisable());
+
+		for (int i = 0; i < 30 && group.IsEnable(); i++) EngineHost.Frame(1f / 30f);
+		Assert.True(group.IsDisable());
+		Assert.Equal(2f, a.transform.localScale.x, 3);
+		Assert.False(alpha.enabled);
+	}
+}
