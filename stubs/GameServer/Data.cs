@@ -20,7 +20,7 @@ static partial class Server
 
 	/// <summary>
 	/// data/masters/NAME.json   a master table, served as it is (the client wraps it itself); NAME is what the game loads as params/NAME
-	/// data/stages/ID.json      the maps of stage ID (the game's map/stage_ID): {"stage_id", "maps": [{"map_id", "areas": [...]}]}
+	/// data/stages/ID.json      the maps of stage ID (the game's map/stage_ID): {"stage_id", "maps": [{"id", "areas": [...]}]} (appStageSetting's map format)
 	/// data/packs/NAME/*        the files of pack NAME, served in the game's PACK container (entries in its NIBU container)
 	/// data/bundles/NAME/*      the files of asset bundle NAME (engine stand-in form: "UnityFS\0" + zip), served in a NIBU container
 	/// data/server.json         this server's own rules: a new user's holdings, gacha line-ups, shop items, exchanges, notices
@@ -36,7 +36,7 @@ static partial class Server
 		foreach (string f in Directory.GetFiles(Path.Combine(dir, "stages"), "*.json"))
 		{
 			StageFiles[Path.GetFileNameWithoutExtension(f)] = Serve(File.ReadAllBytes(f), File.GetLastWriteTimeUtc(f));
-			foreach (JObject map in JObject.Parse(File.ReadAllText(f))["maps"]) Maps[(long)map["map_id"]] = map;
+			foreach (JObject map in JObject.Parse(File.ReadAllText(f))["maps"]) Maps[(long)map["id"]] = map;
 		}
 		foreach (string d in Directory.GetDirectories(Path.Combine(dir, "packs")))
 			Resources[Path.GetFileName(d)] = Serve(Pack(Files(d).Select(f => Nibu(File.ReadAllBytes(f))).ToArray(), Files(d)), Newest(d));

@@ -46,7 +46,7 @@ static partial class Server
 		run.HostRunId = r.L("host_user_quest_id");
 		Run host = run.HostRunId == 0 ? null : ById.Values.SelectMany(x => x.Runs.Values).FirstOrDefault(x => x.Id == run.HostRunId);
 		run.MapId = host != null ? host.MapId : Num(Draw(run.Quest["maps"].ToList(), m => Num(m["weight"]))["map_id"]);
-		run.Party = r.A("parties").Where(p => Num(p["user_id"]) == u.Id).SelectMany(p => p["user_chars"]).Select(c => Num(c["id"])).ToList();
+		run.Party = r.A("parties").Where(p => Num(p["user_id"]) == u.Id).SelectMany(p => p["user_chars"] ?? new JArray()).Select(c => Num(c["id"])).ToList();
 		if (run.Party.Count == 0) run.Party.Add(u.LeaderCharId);
 
 		JObject map;

@@ -73,6 +73,11 @@ namespace UnityEngine
 			catch (TargetInvocationException e) { throw e.InnerException; }
 			c.m_GameObject = this;
 			c.m_IsAsset = m_IsAsset;
+			// As Unity's serializer leaves them, serialized arrays and lists start empty, not null.
+			for (Type t = componentType; t != null && t != typeof(Component); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if ((f.FieldType.IsArray || f.FieldType.IsGenericType) && f.GetValue(c) == null && Cloner.IsSerialized(f))
+						f.SetValue(c, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
 			m_Components.Add(c);
 			MonoBehaviour mb = c as MonoBehaviour;
 			if (mb != null && !m_IsAsset) EngineHost.s_Behaviours.Add(mb);

@@ -186,6 +186,7 @@ namespace UnityEngine
 		readonly Dictionary<string, object> m_Values;
 
 		public Material(Shader shader) { this.shader = shader; m_Values = new Dictionary<string, object>(); }
+		Material() : this((Shader)null) { }   // a .mat file loaded from Resources
 		public Material(Material source)
 		{
 			shader = source.shader;

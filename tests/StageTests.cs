@@ -1,0 +1,66 @@
+// A stage: appStageSetting reads a stage map (a tiny one here, and the game server's) into areas and elements for the
+// local team, and the battle is not cleared (BattleInfo's clear check, which the battle view's monitor reads) until its
+// clear targets are beaten.
+using System.Collections;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class StageTests
+{
+	// Two areas; the clear target is marked by its STAGECLEAR gambit (here), or else it is the last area's boss (the game
+	// server's stage).
+	const string MarkedMap = "{'maps':[{'id':'7','areas':[{'id':1,'offset':[0,0,0],'end':[20,0,0],'elements':["
+		+ "{'guid':'e0001','kind':'chara','id':'11102101','pos':[6,0]}]},{'id':2,'offset':[20,0,0],'end':[20,0,0],'elements':["
+		+ "{'guid':'t1','kind':'chara','id':'11102101','pos':[8,0],'work':{'opt':64},'gambit':{'list':[{'cond':{'type':'NONE'},'cmd':['STAGECLEAR']}]}}]}]}]}";
+
+	static IList Table(params string[] path)
+	{
+		return (IList)MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(TestUtil.Root, "stubs", "GameServer", "data", Path.Combine(path))));
+	}
+
+	[Theory]
+	[InlineData(MarkedMap, "7", "t1")]
+	[InlineData("stages/610001.json", "69000001", "b0001")]
+	public void BattleIsClearedOnlyWhenItsTargetsAreBeaten(string map, string mapId, string targetGuid)
+	{
+		TestUtil.ResetEngine();
+		TestUtil.LoadScene("empty");   // a scene loads the common tables (appScene.Preparation)
+		appCommon.CreateInstance();
+		// The characters and bosses of the game server's tables, as the game scene loads them.
+		appCharaParam.Initialize();
+		Assert.Null(appCharaParam.DecodeSetting(Table("packs", "pack_settings", "chara_settings.txt")));
+		Assert.Null(appCharaParam.DecodeParam(Table("masters", "charas.json")));
+		appBossParam.Initialize();
+		Assert.Null(appBossParam.DecodeSetting(Table("packs", "pack_bosssettings", "boss_settings.txt")));
+		Assert.Null(appBossParam.DecodeParam(Table("masters", "bosses.json")));
+
+		// The game scene's start (appGameScene.Initialize) and the battle view's stage load (appGameMainView, LOAD_STAGEDATA).
+		appObjectLayer.Create();
+		new GameObject("appCharaManager").AddComponent<appCharaManager>().Initialize();
+		new GameObject("appTeamManager").AddComponent<appTeamManager>().Initialize();
+		appGameParam.BattleInfo info = appCommon.instance.battleInfo;
+		info.Initialize();
+		appTeam team = appTeamManager.localTeam;
+		string text = map.EndsWith(".json") ? File.ReadAllText(Path.Combine(TestUtil.Root, "stubs", "GameServer", "data", map)) : map.Replace('\'', '"');
+		team.SetResource(MiniJSON.Json.Deserialize(text));
+		team.LoadMap(mapId, false);
+		team.LoadAreaMapAll(false);
+		team.SetupAreaMap();
+
+		appStageSetting stage = team.stageSetting;
+		Assert.Equal(2, stage.GetAreaNum());
+		Assert.Equal(2L, stage.GetAreaInfo(1).idNum);
+		appObjectElement enemy = stage.FindElement(0, "e0001"), target = stage.FindElement(1, targetGuid);
+		Assert.NotNull(enemy);
+		Assert.Equal(new[] { target }, info.clearTarget.ToArray());
+		Assert.Equal(stage.GetObjectLayer().offset.x + stage.GetAreaInfo(1).offset.x + 8f, target.GetPos().x);
+
+		enemy.SetLife(0f, true);
+		info.UpdateClearTarget();
+		Assert.False(appCommon.instance.IsBattleClear());
+		target.SetLife(0f, true);
+		info.UpdateClearTarget();
+		Assert.True(appCommon.instance.IsBattleClear());
+	}
+}
