@@ -60,6 +60,7 @@ public static class Player
 		camera.AddComponent<UICamera>();
 		if (name == "game") camera.AddComponent<appCameraOperator>();
 		GameObject root = new GameObject("UI Root");
+		root.tag = "UIROOT";
 		new GameObject("Anchor2D").transform.parent = root.transform;
 		new GameObject("Anchor3D").transform.parent = root.transform;
 		root.AddComponent<appUIRootContainer>();
