@@ -686,7 +686,7 @@ public class appHomeOtherInviteView : appUIWindowViewBase {
 			}
 		}
 
-		if(phase != Phase.MakeFriend) {
+		if(phase != Phase.MakeFriend && phase != Phase.WaitSceneOpen) {
 			m_FirstPhase = phase;
 		}
 

@@ -113,12 +113,16 @@ public class sysStateMachine
 		while (m_Request != -1)
 		{
 			int next = m_Request;
-			m_Request = -1;
 
+			// The end handler still sees the request (GetRequestStateName) it is leaving for.
 			int count = m_ChangeCount;
 			if (m_Current != -1 && m_States[m_Current].end != null)
 			{
 				m_States[m_Current].end(this);
+			}
+			if (m_Request == next)
+			{
+				m_Request = -1;
 			}
 			if (count != m_ChangeCount)
 			{

@@ -8,9 +8,13 @@ public class SceneTests
 	[Fact]
 	public void SplashHandsOverToTitle()
 	{
-		TestUtil.ResetEngine();
-		Player.Start();
-		Assert.True(TestUtil.Frames(() => Current is appSplashScene, 5), "no splash scene");
-		Assert.True(TestUtil.Frames(() => Current is appTitleScene, 20), "scene: " + (Current == null ? "-" : Current.GetType().Name));
+		using (ServerProcess server = new ServerProcess("GameServer", "--port {0}"))
+		{
+			TestUtil.ResetEngine();
+			appNetwork.ChangeHostApi(server.Url);   // as the player's --api does
+			Player.Start();
+			Assert.True(TestUtil.Frames(() => Current is appSplashScene, 5), "no splash scene");
+			Assert.True(TestUtil.Frames(() => Current is appTitleScene, 20), "scene: " + (Current == null ? "-" : Current.GetType().Name));
+		}
 	}
 }

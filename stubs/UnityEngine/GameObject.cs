@@ -68,11 +68,13 @@ namespace UnityEngine
 
 		internal Component AddComponentInternal(Type componentType)
 		{
-			Component c;
-			try { c = (Component)Activator.CreateInstance(componentType, true); }
-			catch (TargetInvocationException e) { throw e.InnerException; }
+			// As in Unity, the component already knows its GameObject while its constructor runs.
+			Component c = (Component)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(componentType);
 			c.m_GameObject = this;
 			c.m_IsAsset = m_IsAsset;
+			ConstructorInfo ctor = componentType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+			try { if (ctor != null) ctor.Invoke(c, null); }
+			catch (TargetInvocationException e) { throw e.InnerException; }
 			// As Unity's serializer leaves them, serialized arrays and lists start empty, not null.
 			for (Type t = componentType; t != null && t != typeof(Component); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
