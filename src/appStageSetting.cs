@@ -1182,6 +1182,8 @@ public class appStageSetting
 		{
 			m_Team.AddCheckPointBossAppearAlert();
 		}
+		// The boss enters with its start action, which turns its damage and attack hits on.
+		if( area != null ) area.bossElements.ForEach( o => { appCharaBoss boss = o.GetOwner() as appCharaBoss; if( boss != null ) boss.RequestStartActionForce(); } );
 	}
 
 	/// <summary>

@@ -1,0 +1,268 @@
+// The home scene's server-backed jobs through the game's own request classes and the appNetwork queue against the game
+// server stand-in, each asserting what the job promises as the game reads the reply back.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+using static appNetworkElement;
+
+/// <summary>One server for the class on a copy of its data whose new user also holds a unit at its last level, a low unit
+/// and three evolution items; its Photon setting names a port of its own.</summary>
+public sealed class HomeJobServer : IDisposable
+{
+	public static readonly string Data = Path.Combine(TestUtil.Root, "stubs", "GameServer", "data");
+	public readonly int PhotonPort = TestUtil.FreePort();
+	public readonly JObject Rules = JObject.Parse(File.ReadAllText(Path.Combine(Data, "server.json")));
+	readonly ServerProcess m_Server;
+	readonly string m_Dir = Path.Combine(Path.GetTempPath(), "homejobs-" + Guid.NewGuid().ToString("N"));
+
+	public HomeJobServer()
+	{
+		foreach (string f in Directory.GetFiles(Data, "*", SearchOption.AllDirectories))
+		{
+			Directory.CreateDirectory(Path.GetDirectoryName(m_Dir + f.Substring(Data.Length)));
+			File.Copy(f, m_Dir + f.Substring(Data.Length));
+		}
+		foreach (string c in new[] { "{char_id: 10100101, level: 15}", "{char_id: 11102101, level: 1}" }) ((JArray)Rules["new_user"]["chars"]).Add(JObject.Parse(c));
+		((JArray)Rules["new_user"]["items"]).Add(JObject.Parse("{item_type: 6, item_id: 60000001, cnt: 3}"));
+		File.WriteAllText(Path.Combine(m_Dir, "server.json"), Rules.ToString());
+		m_Server = new ServerProcess("GameServer", "--port {0} --photon-port " + PhotonPort + " --data \"" + m_Dir + "\"");
+	}
+
+	public string Url { get { return m_Server.Url; } }
+	public void Dispose() { m_Server.Dispose(); Directory.Delete(m_Dir, true); }
+}
+
+public class HomeJobTests : IClassFixture<HomeJobServer>
+{
+	const long StaminaItem = 95000100, BoxItem = 95000201;   // the shop's item ids as the home views name them
+	readonly HomeJobServer m_Server;
+
+	public HomeJobTests(HomeJobServer server) { m_Server = server; }
+
+	void Fresh() { TestUtil.ResetEngine(); appNetwork.ChangeHostApi(m_Server.Url); }
+	DataUser NewUser() { Fresh(); return NetworkTests.Login(NetworkTests.Signup("Player")); }
+
+	static T Call<T>(appNetworkElement api) { return TestUtil.Call<T>(api); }
+	static DataChara[] Units() { return Call<appNetElm_CharList.Response>(new appNetElm_CharList()).user_chars; }
+	static JArray Master(string name) { return JArray.Parse(File.ReadAllText(Path.Combine(HomeJobServer.Data, "masters", name + ".json"))); }
+	static JToken Row(string name, long id) { return Master(name).First(r => (long)r["id"] == id); }
+	static int Count(DataUser u, long itemId) { return (u.items ?? new DataItem[0]).Where(i => i.item_id == itemId).Sum(i => i.cnt); }
+
+	[Fact]
+	public void GachaPaysOrbsForAUnitOfTheLineup()
+	{
+		DataUser user = NewUser();
+		DataGachaProduct product = Call<appNetElm_InformationList.Response>(new appNetElm_InformationList(new appNetElm_InformationList.Request())).gacha_lineups[0].gacha_products[0];
+		int had = Units().Length;
+		appNetElm_GachaPlay.Response play = Call<appNetElm_GachaPlay.Response>(new appNetElm_GachaPlay(new appNetElm_GachaPlay.Request { gacha_product_id = product.id, count = 1 }));
+		Assert.Equal(user.totalMoney - product.consume_item.cnt, play.user.totalMoney);
+		long got = Assert.Single(play.get_user_char_ids);
+		Assert.Equal(had + 1, play.user_charas.Length);
+		Assert.Contains(play.user_charas.Single(c => c.id == got).char_id, m_Server.Rules["gacha_lineups"][0]["chars"].Select(c => (int)c["char_id"]));
+	}
+
+	[Fact]
+	public void CompositeConsumesTheMaterialPaysCoinsAndAddsExp()
+	{
+		DataUser user = NewUser();
+		DataChara[] units = Units();
+		DataChara unit = units.First(c => c.id == user.leader_user_char_id), mat = units.First(c => c.char_id == 11102101);
+		appNetElm_CharCombine.Response res = Call<appNetElm_CharCombine.Response>(new appNetElm_CharCombine(new appNetElm_CharCombine.Request
+		{
+			user_char_id = unit.id, material_user_char_ids = new[] { mat.id },
+		}));
+		Assert.DoesNotContain(res.user_chars, c => c.id == mat.id);
+		Assert.Equal(user.coin - appUIUtil.GetCompCost(unit, new[] { mat }), res.user.coin);
+		JToken b = Row("charas", unit.char_id)["base"], m = Row("charas", mat.char_id)["base"];
+		double exp = (int)m["comp_exp"] * ((int)m["attr"] == (int)b["attr"] ? 1.5 : 1) * (res.isGreatSuccess ? 1.5 : 1);
+		Assert.Equal(unit.experience + (int)exp, res.user_chars.Single(c => c.id == unit.id).experience);
+	}
+
+	[Fact]
+	public void EvolveTurnsTheUnitIntoTheNextCharacter()
+	{
+		DataUser user = NewUser();
+		DataChara unit = Units().First(c => c.char_id == 10100101 && c.id != user.leader_user_char_id);
+		JToken rule = Row("charas", unit.char_id)["evolutions"][0];
+		long item = (long)rule["materials"][0]["item_id"];
+		appNetElm_CharEvolve.Response res = Call<appNetElm_CharEvolve.Response>(new appNetElm_CharEvolve(new appNetElm_CharEvolve.Request
+		{
+			user_char_id = unit.id, next_char_id = (int)rule["char_id"], pattern_id = (int)rule["pattern_id"],
+		}));
+		DataChara evolved = res.user_chars.Single(c => c.id == unit.id);
+		Assert.Equal((int)rule["char_id"], evolved.char_id);
+		Assert.Equal(user.coin - (long)rule["coin"], res.user.coin);
+		Assert.Equal(Count(user, item) - (int)rule["materials"][0]["cnt"], Count(res.user, item));
+	}
+
+	[Fact]
+	public void SellRemovesTheUnitAndPaysItsPrice()
+	{
+		DataUser user = NewUser();
+		DataChara unit = Units().First(c => c.char_id == 11102101);
+		appNetElm_CharSell.Response res = Call<appNetElm_CharSell.Response>(new appNetElm_CharSell(new appNetElm_CharSell.Request { user_char_ids = new[] { unit.id } }));
+		Assert.DoesNotContain(res.user_chars, c => c.id == unit.id);
+		Assert.Equal(user.coin + (long)Row("charas", unit.char_id)["base"]["price"], res.user.coin);
+	}
+
+	[Fact]
+	public void EvolutionItemExchangeTradesItemsForTheNextOne()
+	{
+		DataUser user = NewUser();
+		JToken ex = Row("evolution_items", 60000001)["exchange"];
+		appNetElm_ItemExchange.Response res = Call<appNetElm_ItemExchange.Response>(new appNetElm_ItemExchange(new appNetElm_ItemExchange.Request { evolution_item_id = 60000001 }));
+		Assert.Equal(Count(user, 60000001) - (int)ex["require_cnt"], Count(res.user, 60000001));
+		Assert.Equal(Count(user, (long)ex["exchange_id"]) + 1, Count(res.user, (long)ex["exchange_id"]));
+	}
+
+	[Fact]
+	public void ReceivedMailHandsOverItsPresent()
+	{
+		NewUser();
+		DataMail mail = Assert.Single(Call<appNetElm_MailList.Response>(new appNetElm_MailList()).user_mails);
+		Assert.True(mail.has_reward);
+		int had = Units().Length;
+		appNetElm_MailSet_Statuses.Response res = Call<appNetElm_MailSet_Statuses.Response>(new appNetElm_MailSet_Statuses(new appNetElm_MailSet_Statuses.Request
+		{
+			user_mail_ids = new[] { mail.id }, status = DataMail.Status.RECEIVED,
+		}));
+		Assert.Equal(DataMail.Status.RECEIVED, res.user_mails.Single(x => x.id == mail.id).status);
+		DataChara[] units = Units();
+		Assert.Equal(had + 1, units.Length);
+		Assert.Contains(units, c => c.char_id == (int)m_Server.Rules["new_user"]["mails"][0]["reward"]["item_id"]);
+	}
+
+	[Fact]
+	public void ReceivedAchievementGivesItsReward()
+	{
+		DataUser user = NewUser();
+		JToken ach = Master("achievements").First(a => (int)a["rewards"][0]["item_type"] == (int)appCommonParam.ItemType.COIN);
+		DataAchievement done = Call<appNetElm_AchievementAchieve.Response>(new appNetElm_AchievementAchieve(new appNetElm_AchievementAchieve.Request { achievement_id = (long)ach["id"] })).user_achievement;
+		Assert.Equal(DataAchievement.State.Achieved, done.state);
+		appNetElm_AchievementReceive.Response res = Call<appNetElm_AchievementReceive.Response>(new appNetElm_AchievementReceive(new appNetElm_AchievementReceive.Request { user_achievement_id = done.id }));
+		Assert.Equal(DataAchievement.State.Received, res.user_achievements.Single(a => a.id == done.id).state);
+		Assert.Equal(user.coin + (long)ach["rewards"][0]["cnt"], res.user.coin);
+	}
+
+	static appNetElm_MoneyUse Use(long item) { return new appNetElm_MoneyUse(new appNetElm_MoneyUse.Request { shop_item_id = item }); }
+
+	/// <summary>Starts the first quest as the quest list does, which takes its stamina.</summary>
+	static void SpendStamina()
+	{
+		uint quest = (uint)Master("stages")[0]["quests"][0]["quest_id"];
+		long run = Call<appNetElm_QuestPrepare.Response>(new appNetElm_QuestPrepare(new appNetElm_QuestPrepare.Request { quest_id = quest })).user_quest_id;
+		appPlayerPrefs.playerData = Call<appNetElm_QuestStart.Response>(new appNetElm_QuestStart(new appNetElm_QuestStart.Request
+		{
+			user_quest_id = run, quest_id = quest, is_host = true, weather_type = appCommonParam.INVALID_WEATHER_ID,
+			parties = new[] { new DataSendParty(appPlayerPrefs.playerData.id) },
+		})).user;
+	}
+
+	[Fact]
+	public void StaminaRecoveryTakesOrbsAndIsRefusedWithoutThem()
+	{
+		DataUser user = NewUser();
+		SpendStamina();
+		Assert.True(appPlayerPrefs.GetStaminaRecoverTimeSec() > 0);
+		appNetElm_MoneyUse.Response res = Call<appNetElm_MoneyUse.Response>(Use(StaminaItem));
+		appPlayerPrefs.playerData = res.user;
+		Assert.True(appPlayerPrefs.GetStaminaRecoverTimeSec() <= 0);
+		Assert.Equal(user.totalMoney - (int)m_Server.Rules["shop_items"].First(s => (long)s["id"] == StaminaItem)["cost"], res.user.totalMoney);
+
+		while (res.user.totalMoney > 0) res = Call<appNetElm_MoneyUse.Response>(Use(BoxItem));
+		SpendStamina();
+		appNetElm_MoneyUse refused = Use(StaminaItem);
+		appNetwork.instance.RequestAdd(refused);
+		Assert.True(TestUtil.Frames(() => refused.IsError), "recovery not refused");
+		Assert.Equal((int)appNetwork.ResultStatus.MONEY_INSUFFICIENT, refused.StatusCode);
+	}
+
+	[Fact]
+	public void OrbPurchaseTheServerCannotVouchForCreditsNothing()
+	{
+		DataUser user = NewUser();
+		TestUtil.LoadScene("empty");
+		string product = (string)Master("billing_products")[0]["product_id"];
+		appPlayerPrefs.PurchaseInfo info = null;
+		appPurchasePlugin.testPaid = true;   // the store hands over a receipt, which the server cannot check with any store
+		try
+		{
+			appPurchaseController store = appPurchaseController.Instance;
+			store.Initialize();
+			Assert.True(TestUtil.Frames(() => store.IsEnd), "store not ready");
+			store.StartPurchase(product);
+			Assert.True(TestUtil.Frames(() => (info = appPlayerPrefs.GetPurchaseInfoList().FirstOrDefault(p => p.productId == product
+				&& p.GetStatus() == appPlayerPrefs.PurchaseInfo.Status.ERROR_GAME_FATAL)) != null), "purchase not refused");
+		}
+		finally { appPurchasePlugin.testPaid = false; }
+		Assert.False(string.IsNullOrEmpty(info.receipt));
+		Assert.Equal(user.totalMoney, Call<appNetElm_UserGet.Response>(new appNetElm_UserGet()).user.totalMoney);
+	}
+
+	[Fact]
+	public void InvitationJoinNamesTheInviter()
+	{
+		Fresh();
+		string guest = NetworkTests.Signup("Guest");
+		DataUser inviter = NetworkTests.Login(NetworkTests.Signup("Inviter"));
+		appNetElm_InvitationGenerate.Response invite = Call<appNetElm_InvitationGenerate.Response>(new appNetElm_InvitationGenerate(new appNetElm_InvitationGenerate.Request
+		{
+			send_type = appNetElm_InvitationGenerate.Request.SenderType.eMail,
+		}));
+		Assert.Contains(inviter.friend_code.ToString(), invite.invitation_url);
+		Assert.Contains(invite.invitation_url, invite.invitation_message);
+		NetworkTests.Login(guest);
+		DataUserSummary joined = Call<appNetElm_InvitationJoin.Response>(new appNetElm_InvitationJoin(new appNetElm_InvitationJoin.Request { friend_code = inviter.friend_code })).invite_user;
+		Assert.Equal(inviter.id, joined.id);
+	}
+
+	static DataMachingObject[] Rooms()
+	{
+		return Call<appNetElm_MatchingLists.Response>(new appNetElm_MatchingLists(new appNetElm_MatchingLists.Request { passcode = "2468" })).matching_hosts;
+	}
+
+	[Fact]
+	public void CoopLobbyListsARegisteredRoomUntilItCloses()
+	{
+		Fresh();
+		string hostUuid = NetworkTests.Signup("Host"), guestUuid = NetworkTests.Signup("Guest");
+		DataUser host = NetworkTests.Login(hostUuid);
+		DataHost photon = Call<appNetElm_MatchingHosts.Response>(new appNetElm_MatchingHosts()).host;
+		Assert.Equal("127.0.0.1", photon.hostname);
+		Assert.Equal(m_Server.PhotonPort, photon.tcp_port);
+		Call<object>(new appNetElm_MatchingRegisters(new appNetElm_MatchingRegisters.Request
+		{
+			hostname = photon.hostname, room_id = "room-1", passcode = "2468", quest_id = 61000101,
+			user_char_id = host.leader_user_char_id, team_luck_user_char_id = host.leader_user_char_id,
+		}));
+		NetworkTests.Login(guestUuid);
+		DataMachingObject room = Assert.Single(Rooms());
+		Assert.Equal(host.id, room.host_user.id);
+		Assert.Equal("room-1", room.room_id);
+		Assert.Equal(host.leader_user_char_id, room.user_char.id);
+
+		NetworkTests.Login(hostUuid);
+		Call<object>(new appNetElm_MatchingClose());
+		NetworkTests.Login(guestUuid);
+		Assert.Null(Rooms());
+	}
+
+	[Fact]
+	public void RestoreMovesTheBackedUpUserToTheNewUuid()
+	{
+		Fresh();
+		string oldUuid = NetworkTests.Signup("Saved"), newUuid = appPlayerPrefs.MakeUuid();
+		string hash = sysHelper.CalcSHA256("player@example.com", Encoding.UTF8);   // as the backup hashes the account's mail address
+		DataUser user = NetworkTests.Login(oldUuid);
+		Call<object>(new appNetElm_UserBackup(new appNetElm_UserBackup.Request { account_hash = hash }));
+		Call<object>(new appNetElm_UserPreRestore(new appNetElm_UserPreRestore.Request { old_uuid = oldUuid, new_uuid = newUuid, account_hash = hash, friend_code = user.friend_code }));
+		Call<object>(new appNetElm_UserRestore(new appNetElm_UserRestore.Request { old_uuid = oldUuid, new_uuid = newUuid }));
+		DataUser moved = NetworkTests.Login(newUuid);
+		Assert.Equal(user.id, moved.id);
+		Assert.Equal(user.friend_code, moved.friend_code);
+	}
+}
