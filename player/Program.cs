@@ -21,7 +21,7 @@ public static class Player
 		{ "home", new[] { typeof(appHomeScene), typeof(appHomeCharaManager), typeof(appEffectController), typeof(appUiEffectController) } },
 		{ "game", new[] { typeof(appGameScene), typeof(appStageManager), typeof(appCharaManager),
 			typeof(appGimmickManager), typeof(appProjectileManager), typeof(appEffectController), typeof(appUiEffectController),
-			typeof(appItemController), typeof(appTeamManager), typeof(appBattleEvent), typeof(appAttackController) } },
+			typeof(appItemController), typeof(appTeamManager), typeof(appBattleEvent), typeof(appAttackController), typeof(appDropItemManager) } },
 		{ "viewer", new[] { typeof(appViewerScene) } },
 		{ "empty", new[] { typeof(appEmptyScene) } },
 	};

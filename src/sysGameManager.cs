@@ -48,6 +48,7 @@ public class sysGameManager : sysMonoSingleton<sysGameManager>
 		}
 
 		sysInputManager.Initialize();
+		sysInputManager.Enable();
 		m_SceneManager.Initialize();
 		sysTimerManager.instance.Initialize();
 	}
