@@ -3,7 +3,7 @@
 // and prints what is on screen.
 //
 //   mono Player.exe [--api http://127.0.0.1:PORT] [--data DIR]
-// Commands: tap NAME|PATH · type NAME|PATH TEXT · wait N (frames) · wait Ns (seconds) · screen · quit
+// Commands: tap NAME|PATH · type NAME|PATH TEXT · touch X Y · wait N (frames) · wait Ns (seconds) · screen · quit
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -102,11 +102,19 @@ public static class Player
 			if (input == null) Console.WriteLine("no input: " + (words.Length > 1 ? words[1] : ""));
 			else input.value = words[2];
 			break;
+		case "touch":
+			// A finger put down at a screen point for a frame and lifted, as the battle's controls read it.
+			Vector2 point = new Vector2(float.Parse(words[1]), float.Parse(words[2]));
+			EngineHost.SetTouch(0, TouchPhase.Began, point);
+			Frames(1);
+			EngineHost.SetTouch(0, TouchPhase.Ended, point);
+			Frames(1);
+			break;
 		case "screen":
 			Console.Write(Screen());
 			break;
 		default:
-			Console.WriteLine("commands: tap NAME|PATH, type NAME|PATH TEXT, wait N|Ns, screen, quit");
+			Console.WriteLine("commands: tap NAME|PATH, type NAME|PATH TEXT, touch X Y, wait N|Ns, screen, quit");
 			break;
 		}
 		return true;

@@ -61,12 +61,5 @@ namespace UnityEngine
 			return c;
 		}
 
-		public void StopCoroutine(Coroutine routine) { if (routine != null && routine.m_Owner == this) routine.m_Done = true; }
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine c in EngineHost.s_Coroutines)
-				if (c.m_Owner == this && c.m_Routine == routine) c.m_Done = true;
-		}
-		public void StopAllCoroutines() { EngineHost.StopCoroutines(this); }
 	}
 }

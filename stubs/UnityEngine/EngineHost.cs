@@ -54,15 +54,6 @@ namespace UnityEngine
 			Input.s_Touches.Add(new Touch { fingerId = fingerId, phase = phase, position = position });
 		}
 
-		// The mouse position and whether button 0 is held; GetMouseButtonUp(0) is true in the first frame after a release.
-		public static void SetMouse(Vector2 position, bool button0)
-		{
-			Input.s_MousePosition = position;
-			Input.s_Down = button0;
-		}
-
-		public static void SetAcceleration(Vector3 acceleration) { Input.s_Acceleration = acceleration; }
-
 		// ---- state ----
 
 		internal static readonly List<GameObject> s_Objects = new List<GameObject>();

@@ -1,5 +1,5 @@
-// The engine stand-in: Input, Touch and TouchPhase, fed by the host through EngineHost.SetTouch, SetMouse and
-// SetAcceleration.
+// The engine stand-in: Input, Touch and TouchPhase, fed by the host through EngineHost.SetTouch; no mouse
+// is held and the device lies still.
 using System.Collections.Generic;
 
 namespace UnityEngine
