@@ -65,7 +65,19 @@ public static class Player
 		new GameObject("Anchor3D").transform.parent = root.transform;
 		root.AddComponent<appUIRootContainer>();
 		foreach (Type t in types.Skip(1)) new GameObject(t.Name).AddComponent(t);
-		new GameObject(name).AddComponent(types[0]);
+		GameObject scene = new GameObject(name);
+		if (name == "home")
+		{
+			// The home scene's stage: the units' turntable and its four places, the gacha set and the new unit's stand.
+			foreach (string place in new[] { "F", "R", "B", "L" }) new GameObject(place).transform.parent = scene.transform;
+			new GameObject("home_cha_roll").AddComponent<Animation>();
+			GameObject gacha = new GameObject("gacha");
+			new GameObject("shotCrystal").transform.parent = gacha.transform;
+			new GameObject("cameraTarget").transform.parent = gacha.transform;
+			new GameObject("largeCrystal");
+			new GameObject("dummyForNewUnit");
+		}
+		scene.AddComponent(types[0]);
 		Console.WriteLine("scene: " + name);
 	}
 

@@ -43,7 +43,9 @@ public class HomeJobTests : IClassFixture<HomeJobServer>
 
 	public HomeJobTests(HomeJobServer server) { m_Server = server; }
 
-	void Fresh() { TestUtil.ResetEngine(); appNetwork.ChangeHostApi(m_Server.Url); }
+	/// <summary>A fresh engine on this server, with no chara table loaded (an earlier test's table, without its downloads,
+	/// would have the game read every unit back as its default character).</summary>
+	void Fresh() { TestUtil.ResetEngine(); appCharaParam.Clear(); appNetwork.ChangeHostApi(m_Server.Url); }
 	DataUser NewUser() { Fresh(); return NetworkTests.Login(NetworkTests.Signup("Player")); }
 
 	static T Call<T>(appNetworkElement api) { return TestUtil.Call<T>(api); }
