@@ -54,7 +54,8 @@ public class NetworkTests
 			Assert.Equal((int)quest["maps"][0]["map_id"], start.map_id);
 			appPlayerPrefs.playerData = start.user;
 			long stamina = (int)quest["stmn"] * recoverSec;
-			Assert.InRange(appPlayerPrefs.GetStaminaRecoverTimeSec(), stamina - 2, stamina);
+			// The client's clock is the login reply's whole-second server time plus what has passed since, up to a second behind.
+			Assert.InRange(appPlayerPrefs.GetStaminaRecoverTimeSec(), stamina - 2, stamina + 1);
 
 			sysMonoSingleton<sysSecurityLog>.instance.Initialize();   // as the game scene does; the finish carries its log
 			appNetElm_QuestFinish.Response finish = TestUtil.Call<appNetElm_QuestFinish.Response>(new appNetElm_QuestFinish(new appNetElm_QuestFinish.Request
