@@ -61,6 +61,7 @@ public static class Player
 		if (name == "game") camera.AddComponent<appCameraOperator>();
 		GameObject root = new GameObject("UI Root");
 		root.tag = "UIROOT";
+		root.AddComponent<UIRoot>();
 		new GameObject("Anchor2D").transform.parent = root.transform;
 		new GameObject("Anchor3D").transform.parent = root.transform;
 		root.AddComponent<appUIRootContainer>();
