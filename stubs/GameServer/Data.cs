@@ -23,7 +23,7 @@ static partial class Server
 	/// data/stages/ID.json      the maps of stage ID (the game's map/stage_ID): {"stage_id", "maps": [{"id", "areas": [...]}]} (appStageSetting's map format)
 	/// data/packs/NAME/*        the files of pack NAME, served in the game's PACK container (entries in its NIBU container)
 	/// data/bundles/NAME/*      the files of asset bundle NAME (engine stand-in form: "UnityFS\0" + zip), served in a NIBU container
-	/// data/server.json         this server's own rules: a new user's holdings, gacha line-ups, shop items, exchanges, notices
+	/// data/server.json         this server's own rules: a new user's holdings, helpers, gacha line-ups, shop items, exchanges, notices
 	/// </summary>
 	static void LoadData(string dir)
 	{

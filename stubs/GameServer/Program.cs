@@ -113,6 +113,7 @@ static partial class Server
 			return 2;
 		}
 		LoadData(data);
+		MakeHelpers();
 		foreach (MethodInfo m in typeof(Server).GetMethods(BindingFlags.Static | BindingFlags.NonPublic))
 		{
 			ApiAttribute api = m.GetCustomAttribute<ApiAttribute>();

@@ -39,6 +39,19 @@ static partial class Server
 		b.Requests.Remove(a.Id);
 	}
 
+	/// <summary>server.json's helpers: users of no device, each with its leader unit, offered by /friend/buddy_list like any other user.</summary>
+	static void MakeHelpers()
+	{
+		foreach (JToken h in Rules["helpers"] ?? new JArray())
+		{
+			User u = new User { Id = NewId(), Name = (string)h["name"], LoginAt = Now };
+			u.FriendCode = 100000000 + u.Id;
+			AddUserExp(u, Num(h["exp"]));
+			u.LeaderCharId = AddUnit(u, (int)h["char_id"], (int)h["level"]).Id;
+			ById[u.Id] = u;
+		}
+	}
+
 	[Api("/friend/list")]
 	static JObject FriendList(Req r) { return FriendLists(r.User); }
 
@@ -83,6 +96,24 @@ static partial class Server
 		User u = r.User, t = Other(u, r.L("friend_id"));
 		if (!u.Requests.Contains(t.Id) && !u.Friends.Contains(t.Id)) throw new ApiError(30005);
 		Befriend(u, t);
+		return FriendLists(u);
+	}
+
+	/// <summary>Drops the requests the users (friend_ids) sent.</summary>
+	[Api("/friend/refuse")]
+	static JObject FriendRefuse(Req r)
+	{
+		foreach (long id in r.Ids("friend_ids")) if (!r.User.Requests.Remove(id)) throw new ApiError(30005);
+		return FriendLists(r.User);
+	}
+
+	/// <summary>Ends the friendship with the user (friend_id) on both sides.</summary>
+	[Api("/friend/unfriend")]
+	static JObject FriendUnfriend(Req r)
+	{
+		User u = r.User, t = Other(u, r.L("friend_id"));
+		if (!u.Friends.Remove(t.Id)) throw new ApiError(30000);
+		t.Friends.Remove(u.Id);
 		return FriendLists(u);
 	}
 

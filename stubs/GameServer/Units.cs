@@ -180,7 +180,7 @@ static partial class Server
 		for (int i = 0; i < (int)Num(product["quantity"]) * count; i++) got.Add(AddUnit(u, (int)Num(Draw(lineup["chars"].ToList(), c => Num(c["weight"]))["char_id"])));
 		JObject reply = UserAndChars(u);
 		reply["get_user_char_ids"] = new JArray(got.Select(c => c.Id));
-		reply["get_user_items"] = new JArray(got.Select(c => ItemJson(4, c.CharId, 1)));
+		reply["get_user_items"] = new JArray();   // non-character draws only; the result view lists these beside get_user_char_ids
 		reply["bonus_rewards"] = new JArray();
 		return reply;
 	}
