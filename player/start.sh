@@ -12,4 +12,5 @@ mono stubs/GameServer/bin/Debug/net48/GameServer.exe --port "$API_PORT" --photon
 server=$!
 trap 'kill $photon $server 2>/dev/null' EXIT
 sleep 2
-mono player/bin/Debug/net48/Player.exe --api "http://127.0.0.1:$API_PORT" "$@"
+# The game server keeps its users in memory, so each start is a new player with a fresh data folder (or --data DIR).
+mono player/bin/Debug/net48/Player.exe --api "http://127.0.0.1:$API_PORT" --data "$(mktemp -d)" "$@"
