@@ -8,7 +8,6 @@ using System.Collections.Generic;
 [AddComponentMenu("Scripts/System/NGUI/NGUIWindowList")]
 public class NGUIWindowList : MonoBehaviour
 {
-    public enum TYPE { RANK_UP = 3, FRIEND_REQUEST }    // リザルトのウインドウ番号
     // [Serialize Field] Script //
     [System.Serializable]
     public class WindowObject

@@ -324,11 +324,11 @@ public class appAttackController : sysMonoBehaviour
 		{
 		}
 		
-		public DamageMessage(appAttackController.Param self, appObject owner, appObject _sender, float _pow, appAttackParam.Damage _dmg, Vector3 _pos, Vector3 _vct, appObject.DamageType _damageType) : base(owner, _sender, _pow, _dmg, _pos, _vct, _damageType)
+		public DamageMessage(Param self, appObject owner, appObject _sender, float _pow, appAttackParam.Damage _dmg, Vector3 _pos, Vector3 _vct, appObject.DamageType _damageType) : base(owner, _sender, _pow, _dmg, _pos, _vct, _damageType)
 		{
 		}
 		
-		public DamageMessage(appAttackController.Param self, appObject owner, float _pow, appAttackParam.Damage _dmg, Vector3 _pos, Vector3 _vct, appObject.DamageType _damageType) : base(owner, _pow, _dmg, _pos, _vct, _damageType)
+		public DamageMessage(Param self, appObject owner, float _pow, appAttackParam.Damage _dmg, Vector3 _pos, Vector3 _vct, appObject.DamageType _damageType) : base(owner, _pow, _dmg, _pos, _vct, _damageType)
 		{
 		}
 

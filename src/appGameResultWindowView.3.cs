@@ -443,7 +443,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 	{
 		ResetButtonSE();
 		// ウィンドウ有効化.
-		NGUIWindowBase window = Window.Activate (WINDOW_KEYS[(int)NGUIWindowList.TYPE.RANK_UP]);
+		NGUIWindowBase window = Window.Activate (WINDOW_KEYS[(int)WindowType.RANK_UP]);
 		if (window != null) {
 			if (window.IsOpened ()) {
 				OnInputEnable ();
@@ -488,7 +488,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 	{
 		try
 		{
-			NGUIWindowBase window = Window.GetWindow(WINDOW_KEYS[(int)NGUIWindowList.TYPE.RANK_UP]);
+			NGUIWindowBase window = Window.GetWindow(WINDOW_KEYS[(int)WindowType.RANK_UP]);
 			if (window == null) {
 				return;
 			}
@@ -576,7 +576,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 		{
 			ResetButtonSE();
 			// ウィンドウ有効化.
-			NGUIWindowBase window = Window.Activate (WINDOW_KEYS[(int)NGUIWindowList.TYPE.FRIEND_REQUEST]);
+			NGUIWindowBase window = Window.Activate (WINDOW_KEYS[(int)WindowType.FRIEND_REQUEST]);
 			if (window != null) {
 				if (window.IsOpened ()) {
 					OnInputEnable ();

@@ -291,7 +291,7 @@ public class appInfomationView : sysViewBase
 					UIButton button = dupObj.GetComponentInChildren<UIButton>();
 
 					// 該当ボタンにイベント設定
-					UIButtonViewMessage messageSuffix = m_BtnContainer.BindButtonToEvent( button, (int)TouchEvent.SELECT_MSG );
+					UIButtonViewMessage messageSuffix = m_BtnContainer.BindButtonToEvent( button, TouchEvent.SELECT_MSG );
 					if( messageSuffix != null )
 					{
 						// 渡す値
@@ -342,7 +342,7 @@ public class appInfomationView : sysViewBase
 		if( m_BtnContainer == null ) return;
 
 		// OKボタン
-		m_BtnContainer.BindButtonToEvent( "btn_ok1", (int)TouchEvent.OK );
+		m_BtnContainer.BindButtonToEvent( "btn_ok1", TouchEvent.OK );
 	}
 
 	/*

@@ -632,13 +632,6 @@ public class sysEventController
 					return m_Processs[i];
 				}
 			}
-
-			// A button bound with a number ("view@0") names the slot of that number.
-			int idx;
-			if( int.TryParse( id, out idx ) && idx >= 0 && idx < m_Processs.Length )
-			{
-				return m_Processs[idx];
-			}
 		}
 
 		return( null );

@@ -8,7 +8,6 @@ public static class sysKeyFrameUtil
 {
 	public enum TangentMode
 	{
-		Editable = 0,
 		Smooth = 1,
 		Linear = 2,
 	}

@@ -29,11 +29,6 @@ public class sysMonoSingleton<T> : sysMonoBehaviour where T : sysMonoBehaviour
 		}
 	}
 
-	public static bool HasInstance()
-	{
-		return m_Instance != null;
-	}
-
 	//-------------------------------------------------------------
 	//	更新
 	protected virtual void Update()

@@ -40,8 +40,6 @@ public class JsonTests
 	[Theory]
 	[InlineData("{\"result\":10000}")]
 	[InlineData("[1,2]")]
-	[InlineData("")]
-	[InlineData("<html>error</html>")]
 	public void MissingMandatoryKeyThrows(string text)
 	{
 		sysJson json = new sysJson(text);

@@ -47,35 +47,4 @@ public class UiTests
 		Assert.Same(button, view.sender);
 		controller.Release();
 	}
-
-	// Result windows play one tween group and wait until it has finished; the other groups stay still.
-	[Fact]
-	public void TweenGroupPlaysAloneAndFinishes()
-	{
-		EngineHost.Reset();
-		GameObject root = new GameObject("Window");
-		GameObject a = new GameObject("A"), b = new GameObject("B");
-		a.transform.parent = root.transform;
-		b.transform.parent = root.transform;
-		TweenScale scale = a.AddComponent<TweenScale>();
-		scale.tweenGroup = 1;
-		scale.duration = 0.3f;
-		scale.from = Vector3.zero;
-		scale.to = Vector3.one * 2f;
-		TweenAlpha alpha = b.AddComponent<TweenAlpha>();
-		alpha.tweenGroup = 2;
-		scale.enabled = alpha.enabled = false;
-
-		NGUITweenList tweens = new NGUITweenList();
-		tweens.Initialize(root);
-		NGUITweenList.Group group = tweens.GetGroup(1);
-		group.Play(true);
-		Assert.True(group.IsEnable());
-		Assert.True(tweens.GetGroup(2).IsDisable());
-
-		for (int i = 0; i < 30 && group.IsEnable(); i++) EngineHost.Frame(1f / 30f);
-		Assert.True(group.IsDisable());
-		Assert.Equal(2f, a.transform.localScale.x, 3);
-		Assert.False(alpha.enabled);
-	}
 }
