@@ -77,6 +77,8 @@ public static class Player
 			new GameObject("cameraTarget").transform.parent = gacha.transform;
 			new GameObject("largeCrystal");
 			new GameObject("dummyForNewUnit");
+			// The stands the unit screens' power-up and evolution directions put their models on (values the scene gives appHomeCharaManager).
+			foreach (string pivot in new[] { "COMPOSITE_ROOT", "EVOLVE_ROOT" }) appHomeCharaManager.instance.valueList.SetField(pivot, new GameObject(pivot));
 		}
 		scene.AddComponent(types[0]);
 		Console.WriteLine("scene: " + name);
