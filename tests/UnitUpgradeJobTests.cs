@@ -1,0 +1,109 @@
+// The unit upgrade jobs through their views as the player drives them: power-up, evolve and exchange, on the home scene
+// with the game server stand-in's tables downloaded as the title does.
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static appNetworkElement;
+
+public class UnitUpgradeJobTests : IClassFixture<HomeJobServer>
+{
+	readonly HomeJobServer m_Server;
+
+	public UnitUpgradeJobTests(HomeJobServer server) { m_Server = server; }
+
+	static object Table(params string[] path)
+	{
+		return MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(HomeJobServer.Data, Path.Combine(path))));
+	}
+
+	/// <summary>A new player of the server on a scene, with the tables the home scene loads for these screens, its units and
+	/// items as the title keeps them.</summary>
+	sysScene NewPlayer()
+	{
+		TestUtil.ResetEngine();
+		appNetwork.ChangeHostApi(m_Server.Url);
+		sysScene scene = TestUtil.LoadScene("empty");
+		appHomeParams.Create(null);
+		appUIAtlasContainer.Create();
+		scene.viewController.eventPause = false;   // as the home scene takes taps once it is up
+		NetworkTests.Login(NetworkTests.Signup("Player"));
+		appAsset.instance.StartDownloadAll();   // the download list, which names the units' models the game knows
+		TestUtil.Frames(() => false, 0.5);
+		Assert.True(TestUtil.Frames(() => !appAsset.instance.IsBusy(), 30), "no download list");
+		appCharaParam.Initialize();
+		Assert.Null(appCharaParam.DecodeSetting((IList)Table("packs", "pack_settings", "chara_settings.txt")));
+		Assert.Null(appCharaParam.DecodeParam((IList)Table("masters", "charas.json")));
+		Assert.Null(appExpParam.Decode((IList)Table("masters", "exp_tbl.json")));
+		Assert.Null(appRarityParam.Decode((IList)Table("masters", "rarity_tbl.json")));
+		Assert.Null(appItemParam.DecodeBuildupParam((IList)Table("masters", "buildup_items.json")));
+		Assert.Null(appItemParam.DecodeEvolutionParam((IList)Table("masters", "evolution_items.json")));
+		Assert.Null(appMessageParam.Decode((IDictionary)Table("packs", "pack_messages", "message.txt")));
+		appPlayerPrefs.SetCharaData(TestUtil.Call<appNetElm_CharList.Response>(new appNetElm_CharList()).user_chars);
+		return scene;
+	}
+
+	static void Tap(string path)
+	{
+		GameObject go = Player.Find(path);
+		Assert.True(go != null, "nothing to tap: " + path + "\n" + Player.Screen());
+		UICamera.Tap(go);
+	}
+
+	/// <summary>Taps each object by its path (or name) and runs frames until the next one is there.</summary>
+	static void Taps(params string[] paths)
+	{
+		foreach (string path in paths)
+		{
+			GameObject go = null;
+			Assert.True(TestUtil.Frames(() => (go = Player.Find(path)) != null && go.GetComponent<UIButton>().isEnabled, 10), "nothing to tap: " + path + "\n" + Player.Screen());
+			TestUtil.Frames(() => false, 0.5);   // the screen takes taps once it has opened
+			UICamera.Tap(go);
+		}
+	}
+
+	static string Text(string path) { return Player.Find(path).GetComponent<UILabel>().text; }
+
+	static T Open<T>(sysScene scene, string id, T view) where T : sysViewBase
+	{
+		scene.viewController.Push(id, view);
+		Assert.True(TestUtil.Frames(() => view.isOpened, 20), id + " not opened; " + Player.Screen());
+		return view;
+	}
+
+	// Power-up with two of the new player's power-up items picked on the item list: the server's level and exp show on the
+	// screen; then the unit at its last level costs more coins than are left, and the combine button stays off.
+	[Fact]
+	public void PowerUpTakesItemsAndCoinsForTheServersExp()
+	{
+		sysScene scene = NewPlayer();
+		appPlayerPrefs.isCutDirection = true;   // the option that skips the direction: the screens here are the job's own
+		Console.WriteLine(string.Join(",", appPlayerPrefs.charaDatas.Select(c => c.char_id + ":" + c.level + ":" + c.experience)));
+		DataChara unit = appPlayerPrefs.charaDatas.First(c => c.char_id == 10100101 && c.level == 1);
+		long coin = appPlayerPrefs.playerData.coin;
+		appHomeParams.Instance.SetSelected(unit.id);
+		Open(scene, "unitComposite", new appHomeUnitCompositeView("unitComposite", unit.id));
+		Taps("Material/ItemMaterial/ItemButton01", "Grid/ItemButton01", "Btn_OnesPlaceUp", "Btn_OnesPlaceUp", "Btn_CounterOK", "Btn_SelectOk");
+		Assert.True(TestUtil.Frames(() => Player.Find("SumExpValue") != null), Player.Screen());
+		Assert.Equal("2", Text("Material/ItemMaterial/ItemButton01/Num").Replace("x ", ""));
+		Assert.Equal("1200", Text("CostLabel/CostNumberLabel"));
+		Taps("Btn_Edit", "IconButtonLeft");
+		Assert.True(TestUtil.Frames(() => Player.Find("Result/Btn_OK") != null), Player.Screen());
+		DataChara after = appPlayerPrefs.charaDatas.Single(c => c.id == unit.id);
+		Assert.Equal(coin - 1200, appPlayerPrefs.playerData.coin);
+		Assert.True(after.experience == 300 || after.experience == 450, "exp " + after.experience);   // 2 x 100 x1.5 (same attribute), x1.5 on a great success
+		Assert.True(TestUtil.Frames(() => Text("CharaButton/LvLabel") == "Lv." + after.level), Player.Screen());
+		Taps("Result/Btn_OK", "Btn_Return");
+		Assert.True(TestUtil.Frames(() => Player.Find("Panel_UnitStrengthenCompose(Clone)") == null), Player.Screen());
+
+		DataChara top = appPlayerPrefs.charaDatas.First(c => c.char_id == 10100101 && c.level == 15);
+		appHomeParams.Instance.SetSelected(top.id);
+		Open(scene, "unitComposite", new appHomeUnitCompositeView("unitComposite", top.id));
+		Taps("Material/ItemMaterial/ItemButton01", "Grid/ItemButton01", "Btn_OnesPlaceUp", "Btn_CounterOK", "Btn_SelectOk");
+		Assert.True(TestUtil.Frames(() => Player.Find("CannotLabel") != null), "no refusal; " + Player.Screen());
+		Assert.Equal("2500", Text("CostLabel/CostNumberLabel"));
+		Assert.False(Player.Find("Btn_Edit").GetComponent<UIButton>().isEnabled);
+	}
+}
