@@ -59,8 +59,8 @@ public class appHomeEvolutionItemView : sysViewBase
 		// Both the return button and every material button share this one process table, so MAX
 		// sets its size and must stay last in TouchEvent.
 		touchEvent.Initialize( (int)TouchEvent.MAX );
-		touchEvent.SetProcess( (int)GroupType.DEFAULT, (uint)TouchEvent.RETURN, this.OnTouchReturn );
-		touchEvent.SetProcess( (int)GroupType.DEFAULT, (uint)TouchEvent.ITEM, this.OnItem );
+		touchEvent.SetProcess( (int)GroupType.DEFAULT, TouchEvent.RETURN, this.OnTouchReturn );
+		touchEvent.SetProcess( (int)GroupType.DEFAULT, TouchEvent.ITEM, this.OnItem );
 	}
 
 	/// <summary>

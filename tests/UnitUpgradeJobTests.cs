@@ -106,4 +106,31 @@ public class UnitUpgradeJobTests : IClassFixture<HomeJobServer>
 		Assert.Equal("2500", Text("CostLabel/CostNumberLabel"));
 		Assert.False(Player.Find("Btn_Edit").GetComponent<UIButton>().isEnabled);
 	}
+
+	static int Items(long id) { return (appPlayerPrefs.playerData.items ?? new DataItem[0]).Where(i => i.item_id == id).Sum(i => i.cnt); }
+
+	// The evolution item screen trades the three items for the next one; the unit at its last level then lacks the item its
+	// evolution takes and the evolve button stays off, while its mutation (a unit as material) turns it into the next unit.
+	[Fact]
+	public void EvolveNeedsItsItemsAndMutateGivesTheNextUnit()
+	{
+		sysScene scene = NewPlayer();
+		appPlayerPrefs.isCutDirection = true;
+		Open(scene, "evolutionItem", new appHomeEvolutionItemView("evolutionItem"));
+		Assert.Equal("3", Text("btn_evolution_item_01/NumberLabel"));
+		Taps("btn_evolution_item_01", "IconButtonLeft");
+		Assert.True(TestUtil.Frames(() => Items(60000002) == 1), "not traded");
+		Assert.Equal(0, Items(60000001));
+		Assert.True(TestUtil.Frames(() => Text("btn_evolution_item_02/NumberLabel") == "1"), Player.Screen());
+		Taps("IconButtonLeft", "Btn_Return");
+		Assert.True(TestUtil.Frames(() => Player.Find("Panel_UnitEvolutionItem(Clone)") == null), Player.Screen());
+
+		DataChara top = appPlayerPrefs.charaDatas.First(c => c.char_id == 10100101 && c.level == 15);
+		Open(scene, "unitEvolve", new appHomeUnitEvolveView("unitEvolve", top.id));
+		Assert.False(Player.Find("Btn_Evolve").GetComponent<UIButton>().isEnabled);   // its item is gone
+		Taps("Btn_Tab_02", "Btn_Evolve", "IconButtonLeft");
+		Assert.True(TestUtil.Frames(() => appPlayerPrefs.charaDatas.Single(c => c.id == top.id).char_id == 10100201), "not mutated; " + Player.Screen());
+		Assert.DoesNotContain(appPlayerPrefs.charaDatas, c => c.char_id == 11102101);
+		Assert.True(TestUtil.Frames(() => scene.viewController.GetView("unitStatus") != null), "no status; " + Player.Screen());
+	}
 }
