@@ -133,4 +133,21 @@ public class UnitUpgradeJobTests : IClassFixture<HomeJobServer>
 		Assert.DoesNotContain(appPlayerPrefs.charaDatas, c => c.char_id == 11102101);
 		Assert.True(TestUtil.Frames(() => scene.viewController.GetView("unitStatus") != null), "no status; " + Player.Screen());
 	}
+
+	// The exchange screens: the first reward wants units of rarity 1 or more, of 30 luck together; a new player's unit (luck
+	// 1), picked on the unit list, falls short and the exchange button stays off, as the server's luck rule would refuse it.
+	[Fact]
+	public void ExchangeIsRefusedBelowTheLuckItNeeds()
+	{
+		sysScene scene = NewPlayer();
+		Open(scene, "unitExchange", new appHomeUnitExchangeSelectView("unitExchange"));
+		Taps("Group01/Grid/Exchange01");
+		Assert.True(TestUtil.Frames(() => Player.Find("Take/Max") != null), Player.Screen());
+		Assert.Equal("30", Text("Take/Max"));
+		Assert.Equal("5", Text("Take/Num"));
+		Taps("Btn_SelectMaterial", "Btn_Chara001", "Btn_UnitComposeSelectOk");
+		Assert.True(TestUtil.Frames(() => Player.Find("Take/Now") != null && Text("Take/Now") == "1"), Player.Screen());
+		Assert.Equal(1, appHomeParams.Instance.Materials.Count);
+		Assert.False(Player.Find("Btn_Exchange").GetComponent<UIButton>().isEnabled);
+	}
 }

@@ -122,7 +122,7 @@ static partial class Server
 		return UserAndChars(u);
 	}
 
-	/// <summary>server.json's char_exchanges (the client's exchange patterns): materials of the rarity, each of luck_one or more, together luck_sum or more, at most max_materials, for cnt units of char_id.</summary>
+	/// <summary>server.json's char_exchanges (the client's exchange patterns): materials of the rarity or more (as the list offers them), each of luck_one or more, together luck_sum or more, at most max_materials, for cnt units of char_id.</summary>
 	[Api("/char/exchange")]
 	static JObject CharExchange(Req r)
 	{
@@ -130,7 +130,7 @@ static partial class Server
 		JToken ex = Rules["char_exchanges"].FirstOrDefault(e => Num(e["id"]) == r.L("char_exchange_id"));
 		if (ex == null) throw new ApiError(10006);
 		List<Unit> mats = Materials(u, r.Ids("material_user_char_ids"), 0);
-		if (mats.Count == 0 || mats.Count > Num(ex["max_materials"]) || mats.Any(m => Rare(m.CharId) != Num(ex["rarity"]) || TotalLuck(m) < Num(ex["luck_one"]))
+		if (mats.Count == 0 || mats.Count > Num(ex["max_materials"]) || mats.Any(m => Rare(m.CharId) < Num(ex["rarity"]) || TotalLuck(m) < Num(ex["luck_one"]))
 			|| mats.Sum(TotalLuck) < Num(ex["luck_sum"])) throw new ApiError(10006);
 		u.Units.RemoveAll(mats.Contains);
 		Give(u, 4, Num(ex["char_id"]), (int)Num(ex["cnt"]));
