@@ -210,7 +210,7 @@ public class appHomeFriendSearchView : sysViewBase {
     //入力内容チェック
     string text = m_InputId.value;
     appCommonWindowView v = null;
-    // An empty input shows a dialog, and closing that dialog re-enables input.
+    // An empty input shows a dialog, and closing that dialog re-enables input (at once without its messages).
     bFlag = string.IsNullOrEmpty(text);
     if (bFlag) {
       appMessageParam.MessageSet mset = appMessageParam.GetMessageSet(
@@ -231,6 +231,8 @@ public class appHomeFriendSearchView : sysViewBase {
           viewController.Push(v.GetId(), v);
           appSoundManager.instance.PlaySE("btnNext");
         }
+      } else {
+        OnInputEnable();
       }
       return false;
     }
@@ -265,6 +267,8 @@ public class appHomeFriendSearchView : sysViewBase {
           viewController.Push(v.GetId(), v);
           appSoundManager.instance.PlaySE("btnNext");
         }
+      } else {
+        OnInputEnable();
       }
       return false;
     }

@@ -146,6 +146,7 @@ public class appNetwork : sysNetwork
 		{ ResultStatus.USER_BANNED, new ResultStatusInfo("error006", ErrorNotice.Quit) }, //!< "不正行為の報告があったため、処分されました詳しくはレビュー・掲示板等以下連絡先へメールにてお問い合わせください。（実際に運営していただく際に作成。）"
 		{ ResultStatus.USER_ALREADY_RESTORED, new ResultStatusInfo("error021", ErrorNotice.OK) }, //!< ["アカウントがすでに復旧されています"]
 		{ ResultStatus.USER_MIGRATING, new ResultStatusInfo("error030", ErrorNotice.OK) }, //!< ["現在、他の端末でバックアップ操作中です"]
+		{ ResultStatus.FRIEND_CODE_NOT_FOUND, new ResultStatusInfo("error007", ErrorNotice.OK) }, //!< no user has the friend code searched for
 		{ ResultStatus.FRIEND_REFUSED_BY_LIMIT, new ResultStatusInfo("error008", ErrorNotice.OK) }, //!< ["ユーザからの申請を拒否しているため、申請を行えませんでした"]
 		{ ResultStatus.FRIEND_COUNT_EXCEED, new ResultStatusInfo("error009", ErrorNotice.OK) }, //!< ["登録可能フレンド数を超過しているため、承認できませんでした"]
 		{ ResultStatus.FRIEND_ALREADY_ACCEPTED, new ResultStatusInfo("error010", ErrorNotice.OK) }, //!< ["すでに対象ユーザはフレンドとして登録済みです"]
