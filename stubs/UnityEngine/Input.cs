@@ -1,5 +1,6 @@
 // The engine stand-in: Input, Touch and TouchPhase, fed by the host through EngineHost.SetTouch; no mouse
-// is held and the device lies still.
+// is held and the device lies still. Input.location stands in for a device whose location service is on, at one
+// position, the same for every player.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -13,8 +14,26 @@ namespace UnityEngine
 		public Vector2 position { get; set; }
 	}
 
+	public enum LocationServiceStatus { Stopped, Initializing, Running, Failed }
+
+	public struct LocationInfo
+	{
+		public float latitude { get; internal set; }
+		public float longitude { get; internal set; }
+	}
+
+	public class LocationService
+	{
+		public bool isEnabledByUser { get { return true; } }
+		public LocationServiceStatus status { get; private set; }
+		public LocationInfo lastData { get { return new LocationInfo { latitude = 35.6812f, longitude = 139.7671f }; } }
+		public void Start() { status = LocationServiceStatus.Running; }
+		public void Stop() { status = LocationServiceStatus.Stopped; }
+	}
+
 	public static class Input
 	{
+		public static readonly LocationService location = new LocationService();
 		internal static readonly List<Touch> s_Touches = new List<Touch>();
 		internal static Vector2 s_MousePosition;
 		internal static bool s_Down, s_WasDown, s_Up;
