@@ -7,11 +7,6 @@ using UnityEngine;
 public class UIInputExt : UIInput
 {
 	/// <summary>
-	/// 入力できる最大文字数(0で制限なし).
-	/// </summary>
-	public int characterLimit = 0;
-
-	/// <summary>
 	/// 入力値を表示ラベルへ反映します.
 	/// </summary>
 	public void UpdateLabel()

@@ -460,7 +460,7 @@ public class appStageSetting
 		foreach( long blockId in info.weatherActiveList ) { list.Add( blockId ); }
 		json.AddField( "battle_weather_tbl", list );
 
-		json.AddField( "quest_resumeNum", info.resumeNum );
+		json.AddField( "quest_resume", info.resumeNum );
 		json.AddField( "quest_id", info.userQuestId );
 		json.AddField( "security_log", sysMonoSingleton<sysSecurityLog>.instance.m_SecurityLogData.getJsonData() );
 		return json;
@@ -513,7 +513,7 @@ public class appStageSetting
 		info.battle_weather = json.GetFieldInt( "battle_weather" );
 		info.battle_weather_tbl = Array.ConvertAll( ToArray( json, "battle_weather_tbl" ), o => o.l );
 
-		info.quest_resumeNum = json.GetFieldInt( "quest_resumeNum" );
+		info.quest_resumeNum = json.GetFieldInt( "quest_resume" );
 		info.quest_id = json.GetFieldLong( "quest_id" );
 		info.security_log = json.GetField( "security_log" );
 		return info;

@@ -153,6 +153,8 @@ static partial class Server
 			JObject reply;
 			try
 			{
+				// A server in maintenance (server.json's "maintenance") answers every call with 10007.
+				if ((bool)Rules["maintenance"]) throw new ApiError(10007);
 				Req req = Parse(ctx.Request);
 				lock (Gate)
 				{

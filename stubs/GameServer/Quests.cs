@@ -32,7 +32,7 @@ static partial class Server
 	}
 
 	/// <summary>
-	/// Takes the stamina, picks the map among the quest's "maps" by weight (a co-op guest gets its host's), and rolls the drops of
+	/// Takes the stamina, picks the map among the quest's "maps" by weight (a co-op guest gets its host's; a solo run names itself as host), and rolls the drops of
 	/// the map: each box of an element's "drop" list appears with its "prob" percent and holds one of its items drawn by weight.
 	/// </summary>
 	[Api("/quest/start")]
@@ -44,7 +44,7 @@ static partial class Server
 		if (!run.Started) TakeStamina(u, (int)Num(run.Quest["stmn"]));
 		run.Started = true;
 		run.HostRunId = r.L("host_user_quest_id");
-		Run host = run.HostRunId == 0 ? null : ById.Values.SelectMany(x => x.Runs.Values).FirstOrDefault(x => x.Id == run.HostRunId);
+		Run host = run.HostRunId == 0 || run.HostRunId == run.Id ? null : ById.Values.SelectMany(x => x.Runs.Values).FirstOrDefault(x => x.Id == run.HostRunId);
 		run.MapId = host != null ? host.MapId : Num(Draw(run.Quest["maps"].ToList(), m => Num(m["weight"]))["map_id"]);
 		run.Party = r.A("parties").Where(p => Num(p["user_id"]) == u.Id).SelectMany(p => p["user_chars"] ?? new JArray()).Select(c => Num(c["id"])).ToList();
 		if (run.Party.Count == 0) run.Party.Add(u.LeaderCharId);

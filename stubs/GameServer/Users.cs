@@ -6,13 +6,14 @@ using Newtonsoft.Json.Linq;
 
 static partial class Server
 {
-	/// <summary>status 0 (normal) for a client at the version server.json names or newer, 1 (update) for an older one.</summary>
+	/// <summary>status 0 (normal) for a client at the version server.json names or newer, 1 (update) for an older one;
+	/// close_status 2 (Close) when server.json's "closed" says the service has ended.</summary>
 	[Api("/version", true)]
 	static JObject Version(Req r)
 	{
 		System.Version have, need = new System.Version((string)Rules["api_version"]);
 		bool ok = System.Version.TryParse(r.S("api_version"), out have) && have >= need;
-		return new JObject { ["status"] = ok ? 0 : 1, ["redirect_host"] = string.Empty, ["close_status"] = 0 };
+		return new JObject { ["status"] = ok ? 0 : 1, ["redirect_host"] = string.Empty, ["close_status"] = (bool)Rules["closed"] ? 2 : 0 };
 	}
 
 	/// <summary>Makes the user of a new uuid with what server.json's new_user gives; an uuid already known gets its user back.</summary>

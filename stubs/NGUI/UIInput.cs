@@ -1,4 +1,4 @@
-// NGUI stand-in: UIInput keeps the typed text, shows it on its label and runs onChange.
+// NGUI stand-in: UIInput keeps the typed text (cut to characterLimit), shows it on its label and runs onChange.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,6 +8,8 @@ public class UIInput : MonoBehaviour
 
 	public KeyboardType keyboardType = KeyboardType.Default;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
+	/// <summary>The most characters the input takes (0: no limit); longer text is cut, as the keyboard does while typing.</summary>
+	public int characterLimit = 0;
 
 	string mValue = "";
 
@@ -17,6 +19,7 @@ public class UIInput : MonoBehaviour
 		set
 		{
 			string v = value ?? "";
+			if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
 			if (mValue == v) return;
 			mValue = v;
 			UILabel label = GetComponentInChildren<UILabel>();

@@ -51,8 +51,11 @@ public static class sysUtilPlugin
 		return false;
 	}
 
+	/// <summary>The typed text as the device's check leaves it: at the input's limit (isMax) a character the cut split
+	/// in two (a high surrogate left at the end) is dropped.</summary>
 	public static string CheckInputText(string text, bool isMax)
 	{
+		if (isMax && !string.IsNullOrEmpty(text) && char.IsHighSurrogate(text[text.Length - 1])) return text.Substring(0, text.Length - 1);
 		return text;
 	}
 
