@@ -3,7 +3,7 @@
 // and prints what is on screen.
 //
 //   mono Player.exe [--api http://127.0.0.1:PORT] [--data DIR]
-// Commands: tap NAME|PATH · type NAME|PATH TEXT · touch X Y · wait N (frames) · wait Ns (seconds) · screen · quit
+// Commands: tap NAME|PATH · type NAME|PATH TEXT · touch X Y · drag X1 Y1 X2 Y2 · wait N (frames) · wait Ns (seconds) · screen · quit
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -123,11 +123,25 @@ public static class Player
 			EngineHost.SetTouch(0, TouchPhase.Ended, point);
 			Frames(1);
 			break;
+		case "drag":
+			// A finger put down at the first point, moved to the second over a few frames and lifted there.
+			float[] xy = line.Substring(4).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(float.Parse).ToArray();
+			Vector2 from = new Vector2(xy[0], xy[1]), to = new Vector2(xy[2], xy[3]);
+			EngineHost.SetTouch(0, TouchPhase.Began, from);
+			Frames(1);
+			for (int step = 1; step <= 4; step++)
+			{
+				EngineHost.SetTouch(0, TouchPhase.Moved, Vector2.Lerp(from, to, step / 4f));
+				Frames(1);
+			}
+			EngineHost.SetTouch(0, TouchPhase.Ended, to);
+			Frames(1);
+			break;
 		case "screen":
 			Console.Write(Screen());
 			break;
 		default:
-			Console.WriteLine("commands: tap NAME|PATH, type NAME|PATH TEXT, touch X Y, wait N|Ns, screen, quit");
+			Console.WriteLine("commands: tap NAME|PATH, type NAME|PATH TEXT, touch X Y, drag X1 Y1 X2 Y2, wait N|Ns, screen, quit");
 			break;
 		}
 		return true;

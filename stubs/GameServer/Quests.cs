@@ -33,7 +33,8 @@ static partial class Server
 
 	/// <summary>
 	/// Takes the stamina, picks the map among the quest's "maps" by weight (a co-op guest gets its host's), and rolls the drops of
-	/// the map: each box of an element's "drop" list appears with its "prob" percent and holds one of its items drawn by weight.
+	/// the map: each box of an element's "drop" list appears with its "prob" percent and holds one of its items drawn by weight;
+	/// the crystals (type 9) and crystal shards (8) among them are also counted out as the run's crystals.
 	/// </summary>
 	[Api("/quest/start")]
 	static JObject QuestStart(Req r)
@@ -71,8 +72,16 @@ static partial class Server
 		{
 			["user"] = UserJson(u), ["user_quest_id"] = run.Id, ["map_id"] = run.MapId,
 			["weather"] = new JObject { ["type"] = r.I("weather_type"), ["block_ids"] = r.I("weather_type") > 0 ? new JArray(areas.Select(a => a["id"])) : new JArray() },
-			["drops"] = drops, ["crystal_cnt"] = 0, ["crystal_piece_cnt"] = 0, ["crystal_items"] = new JArray(), ["s_val"] = 0,
+			["drops"] = drops, ["crystal_cnt"] = Crystals(run).Count, ["s_val"] = 0,
+			["crystal_piece_cnt"] = run.Planned.Where(p => Num(p["item_type"]) == 8).Sum(p => Num(p["cnt"])),
+			["crystal_items"] = new JArray(Crystals(run)),
 		};
+	}
+
+	/// <summary>The crystals (item type 9) of the start's drops, one item each.</summary>
+	static List<JObject> Crystals(Run run)
+	{
+		return run.Planned.Where(p => Num(p["item_type"]) == 9).SelectMany(p => Enumerable.Repeat(ItemJson(9, Num(p["item_id"]), 1), (int)Num(p["cnt"]))).ToList();
 	}
 
 	/// <summary>A continue costs server.json's continue_cost in orbs; continue_cnt must be the next one.</summary>
@@ -89,7 +98,7 @@ static partial class Server
 
 	/// <summary>
 	/// On a clear (status 10): the quest's "exp" to the user and to each unit of the party, its "coin" to the user, the dropped items
-	/// the start had rolled, the quest's bit in the stage's clear_flags, the best time, and the stage's "rewards" on its first clear.
+	/// the start had rolled, as many of its crystals as "crystal_cnt" says, the quest's bit in the stage's clear_flags, the best time, and the stage's "rewards" on its first clear.
 	/// Game over (11) and retire (12) give nothing. A second finish of the run gets 10008 and the first reply.
 	/// </summary>
 	[Api("/quest/finish")]
@@ -104,7 +113,7 @@ static partial class Server
 		Quest(run.QuestId, out stage, out index);
 		QuestGroup group;
 		if (!u.Quests.TryGetValue(run.StageId, out group)) group = new QuestGroup { StageId = run.StageId };
-		JArray got = new JArray(), complete = new JArray();
+		JArray got = new JArray(), complete = new JArray(), crystals = new JArray();
 		long exp = 0;
 		float clearTime = (float)(r.Body["clear_time"] ?? 0f);
 		if (r.I("status") == 10)
@@ -123,6 +132,7 @@ static partial class Server
 				Give(u, (int)Num(p["item_type"]), Num(p["item_id"]), cnt);
 				got.Add(ItemJson((int)Num(p["item_type"]), Num(p["item_id"]), cnt));
 			}
+			foreach (JObject c in Crystals(run).Take(r.I("crystal_cnt"))) { Give(u, c); crystals.Add(c); }
 			if (group.ClearFlags == 0)
 				foreach (JToken reward in stage["base"]?["rewards"] ?? new JArray()) { Give(u, reward); complete.Add(reward.DeepClone()); }
 			group.ClearFlags |= 1L << index;
@@ -139,7 +149,7 @@ static partial class Server
 			["got_bonuses"] = new JObject
 			{
 				["normal"] = new JObject(), ["no_continue"] = new JObject(), ["speed_clear"] = new JObject(), ["host"] = new JObject(),
-				["kizuna"] = new JArray(), ["crystal"] = new JArray(), ["crystal_extra"] = new JArray(), ["luck_crystal"] = new JArray(),
+				["kizuna"] = new JArray(), ["crystal"] = crystals, ["crystal_extra"] = new JArray(), ["luck_crystal"] = new JArray(),
 				["contribute"] = new JArray(), ["stage_complete"] = complete, ["drop"] = got,
 			},
 			["best_clear_time"] = group.Best.TryGetValue(run.QuestId, out bestTime) ? bestTime : 0f,
