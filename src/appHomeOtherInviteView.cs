@@ -390,7 +390,7 @@ public class appHomeOtherInviteView : appUIWindowViewBase {
 						appMessageParam.MessageSet ms2 = appLocalMessageParam.GetMessageSet(appLocalMessageParam.Category.COMMON, "System", "base");
 						if(ms2 != null) {
 							dialog.SetButtonLabel(ms2.GetString("yes"), (int)appCommonWindowView.WindowButtons.LEFT);
-							dialog.SetButtonLabel(ms2.GetString("no "), (int)appCommonWindowView.WindowButtons.RIGHT);
+							dialog.SetButtonLabel(ms2.GetString("no"), (int)appCommonWindowView.WindowButtons.RIGHT);
 						}
 						dialog.SetOnDoubleLeft(new System.Action(OnReceivedAccept));
 
