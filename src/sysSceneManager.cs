@@ -115,21 +115,20 @@ public class sysSceneManager
 	}
 
 	//-------------------------------------------------------------
-	//	各マネージャーの切り替え許可 (all are asked every frame, so each cancels its work)
+	//	各マネージャーの切り替え許可 (asked in turn each frame, a manager only once those before it let go, so the
+	//	worker jobs are not cancelled while a load still waits on one)
 	private bool IsReady()
 	{
-		bool ready = true;
 		sysAsset asset = Find<sysAsset>();
-		if (asset != null && !asset.OnSceneChange()) { ready = false; }
+		if (asset != null && !asset.OnSceneChange()) { return false; }
 		sysResources resources = Find<sysResources>();
-		if (resources != null && !resources.OnSceneChange()) { ready = false; }
+		if (resources != null && !resources.OnSceneChange()) { return false; }
 		sysNetwork network = Find<sysNetwork>();
-		if (network != null && !network.OnSceneChange()) { ready = false; }
+		if (network != null && !network.OnSceneChange()) { return false; }
 		sysThreadManager thread = Find<sysThreadManager>();
-		if (thread != null && !thread.OnSceneChange()) { ready = false; }
+		if (thread != null && !thread.OnSceneChange()) { return false; }
 		sysInterruptManager interrupt = Find<sysInterruptManager>();
-		if (interrupt != null && !interrupt.OnSceneChange()) { ready = false; }
-		return ready;
+		return interrupt == null || interrupt.OnSceneChange();
 	}
 
 	//-------------------------------------------------------------
