@@ -154,7 +154,7 @@ static partial class Server
 			try
 			{
 				// A server in maintenance (server.json's "maintenance") answers every call with 10007.
-				if ((bool)Rules["maintenance"]) throw new ApiError(10007);
+				if (Rules.Value<bool>("maintenance")) throw new ApiError(10007);
 				Req req = Parse(ctx.Request);
 				lock (Gate)
 				{

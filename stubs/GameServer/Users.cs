@@ -13,7 +13,7 @@ static partial class Server
 	{
 		System.Version have, need = new System.Version((string)Rules["api_version"]);
 		bool ok = System.Version.TryParse(r.S("api_version"), out have) && have >= need;
-		return new JObject { ["status"] = ok ? 0 : 1, ["redirect_host"] = string.Empty, ["close_status"] = (bool)Rules["closed"] ? 2 : 0 };
+		return new JObject { ["status"] = ok ? 0 : 1, ["redirect_host"] = string.Empty, ["close_status"] = Rules.Value<bool>("closed") ? 2 : 0 };
 	}
 
 	/// <summary>Makes the user of a new uuid with what server.json's new_user gives; an uuid already known gets its user back.</summary>
