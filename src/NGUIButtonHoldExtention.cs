@@ -81,7 +81,6 @@ public class NGUIButtonHoldExtention : MonoBehaviour
 
   void Awake()
   {
-    values.Initialize();
   }
 
   void Start()

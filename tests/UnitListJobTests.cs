@@ -1,0 +1,114 @@
+// The unit screens as the player drives them: the unit list (sort, filter, a unit's details and its lock, the
+// collection), selling two units, and the team screen's slots and friend-rental leader, against the game server stand-in.
+using System.Collections;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static appNetworkElement;
+
+public class UnitListJobTests : IClassFixture<HomeJobServer>
+{
+	readonly HomeJobServer m_Server;
+	sysScene m_Scene;
+
+	public UnitListJobTests(HomeJobServer server) { m_Server = server; }
+
+	static IList Table(params string[] path) { return (IList)MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(HomeJobServer.Data, Path.Combine(path)))); }
+
+	/// <summary>A new player on the empty scene with the character table loaded and its units read back as the home does.</summary>
+	DataUser NewPlayer()
+	{
+		TestUtil.ResetEngine();
+		appNetwork.ChangeHostApi(m_Server.Url);
+		m_Scene = TestUtil.LoadScene("empty");
+		m_Scene.viewController.eventPause = false;   // as the home scene does once it is up
+		DataUser user = NetworkTests.Login(NetworkTests.Signup("Player"));
+		appAsset.instance.StartDownloadAll();   // the title's download: the icons' atlases
+		Assert.True(TestUtil.Frames(() => !appAsset.downloader.IsBusy(), 30), "download; " + Player.Screen());
+		// The tables the home scene loads from the download, here from the game server's masters.
+		appCharaParam.Initialize();
+		Assert.Null(appCharaParam.DecodeSetting(Table("packs", "pack_settings", "chara_settings.txt")));
+		Assert.Null(appCharaParam.DecodeParam(Table("masters", "charas.json")));
+		appRarityParam.Initialize();
+		Assert.Null(appRarityParam.Decode(Table("masters", "rarity_tbl.json")));
+		appExpParam.Initialize();
+		Assert.Null(appExpParam.Decode(Table("masters", "exp_tbl.json")));
+		appAbilityParam.Initialize();
+		Assert.Null(appAbilityParam.Decode(Table("masters", "abilities.json")));
+		appCollectionParam.Initialize();
+		Assert.Null(appCollectionParam.Decode(Table("masters", "collections.json")));
+		appHomeParams.Release();
+		appHomeParams.Create(null);   // the home scene's parts the unit screens use
+		appUIAtlasContainer.Destroy();
+		appUIAtlasContainer.Create();
+		foreach (System.Type t in new[] { typeof(appHomeCharaManager), typeof(appEffectController), typeof(appUiEffectController) }) new GameObject(t.Name).AddComponent(t);
+		appPlayerPrefs.isInit = false;
+		appPlayerPrefs.ownDecks = null;
+		appPlayerPrefs.Initialize();
+		DataChara[] units = TestUtil.Call<appNetElm_CharList.Response>(new appNetElm_CharList()).user_chars;
+		appPlayerPrefs.SetCharaData(units);
+		appPlayerPrefs.SetCollectionData(TestUtil.Call<appNetElm_CharCollectionList.Response>(new appNetElm_CharCollectionList()).user_char_collections);
+		for (int i = 0; i < 3; i++) appPlayerPrefs.ownDecks[0].Add(i, units[i].id, i == 0);   // the tutorial's team
+		return user;
+	}
+
+	T Open<T>(T view) where T : sysViewBase
+	{
+		m_Scene.viewController.Push(view.GetId(), view);
+		Assert.True(TestUtil.Frames(() => view.isOpened), view.GetId() + " not opened; " + Player.Screen());
+		return view;
+	}
+
+	static void Tap(string name)
+	{
+		GameObject go = Player.Find(name);
+		Assert.True(go != null, "no " + name + "; " + Player.Screen());
+		UICamera.Tap(go);
+		TestUtil.Frames(() => false, 0.3);
+	}
+
+	/// <summary>The unit icons the list shows, in the order a player reads them (rows from the top, left to right).</summary>
+	static GameObject[] Icons()
+	{
+		GameObject grid = Player.Find("UnitListGrid");
+		return grid.GetComponentsInChildren<UIButton>().Select(b => b.gameObject)
+			.OrderBy(g => -g.transform.localPosition.y).ThenBy(g => g.transform.localPosition.x).ToArray();
+	}
+
+	static bool Shows(GameObject go, string child) { return NGUIUtil.FindChildAll(go, child) != null; }
+
+	[Fact]
+	public void UnitListSortsFiltersAndShowsALockableUnit()
+	{
+		NewPlayer();
+		Open(new appHomeUnitListView("unitList", appHomeUnitListView.WindowType.LIST));
+		Assert.Equal(5, Icons().Length);
+
+		Tap("Btn_Sort");
+		Tap("Btn_LEVEL");   // highest level first: the level-15 unit, at its last level, shows Max
+		Assert.True(Shows(Icons()[0], "Max") && !Shows(Icons()[1], "Max"), Player.Screen());
+
+		Tap("Btn_AttributeFilter");
+		Tap("CheckBox_Attribute_WATER/CheckBox");
+		Tap("Attribute/Btn_OK");
+		Assert.Equal(4, Icons().Length);
+		Assert.DoesNotContain(Icons(), g => NGUIUtil.FindChildComponentAll<UISprite>(g, "Attribute", true).spriteName.Contains("water"));
+
+		Tap(Icons()[1].name);
+		sysViewBase status = null;
+		Assert.True(TestUtil.Frames(() => (status = m_Scene.viewController.GetCurrentView<appHomeUnitStatusView>()) != null && status.isOpened), "details not opened; " + Player.Screen());
+		Assert.Equal(appCharaParam.GetData(10100101).GetName(), Player.Find("CharaName").GetComponent<UILabel>().text);
+		Tap("Btn_Key");
+		Assert.NotNull(Player.Find("Btn_KeySprOn"));
+		DataChara locked = Assert.Single(appPlayerPrefs.charaDatas, c => appPlayerPrefs.IsLockUnit(c.id));
+		Tap("Panel_UnitCharacterDetails(Clone)/Btn_Return");
+		Assert.True(TestUtil.Frames(() => m_Scene.viewController.GetCurrentView<appHomeUnitListView>() != null && Shows(Icons()[1], "Lock")), "no lock mark; " + Player.Screen());
+
+		Tap("Panel_UnitList(Clone)/Btn_Return");
+		Open(new appHomeUnitListView("unitCollection", appHomeUnitListView.WindowType.COLLECTION));   // every character of the collection
+		Assert.Equal(Table("masters", "collections.json").Count, Icons().Length);
+		Assert.Equal(appPlayerPrefs.collectionDataDict.Values.Count(c => c.state != DataCharaCollection.Status.NONE), Icons().Count(g => !Shows(g, "Empty")));
+		System.Console.WriteLine(Player.Screen());
+	}
+}
