@@ -102,16 +102,6 @@ public class HomeJobTests : IClassFixture<HomeJobServer>
 	}
 
 	[Fact]
-	public void SellRemovesTheUnitAndPaysItsPrice()
-	{
-		DataUser user = NewUser();
-		DataChara unit = Units().First(c => c.char_id == 11102101);
-		appNetElm_CharSell.Response res = Call<appNetElm_CharSell.Response>(new appNetElm_CharSell(new appNetElm_CharSell.Request { user_char_ids = new[] { unit.id } }));
-		Assert.DoesNotContain(res.user_chars, c => c.id == unit.id);
-		Assert.Equal(user.coin + (long)Row("charas", unit.char_id)["base"]["price"], res.user.coin);
-	}
-
-	[Fact]
 	public void EvolutionItemExchangeTradesItemsForTheNextOne()
 	{
 		DataUser user = NewUser();

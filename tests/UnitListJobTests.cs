@@ -46,6 +46,8 @@ public class UnitListJobTests : IClassFixture<HomeJobServer>
 		appPlayerPrefs.isInit = false;
 		appPlayerPrefs.ownDecks = null;
 		appPlayerPrefs.Initialize();
+		DataMail mail = TestUtil.Call<appNetElm_MailList.Response>(new appNetElm_MailList()).user_mails[0];   // the welcome mail's unit
+		TestUtil.Call<object>(new appNetElm_MailSet_Statuses(new appNetElm_MailSet_Statuses.Request { user_mail_ids = new[] { mail.id }, status = DataMail.Status.RECEIVED }));
 		DataChara[] units = TestUtil.Call<appNetElm_CharList.Response>(new appNetElm_CharList()).user_chars;
 		appPlayerPrefs.SetCharaData(units);
 		appPlayerPrefs.SetCollectionData(TestUtil.Call<appNetElm_CharCollectionList.Response>(new appNetElm_CharCollectionList()).user_char_collections);
@@ -58,6 +60,13 @@ public class UnitListJobTests : IClassFixture<HomeJobServer>
 		m_Scene.viewController.Push(view.GetId(), view);
 		Assert.True(TestUtil.Frames(() => view.isOpened), view.GetId() + " not opened; " + Player.Screen());
 		return view;
+	}
+
+	/// <summary>Runs frames until a view of that type is open on top.</summary>
+	void Shown<T>() where T : sysViewBase
+	{
+		T view = null;
+		Assert.True(TestUtil.Frames(() => (view = m_Scene.viewController.GetCurrentView<T>()) != null && view.isOpened), typeof(T).Name + " not open; " + Player.Screen());
 	}
 
 	static void Tap(string name)
@@ -83,7 +92,7 @@ public class UnitListJobTests : IClassFixture<HomeJobServer>
 	{
 		NewPlayer();
 		Open(new appHomeUnitListView("unitList", appHomeUnitListView.WindowType.LIST));
-		Assert.Equal(5, Icons().Length);
+		Assert.Equal(6, Icons().Length);
 
 		Tap("Btn_Sort");
 		Tap("Btn_LEVEL");   // highest level first: the level-15 unit, at its last level, shows Max
@@ -92,12 +101,11 @@ public class UnitListJobTests : IClassFixture<HomeJobServer>
 		Tap("Btn_AttributeFilter");
 		Tap("CheckBox_Attribute_WATER/CheckBox");
 		Tap("Attribute/Btn_OK");
-		Assert.Equal(4, Icons().Length);
+		Assert.Equal(5, Icons().Length);
 		Assert.DoesNotContain(Icons(), g => NGUIUtil.FindChildComponentAll<UISprite>(g, "Attribute", true).spriteName.Contains("water"));
 
 		Tap(Icons()[1].name);
-		sysViewBase status = null;
-		Assert.True(TestUtil.Frames(() => (status = m_Scene.viewController.GetCurrentView<appHomeUnitStatusView>()) != null && status.isOpened), "details not opened; " + Player.Screen());
+		Shown<appHomeUnitStatusView>();
 		Assert.Equal(appCharaParam.GetData(10100101).GetName(), Player.Find("CharaName").GetComponent<UILabel>().text);
 		Tap("Btn_Key");
 		Assert.NotNull(Player.Find("Btn_KeySprOn"));
@@ -109,6 +117,30 @@ public class UnitListJobTests : IClassFixture<HomeJobServer>
 		Open(new appHomeUnitListView("unitCollection", appHomeUnitListView.WindowType.COLLECTION));   // every character of the collection
 		Assert.Equal(Table("masters", "collections.json").Count, Icons().Length);
 		Assert.Equal(appPlayerPrefs.collectionDataDict.Values.Count(c => c.state != DataCharaCollection.Status.NONE), Icons().Count(g => !Shows(g, "Empty")));
-		System.Console.WriteLine(Player.Screen());
+	}
+
+	static string Text(string name) { return Player.Find(name).GetComponent<UILabel>().text; }
+
+	[Fact]
+	public void SellingTwoUnitsPaysTheirPriceAndRefusesATeamMember()
+	{
+		DataUser user = NewPlayer();
+		Open(new appHomeUnitListView("unitSale", appHomeUnitListView.WindowType.SALE));
+		GameObject[] icons = Icons();
+		Tap(icons.First(g => Shows(g, "Using")).name);   // a member of the team can't be picked
+		Assert.Equal("0/10", Text("SelectNumberLabel"));
+
+		GameObject[] free = icons.Where(g => !Shows(g, "Using")).Take(2).ToArray();
+		foreach (GameObject g in free) Tap(g.name);
+		Assert.Equal("2/10", Text("SelectNumberLabel"));
+		long price = long.Parse(Text("PriceTotalNumberLabel"));
+		Assert.True(price > 0);
+
+		Tap("Btn_UnitSaleSelectOk");
+		Shown<appCommonWindowView>();
+		Tap("IconButtonLeft");
+		Assert.True(TestUtil.Frames(() => appPlayerPrefs.charaDatas.Length == 4 && Icons().Length == 4), "not sold; " + Player.Screen());
+		Assert.Equal(user.coin + price, appPlayerPrefs.playerData.coin);
+		Assert.Equal("0/10", Text("SelectNumberLabel"));
 	}
 }
