@@ -58,7 +58,7 @@ public class UnitListJobTests : IClassFixture<HomeJobServer>
 	T Open<T>(T view) where T : sysViewBase
 	{
 		m_Scene.viewController.Push(view.GetId(), view);
-		Assert.True(TestUtil.Frames(() => view.isOpened), view.GetId() + " not opened; " + Player.Screen());
+		Assert.True(TestUtil.Frames(() => view.isOpened && view.isInput), view.GetId() + " not opened; " + Player.Screen());
 		return view;
 	}
 
@@ -66,7 +66,7 @@ public class UnitListJobTests : IClassFixture<HomeJobServer>
 	void Shown<T>() where T : sysViewBase
 	{
 		T view = null;
-		Assert.True(TestUtil.Frames(() => (view = m_Scene.viewController.GetCurrentView<T>()) != null && view.isOpened), typeof(T).Name + " not open; " + Player.Screen());
+		Assert.True(TestUtil.Frames(() => (view = m_Scene.viewController.GetCurrentView<T>()) != null && view.isOpened && view.isInput), typeof(T).Name + " not open; " + Player.Screen());
 	}
 
 	static void Tap(string name)
@@ -142,5 +142,35 @@ public class UnitListJobTests : IClassFixture<HomeJobServer>
 		Assert.True(TestUtil.Frames(() => appPlayerPrefs.charaDatas.Length == 4 && Icons().Length == 4), "not sold; " + Player.Screen());
 		Assert.Equal(user.coin + price, appPlayerPrefs.playerData.coin);
 		Assert.Equal("0/10", Text("SelectNumberLabel"));
+	}
+
+	static bool IsWater(GameObject icon) { return NGUIUtil.FindChildComponentAll<UISprite>(icon, "Attribute", true).spriteName.Contains("water"); }
+
+	[Fact]
+	public void TeamMembersSwapPagesTurnAndTheRentalLeaderIsSet()
+	{
+		NewPlayer();
+		appPlayerPrefs.UserDeckParam team = appPlayerPrefs.ownDecks[0];
+		long first = team.GetParam(0).id, second = team.GetParam(1).id;   // the tutorial's fire and water units
+		Open(new appHomeDeckSelectView("deckSelect", appHomeDeckSelectView.ViewMode.ORGANIZE));
+		Tap("Team01/btn_deck1");
+		Shown<appHomeUnitListView>();
+		Tap(Icons().Single(g => Shows(g, "Using") && IsWater(g)).name);   // the second member takes the first slot
+		Shown<appHomeConfirmUnitSwitchView>();
+		Tap("Btn_decide");
+		Shown<appHomeDeckSelectView>();
+		Assert.Equal(new[] { second, first }, new[] { appPlayerPrefs.ownDecks[0].GetParam(0).id, appPlayerPrefs.ownDecks[0].GetParam(1).id });
+
+		Tap("Btn_ArrowRight");
+		Assert.Equal("2 / " + appPlayerPrefs.ownDeckNum, Text("CurrentDeck/Label"));
+
+		Open(new appHomeUnitListView("friendRental", appHomeUnitListView.WindowType.FRIEND_RENTAL));
+		Assert.NotEqual(second, appPlayerPrefs.playerData.leader_user_char_id);
+		Tap(Icons().Single(IsWater).name);
+		Tap("Btn_UnitFriendRentalOk");
+		Shown<appCommonWindowView>();
+		Tap("IconButtonLeft");
+		Assert.True(TestUtil.Frames(() => appPlayerPrefs.playerData.leader_user_char_id == second), "leader not set; " + Player.Screen());
+		Assert.Equal(second, TestUtil.Call<appNetElm_UserGet.Response>(new appNetElm_UserGet()).user.leader_user_char_id);   // as the server keeps it
 	}
 }
