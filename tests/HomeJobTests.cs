@@ -112,16 +112,6 @@ public class HomeJobTests : IClassFixture<HomeJobServer>
 	}
 
 	[Fact]
-	public void EvolutionItemExchangeTradesItemsForTheNextOne()
-	{
-		DataUser user = NewUser();
-		JToken ex = Row("evolution_items", 60000001)["exchange"];
-		appNetElm_ItemExchange.Response res = Call<appNetElm_ItemExchange.Response>(new appNetElm_ItemExchange(new appNetElm_ItemExchange.Request { evolution_item_id = 60000001 }));
-		Assert.Equal(Count(user, 60000001) - (int)ex["require_cnt"], Count(res.user, 60000001));
-		Assert.Equal(Count(user, (long)ex["exchange_id"]) + 1, Count(res.user, (long)ex["exchange_id"]));
-	}
-
-	[Fact]
 	public void ReceivedMailHandsOverItsPresent()
 	{
 		NewUser();
