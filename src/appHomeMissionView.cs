@@ -1183,16 +1183,17 @@ public class appHomeMissionView : sysViewBase {
 
 	/// <summary>
 	/// Order matters: rows must be cloned before UIMission looks them up by name, and BindEvent
-	/// finds the buttons by the same names.
+	/// finds the buttons by the same names. The rows are bound while still shown: a button message
+	/// added to a hidden row wakes only when shown, which clears the row's "itemId".
 	/// </summary>
 	private void Setup() {
 		m_Datas = GetDispDatas(appPlayerPrefs.achievement, m_Mode);
 
 		CreateClone();
 
-		ObjectsSetup();
-
 		BindEvent();
+
+		ObjectsSetup();
     }
 
 	private void CreateClone() {

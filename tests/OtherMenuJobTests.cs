@@ -1,6 +1,8 @@
 // The other menu, missions, the friends' invite, the download window and the event schedule: each view pushed on a
 // scene as the home pushes it, driven by taps on its buttons, against the game server stand-in.
 using System;
+using System.Collections;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -23,7 +25,8 @@ public class OtherMenuJobTests : IClassFixture<OtherMenuJobTests.Fixture>
 		appNetwork.ChangeHostApi(m_Server.Server.Url);
 		sysScene scene = TestUtil.LoadScene("empty");
 		NetworkTests.Login(NetworkTests.Signup("Player"));
-		scene.viewController.eventPause = false;   // taps reach the views, as in the home scene
+		scene.viewController.eventPause = false;   // taps reach the views, and the views find the atlases, as in the home scene
+		appUIAtlasContainer.Create();
 		return scene;
 	}
 
@@ -32,6 +35,16 @@ public class OtherMenuJobTests : IClassFixture<OtherMenuJobTests.Fixture>
 		scene.viewController.Push(id, view);
 		Assert.True(TestUtil.Frames(() => view.isOpened && view.isInput), id + " not opened; " + Player.Screen());
 		return view;
+	}
+
+	static string Text(string path) { return Player.Find(path).GetComponent<UILabel>().text; }
+
+	/// <summary>Each listed mission's row by its progress, "now/max".</summary>
+	static ILookup<string, GameObject> Missions()
+	{
+		return EngineHost.SceneObjects().Where(g => g.name == "ProgressStatus" && g.activeInHierarchy).ToLookup(
+			g => NGUIUtil.FindChildComponentAll<UILabel>(g, "Now", true).text + "/" + NGUIUtil.FindChildComponentAll<UILabel>(g, "Max", true).text,
+			g => g.transform.parent.parent.gameObject);
 	}
 
 	static void Tap(string name) { GameObject go = Player.Find(name); Assert.True(go != null, "no " + name + "; " + Player.Screen()); UICamera.Tap(go); }
@@ -51,5 +64,31 @@ public class OtherMenuJobTests : IClassFixture<OtherMenuJobTests.Fixture>
 		Assert.True(TestUtil.Frames(() => view.isInput && Player.Find("appSystemWindow(Clone)") == null), "input locked after the error");
 		Tap("Btn_Search");
 		Assert.True(TestUtil.Frames(() => Player.Find("OkButton") != null), "the search no longer answers");
+	}
+
+	/// <summary>The list shows each mission with its progress; the achieved one's reward is claimed from the pane into the
+	/// player's orbs, after which it is only in the completed list, with no button to claim it again.</summary>
+	[Fact]
+	public void MissionRewardIsClaimedOnce()
+	{
+		sysScene scene = NewPlayer();
+		appAchievementParam.Decode((IList)MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(TestUtil.Root, "stubs", "GameServer", "data", "masters", "achievements.json"))));
+		TestUtil.Call<object>(new appNetElm_AchievementAchieve(new appNetElm_AchievementAchieve.Request { achievement_id = 1 }));
+		appNetElm_AchievementList.Response list = TestUtil.Call<appNetElm_AchievementList.Response>(new appNetElm_AchievementList());
+		appPlayerPrefs.SetAchievementDatas(list.user_achievements);
+		appPlayerPrefs.SetAchievementProgressData(list.mission_progress);
+		int orbs = appPlayerPrefs.playerData.totalMoney;
+		appHomeMissionView view = Open(scene, "mission", new appHomeMissionView("mission"));
+		Assert.Equal(new[] { "0/1", "1/3" }, Missions().Select(m => m.Key).OrderBy(k => k));   // the quest not cleared yet, one login of three
+		UICamera.Tap(Missions()["0/1"].Single());
+		Assert.True(TestUtil.Frames(() => Text("MissonDetail/ScrollView/MissonBase/Grid/ItemIcon01/Num") == "x 1" && view.isInput), "not selected; " + Player.Screen());
+		Tap("Btn_Receive");
+		Assert.True(TestUtil.Frames(() => Player.Find("SingleButton") != null && scene.viewController.GetCurrentView().isInput), "no reward window; " + Player.Screen());
+		Assert.Equal(orbs + 1, appPlayerPrefs.playerData.totalMoney);
+		Tap("SingleButton");
+		Assert.True(TestUtil.Frames(() => Missions().Select(m => m.Key).SequenceEqual(new[] { "1/3" }) && view.isInput), "claimed mission still listed; " + Player.Screen());
+		Tap("Btn_ToCompletion");
+		Assert.True(TestUtil.Frames(() => Player.Find("Completion") != null && view.isInput), "not in the completed list; " + Player.Screen());
+		Assert.Null(Player.Find("Btn_Receive"));
 	}
 }

@@ -76,6 +76,7 @@ sealed class User
 	public List<Mail> Mails = new List<Mail>();
 	public Dictionary<long, int[]> Achievements = new Dictionary<long, int[]>();   // user_achievement id -> {achievement_id, state}
 	public Dictionary<long, QuestGroup> Quests = new Dictionary<long, QuestGroup>();
+	public Dictionary<long, int> Clears = new Dictionary<long, int>();   // quest id -> times cleared
 	public Dictionary<long, Run> Runs = new Dictionary<long, Run>();
 	public Room Room;
 }

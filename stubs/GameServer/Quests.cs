@@ -130,6 +130,8 @@ static partial class Server
 			float best;
 			if (clearTime > 0 && (!group.Best.TryGetValue(run.QuestId, out best) || clearTime < best)) group.Best[run.QuestId] = clearTime;
 			if (run.HostRunId != 0 || r.A("finish_users").Count > 1) u.MultiQuestCount++;
+			int clears;
+			u.Clears[run.QuestId] = (u.Clears.TryGetValue(run.QuestId, out clears) ? clears : 0) + 1;
 		}
 		float bestTime;
 		run.Finished = new JObject
@@ -144,6 +146,7 @@ static partial class Server
 			},
 			["best_clear_time"] = group.Best.TryGetValue(run.QuestId, out bestTime) ? bestTime : 0f,
 		};
+		if (Achieve(u)) run.Finished["notifies"] = new JArray(5);   // the client fetches /achievement/list again
 		return run.Finished;
 	}
 

@@ -182,8 +182,39 @@ static partial class Server
 		return new JArray(u.Achievements.Select(a => new JObject { ["id"] = a.Key, ["achievement_id"] = a.Value[0], ["state"] = a.Value[1] }));
 	}
 
+	/// <summary>The counts the mission conditions read: quest clears (type 1, per quest) and logins (type 4).</summary>
+	static JArray ProgressJson(User u)
+	{
+		JArray a = new JArray(u.Clears.Select(c => new JObject { ["type"] = 1, ["progress"] = new JObject { ["quest_id"] = c.Key, ["count"] = c.Value } }));
+		a.Add(new JObject { ["type"] = 4, ["progress"] = new JObject { ["count"] = u.LoginCount } });
+		return a;
+	}
+
+	/// <summary>Records each enabled achievement whose quest clears (cond_values: quest id, count) or logins (count) are
+	/// reached as achieved (state 0); true when one is new.</summary>
+	static bool Achieve(User u)
+	{
+		bool added = false;
+		foreach (JToken row in Table("achievements"))
+		{
+			long id = Num(row["id"]), type = Num(row["cond_type"]);
+			JArray v = row["cond_values"] as JArray ?? new JArray();
+			int clears = 0;
+			bool reached = type == 1 && v.Count > 1 && u.Clears.TryGetValue(Num(v[0]), out clears) && clears >= Num(v[1])
+				|| type == 4 && v.Count > 0 && u.LoginCount >= Num(v[0]);
+			if (!reached || row["enabled"]?.ToObject<bool>() == false || u.Achievements.Values.Any(a => a[0] == id)) continue;
+			u.Achievements[NewId()] = new[] { (int)id, 0 };
+			added = true;
+		}
+		return added;
+	}
+
 	[Api("/achievement/list")]
-	static JObject AchievementList(Req r) { return new JObject { ["user_achievements"] = AchievementsJson(r.User) }; }
+	static JObject AchievementList(Req r)
+	{
+		Achieve(r.User);
+		return new JObject { ["user_achievements"] = AchievementsJson(r.User), ["mission_progress"] = ProgressJson(r.User) };
+	}
 
 	/// <summary>Records an achievement of the achievements table as achieved (state 0), once.</summary>
 	[Api("/achievement/achieve")]
