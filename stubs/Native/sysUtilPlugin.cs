@@ -58,7 +58,7 @@ public static class sysUtilPlugin
 
 	public static void OpenURL(string url)
 	{
-		UnityEngine.Debug.Log("sysUtilPlugin.OpenURL: " + url);
+		UnityEngine.Application.OpenURL(url);
 	}
 
 	public static void SendMail(string subject, string body)

@@ -24,7 +24,7 @@ namespace UnityEngine
 		// The index of the loaded level: levels are numbered from 1 in the order they are first loaded.
 		public static int loadedLevel { get { int i = s_Levels.IndexOf(loadedLevelName); if (i < 0) { s_Levels.Add(loadedLevelName); i = s_Levels.Count - 1; } return i + 1; } }
 
-		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
+		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); EngineHost.s_PendingPause = true; }
 
 		// Sends OnApplicationQuit, saves PlayerPrefs and sets EngineHost.quitRequested; the host stops.
 		public static void Quit()

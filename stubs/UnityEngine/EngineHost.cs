@@ -64,6 +64,7 @@ namespace UnityEngine
 		internal static int s_Frame;
 		internal static bool s_MakingAsset;
 		internal static string s_PendingLevel;
+		internal static bool s_PendingPause;
 
 		// Every live object, for the host to look through (the player prints and taps from it).
 		public static GameObject[] SceneObjects() { return s_Objects.FindAll(g => !g.m_Destroyed).ToArray(); }
@@ -74,6 +75,8 @@ namespace UnityEngine
 		{
 			s_Frame++;
 			Time.Advance(deltaTime);
+			// An opened URL puts the app in the background after its frame, and it resumes when the browser comes back.
+			if (s_PendingPause) { s_PendingPause = false; SendAll(m => m.OnApplicationPause, true); SendAll(m => m.OnApplicationPause, false); }
 			Input.BeginFrame();
 			foreach (WWW w in s_Requests.ToArray()) w.Poll();
 			foreach (MonoBehaviour mb in s_Behaviours.ToArray())
@@ -111,6 +114,7 @@ namespace UnityEngine
 			s_ToDestroy.Clear();
 			s_Frame = 0;
 			s_PendingLevel = null;
+			s_PendingPause = false;
 			quitRequested = false;
 			Time.s_Time = Time.s_RealTime = Time.s_DeltaTime = 0f;
 			Time.timeScale = 1f;
@@ -147,7 +151,7 @@ namespace UnityEngine
 		{
 			static readonly Dictionary<Type, Messages> s_ByType = new Dictionary<Type, Messages>();
 #pragma warning disable 649 // set by reflection
-			public MethodInfo Awake, Start, Update, LateUpdate, OnEnable, OnDisable, OnDestroy, OnApplicationQuit, OnLevelWasLoaded;
+			public MethodInfo Awake, Start, Update, LateUpdate, OnEnable, OnDisable, OnDestroy, OnApplicationQuit, OnLevelWasLoaded, OnApplicationPause;
 #pragma warning restore 649
 
 			public static Messages Of(MonoBehaviour mb)
@@ -158,7 +162,7 @@ namespace UnityEngine
 				{
 					s_ByType[t] = m = new Messages();
 					foreach (FieldInfo f in typeof(Messages).GetFields())
-						f.SetValue(m, Find(t, f.Name, f.Name == "OnLevelWasLoaded" ? new[] { typeof(int) } : Type.EmptyTypes));
+						f.SetValue(m, Find(t, f.Name, f.Name == "OnLevelWasLoaded" ? new[] { typeof(int) } : f.Name == "OnApplicationPause" ? new[] { typeof(bool) } : Type.EmptyTypes));
 				}
 				return m;
 			}
@@ -329,10 +333,10 @@ namespace UnityEngine
 					Call(mb, Messages.Of(mb).OnLevelWasLoaded, Application.loadedLevel);
 		}
 
-		internal static void SendAll(Func<Messages, MethodInfo> pick)
+		internal static void SendAll(Func<Messages, MethodInfo> pick, params object[] args)
 		{
 			foreach (MonoBehaviour mb in s_Behaviours.ToArray())
-				if (!mb.m_Destroyed && mb.m_Awoken) Call(mb, pick(Messages.Of(mb)));
+				if (!mb.m_Destroyed && mb.m_Awoken) Call(mb, pick(Messages.Of(mb)), args);
 		}
 	}
 }
