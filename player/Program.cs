@@ -115,6 +115,12 @@ public static class Player
 			if (input == null) Console.WriteLine("no input: " + (words.Length > 1 ? words[1] : ""));
 			else input.value = words[2];
 			break;
+		case "slide":
+			// A finger drags the slider's thumb to VALUE (0 to 1).
+			UIProgressBar bar = words.Length > 2 && Find(words[1]) != null ? Find(words[1]).GetComponentInChildren<UIProgressBar>() : null;
+			if (bar == null) Console.WriteLine("no slider: " + (words.Length > 1 ? words[1] : ""));
+			else bar.value = float.Parse(words[2], System.Globalization.CultureInfo.InvariantCulture);
+			break;
 		case "touch":
 			// A finger put down at a screen point for a frame and lifted, as the battle's controls read it.
 			Vector2 point = new Vector2(float.Parse(words[1]), float.Parse(words[2]));
@@ -127,7 +133,7 @@ public static class Player
 			Console.Write(Screen());
 			break;
 		default:
-			Console.WriteLine("commands: tap NAME|PATH, type NAME|PATH TEXT, touch X Y, wait N|Ns, screen, quit");
+			Console.WriteLine("commands: tap NAME|PATH, type NAME|PATH TEXT, slide NAME|PATH VALUE, touch X Y, wait N|Ns, screen, quit");
 			break;
 		}
 		return true;
@@ -164,6 +170,10 @@ public static class Player
 		}
 		foreach (UIButton b in EngineHost.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<UIButton>()))
 			text.AppendLine("  [button] " + Path(b.gameObject));
+		foreach (UIToggle t in EngineHost.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<UIToggle>()))
+			text.AppendLine("  [toggle] " + Path(t.gameObject) + (t.value ? " on" : " off"));
+		foreach (UIProgressBar p in EngineHost.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<UIProgressBar>()))
+			text.AppendLine("  [slider] " + Path(p.gameObject) + " " + p.value.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		return text.ToString();
 	}
 }

@@ -16,10 +16,11 @@ public class UIInputExt : UIInput
 	/// </summary>
 	public void UpdateLabel()
 	{
-		UILabel label = GetComponentInChildren<UILabel>();
-		if( label != null )
+		// The label is found while the window is still hidden, as the input's own label reference would be.
+		UILabel[] labels = GetComponentsInChildren<UILabel>( true );
+		if( labels.Length > 0 )
 		{
-			label.text = value;
+			labels[0].text = value;
 		}
 	}
 }

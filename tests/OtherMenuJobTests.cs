@@ -91,4 +91,47 @@ public class OtherMenuJobTests : IClassFixture<OtherMenuJobTests.Fixture>
 		Assert.True(TestUtil.Frames(() => Player.Find("Completion") != null && view.isInput), "not in the completed list; " + Player.Screen());
 		Assert.Null(Player.Find("Btn_Receive"));
 	}
+
+	/// <summary>Options: a new nickname is sent to the server, and a switched toggle is still on when its window opens again.</summary>
+	[Fact]
+	public void OptionsSendTheNicknameAndKeepTheToggle()
+	{
+		sysScene scene = NewPlayer();
+		Open(scene, "option", new appHomeOtherOptionView("option"));
+		Tap("Btn_NickName");
+		Assert.True(TestUtil.Frames(() => Player.Find("Btn_Decision") != null && scene.viewController.GetCurrentView().isInput), "no nickname window");
+		Assert.Equal("Player", Text("Input/Label"));
+		Player.Find("Input").GetComponent<UIInput>().value = "Knight";
+		TestUtil.Frames(() => false, 0.2);
+		Tap("Btn_Decision");
+		Assert.True(TestUtil.Frames(() => Player.Find("Btn_AutoLock") != null && scene.viewController.GetCurrentView().isInput), "nickname window not closed");
+		Assert.Equal("Knight", TestUtil.Call<appNetElm_UserGet.Response>(new appNetElm_UserGet()).user.name);
+		for (int open = 0; open < 2; open++)
+		{
+			Tap("Btn_AutoLock");
+			Assert.True(TestUtil.Frames(() => Player.Find("CheckBox") != null && scene.viewController.GetCurrentView().isInput), "no auto-lock window");
+			Assert.Equal(open == 1, Player.Find("CheckBox").GetComponent<UIToggle>().value);
+			Tap("CheckBox");
+			Tap(open == 0 ? "Btn_Decision" : "Btn_Return");
+			Assert.True(TestUtil.Frames(() => Player.Find("Btn_AutoLock") != null && scene.viewController.GetCurrentView().isInput), "auto-lock window not closed");
+		}
+	}
+
+	/// <summary>The download window switches from bundle to split download, which its next opening shows.</summary>
+	[Fact]
+	public void DownloadWindowSwitchesToSplitDownload()
+	{
+		sysScene scene = NewPlayer();
+		appPlayerPrefs.isDownloadSplit = false;
+		Open(scene, "download", new appHomeOtherWindowView("download", appHomeOtherWindowView.ViewMode.DOWNLOAD));
+		Assert.Null(Player.Find("SplitDownload"));
+		Tap("Btn_Change");
+		Assert.True(TestUtil.Frames(() => Player.Find("SingleButton") != null && scene.viewController.GetCurrentView().isInput), "no change window");
+		Tap("SingleButton");
+		Assert.True(TestUtil.Frames(() => Player.Find("Panel_OtherWindow(Clone)") == null), "download window not closed");
+		Assert.True(appPlayerPrefs.isDownloadSplit);
+		Open(scene, "download", new appHomeOtherWindowView("download", appHomeOtherWindowView.ViewMode.DOWNLOAD));
+		Assert.NotNull(Player.Find("SplitDownload/Btn_isCheck"));
+		Assert.Null(Player.Find("BundleDownload"));
+	}
 }
