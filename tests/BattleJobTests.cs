@@ -20,8 +20,8 @@ public class BattleJobTests : IClassFixture<HomeJobServer>
 		return (IList)MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(HomeJobServer.Data, Path.Combine(path))));
 	}
 
-	[Fact]
-	public void HardStageMapBuildsEachGimmickAndTheDroppedBoxes()
+	/// <summary>The game scene's tables and managers as the battle view's load sets them up, with the hard stage's map.</summary>
+	static appStageSetting LoadHardStage()
 	{
 		TestUtil.ResetEngine();
 		TestUtil.LoadScene("empty");
@@ -46,8 +46,13 @@ public class BattleJobTests : IClassFixture<HomeJobServer>
 		team.LoadMap("69000002", false);
 		team.LoadAreaMapAll(false);
 		team.SetupAreaMap();
+		return team.stageSetting;
+	}
 
-		appStageSetting stage = team.stageSetting;
+	[Fact]
+	public void HardStageMapBuildsEachGimmickAndTheDroppedBoxes()
+	{
+		appStageSetting stage = LoadHardStage();
 		var kinds = new[] { typeof(appGimmickTreasureBox), typeof(appGimmickBomb), typeof(appGimmickLauncher), typeof(appGimmickLauncherCannon),
 			typeof(appGimmickSerialLauncher), typeof(appGimmickGenerator), typeof(appGimmick) };
 		for (int i = 0; i < kinds.Length; i++) Assert.Equal(kinds[i], stage.FindElement(0, "g000" + (i + 1)).GetClassType());
@@ -55,6 +60,26 @@ public class BattleJobTests : IClassFixture<HomeJobServer>
 		// The boxes appObject.CreateDropItem makes for a beaten enemy.
 		foreach (string box in new[] { "23100004", "23100104" })
 			Assert.True(stage.GetAreaInfo(0).CreateElementGimmick("box", 1, box, Vector3.zero, null).isTreasureBox);
+	}
+
+	/// <summary>The pause window holds the battle (its objects' pause and the clock) until Resume, and Resume releases it.</summary>
+	[Fact]
+	public void PauseHoldsTheBattleUntilResumed()
+	{
+		LoadHardStage();
+		sysScene scene = sysSceneManager.instance.current;
+		scene.viewController.eventPause = false;   // as the game scene's idle state has it
+		appGameWindowView pause = new appGameWindowView("pause", appGameWindowView.WINDOW_TYPE.PAUSE);
+		scene.viewController.Push("pause", pause);
+		Assert.True(TestUtil.Frames(() => pause.isOpened), "pause not opened; " + Player.Screen());
+		TestUtil.Frames(() => false, 2.5);
+		Assert.Same(pause, scene.viewController.GetCurrentView<appGameWindowView>());
+		Assert.True(sysPauseProc.Default.isPaused, "objects not paused");
+		Assert.True(appCommon.instance.battleInfo.isPause, "clock not paused");
+
+		UICamera.Tap(Player.Find("PResume"));
+		Assert.True(TestUtil.Frames(() => !appCommon.instance.battleInfo.isPause), "not resumed; " + Player.Screen());
+		Assert.False(sysPauseProc.Default.isPaused);
 	}
 
 	void Fresh() { TestUtil.ResetEngine(); appNetwork.ChangeHostApi(m_Server.Url); }
