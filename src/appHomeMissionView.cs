@@ -1183,17 +1183,16 @@ public class appHomeMissionView : sysViewBase {
 
 	/// <summary>
 	/// Order matters: rows must be cloned before UIMission looks them up by name, and BindEvent
-	/// finds the buttons by the same names. The rows are bound while still shown: a button message
-	/// added to a hidden row wakes only when shown, which clears the row's "itemId".
+	/// finds the buttons by the same names.
 	/// </summary>
 	private void Setup() {
 		m_Datas = GetDispDatas(appPlayerPrefs.achievement, m_Mode);
 
 		CreateClone();
 
-		BindEvent();
-
 		ObjectsSetup();
+
+		BindEvent();
     }
 
 	private void CreateClone() {
