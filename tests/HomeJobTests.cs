@@ -38,7 +38,6 @@ public sealed class HomeJobServer : IDisposable
 
 public class HomeJobTests : IClassFixture<HomeJobServer>
 {
-	const long StaminaItem = 95000100, BoxItem = 95000201;   // the shop's item ids as the home views name them
 	readonly HomeJobServer m_Server;
 
 	public HomeJobTests(HomeJobServer server) { m_Server = server; }
@@ -53,19 +52,6 @@ public class HomeJobTests : IClassFixture<HomeJobServer>
 	static JArray Master(string name) { return JArray.Parse(File.ReadAllText(Path.Combine(HomeJobServer.Data, "masters", name + ".json"))); }
 	static JToken Row(string name, long id) { return Master(name).First(r => (long)r["id"] == id); }
 	static int Count(DataUser u, long itemId) { return (u.items ?? new DataItem[0]).Where(i => i.item_id == itemId).Sum(i => i.cnt); }
-
-	[Fact]
-	public void GachaPaysOrbsForAUnitOfTheLineup()
-	{
-		DataUser user = NewUser();
-		DataGachaProduct product = Call<appNetElm_InformationList.Response>(new appNetElm_InformationList(new appNetElm_InformationList.Request())).gacha_lineups[0].gacha_products[0];
-		int had = Units().Length;
-		appNetElm_GachaPlay.Response play = Call<appNetElm_GachaPlay.Response>(new appNetElm_GachaPlay(new appNetElm_GachaPlay.Request { gacha_product_id = product.id, count = 1 }));
-		Assert.Equal(user.totalMoney - product.consume_item.cnt, play.user.totalMoney);
-		long got = Assert.Single(play.get_user_char_ids);
-		Assert.Equal(had + 1, play.user_charas.Length);
-		Assert.Contains(play.user_charas.Single(c => c.id == got).char_id, m_Server.Rules["gacha_lineups"][0]["chars"].Select(c => (int)c["char_id"]));
-	}
 
 	[Fact]
 	public void CompositeConsumesTheMaterialPaysCoinsAndAddsExp()
@@ -150,10 +136,8 @@ public class HomeJobTests : IClassFixture<HomeJobServer>
 		Assert.Equal(user.coin + (long)ach["rewards"][0]["cnt"], res.user.coin);
 	}
 
-	static appNetElm_MoneyUse Use(long item) { return new appNetElm_MoneyUse(new appNetElm_MoneyUse.Request { shop_item_id = item }); }
-
 	/// <summary>Starts the first quest as the quest list does, which takes its stamina.</summary>
-	static void SpendStamina()
+	internal static void SpendStamina()
 	{
 		uint quest = (uint)Master("stages")[0]["quests"][0]["quest_id"];
 		long run = Call<appNetElm_QuestPrepare.Response>(new appNetElm_QuestPrepare(new appNetElm_QuestPrepare.Request { quest_id = quest })).user_quest_id;
@@ -162,25 +146,6 @@ public class HomeJobTests : IClassFixture<HomeJobServer>
 			user_quest_id = run, quest_id = quest, is_host = true, weather_type = appCommonParam.INVALID_WEATHER_ID,
 			parties = new[] { new DataSendParty(appPlayerPrefs.playerData.id) },
 		})).user;
-	}
-
-	[Fact]
-	public void StaminaRecoveryTakesOrbsAndIsRefusedWithoutThem()
-	{
-		DataUser user = NewUser();
-		SpendStamina();
-		Assert.True(appPlayerPrefs.GetStaminaRecoverTimeSec() > 0);
-		appNetElm_MoneyUse.Response res = Call<appNetElm_MoneyUse.Response>(Use(StaminaItem));
-		appPlayerPrefs.playerData = res.user;
-		Assert.True(appPlayerPrefs.GetStaminaRecoverTimeSec() <= 0);
-		Assert.Equal(user.totalMoney - (int)m_Server.Rules["shop_items"].First(s => (long)s["id"] == StaminaItem)["cost"], res.user.totalMoney);
-
-		while (res.user.totalMoney > 0) res = Call<appNetElm_MoneyUse.Response>(Use(BoxItem));
-		SpendStamina();
-		appNetElm_MoneyUse refused = Use(StaminaItem);
-		appNetwork.instance.RequestAdd(refused);
-		Assert.True(TestUtil.Frames(() => refused.IsError), "recovery not refused");
-		Assert.Equal((int)appNetwork.ResultStatus.MONEY_INSUFFICIENT, refused.StatusCode);
 	}
 
 	[Fact]

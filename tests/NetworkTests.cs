@@ -25,6 +25,7 @@ public class NetworkTests
 		Assert.False(string.IsNullOrEmpty(login.session_id));
 		appNetwork.instance.SetSessionId(login.session_id);
 		appPlayerPrefs.playerData = login.user;
+		appPlayerPrefs.nextDayAtTime = login.next_day_at;
 		return login.user;
 	}
 
