@@ -1,6 +1,5 @@
-// The unit upgrade jobs through their views as the player drives them: power-up, evolve and exchange, on the home scene
-// with the game server stand-in's tables downloaded as the title does.
-using System;
+// The unit upgrade jobs through their views as the player drives them: power-up, evolve and exchange, against the game server
+// stand-in, with the title's download list and the tables the home scene loads.
 using System.Collections;
 using System.IO;
 using System.Linq;
@@ -45,13 +44,6 @@ public class UnitUpgradeJobTests : IClassFixture<HomeJobServer>
 		return scene;
 	}
 
-	static void Tap(string path)
-	{
-		GameObject go = Player.Find(path);
-		Assert.True(go != null, "nothing to tap: " + path + "\n" + Player.Screen());
-		UICamera.Tap(go);
-	}
-
 	/// <summary>Taps each object by its path (or name) and runs frames until the next one is there.</summary>
 	static void Taps(params string[] paths)
 	{
@@ -80,7 +72,6 @@ public class UnitUpgradeJobTests : IClassFixture<HomeJobServer>
 	{
 		sysScene scene = NewPlayer();
 		appPlayerPrefs.isCutDirection = true;   // the option that skips the direction: the screens here are the job's own
-		Console.WriteLine(string.Join(",", appPlayerPrefs.charaDatas.Select(c => c.char_id + ":" + c.level + ":" + c.experience)));
 		DataChara unit = appPlayerPrefs.charaDatas.First(c => c.char_id == 10100101 && c.level == 1);
 		long coin = appPlayerPrefs.playerData.coin;
 		appHomeParams.Instance.SetSelected(unit.id);
