@@ -79,10 +79,6 @@ public class NGUIButtonHoldExtention : MonoBehaviour
     if (mStarted && mHighlighted) OnHover(UICamera.IsHighlighted(gameObject));
   }
 
-  void Awake()
-  {
-  }
-
   void Start()
   {
     mStarted = true;
