@@ -109,7 +109,7 @@ public class UnitListJobTests : IClassFixture<HomeJobServer>
 		Assert.Equal(appCharaParam.GetData(10100101).GetName(), Player.Find("CharaName").GetComponent<UILabel>().text);
 		Tap("Btn_Key");
 		Assert.NotNull(Player.Find("Btn_KeySprOn"));
-		DataChara locked = Assert.Single(appPlayerPrefs.charaDatas, c => appPlayerPrefs.IsLockUnit(c.id));
+		Assert.Single(appPlayerPrefs.charaDatas, c => appPlayerPrefs.IsLockUnit(c.id));
 		Tap("Panel_UnitCharacterDetails(Clone)/Btn_Return");
 		Assert.True(TestUtil.Frames(() => m_Scene.viewController.GetCurrentView<appHomeUnitListView>() != null && Shows(Icons()[1], "Lock")), "no lock mark; " + Player.Screen());
 
