@@ -29,13 +29,14 @@ static class TestUtil
 		EngineHost.dataPath = dir;
 	}
 
-	/// <summary>Runs frames 33 ms apart (the game decodes on worker threads) until done() holds; false after the time.</summary>
+	/// <summary>Runs frames 33 ms apart (the game decodes on worker threads) until done() holds; false once both the time
+	/// and as many frames of game time have passed (a busy machine runs fewer frames in the time).</summary>
 	public static bool Frames(Func<bool> done, double seconds = 10)
 	{
 		Stopwatch watch = Stopwatch.StartNew();
-		while (!done())
+		for (int frame = 0; !done(); frame++)
 		{
-			if (watch.Elapsed.TotalSeconds > seconds) return false;
+			if (watch.Elapsed.TotalSeconds > seconds && frame > seconds * 30) return false;
 			EngineHost.Frame(1f / 30f);
 			Thread.Sleep(33);
 		}
