@@ -37,6 +37,7 @@ static partial class Server
 		b.Friends.Add(a.Id);
 		a.Requests.Remove(b.Id);
 		b.Requests.Remove(a.Id);
+		a.IsBeginner = b.IsBeginner = false;   // a first friend ends the beginner's time, as the game's invite view takes it
 	}
 
 	/// <summary>server.json's helpers: users of no device, each with its leader unit, offered by /friend/buddy_list like any other user.</summary>
