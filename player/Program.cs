@@ -116,10 +116,18 @@ public static class Player
 			else input.value = words[2];
 			break;
 		case "touch":
-			// A finger put down at a screen point for a frame and lifted, as the battle's controls read it.
-			Vector2 point = new Vector2(float.Parse(words[1]), float.Parse(words[2]));
+			// A finger put down at a screen point for a frame and lifted, as the battle's controls read it; given a second
+			// point, it moves there over five frames first (a flick).
+			float[] at = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Skip(1).Select(float.Parse).ToArray();
+			Vector2 point = new Vector2(at[0], at[1]);
 			EngineHost.SetTouch(0, TouchPhase.Began, point);
 			Frames(1);
+			for (int i = 1; at.Length >= 4 && i <= 5; i++)
+			{
+				point = new Vector2(at[0] + (at[2] - at[0]) * i / 5f, at[1] + (at[3] - at[1]) * i / 5f);
+				EngineHost.SetTouch(0, TouchPhase.Moved, point);
+				Frames(1);
+			}
 			EngineHost.SetTouch(0, TouchPhase.Ended, point);
 			Frames(1);
 			break;
