@@ -19,16 +19,6 @@ public abstract class UIRect : MonoBehaviour
 
 	public abstract float alpha { get; set; }
 
-	// Alpha as shown: this one's times that of the panels above it.
-	public virtual float finalAlpha
-	{
-		get
-		{
-			UIPanel p = NGUIMath.FindInParents<UIPanel>(GetParentFor());
-			return alpha * (p != null ? p.finalAlpha : 1f);
-		}
-	}
-
 	internal virtual Transform GetParentFor() { return transform.parent; }
 
 	public void ResetAndUpdateAnchors() { OnAnchor(); }

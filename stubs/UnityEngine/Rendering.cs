@@ -205,7 +205,6 @@ namespace UnityEngine
 		T Get<T>(string key, T fallback) { object o; return m_Values.TryGetValue(key, out o) && o is T ? (T)o : fallback; }
 
 		public Texture GetTexture(string name) { return Get<Texture>(name, null); }
-		public float GetFloat(string name) { return Get(name, 0f); }
 		public void SetColor(string name, Color value) { m_Values[name] = value; }
 		public void SetFloat(string name, float value) { m_Values[name] = value; }
 		public void SetInt(string name, int value) { m_Values[name] = (float)value; }
