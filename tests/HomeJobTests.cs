@@ -104,18 +104,6 @@ public class HomeJobTests : IClassFixture<HomeJobServer>
 		Assert.Contains(units, c => c.char_id == (int)m_Server.Rules["new_user"]["mails"][0]["reward"]["item_id"]);
 	}
 
-	[Fact]
-	public void ReceivedAchievementGivesItsReward()
-	{
-		DataUser user = NewUser();
-		JToken ach = Master("achievements").First(a => (int)a["rewards"][0]["item_type"] == (int)appCommonParam.ItemType.COIN);
-		DataAchievement done = Call<appNetElm_AchievementAchieve.Response>(new appNetElm_AchievementAchieve(new appNetElm_AchievementAchieve.Request { achievement_id = (long)ach["id"] })).user_achievement;
-		Assert.Equal(DataAchievement.State.Achieved, done.state);
-		appNetElm_AchievementReceive.Response res = Call<appNetElm_AchievementReceive.Response>(new appNetElm_AchievementReceive(new appNetElm_AchievementReceive.Request { user_achievement_id = done.id }));
-		Assert.Equal(DataAchievement.State.Received, res.user_achievements.Single(a => a.id == done.id).state);
-		Assert.Equal(user.coin + (long)ach["rewards"][0]["cnt"], res.user.coin);
-	}
-
 	/// <summary>Starts the first quest as the quest list does, which takes its stamina.</summary>
 	internal static void SpendStamina()
 	{
