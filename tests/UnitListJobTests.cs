@@ -113,7 +113,7 @@ public class UnitListJobTests : IClassFixture<HomeJobServer>
 		Tap("Panel_UnitCharacterDetails(Clone)/Btn_Return");
 		Assert.True(TestUtil.Frames(() => m_Scene.viewController.GetCurrentView<appHomeUnitListView>() != null && Shows(Icons()[1], "Lock")), "no lock mark; " + Player.Screen());
 
-		Tap("Panel_UnitList(Clone)/Btn_Return");
+		Tap("Panel_UnitList(Clone)/Background/Btn_Return");
 		Open(new appHomeUnitListView("unitCollection", appHomeUnitListView.WindowType.COLLECTION));   // every character of the collection
 		Assert.Equal(Table("masters", "collections.json").Count, Icons().Length);
 		Assert.Equal(appPlayerPrefs.collectionDataDict.Values.Count(c => c.state != DataCharaCollection.Status.NONE), Icons().Count(g => !Shows(g, "Empty")));
