@@ -65,7 +65,14 @@ public static class Player
 		new GameObject("Anchor2D").transform.parent = root.transform;
 		new GameObject("Anchor3D").transform.parent = root.transform;
 		root.AddComponent<appUIRootContainer>();
-		foreach (Type t in types.Skip(1)) new GameObject(t.Name).AddComponent(t);
+		foreach (Type t in types.Skip(1))
+		{
+			GameObject o = new GameObject(t.Name);
+			// The drop items' parameters beside their manager, and a blank model (a sprite) for each kind, as the game scene gives them.
+			if (t == typeof(appDropItemManager)) o.AddComponent<appDropParamBehavior>();
+			o.AddComponent(t);
+			if (t == typeof(appDropItemManager)) ((appDropItemManager)o.GetComponent(t)).m_Prefabs = Enum.GetNames(typeof(appDropItemManager.ItemType)).Select(k => { GameObject m = new GameObject(k); m.AddComponent<UISprite>(); m.transform.parent = o.transform; return m; }).ToArray();
+		}
 		GameObject scene = new GameObject(name);
 		if (name == "home")
 		{

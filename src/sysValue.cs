@@ -100,16 +100,10 @@ public class sysValue
 	}
 
 	//-------------------------------------------------------------
-	//	値の初期化 (key と type と、プレハブ内の参照は残る)
+	//	値の初期化: the values read from data stay, as sysValueList.Initialize runs before they are read
+	//	(sysActionBehaviour before Parse, sysAnimationEvent on each clip start).
 	public void Reset()
 	{
-		v_bool = false;
-		v_int = 0;
-		v_float = 0.0f;
-		v_string = string.Empty;
-		v_Vector2 = Vector2.zero;
-		v_Vector3 = Vector3.zero;
-		v_Vector4 = Vector4.zero;
 	}
 
 	//-------------------------------------------------------------

@@ -1,5 +1,5 @@
 // The battle's jobs: the served hard stage's map builds each gimmick the code builds from a map and the treasure boxes a
-// beaten enemy drops; the quest run pays the crystals it rolled and refuses a continue without orbs; the pause window keeps
+// beaten enemy drops, whose coins reach the counters; the quest run pays the crystals it rolled and refuses a continue without orbs; the pause window keeps
 // the battle paused after a tutorial.
 using System;
 using System.Collections;
@@ -60,6 +60,23 @@ public class BattleJobTests : IClassFixture<HomeJobServer>
 		// The boxes appObject.CreateDropItem makes for a beaten enemy.
 		foreach (string box in new[] { "23100004", "23100104" })
 			Assert.True(stage.GetAreaInfo(0).CreateElementGimmick("box", 1, box, Vector3.zero, null).isTreasureBox);
+	}
+
+	/// <summary>A beaten enemy's box opens on its dead clip's action event and its coins reach the battle's counters.</summary>
+	[Fact]
+	public void DroppedBoxOpensAndItsCoinsReachTheCounters()
+	{
+		appStageSetting stage = LoadHardStage();
+		sysMonoSingleton<sysSecurityLog>.instance.Initialize();   // as the game scene does
+		GameObject drops = new GameObject("appDropItemManager");
+		drops.AddComponent<appDropParamBehavior>();
+		drops.AddComponent<appDropItemManager>().m_Prefabs = new[] { "L", "M", "S" }.Select(k => { GameObject m = new GameObject(k); m.AddComponent<UISprite>(); return m; }).ToArray();
+		appGimmickElement box = stage.GetAreaInfo(0).CreateElementGimmick("box", 1, "23100004", Vector3.zero, null);
+		box.Instantiate(true);
+		Assert.True(TestUtil.Frames(() => box.GetOwner() is appGimmickTreasureBox));
+		((appGimmickTreasureBox)box.GetOwner()).SetDropParam(new appObjectData.DropBase.Item { type = appCommonParam.ItemType.COIN, cnt = 50 });
+		((appGimmickTreasureBox)box.GetOwner()).SetAutoOpen(true);
+		Assert.True(TestUtil.Frames(() => appCommon.instance.battleInfo.coinDisp == 50), "coins " + appCommon.instance.battleInfo.coinReg + "/" + appCommon.instance.battleInfo.coinDisp);
 	}
 
 	/// <summary>The pause window holds the battle (its objects' pause and the clock) until Resume, and Resume releases it.</summary>
