@@ -163,6 +163,14 @@ public static class Player
 			?? active.FirstOrDefault(g => g.name == nameOrPath);
 	}
 
+	// Not scaled to nothing (a closing tween shrinks a panel to zero and leaves it active).
+	static bool Shown(GameObject go)
+	{
+		for (Transform t = go.transform; t != null; t = t.parent)
+			if (t.localScale.x == 0f || t.localScale.y == 0f) return false;
+		return true;
+	}
+
 	static string Path(GameObject go)
 	{
 		return go.transform.parent == null ? go.name : Path(go.transform.parent.gameObject) + "/" + go.name;
@@ -177,14 +185,14 @@ public static class Player
 		sysViewLayer layer = scene != null && scene.viewController != null ? scene.viewController.GetCurrentLayer() : null;
 		if (layer != null)
 			text.AppendLine("layer: " + layer.GetId() + " [" + string.Join(", ", layer.views.Where(v => v != null).Select(v => v.GetId() + ":" + v.GetType().Name)) + "]");
-		foreach (UIWidget w in EngineHost.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<UIWidget>()).Where(w => w.enabled))
+		foreach (UIWidget w in EngineHost.SceneObjects().Where(g => g.activeInHierarchy).Where(Shown).SelectMany(g => g.GetComponents<UIWidget>()).Where(w => w.enabled))
 		{
 			UILabel label = w as UILabel;
 			UISprite sprite = w as UISprite;
 			text.AppendLine("  " + Path(w.gameObject) + " (" + w.GetType().Name + ")"
 				+ (label != null ? " \"" + label.text + "\"" : "") + (sprite != null ? " sprite=" + sprite.spriteName : ""));
 		}
-		foreach (UIButton b in EngineHost.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<UIButton>()))
+		foreach (UIButton b in EngineHost.SceneObjects().Where(g => g.activeInHierarchy).Where(Shown).SelectMany(g => g.GetComponents<UIButton>()))
 			text.AppendLine("  [button] " + Path(b.gameObject));
 		foreach (UIToggle t in EngineHost.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<UIToggle>()))
 			text.AppendLine("  [toggle] " + Path(t.gameObject) + (t.value ? " on" : " off"));
