@@ -39,7 +39,8 @@ public class PhotonTests
 
 			guest.JoinRoom(room);
 			Assert.True(TestUtil.Frames(() => guest.IsJoined() && host.GetPlayerList().Count == 2), "guest did not join");
-			Assert.Equal(11L, guest.GetPlayer(host.GetPlayerId()).GetUserId());
+			// The host's id comes with the join or, where the server took the guest in first, as the next property event.
+			Assert.True(TestUtil.Frames(() => guest.GetPlayer(host.GetPlayerId()).GetUserId() == 11L), "host's user id not seen");
 			guest.GetLocalPlayer().SetState(appTeamPlayer.State.LOADED);
 			Assert.True(TestUtil.Frames(() => host.GetPlayer(guest.GetPlayerId()).GetState() == appTeamPlayer.State.LOADED), "guest state not seen");
 

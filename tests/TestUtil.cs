@@ -20,10 +20,13 @@ static class TestUtil
 		return port;
 	}
 
-	/// <summary>A fresh engine: no objects, PlayerPrefs and persistent data in a new temp folder.</summary>
+	/// <summary>A fresh engine: no objects, PlayerPrefs and persistent data in a new temp folder; the game's copy of its
+	/// saved data (uuid, unit locks, purchases) dropped as its own data deletion does.</summary>
 	public static void ResetEngine()
 	{
 		EngineHost.Reset();
+		appPlayerPrefs.DeleteSystem();
+		appPlayerPrefs.LoadPlayerFromJson(new sysJson(sysJson.Type.OBJECT));
 		string dir = Path.Combine(Path.GetTempPath(), "tests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dir);
 		EngineHost.dataPath = dir;
