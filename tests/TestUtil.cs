@@ -21,12 +21,13 @@ static class TestUtil
 	}
 
 	/// <summary>A fresh engine: no objects, PlayerPrefs and persistent data in a new temp folder; the game's copy of its
-	/// saved data (uuid, unit locks, purchases) dropped as its own data deletion does.</summary>
+	/// saved data (uuid, unit locks, purchases) dropped as its own data deletion does, and the views' event groups.</summary>
 	public static void ResetEngine()
 	{
 		EngineHost.Reset();
 		appPlayerPrefs.DeleteSystem();
 		appPlayerPrefs.LoadPlayerFromJson(new sysJson(sysJson.Type.OBJECT));
+		sysEventController.ClearGroup();   // the last test's views are gone with its engine, their event keys too
 		string dir = Path.Combine(Path.GetTempPath(), "tests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dir);
 		EngineHost.dataPath = dir;
