@@ -28,6 +28,8 @@ public class UnitUpgradeJobTests : IClassFixture<HomeJobServer>
 		appHomeParams.Create(null);
 		appUIAtlasContainer.Create();
 		scene.viewController.eventPause = false;   // as the home scene takes taps once it is up
+		System.Reflection.FieldInfo list = typeof(appHomeUnitListView).GetField("m_RegistDatas", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+		list.SetValue(null, System.Activator.CreateInstance(list.FieldType, true));   // the unit list as first opened: the game keeps its sort from the last one
 		NetworkTests.Login(NetworkTests.Signup("Player"));
 		appAsset.instance.StartDownloadAll();   // the download list, which names the units' models the game knows
 		TestUtil.Frames(() => false, 0.5);
