@@ -20,10 +20,14 @@ static class TestUtil
 		return port;
 	}
 
-	/// <summary>A fresh engine: no objects, PlayerPrefs and persistent data in a new temp folder.</summary>
+	/// <summary>A fresh engine: no objects, PlayerPrefs and persistent data in a new temp folder; the game's copy of its
+	/// saved data (uuid, unit locks, purchases) dropped as its own data deletion does, and the views' event groups.</summary>
 	public static void ResetEngine()
 	{
 		EngineHost.Reset();
+		appPlayerPrefs.DeleteSystem();
+		appPlayerPrefs.LoadPlayerFromJson(new sysJson(sysJson.Type.OBJECT));
+		sysEventController.ClearGroup();   // the last test's views are gone with its engine, their event keys too
 		string dir = Path.Combine(Path.GetTempPath(), "tests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dir);
 		EngineHost.dataPath = dir;
