@@ -138,7 +138,12 @@ public class UnitUpgradeJobTests : IClassFixture<HomeJobServer>
 		Assert.True(TestUtil.Frames(() => Player.Find("Take/Max") != null), Player.Screen());
 		Assert.Equal("30", Text("Take/Max"));
 		Assert.Equal("5", Text("Take/Num"));
-		Taps("Btn_SelectMaterial", "Btn_Chara001", "Btn_UnitComposeSelectOk");
+		Taps("Btn_SelectMaterial");
+		// a unit of no team and not locked (an earlier list's sort or locks may put another first)
+		GameObject free = null;
+		Assert.True(TestUtil.Frames(() => (free = EngineHost.SceneObjects().FirstOrDefault(g => g.activeInHierarchy && g.name.StartsWith("Btn_Chara")
+			&& new[] { "Using", "Lock" }.All(m => { GameObject c = NGUIUtil.FindChildAll(g, m, true); return c == null || !c.activeInHierarchy; }))) != null), Player.Screen());
+		Taps(free.name, "Btn_UnitComposeSelectOk");
 		Assert.True(TestUtil.Frames(() => Player.Find("Take/Now") != null && Text("Take/Now") == "1"), Player.Screen());
 		Assert.Equal(1, appHomeParams.Instance.Materials.Count);
 		Assert.False(Player.Find("Btn_Exchange").GetComponent<UIButton>().isEnabled);
