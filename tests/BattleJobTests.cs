@@ -15,26 +15,13 @@ public class BattleJobTests : IClassFixture<HomeJobServer>
 
 	public BattleJobTests(HomeJobServer server) { m_Server = server; }
 
-	static IList Table(params string[] path)
-	{
-		return (IList)MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(HomeJobServer.Data, Path.Combine(path))));
-	}
-
 	/// <summary>The game scene's tables and managers as the battle view's load sets them up, with the hard stage's map.</summary>
 	static appStageSetting LoadHardStage()
 	{
-		TestUtil.ResetEngine();
-		TestUtil.LoadScene("empty");
-		appCommon.CreateInstance();
-		appCharaParam.Initialize();
-		Assert.Null(appCharaParam.DecodeSetting(Table("packs", "pack_settings", "chara_settings.txt")));
-		Assert.Null(appCharaParam.DecodeParam(Table("masters", "charas.json")));
-		appBossParam.Initialize();
-		Assert.Null(appBossParam.DecodeSetting(Table("packs", "pack_bosssettings", "boss_settings.txt")));
-		Assert.Null(appBossParam.DecodeParam(Table("masters", "bosses.json")));
+		StageTests.LoadBattleTables();
 		appGimmickParam.Initialize();
-		Assert.Null(appGimmickParam.DecodeSetting(Table("packs", "pack_settings", "gimmick_settings.txt")));
-		Assert.Null(appGimmickParam.DecodeParam(Table("masters", "gimmicks.json")));
+		Assert.Null(appGimmickParam.DecodeSetting(StageTests.Table("packs", "pack_settings", "gimmick_settings.txt")));
+		Assert.Null(appGimmickParam.DecodeParam(StageTests.Table("masters", "gimmicks.json")));
 
 		appObjectLayer.Create();
 		new GameObject("appCharaManager").AddComponent<appCharaManager>().Initialize();

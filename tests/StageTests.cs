@@ -14,9 +14,23 @@ public class StageTests
 		+ "{'guid':'e0001','kind':'chara','id':'11102101','pos':[6,0]}]},{'id':2,'offset':[20,0,0],'end':[20,0,0],'elements':["
 		+ "{'guid':'t1','kind':'chara','id':'11102101','pos':[8,0],'work':{'opt':64},'gambit':{'list':[{'cond':{'type':'NONE'},'cmd':['STAGECLEAR']}]}}]}]}]}";
 
-	static IList Table(params string[] path)
+	internal static IList Table(params string[] path)
 	{
 		return (IList)MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(TestUtil.Root, "stubs", "GameServer", "data", Path.Combine(path))));
+	}
+
+	/// <summary>A fresh engine with the characters and bosses of the game server's tables, as the game scene loads them.</summary>
+	internal static void LoadBattleTables()
+	{
+		TestUtil.ResetEngine();
+		TestUtil.LoadScene("empty");   // a scene loads the common tables (appScene.Preparation)
+		appCommon.CreateInstance();
+		appCharaParam.Initialize();
+		Assert.Null(appCharaParam.DecodeSetting(Table("packs", "pack_settings", "chara_settings.txt")));
+		Assert.Null(appCharaParam.DecodeParam(Table("masters", "charas.json")));
+		appBossParam.Initialize();
+		Assert.Null(appBossParam.DecodeSetting(Table("packs", "pack_bosssettings", "boss_settings.txt")));
+		Assert.Null(appBossParam.DecodeParam(Table("masters", "bosses.json")));
 	}
 
 	[Theory]
@@ -24,16 +38,7 @@ public class StageTests
 	[InlineData("stages/610001.json", "69000001", "b0001")]
 	public void BattleIsClearedOnlyWhenItsTargetsAreBeaten(string map, string mapId, string targetGuid)
 	{
-		TestUtil.ResetEngine();
-		TestUtil.LoadScene("empty");   // a scene loads the common tables (appScene.Preparation)
-		appCommon.CreateInstance();
-		// The characters and bosses of the game server's tables, as the game scene loads them.
-		appCharaParam.Initialize();
-		Assert.Null(appCharaParam.DecodeSetting(Table("packs", "pack_settings", "chara_settings.txt")));
-		Assert.Null(appCharaParam.DecodeParam(Table("masters", "charas.json")));
-		appBossParam.Initialize();
-		Assert.Null(appBossParam.DecodeSetting(Table("packs", "pack_bosssettings", "boss_settings.txt")));
-		Assert.Null(appBossParam.DecodeParam(Table("masters", "bosses.json")));
+		LoadBattleTables();
 
 		// The game scene's start (appGameScene.Initialize) and the battle view's stage load (appGameMainView, LOAD_STAGEDATA).
 		appObjectLayer.Create();
