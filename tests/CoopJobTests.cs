@@ -9,7 +9,7 @@ public class CoopJobTests
 
 	/// <summary>The host's room (passcode 123) registered with the game server, and the guest's lobby open with the
 	/// passcode given; returns the host's client.</summary>
-	static appPhotonManager HostAndLobby(ServerProcess game, ServerProcess photon, int guestPasscode, out appHomeQuestMultiView lobby)
+	internal static appPhotonManager HostAndLobby(ServerProcess game, ServerProcess photon, int guestPasscode, out appHomeQuestMultiView lobby)
 	{
 		TestUtil.ResetEngine();
 		appNetwork.ChangeHostApi(game.Url);
@@ -60,7 +60,7 @@ public class CoopJobTests
 
 	static string Label(string path) { return Player.Find(path).GetComponent<UILabel>().text; }
 
-	static void Join(appHomeQuestMultiView lobby, appPhotonManager host)
+	internal static void Join(appHomeQuestMultiView lobby, appPhotonManager host)
 	{
 		Assert.True(TestUtil.Frames(() => Player.Find("Room01") != null && lobby.state.GetCurrentStateName() == "mainLobby" && lobby.isInput),
 			"room not listed; " + Player.Screen());
