@@ -113,7 +113,7 @@ public class BattleJobTests : IClassFixture<HomeJobServer>
 		Fresh();
 		NetworkTests.Login(NetworkTests.Signup("Player"));
 		appNetElm_QuestStart.Response start;
-		Finish(StartQuest(61000101, out start), 0);
+		int units = Finish(StartQuest(61000101, out start), 0).user_chars.Length;
 
 		long runId = StartQuest(62000101, out start);
 		Assert.Equal(69000002, start.map_id);
@@ -121,7 +121,7 @@ public class BattleJobTests : IClassFixture<HomeJobServer>
 		Assert.Equal(3, start.crystal_items.Length);
 		appNetElm_QuestFinish.Response finish = Finish(runId, 2);
 		Assert.Equal(2, finish.got_bonuses.crystal.Length);
-		Assert.Equal(2, finish.user.items.Where(i => i.item_type == (int)appCommonParam.ItemType.CRYSTAL).Sum(i => i.cnt));
+		Assert.Equal(units + 2, finish.user_chars.Length);   // each crystal holds one of the stage's units
 	}
 
 	static appNetElm_QuestFinish.Response Finish(long runId, int crystals)

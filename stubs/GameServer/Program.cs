@@ -57,6 +57,7 @@ sealed class Run
 	public bool Started;
 	public JObject Quest;
 	public List<JObject> Planned = new List<JObject>();   // the items the start's drops hold
+	public List<JObject> Crystals = new List<JObject>();  // the items the start's crystals hold, one a crystal
 	public List<long> Party = new List<long>();
 	public JObject Finished;                              // the finish reply, sent again on a repeat
 }

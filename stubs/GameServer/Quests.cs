@@ -34,7 +34,7 @@ static partial class Server
 	/// <summary>
 	/// Takes the stamina, picks the map among the quest's "maps" by weight (a co-op guest gets its host's; a solo run names itself as host), and rolls the drops of
 	/// the map: each box of an element's "drop" list appears with its "prob" percent and holds one of its items drawn by weight;
-	/// the crystals (type 9) and crystal shards (8) among them are also counted out as the run's crystals.
+	/// the crystals (type 9) and crystal shards (8) among them are also counted out as the run's crystals, each crystal holding an item (crystal_items).
 	/// </summary>
 	[Api("/quest/start")]
 	static JObject QuestStart(Req r)
@@ -50,7 +50,9 @@ static partial class Server
 		run.Party = r.A("parties").Where(p => Num(p["user_id"]) == u.Id).SelectMany(p => p["user_chars"] ?? new JArray()).Select(c => Num(c["id"])).ToList();
 		if (run.Party.Count == 0) run.Party.Add(u.LeaderCharId);
 
-		JObject map;
+		JObject map, stage;
+		int index;
+		Quest(run.QuestId, out stage, out index);
 		JArray areas = Maps.TryGetValue(run.MapId, out map) ? (JArray)map["areas"] : new JArray();
 		JArray drops = new JArray();
 		run.Planned.Clear();
@@ -68,20 +70,23 @@ static partial class Server
 				}
 				if (boxes.Count > 0) drops.Add(new JObject { ["block_id"] = area["id"], ["guid"] = e["guid"], ["boxes"] = boxes });
 			}
+		run.Crystals = Crystals(run, stage);
 		return new JObject
 		{
 			["user"] = UserJson(u), ["user_quest_id"] = run.Id, ["map_id"] = run.MapId,
 			["weather"] = new JObject { ["type"] = r.I("weather_type"), ["block_ids"] = r.I("weather_type") > 0 ? new JArray(areas.Select(a => a["id"])) : new JArray() },
-			["drops"] = drops, ["crystal_cnt"] = Crystals(run).Count, ["s_val"] = 0,
+			["drops"] = drops, ["crystal_cnt"] = run.Crystals.Count, ["s_val"] = 0,
 			["crystal_piece_cnt"] = run.Planned.Where(p => Num(p["item_type"]) == 8).Sum(p => Num(p["cnt"])),
-			["crystal_items"] = new JArray(Crystals(run)),
+			["crystal_items"] = new JArray(run.Crystals),
 		};
 	}
 
-	/// <summary>The crystals (item type 9) of the start's drops, one item each.</summary>
-	static List<JObject> Crystals(Run run)
+	/// <summary>What each crystal (item type 9) of the start's drops holds: one of the stage's units (its base "charas"), drawn evenly.</summary>
+	static List<JObject> Crystals(Run run, JObject stage)
 	{
-		return run.Planned.Where(p => Num(p["item_type"]) == 9).SelectMany(p => Enumerable.Repeat(ItemJson(9, Num(p["item_id"]), 1), (int)Num(p["cnt"]))).ToList();
+		List<JToken> units = (stage["base"]?["charas"] ?? new JArray()).ToList();
+		return run.Planned.Where(p => Num(p["item_type"]) == 9).SelectMany(p => Enumerable.Range(0, (int)Num(p["cnt"])))
+			.Select(i => ItemJson(4, Num(Draw(units, c => 1)), 1)).ToList();
 	}
 
 	/// <summary>A continue costs server.json's continue_cost in orbs; continue_cnt must be the next one.</summary>
@@ -98,7 +103,7 @@ static partial class Server
 
 	/// <summary>
 	/// On a clear (status 10): the quest's "exp" to the user and to each unit of the party, its "coin" to the user, the dropped items
-	/// the start had rolled, as many of its crystals as "crystal_cnt" says, the quest's bit in the stage's clear_flags, the best time, and the stage's "rewards" on its first clear.
+	/// the start had rolled, the items held by as many of its crystals as "crystal_cnt" says, the quest's bit in the stage's clear_flags, the best time, and the stage's "rewards" on its first clear.
 	/// Game over (11) and retire (12) give nothing. A second finish of the run gets 10008 and the first reply.
 	/// </summary>
 	[Api("/quest/finish")]
@@ -132,7 +137,7 @@ static partial class Server
 				Give(u, (int)Num(p["item_type"]), Num(p["item_id"]), cnt);
 				got.Add(ItemJson((int)Num(p["item_type"]), Num(p["item_id"]), cnt));
 			}
-			foreach (JObject c in Crystals(run).Take(r.I("crystal_cnt"))) { Give(u, c); crystals.Add(c); }
+			foreach (JObject c in run.Crystals.Take(r.I("crystal_cnt"))) { Give(u, c); crystals.Add(c.DeepClone()); }
 			if (group.ClearFlags == 0)
 				foreach (JToken reward in stage["base"]?["rewards"] ?? new JArray()) { Give(u, reward); complete.Add(reward.DeepClone()); }
 			group.ClearFlags |= 1L << index;
