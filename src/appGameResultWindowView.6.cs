@@ -309,7 +309,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase {
 							var nameLabel = NGUIUtil.FindChildComponentAll<UILabel>(obj, "Label", true);
 							if (nameLabel != null)
 							{
-								nameLabel.text = param_evols[(cnt - 1)].ToString();
+								nameLabel.text = param_evols[(cnt - 1)].num.ToString();
 							}
 						}
 					}
@@ -816,7 +816,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase {
 		{
 			if( ribbon != null )
 			{
-				if( type == DropType.OTHER || type == DropType.OTHER )
+				if( type == DropType.INVALID || type == DropType.OTHER )
 				{
 					ribbon.SetActive( false );
 				}
