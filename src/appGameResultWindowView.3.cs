@@ -385,6 +385,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 						);
 						viewController.Push("stageComplete", view);
 						m_StageCompletes.RemoveAt(0);
+						SetPhase(Phase.REWARD_DETAILS_STAGE_COMPLETE_WAIT);
 						
 						break;
 					}
