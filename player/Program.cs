@@ -183,7 +183,7 @@ public static class Player
 		return go.transform.parent == null ? go.name : Path(go.transform.parent.gameObject) + "/" + go.name;
 	}
 
-	// What is on screen: the scene, its open layers and views, and the active widgets with their labels and sprites.
+	// What is on screen: the scene, its open layers and views, and the active widgets with their labels and sprites (a filled sprite with its fill).
 	public static string Screen()
 	{
 		var text = new System.Text.StringBuilder();
@@ -197,7 +197,8 @@ public static class Player
 			UILabel label = w as UILabel;
 			UISprite sprite = w as UISprite;
 			text.AppendLine("  " + Path(w.gameObject) + " (" + w.GetType().Name + ")"
-				+ (label != null ? " \"" + label.text + "\"" : "") + (sprite != null ? " sprite=" + sprite.spriteName : ""));
+				+ (label != null ? " \"" + label.text + "\"" : "") + (sprite != null ? " sprite=" + sprite.spriteName : "")
+				+ (sprite != null && sprite.type == UIBasicSprite.Type.Filled ? " fill=" + sprite.fillAmount.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) : ""));
 		}
 		foreach (UIButton b in EngineHost.SceneObjects().Where(g => g.activeInHierarchy).Where(Shown).SelectMany(g => g.GetComponents<UIButton>()))
 			text.AppendLine("  [button] " + Path(b.gameObject));
