@@ -16,7 +16,7 @@ public class BattleJobTests : IClassFixture<HomeJobServer>
 	public BattleJobTests(HomeJobServer server) { m_Server = server; }
 
 	/// <summary>The game scene's tables and managers as the battle view's load sets them up, with the hard stage's map.</summary>
-	static appStageSetting LoadHardStage()
+	internal static appStageSetting LoadHardStage()
 	{
 		StageTests.LoadBattleTables();
 		appGimmickParam.Initialize();
@@ -42,7 +42,7 @@ public class BattleJobTests : IClassFixture<HomeJobServer>
 		appStageSetting stage = LoadHardStage();
 		var kinds = new[] { typeof(appGimmickTreasureBox), typeof(appGimmickBomb), typeof(appGimmickLauncher), typeof(appGimmickLauncherCannon),
 			typeof(appGimmickSerialLauncher), typeof(appGimmickGenerator), typeof(appGimmick) };
-		for (int i = 0; i < kinds.Length; i++) Assert.Equal(kinds[i], stage.FindElement(0, "g000" + (i + 1)).GetClassType());
+		for (int i = 0; i < kinds.Length; i++) Assert.Equal(kinds[i], stage.FindElement(i == 1 ? 1 : 0, "g000" + (i + 1)).GetClassType());   // the bomb waits in the boss area
 		Assert.True(stage.FindElement(0, "g0007").IsOption(appObjectElement.OPTION_CHECKPOINT));
 		// The boxes appObject.CreateDropItem makes for a beaten enemy.
 		foreach (string box in new[] { "23100004", "23100104" })
