@@ -62,6 +62,7 @@ public static class Player
 		GameObject root = new GameObject("UI Root");
 		root.tag = "UIROOT";
 		root.AddComponent<UIRoot>();
+		root.AddComponent<UIScreenSizeAdjust>();
 		new GameObject("Anchor2D").transform.parent = root.transform;
 		new GameObject("Anchor3D").transform.parent = root.transform;
 		root.AddComponent<appUIRootContainer>();
@@ -199,6 +200,12 @@ public static class Player
 			text.AppendLine("  " + Path(w.gameObject) + " (" + w.GetType().Name + ")"
 				+ (label != null ? " \"" + label.text + "\"" : "") + (sprite != null ? " sprite=" + sprite.spriteName : ""));
 		}
+		// The world the camera shows: the models (an Animation each) at their x with the clips they play, and the effects by name.
+		foreach (Animation a in EngineHost.SceneObjects().Where(g => g.activeInHierarchy && !Path(g).StartsWith("UI Root")).SelectMany(g => g.GetComponents<Animation>()))
+			text.AppendLine("  [model] " + Path(a.gameObject) + " x=" + a.transform.position.x.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture)
+				+ " " + string.Join(",", a.Cast<AnimationState>().Where(st => a.IsPlaying(st.name)).Select(st => st.name)));
+		foreach (var e in EngineHost.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<sysEffect>()).GroupBy(e => e.name))
+			text.AppendLine("  [effect] " + e.Key + " (" + e.Count() + ")");
 		foreach (UIButton b in EngineHost.SceneObjects().Where(g => g.activeInHierarchy).Where(Shown).SelectMany(g => g.GetComponents<UIButton>()))
 			text.AppendLine("  [button] " + Path(b.gameObject));
 		foreach (UIToggle t in EngineHost.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<UIToggle>()))
