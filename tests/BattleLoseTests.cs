@@ -67,5 +67,8 @@ public class BattleLoseTests : IClassFixture<HomeJobServer>
 		Assert.Equal(appTipsParam.gameover[0].GetTitle(), Label("TipsBig/NotUseBanner/LabelTitle"));
 		Assert.NotEmpty(appTipsParam.gameover[0].GetTitle());
 		Assert.Equal(appTipsParam.gameover[0].GetMessage(), Label("TipsBig/NotUseBanner/LabelText"));
+		string screen = Player.Screen();   // only the window opened is shown
+		Assert.Contains("TipsBig/NotUseBanner/LabelTitle", screen);
+		Assert.DoesNotContain("TipsMedium", screen);
 	}
 }

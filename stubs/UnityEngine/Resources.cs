@@ -279,13 +279,14 @@ namespace UnityEngine
 			if (d.TryGetValue("rotation", out v))
 				t.localRotation = ((List<object>)v).Count == 3 ? Quaternion.Euler((Vector3)Convert(v, typeof(Vector3), null, null)) : (Quaternion)Convert(v, typeof(Quaternion), null, null);
 			if (d.TryGetValue("scale", out v)) t.localScale = (Vector3)Convert(v, typeof(Vector3), null, null);
+			HashSet<Type> listed = new HashSet<Type>();   // a type listed twice is two components, as in Unity
 			if (d.TryGetValue("components", out v))
 				foreach (Dictionary<string, object> c in (List<object>)v)
 				{
 					string typeName = (string)c["type"];
 					Type type = FindType(typeName);
 					if (type == null || !typeof(Component).IsAssignableFrom(type)) { Debug.LogWarning("Prefab: unknown component type " + typeName); continue; }
-					Component comp = type == typeof(Transform) ? t : go.GetComponent(type) ?? go.AddComponent(type);
+					Component comp = type == typeof(Transform) ? t : (listed.Add(type) ? go.GetComponent(type) : null) ?? go.AddComponent(type);
 					object x;
 					if (c.TryGetValue("enabled", out x) && comp is Behaviour) ((Behaviour)comp).m_Enabled = (bool)x;
 					if (c.TryGetValue("fields", out x)) SetMembers(comp, (Dictionary<string, object>)x, refs);
