@@ -3,7 +3,7 @@
 // and prints what is on screen.
 //
 //   mono Player.exe [--api http://127.0.0.1:PORT] [--data DIR]
-// Commands: tap NAME|PATH · type NAME|PATH TEXT · touch X Y · drag X1 Y1 X2 Y2 · wait N (frames) · wait Ns (seconds) · screen · quit
+// Commands: tap NAME|PATH · type NAME|PATH TEXT · touch X Y · drag X1 Y1 X2 Y2 · shake · wait N (frames) · wait Ns (seconds) · screen · quit
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -153,11 +153,19 @@ public static class Player
 			EngineHost.SetTouch(0, TouchPhase.Ended, to);
 			Frames(1);
 			break;
+		case "shake":
+			// The device jerked to one side and back over a few frames, then lying still again (acceleration in g).
+			foreach (float x in new[] { 2.5f, -2.5f, 0f })
+			{
+				EngineHost.SetAcceleration(new Vector3(x, 0f, -1f));
+				Frames(1);
+			}
+			break;
 		case "screen":
 			Console.Write(Screen());
 			break;
 		default:
-			Console.WriteLine("commands: tap NAME|PATH, type NAME|PATH TEXT, slide NAME|PATH VALUE, touch X Y, drag X1 Y1 X2 Y2, wait N|Ns, screen, quit");
+			Console.WriteLine("commands: tap NAME|PATH, type NAME|PATH TEXT, slide NAME|PATH VALUE, touch X Y, drag X1 Y1 X2 Y2, shake, wait N|Ns, screen, quit");
 			break;
 		}
 		return true;

@@ -105,7 +105,7 @@ public class appUICheerController
 		public void Activate()
 		{
 			if( m_Root != null ) {
-				m_Root.SetActive( false );
+				m_Root.SetActive( true );
 			}
 		}
 
@@ -113,7 +113,7 @@ public class appUICheerController
 		public void Deactivate()
 		{
 			if( m_Root != null ) {
-				m_Root.SetActive( true );
+				m_Root.SetActive( false );
 			}
 		}
 

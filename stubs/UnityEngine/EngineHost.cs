@@ -54,6 +54,12 @@ namespace UnityEngine
 			Input.s_Touches.Add(new Touch { fingerId = fingerId, phase = phase, position = position });
 		}
 
+		// Sets the device's acceleration (in g) that Input.acceleration reports from the coming frame on.
+		public static void SetAcceleration(Vector3 acceleration)
+		{
+			Input.s_Acceleration = acceleration;
+		}
+
 		// ---- state ----
 
 		internal static readonly List<GameObject> s_Objects = new List<GameObject>();

@@ -1,5 +1,5 @@
-// The engine stand-in: Input, Touch and TouchPhase, fed by the host through EngineHost.SetTouch; no mouse
-// is held and the device lies still. Input.location stands in for a device whose location service is on, at one
+// The engine stand-in: Input, Touch and TouchPhase, fed by the host through EngineHost.SetTouch and
+// EngineHost.SetAcceleration; no mouse is held and the device lies still unless the host shakes it. Input.location stands in for a device whose location service is on, at one
 // position, the same for every player.
 using System.Collections.Generic;
 

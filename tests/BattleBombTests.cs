@@ -1,0 +1,51 @@
+// The energy bomb: the battle's cheers (Panel_GameMain's CheerRoot, as appGameMainView joins them) take a device shake
+// between areas, their segments charge the team's bomb, and the flick's fire then sets it off.
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class BattleBombTests
+{
+	[Fact]
+	public void ShakenCheersChargeTheBombThatThenGoesOff()
+	{
+		// The game scene's start and the battle view's stage load (as BattleJobTests.LoadHardStage), with a party leader: the first quest's map.
+		StageTests.LoadBattleTables();
+		appObjectLayer.Create();
+		new GameObject("appCharaManager").AddComponent<appCharaManager>().Initialize();
+		new GameObject("appProjectileManager").AddComponent<appProjectileManager>();
+		new GameObject("appBattleEvent").AddComponent<appBattleEvent>();
+		new GameObject("appEffectController").AddComponent<appEffectController>();
+		Camera.main.gameObject.AddComponent<appCameraOperator>();
+		appCommon.instance.playerDesc.Add(0, 1, "10100101", 1, true);
+		new GameObject("appTeamManager").AddComponent<appTeamManager>().Initialize();
+		appCommon.instance.battleInfo.Initialize();
+		appTeam team = appTeamManager.localTeam;
+		team.SetResource(MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(HomeJobServer.Data, "stages", "610001.json"))));
+		team.LoadMap("69000001", false);
+		team.LoadAreaMapAll(false);
+		team.SetupAreaMap();
+		GameObject panel = (GameObject)Object.Instantiate(Resources.Load("FilesBuiltin/Prefabs/UI/InGame/Panel_GameMain"));
+		appUICheerController.Create(NGUIUtil.FindChildAll(panel, "CheerRoot", true));
+		sysMonoSingleton<sysSecurityLog>.instance.Initialize();   // the battle's start, as the game scene and the view run it
+		sysMonoSingleton<sysSecurityLog>.instance.StartWave(team.stageSetting.GetCurrentArea());
+		team.RegistEnergyBombCameraPos();
+		TestUtil.Frames(() => false, 0.2);
+		team.FireEnergyBomb();   // no charge yet: nothing goes off
+		Assert.False(team.IsFireEnergyBombEnable());
+
+		appUICheerController.instance.StartCheer();   // an area cleared
+		int frame = 0;
+		Assert.True(TestUtil.Frames(() =>
+		{
+			EngineHost.SetAcceleration(new Vector3(++frame % 2 == 0 ? 2.5f : -2.5f, 0f, -1f));   // the device shaken
+			appUICheerController.instance.Update();   // as the battle view's update runs it
+			return team.GetEnergyBombChargeCount() > 0;
+		}), "no charge");
+		Assert.True(team.IsFireEnergyBombEnable());
+
+		team.FireEnergyBomb();
+		Assert.Contains(EngineHost.SceneObjects(), g => g.activeInHierarchy && g.name == "Eff_genki_shoot");
+		Assert.False(team.IsFireEnergyBombEnable());
+	}
+}
