@@ -39,7 +39,8 @@ public class BattleBombTests
 		Assert.True(TestUtil.Frames(() =>
 		{
 			EngineHost.SetAcceleration(new Vector3(++frame % 2 == 0 ? 2.5f : -2.5f, 0f, -1f));   // the device shaken
-			appUICheerController.instance.Update();   // as the battle view's update runs it
+			sysInputManager.Update();   // as the game manager's and the battle view's updates run them
+			appUICheerController.instance.Update();
 			return team.GetEnergyBombChargeCount() > 0;
 		}), "no charge");
 		Assert.True(team.IsFireEnergyBombEnable());
