@@ -26,6 +26,7 @@ public class BattleBombTests
 		team.LoadAreaMapAll(false);
 		team.SetupAreaMap();
 		GameObject panel = (GameObject)Object.Instantiate(Resources.Load("FilesBuiltin/Prefabs/UI/InGame/Panel_GameMain"));
+		appUICheerController.Remove();   // as a battle view's release does (an earlier test's battle leaves its cheers)
 		appUICheerController.Create(NGUIUtil.FindChildAll(panel, "CheerRoot", true));
 		sysMonoSingleton<sysSecurityLog>.instance.Initialize();   // the battle's start, as the game scene and the view run it
 		sysMonoSingleton<sysSecurityLog>.instance.StartWave(team.stageSetting.GetCurrentArea());
@@ -42,7 +43,7 @@ public class BattleBombTests
 			sysInputManager.Update();   // as the game manager's and the battle view's updates run them
 			appUICheerController.instance.Update();
 			return team.GetEnergyBombChargeCount() > 0;
-		}), "no charge");
+		}), "no charge; cheering " + appUICheerController.IsStarted() + ", shake " + appUICheerController.instance.IsEnableShake() + ", dt " + sysTimerManager.DeltaTime);
 		Assert.True(team.IsFireEnergyBombEnable());
 
 		team.FireEnergyBomb();
