@@ -201,10 +201,12 @@ public static class Player
 				+ (label != null ? " \"" + label.text + "\"" : "") + (sprite != null ? " sprite=" + sprite.spriteName : "")
 				+ (sprite != null && sprite.type == UIBasicSprite.Type.Filled ? " fill=" + sprite.fillAmount.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) : ""));
 		}
-		// The world the camera shows: the models (an Animation each) at their x with the clips they play, and the effects by name.
+		// The world the camera shows: the models (an Animation each) at their x with the clips they play, the projectiles in flight at their x, and the effects by name.
 		foreach (Animation a in EngineHost.SceneObjects().Where(g => g.activeInHierarchy && !Path(g).StartsWith("UI Root")).SelectMany(g => g.GetComponents<Animation>()))
 			text.AppendLine("  [model] " + Path(a.gameObject) + " x=" + a.transform.position.x.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture)
 				+ " " + string.Join(",", a.Cast<AnimationState>().Where(st => a.IsPlaying(st.name)).Select(st => st.name)));
+		foreach (appProjectile p in EngineHost.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<appProjectile>()).Where(p => !p.IsDead()))
+			text.AppendLine("  [projectile] " + p.name + " x=" + p.GetPos().x.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture));
 		foreach (var e in EngineHost.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<sysEffect>()).GroupBy(e => e.name))
 			text.AppendLine("  [effect] " + e.Key + " (" + e.Count() + ")");
 		foreach (UIButton b in EngineHost.SceneObjects().Where(g => g.activeInHierarchy).Where(Shown).SelectMany(g => g.GetComponents<UIButton>()))

@@ -468,7 +468,7 @@ public class appGimmickElement : appObjectElement
 
     public override sysHitObject.Category[] GetHitMaskAttack()
     {
-        return new sysHitObject.Category[] { this.isGimmickBombToBoss ? sysHitObject.Category.GIMMICK2_BODY : sysHitObject.Category.PLAYER_BODY };
+        return new sysHitObject.Category[] { this.isGimmickBombToBoss ? sysHitObject.Category.GIMMICK2_BODY : sysHitObject.Category.PLAYER_DAMAGE };
     }
 
     public override sysHitObject.Category GetHitCategoryDamage()

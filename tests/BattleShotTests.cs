@@ -1,0 +1,50 @@
+// The hard stage's launcher shot (projectile 50001): the table's row flies it at the party, its attack reaches a unit's
+// damage box (the gimmick's attack mask, appGimmickElement.GetHitMaskAttack) and its timer ends it.
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class BattleShotTests
+{
+	[Fact]
+	public void LauncherShotFliesAtThePartyAndReachesItsDamageBox()
+	{
+		appStageSetting stage = BattleJobTests.LoadHardStage();
+		sysJson table = new sysJson();
+		table.Decode(-1, File.ReadAllText(Path.Combine(HomeJobServer.Data, "packs", "pack_projectile", "projectiles.txt")));
+		appProjectileParam.Initialize();
+		Assert.Null(appProjectileParam.DecodeParam(table));
+		appObjectElement launcher = stage.FindElement(0, "g0003");
+		launcher.Instantiate(true);
+		Assert.True(TestUtil.Frames(() => launcher.GetOwner() != null && launcher.GetOwner().isValid));
+		appObject owner = launcher.GetOwner();
+		appObjectLayer layer = owner.GetObjectLayer();
+
+		// The launcher faces the party coming from the left; the shot as appProjectileManager.CreateProjectile makes it.
+		Vector3 from = owner.GetPosDrawOffset();
+		appProjectile shot = new GameObject("50001").AddComponent<appProjectile>();
+		shot.Initialize(layer, owner.elementBase, from, from + Vector3.left, appProjectileParam.GetData(50001));
+		Assert.True(TestUtil.Frames(() => shot.GetPos().x < from.x - 3f, 2), "shot at " + shot.GetPos());
+		Assert.Equal(from.y, shot.GetPos().y, 2);
+
+		// A unit's damage box where the shot is, as appObject.SetupHit sets it up: the shot's attack reaches it.
+		appCharaElement unit = appCharaManager.instance.CreateElement("p1", layer, appObject.Side.ALLY, 1, "10100101", shot.GetPos());
+		sysHitObjectAABB box = new sysHitObjectAABB();
+		box.Initialize(layer.hitController, "damage", unit);
+		box.SetSize(Vector3.one);
+		box.SetCategory(unit.GetHitCategoryDamage());
+		box.AddMask(unit.GetHitMaskDamage());
+		box.SetEnable(true);
+		box.Calc(shot.GetPos(), Quaternion.identity, true);
+		sysHitObjectSphere2D attack = shot.CreateAttackHit<sysHitObjectSphere2D>();
+		attack.SetRadius(0.5f);
+		attack.SetEnable(true);
+		attack.Calc(shot.GetPos(), Quaternion.identity, true);
+		layer.hitController.Preparation();
+		sysHitController.Result[] results = new sysHitController.Result[1];
+		Assert.Equal(1, layer.hitController.HitChecks(attack, ref results));
+		Assert.Same(box, results[0].obj);
+
+		Assert.True(TestUtil.Frames(() => shot.IsDead(), 5));   // its timer process ends it after 4 s
+	}
+}
