@@ -1,5 +1,5 @@
 // The hard stage's launcher shot (projectile 50001): the table's row flies it at the party, its attack reaches a unit's
-// damage box (the gimmick's attack mask, appGimmickElement.GetHitMaskAttack) and its timer ends it.
+// damage box (the gimmick's attack mask, appGimmickElement.GetHitMaskAttack) and its timer ends it; the bomb's blow (50002).
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -46,5 +46,27 @@ public class BattleShotTests
 		Assert.Same(box, results[0].obj);
 
 		Assert.True(TestUtil.Frames(() => shot.IsDead(), 5));   // its timer process ends it after 4 s
+	}
+
+	/// <summary>The bomb, its area entered (appStageSetting.EnterArea unpauses it), counts down and throws its blow (50002), which flies.</summary>
+	[Fact]
+	public void BombCountsDownAndThrowsItsBlow()
+	{
+		appStageSetting stage = BattleJobTests.LoadHardStage();
+		sysJson table = new sysJson();
+		table.Decode(-1, File.ReadAllText(Path.Combine(HomeJobServer.Data, "packs", "pack_projectile", "projectiles.txt")));
+		appProjectileParam.Initialize();
+		Assert.Null(appProjectileParam.DecodeParam(table));
+		new GameObject("appCameraOperator").AddComponent<appCameraOperator>();
+		new GameObject("appProjectileManager").AddComponent<appProjectileManager>().Initialize();
+		appObjectElement bomb = stage.FindElement(1, "g0002");
+		bomb.Instantiate(true);
+		Assert.True(TestUtil.Frames(() => bomb.GetOwner() != null && bomb.GetOwner().isValid));
+		Vector3 from = bomb.GetOwner().GetPosDrawOffset();
+		bomb.GetOwner().SetActionPause(false);
+		appProjectile blow = null;
+		Assert.True(TestUtil.Frames(() => (blow = appProjectileManager.instance.GetComponentInChildren<appProjectile>()) != null, 6));
+		Assert.Equal(50002L, blow.OwnIdentifier());
+		Assert.True(TestUtil.Frames(() => Mathf.Abs(blow.GetPos().x - from.x) > 2f, 2), "blow at " + blow.GetPos());
 	}
 }
