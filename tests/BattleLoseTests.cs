@@ -24,26 +24,13 @@ public class BattleLoseTests : IClassFixture<HomeJobServer>
 	[Fact]
 	public void ContinueWindowShowsTheOrbsAndItsNoEndsInGameOverTips()
 	{
-		StageTests.LoadBattleTables();
+		BattleJobTests.LoadHardStage();   // the battle's stage, whose boss is not beaten (a cleared battle closes the window at once)
 		appNetwork.ChangeHostApi(m_Server.Url);
 		int orbs = NetworkTests.Login(NetworkTests.Signup("Player")).totalMoney;
 		// The tables the title downloads: quests, messages, tips.
 		Assert.True(appStageParam.Decode(StageTests.Table("masters", "stages.json")));
 		appMessageParam.Decode((IDictionary)MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(HomeJobServer.Data, "packs", "pack_messages", "message.txt"))));
 		Assert.Null(appTipsParam.Decode(StageTests.Table("packs", "pack_tips", "tips.txt")));
-		// The battle's stage, whose boss is not beaten (a cleared battle closes the window at once).
-		appGimmickParam.Initialize();
-		Assert.Null(appGimmickParam.DecodeSetting(StageTests.Table("packs", "pack_settings", "gimmick_settings.txt")));
-		Assert.Null(appGimmickParam.DecodeParam(StageTests.Table("masters", "gimmicks.json")));
-		appObjectLayer.Create();
-		new GameObject("appCharaManager").AddComponent<appCharaManager>().Initialize();
-		new GameObject("appGimmickManager").AddComponent<appGimmickManager>().Initialize();
-		new GameObject("appTeamManager").AddComponent<appTeamManager>().Initialize();
-		appCommon.instance.battleInfo.Initialize();
-		appTeamManager.localTeam.SetResource(MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(HomeJobServer.Data, "stages", "620001.json"))));
-		appTeamManager.localTeam.LoadMap("69000002", false);
-		appTeamManager.localTeam.LoadAreaMapAll(false);
-		appTeamManager.localTeam.SetupAreaMap();
 		Assert.False(appCommon.instance.IsBattleClear());
 		appStageParam.QuestData quest = appCommon.instance.battleInfo.questData = appStageParam.GetQuestData("62000101");
 		sysViewController views = sysSceneManager.instance.current.viewController;

@@ -6,14 +6,21 @@ using Xunit;
 
 public class BattleShotTests
 {
-	[Fact]
-	public void LauncherShotFliesAtThePartyAndReachesItsDamageBox()
+	/// <summary>The hard stage, and the served projectile table as the download hands it on.</summary>
+	static appStageSetting LoadHardStageAndShots()
 	{
 		appStageSetting stage = BattleJobTests.LoadHardStage();
 		sysJson table = new sysJson();
 		table.Decode(-1, File.ReadAllText(Path.Combine(HomeJobServer.Data, "packs", "pack_projectile", "projectiles.txt")));
 		appProjectileParam.Initialize();
 		Assert.Null(appProjectileParam.DecodeParam(table));
+		return stage;
+	}
+
+	[Fact]
+	public void LauncherShotFliesAtThePartyAndReachesItsDamageBox()
+	{
+		appStageSetting stage = LoadHardStageAndShots();
 		appObjectElement launcher = stage.FindElement(0, "g0003");
 		launcher.Instantiate(true);
 		Assert.True(TestUtil.Frames(() => launcher.GetOwner() != null && launcher.GetOwner().isValid));
@@ -52,11 +59,7 @@ public class BattleShotTests
 	[Fact]
 	public void BombCountsDownAndThrowsItsBlow()
 	{
-		appStageSetting stage = BattleJobTests.LoadHardStage();
-		sysJson table = new sysJson();
-		table.Decode(-1, File.ReadAllText(Path.Combine(HomeJobServer.Data, "packs", "pack_projectile", "projectiles.txt")));
-		appProjectileParam.Initialize();
-		Assert.Null(appProjectileParam.DecodeParam(table));
+		appStageSetting stage = LoadHardStageAndShots();
 		new GameObject("appCameraOperator").AddComponent<appCameraOperator>();
 		new GameObject("appProjectileManager").AddComponent<appProjectileManager>().Initialize();
 		appObjectElement bomb = stage.FindElement(1, "g0002");
