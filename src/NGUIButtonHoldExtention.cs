@@ -79,6 +79,11 @@ public class NGUIButtonHoldExtention : MonoBehaviour
     if (mStarted && mHighlighted) OnHover(UICamera.IsHighlighted(gameObject));
   }
 
+  void Awake()
+  {
+    values.Initialize();
+  }
+
   void Start()
   {
     mStarted = true;

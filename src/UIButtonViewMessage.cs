@@ -26,6 +26,8 @@ public class UIButtonViewMessage : MonoBehaviour
 
 	void Awake()
 	{
+		values.Initialize();
+
 		// Every event sent carries the sender under the key "sender", in addition to any values
 		// added through SetArg.
 		values.AddField("sender", gameObject);
