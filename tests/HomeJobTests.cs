@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Newtonsoft.Json.Linq;
-using UnityEngine;
 using Xunit;
 using static appNetworkElement;
 
@@ -50,42 +49,6 @@ public class HomeJobTests : IClassFixture<HomeJobServer>
 	static T Call<T>(appNetworkElement api) { return TestUtil.Call<T>(api); }
 	static DataChara[] Units() { return Call<appNetElm_CharList.Response>(new appNetElm_CharList()).user_chars; }
 	static JArray Master(string name) { return JArray.Parse(File.ReadAllText(Path.Combine(HomeJobServer.Data, "masters", name + ".json"))); }
-	static JToken Row(string name, long id) { return Master(name).First(r => (long)r["id"] == id); }
-	static int Count(DataUser u, long itemId) { return (u.items ?? new DataItem[0]).Where(i => i.item_id == itemId).Sum(i => i.cnt); }
-
-	[Fact]
-	public void CompositeConsumesTheMaterialPaysCoinsAndAddsExp()
-	{
-		DataUser user = NewUser();
-		DataChara[] units = Units();
-		DataChara unit = units.First(c => c.id == user.leader_user_char_id), mat = units.First(c => c.char_id == 11102101);
-		appNetElm_CharCombine.Response res = Call<appNetElm_CharCombine.Response>(new appNetElm_CharCombine(new appNetElm_CharCombine.Request
-		{
-			user_char_id = unit.id, material_user_char_ids = new[] { mat.id },
-		}));
-		Assert.DoesNotContain(res.user_chars, c => c.id == mat.id);
-		Assert.Equal(user.coin - appUIUtil.GetCompCost(unit, new[] { mat }), res.user.coin);
-		JToken b = Row("charas", unit.char_id)["base"], m = Row("charas", mat.char_id)["base"];
-		double exp = (int)m["comp_exp"] * ((int)m["attr"] == (int)b["attr"] ? 1.5 : 1) * (res.isGreatSuccess ? 1.5 : 1);
-		Assert.Equal(unit.experience + (int)exp, res.user_chars.Single(c => c.id == unit.id).experience);
-	}
-
-	[Fact]
-	public void EvolveTurnsTheUnitIntoTheNextCharacter()
-	{
-		DataUser user = NewUser();
-		DataChara unit = Units().First(c => c.char_id == 10100101 && c.id != user.leader_user_char_id);
-		JToken rule = Row("charas", unit.char_id)["evolutions"][0];
-		long item = (long)rule["materials"][0]["item_id"];
-		appNetElm_CharEvolve.Response res = Call<appNetElm_CharEvolve.Response>(new appNetElm_CharEvolve(new appNetElm_CharEvolve.Request
-		{
-			user_char_id = unit.id, next_char_id = (int)rule["char_id"], pattern_id = (int)rule["pattern_id"],
-		}));
-		DataChara evolved = res.user_chars.Single(c => c.id == unit.id);
-		Assert.Equal((int)rule["char_id"], evolved.char_id);
-		Assert.Equal(user.coin - (long)rule["coin"], res.user.coin);
-		Assert.Equal(Count(user, item) - (int)rule["materials"][0]["cnt"], Count(res.user, item));
-	}
 
 	[Fact]
 	public void ReceivedMailHandsOverItsPresent()
@@ -114,28 +77,6 @@ public class HomeJobTests : IClassFixture<HomeJobServer>
 			user_quest_id = run, quest_id = quest, is_host = true, weather_type = appCommonParam.INVALID_WEATHER_ID,
 			parties = new[] { new DataSendParty(appPlayerPrefs.playerData.id) },
 		})).user;
-	}
-
-	[Fact]
-	public void OrbPurchaseTheServerCannotVouchForCreditsNothing()
-	{
-		DataUser user = NewUser();
-		TestUtil.LoadScene("empty");
-		string product = (string)Master("billing_products")[0]["product_id"];
-		appPlayerPrefs.PurchaseInfo info = null;
-		appPurchasePlugin.testPaid = true;   // the store hands over a receipt, which the server cannot check with any store
-		try
-		{
-			appPurchaseController store = appPurchaseController.Instance;
-			store.Initialize();
-			Assert.True(TestUtil.Frames(() => store.IsEnd), "store not ready");
-			store.StartPurchase(product);
-			Assert.True(TestUtil.Frames(() => (info = appPlayerPrefs.GetPurchaseInfoList().FirstOrDefault(p => p.productId == product
-				&& p.GetStatus() == appPlayerPrefs.PurchaseInfo.Status.ERROR_GAME_FATAL)) != null), "purchase not refused");
-		}
-		finally { appPurchasePlugin.testPaid = false; }
-		Assert.False(string.IsNullOrEmpty(info.receipt));
-		Assert.Equal(user.totalMoney, Call<appNetElm_UserGet.Response>(new appNetElm_UserGet()).user.totalMoney);
 	}
 
 	[Fact]

@@ -102,6 +102,21 @@ public class UnitUpgradeJobTests : IClassFixture<HomeJobServer>
 
 	static int Items(long id) { return (appPlayerPrefs.playerData.items ?? new DataItem[0]).Where(i => i.item_id == id).Sum(i => i.cnt); }
 
+	// Evolve, the first tab: the unit at its last level gives its item and coins for the next character.
+	[Fact]
+	public void EvolveTakesItsItemAndCoinsForTheNextUnit()
+	{
+		sysScene scene = NewPlayer();
+		appPlayerPrefs.isCutDirection = true;
+		DataChara top = appPlayerPrefs.charaDatas.First(c => c.char_id == 10100101 && c.level == 15);
+		long coin = appPlayerPrefs.playerData.coin;
+		Open(scene, "unitEvolve", new appHomeUnitEvolveView("unitEvolve", top.id));
+		Taps("Btn_Evolve", "IconButtonLeft");
+		Assert.True(TestUtil.Frames(() => appPlayerPrefs.charaDatas.Single(c => c.id == top.id).char_id == 10100102), "not evolved; " + Player.Screen());
+		Assert.Equal(2, Items(60000001));
+		Assert.Equal(coin - 1000, appPlayerPrefs.playerData.coin);
+	}
+
 	// The evolution item screen trades the three items for the next one; the unit at its last level then lacks the item its
 	// evolution takes and the evolve button stays off, while its mutation (a unit as material) turns it into the next unit.
 	[Fact]

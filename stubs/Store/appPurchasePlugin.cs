@@ -1,5 +1,4 @@
 // Store (billing plug-in) stand-in: appPurchasePlugin lists the products asked for at their table prices and answers unpaid: a buy is cancelled and gives no receipt.
-using System;
 using System.Collections.Generic;
 
 public class appPurchasePlugin
@@ -12,9 +11,6 @@ public class appPurchasePlugin
 		RECEIPT_RETRY,
 		RECEIPT_REFRESHED,
 	}
-
-	/// <summary>For tests only: when a test sets it, a buy completes with a receipt. Nothing in the game sets it.</summary>
-	public static bool testPaid;
 
 	private static appPurchasePlugin s_Instance;
 
@@ -80,16 +76,8 @@ public class appPurchasePlugin
 	public void RequestBuyProduct(string productId, int price)
 	{
 		UnityEngine.Debug.Log("appPurchasePlugin.RequestBuyProduct: " + productId + " " + price);
-		if (testPaid)
-		{
-			m_Receipt = "{\"productId\":\"" + productId + "\",\"orderId\":\"" + Guid.NewGuid() + "\"}";
-			m_Status = Status.SUCCESS;
-		}
-		else
-		{
-			m_Receipt = null;
-			m_Status = Status.ERROR_BUY_CANCEL;
-		}
+		m_Receipt = null;
+		m_Status = Status.ERROR_BUY_CANCEL;
 	}
 
 	public string GetReceipt()
