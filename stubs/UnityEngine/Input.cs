@@ -1,6 +1,7 @@
 // The engine stand-in: Input, Touch and TouchPhase, fed by the host through EngineHost.SetTouch and
-// EngineHost.SetAcceleration; no mouse is held and the device lies still unless the host shakes it. Input.location stands in for a device whose location service is on, at one
-// position, the same for every player.
+// EngineHost.SetAcceleration; no mouse is held and the device lies still unless the host shakes it.
+// Input.location stands in for a device whose location service is on, at one position, the same for every
+// player.
 using System.Collections.Generic;
 
 namespace UnityEngine
