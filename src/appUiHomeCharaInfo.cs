@@ -367,15 +367,15 @@ public class appUiHomeCharaInfo
 
 			if(m_GaugeHp != null)
 			{
-				m_GaugeHp.SetValue(charaHp);
+				m_GaugeHp.SetValue(charaHp, true);
 			}
 			if(m_GaugeAtk != null)
 			{
-				m_GaugeAtk.SetValue(charaAtk);
+				m_GaugeAtk.SetValue(charaAtk, true);
 			}
 			if(m_GaugeSpd != null)
 			{
-				m_GaugeSpd.SetValue(charaSpd);
+				m_GaugeSpd.SetValue(charaSpd, true);
 			}
 
 			appCharaParam.Data.Param param2 = paramData.GetParam(paramData.GetLvMax());
@@ -386,17 +386,17 @@ public class appUiHomeCharaInfo
 					// The max gauge shows the stat at the top level plus the full extended
 					// maximum, on the same 0..GAUGE_VALUE_MAX scale as the current gauge.
 					float maxLife = param2.GetLife() + param2.GetExtLifeMax() * 0.001f;
-					m_GaugeHpMax.SetValue(maxLife);
+					m_GaugeHpMax.SetValue(maxLife, true);
 				}
 				if(m_GaugeAtkMax != null)
 				{
 					float maxAtk = param2.GetAtk() + param2.GetExtAtkMax() * 0.001f;
-					m_GaugeAtkMax.SetValue(maxAtk);
+					m_GaugeAtkMax.SetValue(maxAtk, true);
 				}
 				if(m_GaugeSpdMax != null)
 				{
 					float maxSpd = param2.GetMoveSpeed() + param2.GetExtSpdMax() * 0.001f;
-					m_GaugeSpdMax.SetValue(maxSpd);
+					m_GaugeSpdMax.SetValue(maxSpd, true);
 				}
 			}
 		}
@@ -501,17 +501,17 @@ public class appUiHomeCharaInfo
 			if(m_GaugeHpPlus != null)
 			{
 				float val = param.GetLife();
-				m_GaugeHpPlus.SetValue(val + extHp);
+				m_GaugeHpPlus.SetValue(val + extHp, true);
 			}
 			if(m_GaugeAtkPlus != null)
 			{
 				float val = param.GetAtk();
-				m_GaugeAtkPlus.SetValue(val + extAtk);
+				m_GaugeAtkPlus.SetValue(val + extAtk, true);
 			}
 			if(m_GaugeSpdPlus != null)
 			{
 				float val = param.GetMoveSpeed();
-				m_GaugeSpdPlus.SetValue(val + extSpd);
+				m_GaugeSpdPlus.SetValue(val + extSpd, true);
 			}
 		}
 

@@ -109,7 +109,10 @@ public class UnitListJobTests : IClassFixture<HomeJobServer>
 		Assert.Equal(appCharaParam.GetData(10100101).GetName(), Player.Find("CharaName").GetComponent<UILabel>().text);
 		Tap("Btn_Key");
 		Assert.NotNull(Player.Find("Btn_KeySprOn"));
-		Assert.Single(appPlayerPrefs.charaDatas, c => appPlayerPrefs.IsLockUnit(c.id));
+		DataChara shown = appPlayerPrefs.charaDatas.Single(c => appPlayerPrefs.IsLockUnit(c.id));
+		appCharaParam.Data.Param lv = appCharaParam.GetData(shown.char_id).GetParam((int)shown.level);   // its level's figures
+		Assert.True(TestUtil.Frames(() => Text("HPLabel") == lv.GetLife().ToString() && Text("AttackLabel") == lv.GetAtk().ToString()
+			&& Text("SpeedLabel") == lv.GetMoveSpeed().ToString()), "figures; " + Player.Screen());
 		Tap("Panel_UnitCharacterDetails(Clone)/Btn_Return");
 		Assert.True(TestUtil.Frames(() => m_Scene.viewController.GetCurrentView<appHomeUnitListView>() != null && Shows(Icons()[1], "Lock")), "no lock mark; " + Player.Screen());
 
