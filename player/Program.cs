@@ -3,7 +3,7 @@
 // and prints what is on screen.
 //
 //   mono Player.exe [--api http://127.0.0.1:PORT] [--data DIR]
-// Commands: tap NAME|PATH · type NAME|PATH TEXT · touch X Y · drag X1 Y1 X2 Y2 · shake · wait N (frames) · wait Ns (seconds) · screen · quit
+// Commands: tap NAME|PATH · type NAME|PATH TEXT · open URL · touch X Y · drag X1 Y1 X2 Y2 · shake · wait N (frames) · wait Ns (seconds) · screen · quit
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -161,11 +161,15 @@ public static class Player
 				Frames(1);
 			}
 			break;
+		case "open":
+			// The device's browser opens the link (an inviter's invitation_url); the game's later redirect page answers with it.
+			Application.openedLink = words.Length > 1 ? words[1] : null;
+			break;
 		case "screen":
 			Console.Write(Screen());
 			break;
 		default:
-			Console.WriteLine("commands: tap NAME|PATH, type NAME|PATH TEXT, slide NAME|PATH VALUE, touch X Y, drag X1 Y1 X2 Y2, shake, wait N|Ns, screen, quit");
+			Console.WriteLine("commands: tap NAME|PATH, type NAME|PATH TEXT, open URL, slide NAME|PATH VALUE, touch X Y, drag X1 Y1 X2 Y2, shake, wait N|Ns, screen, quit");
 			break;
 		}
 		return true;

@@ -24,7 +24,17 @@ namespace UnityEngine
 		// The index of the loaded level: levels are numbered from 1 in the order they are first loaded.
 		public static int loadedLevel { get { int i = s_Levels.IndexOf(loadedLevelName); if (i < 0) { s_Levels.Add(loadedLevelName); i = s_Levels.Count - 1; } return i + 1; } }
 
-		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); EngineHost.s_PendingPause = true; }
+		// The invitation link (server/invitation/CODE) the player opened in the device's browser (the player's `open URL`):
+		// the redirect page opened after it sends the app its URL scheme with the code, which the device hands the app
+		// as PlayerPrefs inviteProc 1 and invitation before it resumes.
+		public static string openedLink;
+
+		public static void OpenURL(string url)
+		{
+			Debug.Log("Application.OpenURL: " + url);
+			if (openedLink != null && url.Contains("/redirect/")) { PlayerPrefs.SetInt("inviteProc", 1); PlayerPrefs.SetString("invitation", openedLink.Substring(openedLink.LastIndexOf('/') + 1)); }
+			EngineHost.s_PendingPause = true;
+		}
 
 		// Sends OnApplicationQuit, saves PlayerPrefs and sets EngineHost.quitRequested; the host stops.
 		public static void Quit()
