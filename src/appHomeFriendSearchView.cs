@@ -210,7 +210,7 @@ public class appHomeFriendSearchView : sysViewBase {
     //入力内容チェック
     string text = m_InputId.value;
     appCommonWindowView v = null;
-    // An empty input shows a dialog, and closing that dialog re-enables input (at once without its messages).
+    // An empty input shows a dialog, and closing that dialog re-enables input.
     bFlag = string.IsNullOrEmpty(text);
     if (bFlag) {
       appMessageParam.MessageSet mset = appMessageParam.GetMessageSet(
@@ -231,8 +231,6 @@ public class appHomeFriendSearchView : sysViewBase {
           viewController.Push(v.GetId(), v);
           appSoundManager.instance.PlaySE("btnNext");
         }
-      } else {
-        OnInputEnable();
       }
       return false;
     }
@@ -267,8 +265,6 @@ public class appHomeFriendSearchView : sysViewBase {
           viewController.Push(v.GetId(), v);
           appSoundManager.instance.PlaySE("btnNext");
         }
-      } else {
-        OnInputEnable();
       }
       return false;
     }
