@@ -66,6 +66,21 @@ static class TestUtil
 		return api.GetResponse<T>();
 	}
 
+	/// <summary>A fresh engine on the empty scene against the server, with two new users: Buddy has asked Me to be friends
+	/// (/friend/apply), and Me is logged in.</summary>
+	public static sysScene FriendRequest(ServerProcess server, out appNetworkElement.DataUser me, out appNetworkElement.DataUser buddy)
+	{
+		ResetEngine();
+		appNetwork.ChangeHostApi(server.Url);
+		sysScene scene = LoadScene("empty");
+		string myUuid = NetworkTests.Signup("Me"), buddyUuid = NetworkTests.Signup("Buddy");
+		me = NetworkTests.Login(myUuid);
+		buddy = NetworkTests.Login(buddyUuid);
+		Call<object>(new appNetElm_FriendApply(new appNetElm_FriendApply.Request { target_user_id = me.id }));
+		NetworkTests.Login(myUuid);
+		return scene;
+	}
+
 	/// <summary>The repository's root (the folder holding stubs/).</summary>
 	public static string Root
 	{

@@ -10,15 +10,8 @@ public class TextJobTests
 	{
 		using (ServerProcess server = new ServerProcess("GameServer", "--port {0}"))
 		{
-			TestUtil.ResetEngine();
-			appNetwork.ChangeHostApi(server.Url);
-			sysScene scene = TestUtil.LoadScene("empty");
-
-			string myUuid = NetworkTests.Signup("Me"), buddyUuid = NetworkTests.Signup("Buddy");
-			appNetworkElement.DataUser me = NetworkTests.Login(myUuid);
-			appNetworkElement.DataUser buddy = NetworkTests.Login(buddyUuid);
-			TestUtil.Call<object>(new appNetElm_FriendApply(new appNetElm_FriendApply.Request { target_user_id = me.id }));
-			NetworkTests.Login(myUuid);
+			appNetworkElement.DataUser me, buddy;
+			sysScene scene = TestUtil.FriendRequest(server, out me, out buddy);
 
 			appAsset.instance.Initialize();   // as appGameManager does at start
 			appAsset.instance.StartDownload();   // the title's download of the files it uses first, the message pack among them
