@@ -27,6 +27,7 @@ static class TestUtil
 		EngineHost.Reset();
 		appPlayerPrefs.DeleteSystem();
 		appPlayerPrefs.LoadPlayerFromJson(new sysJson(sysJson.Type.OBJECT));
+		appPlayerPrefs.SetBuddyFriend(null);   // the friends a last test's game fetched
 		sysEventController.ClearGroup();   // the last test's views are gone with its engine, their event keys too
 		string dir = Path.Combine(Path.GetTempPath(), "tests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dir);
