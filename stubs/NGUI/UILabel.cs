@@ -1,10 +1,11 @@
 // NGUI stand-in: UILabel keeps its text, font size and overflow (nothing is drawn).
+using UnityEngine;
 
 public class UILabel : UIWidget
 {
 	public enum Overflow { ShrinkContent, ResizeFreely }
 
-	string mText = "";
+	[SerializeField] string mText = "";
 
 	public string text { get { return mText; } set { mText = value ?? ""; } }
 	public int fontSize = 16;
