@@ -1,5 +1,5 @@
-// The title's jobs from the player's start: a server in maintenance, the name's length, and the map a broken-off battle
-// resumes on.
+// The title's jobs from the player's start: a server in maintenance, the terms' page, the name's length, and the map a
+// broken-off battle resumes on.
 using System;
 using System.IO;
 using Newtonsoft.Json.Linq;
@@ -41,6 +41,28 @@ public class TitleJobTests
 			Assert.True(shown, Player.Screen());
 		}
 		Directory.Delete(dir, true);
+	}
+
+	[Fact]
+	public void TermsReadOpensTheWebViewOnTheTablesPage()
+	{
+		using (ServerProcess server = new ServerProcess("GameServer", "--port {0}"))
+		{
+			TestUtil.ResetEngine();
+			appNetwork.ChangeHostApi(server.Url);
+			TextWriter console = Console.Out;
+			StringWriter log = new StringWriter();
+			Console.SetOut(log);   // the web view stand-in writes the page it is given to the log
+			try
+			{
+				Player.Start();
+				Assert.True(Tap("Read"), Player.Screen());
+				string url = appLocalMessageParam.GetString(appLocalMessageParam.Category.COMMON, "URL", "base", "legal");
+				Assert.True(TestUtil.Frames(() => Player.Find("Panel_WebView(Clone)") != null
+					&& log.ToString().Contains("WebViewObject LoadURL: " + url + Environment.NewLine)), Player.Screen());
+			}
+			finally { Console.SetOut(console); }
+		}
 	}
 
 	[Fact]
