@@ -140,6 +140,7 @@ public class UnitUpgradeJobTests : IClassFixture<HomeJobServer>
 		Assert.True(TestUtil.Frames(() => appPlayerPrefs.charaDatas.Single(c => c.id == top.id).char_id == 10100201), "not mutated; " + Player.Screen());
 		Assert.DoesNotContain(appPlayerPrefs.charaDatas, c => c.char_id == 11102101);
 		Assert.True(TestUtil.Frames(() => scene.viewController.GetView("unitStatus") != null), "no status; " + Player.Screen());
+		Assert.True(TestUtil.Frames(() => Player.Find("HPPlusMaxLabel") != null && Text("HPPlusMaxLabel") == "(80 left)"), Player.Screen());   // its ext_life_max 80000 at 1/1000
 	}
 
 	// The exchange screens: the first reward wants units of rarity 1 or more, of 30 luck together; a new player's unit (luck

@@ -63,9 +63,9 @@ static partial class Server
 			c.Luck = Math.Min(luck, luckMax);
 			c.ExtendLuck = (int)Math.Min(c.ExtendLuck + luck - c.Luck, Num(rarity["extend_luck_max"]));
 			if (c.Luck >= luckMax && c.BonusLuck == 0) c.BonusLuck = (int)Num(rarity["bonus_luck"]);
-			c.ExtHp = (int)Math.Min(c.ExtHp + m.ExtHp / 1000 * 1000, Num(chara["ext_life_max"]) * 1000);
-			c.ExtAtk = (int)Math.Min(c.ExtAtk + m.ExtAtk / 1000 * 1000, Num(chara["ext_atk_max"]) * 1000);
-			c.ExtSpd = (int)Math.Min(c.ExtSpd + m.ExtSpd / 1000 * 1000, Num(chara["ext_spd_max"]) * 1000);
+			c.ExtHp = (int)Math.Min(c.ExtHp + m.ExtHp / 1000 * 1000, Num(chara["ext_life_max"]));
+			c.ExtAtk = (int)Math.Min(c.ExtAtk + m.ExtAtk / 1000 * 1000, Num(chara["ext_atk_max"]));
+			c.ExtSpd = (int)Math.Min(c.ExtSpd + m.ExtSpd / 1000 * 1000, Num(chara["ext_spd_max"]));
 		}
 		u.Units.RemoveAll(mats.Contains);
 		JObject reply = UserAndChars(u);
