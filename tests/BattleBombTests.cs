@@ -1,6 +1,5 @@
 // The energy bomb: the battle's cheers (Panel_GameMain's CheerRoot, as appGameMainView joins them) take a device shake
 // between areas, their segments charge the team's bomb, and the flick's fire then sets it off.
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -9,22 +8,15 @@ public class BattleBombTests
 	[Fact]
 	public void ShakenCheersChargeTheBombThatThenGoesOff()
 	{
-		// The game scene's start and the battle view's stage load (as BattleJobTests.LoadHardStage), with a party leader: the first quest's map.
-		StageTests.LoadBattleTables();
-		appObjectLayer.Create();
-		new GameObject("appCharaManager").AddComponent<appCharaManager>().Initialize();
-		new GameObject("appProjectileManager").AddComponent<appProjectileManager>();
-		new GameObject("appBattleEvent").AddComponent<appBattleEvent>();
-		new GameObject("appEffectController").AddComponent<appEffectController>();
-		Camera.main.gameObject.AddComponent<appCameraOperator>();
-		appCommon.instance.playerDesc.Add(0, 1, "10100101", 1, true);
-		new GameObject("appTeamManager").AddComponent<appTeamManager>().Initialize();
-		appCommon.instance.battleInfo.Initialize();
-		appTeam team = appTeamManager.localTeam;
-		team.SetResource(MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(HomeJobServer.Data, "stages", "610001.json"))));
-		team.LoadMap("69000001", false);
-		team.LoadAreaMapAll(false);
-		team.SetupAreaMap();
+		// The game scene's start and the battle view's stage load, with a party leader: the first quest's map.
+		appTeam team = BattleJobTests.LoadStage("610001.json", "69000001", () =>
+		{
+			new GameObject("appProjectileManager").AddComponent<appProjectileManager>();
+			new GameObject("appBattleEvent").AddComponent<appBattleEvent>();
+			new GameObject("appEffectController").AddComponent<appEffectController>();
+			Camera.main.gameObject.AddComponent<appCameraOperator>();
+			appCommon.instance.playerDesc.Add(0, 1, "10100101", 1, true);
+		});
 		GameObject panel = (GameObject)Object.Instantiate(Resources.Load("FilesBuiltin/Prefabs/UI/InGame/Panel_GameMain"));
 		appUICheerController.Remove();   // as a battle view's release does (an earlier test's battle leaves its cheers)
 		appUICheerController.Create(NGUIUtil.FindChildAll(panel, "CheerRoot", true));

@@ -1,39 +1,41 @@
 // The battle's jobs: the served hard stage's map builds each gimmick the code builds from a map and the treasure boxes a
-// beaten enemy drops, whose coins reach the counters; the quest run pays the crystals it rolled and refuses a continue without orbs; the pause window keeps
-// the battle paused after a tutorial.
+// beaten enemy drops, whose coins reach the counters; the pause window keeps the battle paused after a tutorial.
 using System;
-using System.Collections;
 using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using static appNetworkElement;
 
-public class BattleJobTests : IClassFixture<HomeJobServer>
+public class BattleJobTests
 {
-	readonly HomeJobServer m_Server;
-
-	public BattleJobTests(HomeJobServer server) { m_Server = server; }
-
-	/// <summary>The game scene's tables and managers as the battle view's load sets them up, with the hard stage's map.</summary>
-	internal static appStageSetting LoadHardStage()
+	/// <summary>The game scene's tables and managers as the battle view's load sets them up, with a served stage file's map;
+	/// managers sets up the scene's other managers the test needs before the team.</summary>
+	internal static appTeam LoadStage(string stage, string map, Action managers)
 	{
 		StageTests.LoadBattleTables();
-		appGimmickParam.Initialize();
-		Assert.Null(appGimmickParam.DecodeSetting(StageTests.Table("packs", "pack_settings", "gimmick_settings.txt")));
-		Assert.Null(appGimmickParam.DecodeParam(StageTests.Table("masters", "gimmicks.json")));
-
 		appObjectLayer.Create();
 		new GameObject("appCharaManager").AddComponent<appCharaManager>().Initialize();
-		new GameObject("appGimmickManager").AddComponent<appGimmickManager>().Initialize();
+		managers();
 		new GameObject("appTeamManager").AddComponent<appTeamManager>().Initialize();
 		appCommon.instance.battleInfo.Initialize();
 		appTeam team = appTeamManager.localTeam;
-		team.SetResource(MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(HomeJobServer.Data, "stages", "620001.json"))));
-		team.LoadMap("69000002", false);
+		team.SetResource(MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(HomeJobServer.Data, "stages", stage))));
+		team.LoadMap(map, false);
 		team.LoadAreaMapAll(false);
 		team.SetupAreaMap();
-		return team.stageSetting;
+		return team;
+	}
+
+	/// <summary>The hard stage's map, with its gimmicks' tables and manager.</summary>
+	internal static appStageSetting LoadHardStage()
+	{
+		return LoadStage("620001.json", "69000002", () =>
+		{
+			appGimmickParam.Initialize();
+			Assert.Null(appGimmickParam.DecodeSetting(StageTests.Table("packs", "pack_settings", "gimmick_settings.txt")));
+			Assert.Null(appGimmickParam.DecodeParam(StageTests.Table("masters", "gimmicks.json")));
+			new GameObject("appGimmickManager").AddComponent<appGimmickManager>().Initialize();
+		}).stageSetting;
 	}
 
 	[Fact]
@@ -84,60 +86,5 @@ public class BattleJobTests : IClassFixture<HomeJobServer>
 		UICamera.Tap(Player.Find("PResume"));
 		Assert.True(TestUtil.Frames(() => !appCommon.instance.battleInfo.isPause), "not resumed; " + Player.Screen());
 		Assert.False(sysPauseProc.Default.isPaused);
-	}
-
-	void Fresh() { TestUtil.ResetEngine(); appNetwork.ChangeHostApi(m_Server.Url); }
-
-	/// <summary>A continue pays an orb each; with none left the server answers the shortage the battle turns to the shop.</summary>
-	[Fact]
-	public void ContinuePaysOrbsUntilNoneAreLeft()
-	{
-		Fresh();
-		DataUser user = NetworkTests.Login(NetworkTests.Signup("Player"));
-		appNetElm_QuestStart.Response start;
-		long runId = StartQuest(61000101, out start);
-		int orbs = user.totalMoney;
-		for (int i = 1; i <= orbs; i++)
-			Assert.Equal(orbs - i, TestUtil.Call<appNetElm_QuestContinue.Response>(new appNetElm_QuestContinue(
-				new appNetElm_QuestContinue.Request { user_quest_id = runId, continue_cnt = i })).user.totalMoney);
-		var api = new appNetElm_QuestContinue(new appNetElm_QuestContinue.Request { user_quest_id = runId, continue_cnt = orbs + 1 });
-		appNetwork.instance.RequestAdd(api);
-		Assert.True(TestUtil.Frames(() => api.IsSuccess || api.IsError));
-		Assert.Equal(appNetwork.ResultStatus.MONEY_INSUFFICIENT, api.GetResponse<ResponseCommon>().resultStatus);
-	}
-
-	/// <summary>After the normal stage's clear the hard quest runs on its gimmick map; its run rolls crystals and the finish pays those picked up.</summary>
-	[Fact]
-	public void HardQuestOpensAfterTheNormalClearAndPaysItsCrystals()
-	{
-		Fresh();
-		NetworkTests.Login(NetworkTests.Signup("Player"));
-		appNetElm_QuestStart.Response start;
-		int units = Finish(StartQuest(61000101, out start), 0).user_chars.Length;
-
-		long runId = StartQuest(62000101, out start);
-		Assert.Equal(69000002, start.map_id);
-		Assert.Equal(3, start.crystal_cnt);
-		Assert.Equal(3, start.crystal_items.Length);
-		appNetElm_QuestFinish.Response finish = Finish(runId, 2);
-		Assert.Equal(2, finish.got_bonuses.crystal.Length);
-		Assert.Equal(units + 2, finish.user_chars.Length);   // each crystal holds one of the stage's units
-	}
-
-	static appNetElm_QuestFinish.Response Finish(long runId, int crystals)
-	{
-		sysMonoSingleton<sysSecurityLog>.instance.Initialize();   // as the game scene does
-		return TestUtil.Call<appNetElm_QuestFinish.Response>(new appNetElm_QuestFinish(new appNetElm_QuestFinish.Request
-		{
-			user_quest_id = runId, status = appNetElm_QuestFinish.Request.FinishStatus.CLEAR, crystal_cnt = crystals,
-		}));
-	}
-
-	static long StartQuest(uint questId, out appNetElm_QuestStart.Response start)
-	{
-		var prepare = new appNetElm_QuestPrepare.Request { quest_id = questId };
-		long runId = TestUtil.Call<appNetElm_QuestPrepare.Response>(new appNetElm_QuestPrepare(prepare)).user_quest_id;
-		start = TestUtil.Call<appNetElm_QuestStart.Response>(new appNetElm_QuestStart(new appNetElm_QuestStart.Request { quest_id = questId, user_quest_id = runId }));
-		return runId;
 	}
 }

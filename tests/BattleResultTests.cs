@@ -67,6 +67,7 @@ public class BattleResultTests : IClassFixture<HomeJobServer>
 		appPlayerPrefs.gotBonus = finish.got_bonuses;
 		appPlayerPrefs.SetCharaData(finish.user_chars);
 		int unit = Assert.Single(finish.got_bonuses.crystal).item_id;
+		Assert.Contains(finish.user_chars, c => c.char_id == unit);   // the crystal picked up holds one of the stage's units, paid as a unit
 
 		appGameResultWindowView result = new appGameResultWindowView("result");
 		scene.viewController.Push("result", result);
