@@ -6,14 +6,20 @@ using Xunit;
 
 public class BattleShotTests
 {
-	/// <summary>The hard stage, and the served projectile table as the download hands it on.</summary>
-	static appStageSetting LoadHardStageAndShots()
+	/// <summary>The served projectile table as the download hands it on.</summary>
+	internal static void LoadShots()
 	{
-		appStageSetting stage = BattleJobTests.LoadHardStage();
 		sysJson table = new sysJson();
 		table.Decode(-1, File.ReadAllText(Path.Combine(HomeJobServer.Data, "packs", "pack_projectile", "projectiles.txt")));
 		appProjectileParam.Initialize();
 		Assert.Null(appProjectileParam.DecodeParam(table));
+	}
+
+	/// <summary>The hard stage, and the served projectile table.</summary>
+	static appStageSetting LoadHardStageAndShots()
+	{
+		appStageSetting stage = BattleJobTests.LoadHardStage();
+		LoadShots();
 		return stage;
 	}
 
