@@ -1,5 +1,5 @@
 // The energy bomb: the battle's cheers (Panel_GameMain's CheerRoot, as appGameMainView joins them) take a device shake
-// between areas, their segments charge the team's bomb, and the flick's fire then sets it off.
+// between areas, their segments charge the team's bomb, and the flick's fire then throws it: its blow lands and strikes.
 using UnityEngine;
 using Xunit;
 
