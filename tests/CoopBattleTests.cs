@@ -13,8 +13,9 @@ public class CoopBattleTests
 		return layer != null ? layer.GetView("gameMain") as appGameMultiView : null;
 	}
 
-	/// <summary>The guest's battle loads once the host's game has, shows its players, marks itself GAMING and holds its start
-	/// until the host sets the room GAMING; then it plays its start into the main state, its life on its player.</summary>
+	/// <summary>The guest's room view follows the host's TOGAME with the room's quest, keeping its connection; its battle loads
+	/// once the host's game has, shows its players, marks itself GAMING and holds its start until the host sets the room
+	/// GAMING; then it plays its start into the main state, its life on its player.</summary>
 	[Fact]
 	public void GuestsBattleStartsWithTheHost()
 	{
@@ -27,15 +28,18 @@ public class CoopBattleTests
 			string guestUuid = appPlayerPrefs.GetUuid();
 			NetworkTests.Login(host.GetRoom().GetOwner());   // the host's game prepares its run under its own session
 			long hostRun = TestUtil.Call<appNetElm_QuestPrepare.Response>(new appNetElm_QuestPrepare(
-				new appNetElm_QuestPrepare.Request { quest_id = 61000101 })).user_quest_id;
+				new appNetElm_QuestPrepare.Request { quest_id = CoopJobTests.QuestId })).user_quest_id;
 			NetworkTests.Login(guestUuid);
 			CoopJobTests.Join(lobby, host);
 			var guest = host.GetPlayer(appPhotonManager.instance.GetPlayerId());
 			appCommon.instance.valueList.SetField("multi", true);   // as the guest's home sets it for the lobby
 
+			appCommon.instance.valueList.SetField("quest", string.Empty);
 			EngineHost.loadLevel = Player.LoadScene;   // the room view's PushScene("game") builds the game scene as the player does
 			host.GetRoom().SetState(appTeamManager.MasterState.TOGAME);
 			Assert.True(TestUtil.Frames(() => guest.GetState() == appTeamPlayer.State.TOGAME), "guest did not follow");
+			Assert.Equal(CoopJobTests.QuestId.ToString(), appCommon.instance.valueList.GetFieldString("quest"));   // the room's quest
+			Assert.False(appHomeQuestMultiView.IsCancel);   // the connection stays for the battle
 			host.GetRoom().SetQuestId(hostRun);   // the host's game loaded: its run published, its player LOADED
 			host.GetLocalPlayer().SetState(appTeamPlayer.State.LOADED);
 			Assert.True(TestUtil.Frames(() => guest.GetState() == appTeamPlayer.State.GAMING, 120), "guest not set up; " + Player.Screen());

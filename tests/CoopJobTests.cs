@@ -5,7 +5,7 @@ using Xunit;
 
 public class CoopJobTests
 {
-	const int QuestId = 61000101;
+	internal const int QuestId = 61000101;
 
 	/// <summary>The host's room (passcode 123) registered with the game server, and the guest's lobby open with the
 	/// passcode given; returns the host's client.</summary>
@@ -87,29 +87,6 @@ public class CoopJobTests
 			Assert.Equal("Host", Label("Panel_QuestMultiRoom(Clone)/Player01/PlayerName"));
 			Assert.Equal("Guest", Label("Panel_QuestMultiRoom(Clone)/Player02/PlayerName"));
 			Assert.Null(Player.Find("Panel_QuestMultiRoom(Clone)/Btn_Start"));
-			lobby.viewController.Release();
-			host.Release();
-			appPhotonManager.DestroyInstance();
-		}
-	}
-
-	/// <summary>The host starts: its room goes to TOGAME, and the guest's room view follows into the battle with the
-	/// host's quest, its player marked TOGAME.</summary>
-	[Fact]
-	public void GuestFollowsTheHostIntoTheBattle()
-	{
-		using (ServerProcess photon = new ServerProcess("PhotonServer", "{0}"))
-		using (ServerProcess game = new ServerProcess("GameServer", "--port {0} --photon-port " + photon.Port))
-		{
-			appHomeQuestMultiView lobby;
-			appPhotonManager host = HostAndLobby(game, photon, 123, out lobby);
-			Join(lobby, host);
-			int guestId = appPhotonManager.instance.GetPlayerId();
-			appCommon.instance.valueList.SetField("quest", string.Empty);
-			host.GetRoom().SetState(appTeamManager.MasterState.TOGAME);   // as the host's room view starts the game
-			Assert.True(TestUtil.Frames(() => host.GetPlayer(guestId).GetState() == appTeamPlayer.State.TOGAME), "guest did not follow");
-			Assert.Equal(QuestId.ToString(), appCommon.instance.valueList.GetFieldString("quest"));
-			Assert.False(appHomeQuestMultiView.IsCancel);   // the connection stays for the battle
 			lobby.viewController.Release();
 			host.Release();
 			appPhotonManager.DestroyInstance();
