@@ -62,6 +62,7 @@ public class CoopResultTests : IClassFixture<HomeJobServer>
 
 		appGameResultWindowView result = new appGameResultWindowView("result");
 		scene.viewController.Push("result", result);
+		Assert.True(TestUtil.Frames(() => Player.Find("ResultLogNoDeath/Player02NoDeath") != null && Player.Find("ResultLogNoDeath/Player03NoDeath") == null, 30), "no details; " + Player.Screen());   // a row for each player
 		Next("Btn_ResultMultiScoreNext", "Btn_ScoreBg", result);
 		Next("Btn_ScoreBg", "Btn_RewardDetailNext", result);
 		Next("Btn_RewardDetailNext", "RankUpNumberAfterLabel", result);
