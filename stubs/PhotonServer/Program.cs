@@ -91,8 +91,10 @@ static class PhotonServer
 		case PhotonWire.OpJoinLobby:
 			peer.Nick = (Get(p, PhotonWire.KeyNick) as string) ?? string.Empty;
 			peer.InLobby = true;
-			Respond(peer, code, 0, new Dictionary<byte, object>());
+			// The room list goes before the answer: a client is in the lobby only with its list, which the game checks a
+			// room against in the frame it sees itself there (the two frames may be taken in by different Service calls).
 			Send(peer, RoomList());
+			Respond(peer, code, 0, new Dictionary<byte, object>());
 			break;
 
 		case PhotonWire.OpCreateRoom:
@@ -127,8 +129,8 @@ static class PhotonServer
 		case PhotonWire.OpLeave:
 			Leave(peer);
 			peer.InLobby = true;
-			Respond(peer, code, 0, new Dictionary<byte, object>());
 			Send(peer, RoomList());
+			Respond(peer, code, 0, new Dictionary<byte, object>());
 			break;
 
 		case PhotonWire.OpSetProperties:
