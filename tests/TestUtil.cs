@@ -24,6 +24,10 @@ static class TestUtil
 	/// saved data (uuid, unit locks, purchases) dropped as its own data deletion does, and the views' event groups.</summary>
 	public static void ResetEngine()
 	{
+		// A table load the last test's end cut off must not outlive its engine: the download tips decoded on a worker (so
+		// valid) with the coroutine that marks them loaded gone, every later scene's load (appScene.Load) waits for them.
+		SpinWait.SpinUntil(() => !sysThreadManager.HasInstance() || sysThreadManager.instance.ToActiveJobArray().Length == 0, 30000);
+		if (!appTipsParam.isDownloadLoaded) appTipsParam.InitializeDownload();
 		EngineHost.Reset();
 		appPlayerPrefs.DeleteSystem();
 		appPlayerPrefs.LoadPlayerFromJson(new sysJson(sysJson.Type.OBJECT));
