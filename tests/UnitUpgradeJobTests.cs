@@ -96,6 +96,7 @@ public class UnitUpgradeJobTests : IClassFixture<HomeJobServer>
 		Open(scene, "unitComposite", new appHomeUnitCompositeView("unitComposite", top.id));
 		Taps("Material/ItemMaterial/ItemButton01", "Grid/ItemButton01", "Btn_OnesPlaceUp", "Btn_CounterOK", "Btn_SelectOk");
 		Assert.True(TestUtil.Frames(() => Player.Find("CannotLabel") != null), "no refusal; " + Player.Screen());
+		Assert.Equal("Not enough coins.", Text("CannotLabel"));
 		Assert.Equal("2500", Text("CostLabel/CostNumberLabel"));
 		Assert.False(Player.Find("Btn_Edit").GetComponent<UIButton>().isEnabled);
 	}
