@@ -760,7 +760,8 @@ public class appStageSetting
 
 		appGameParam.BattleInfo info = appCommon.instance.battleInfo;
 		area.CallElement( o => {
-			if( o.IsOption( appObjectElement.OPTION_MULTILIFE ) )
+			// In co-op a boss shares its life too: it takes OPTION_MULTILIFE only when its object initializes, after this load.
+			if( o.IsOption( appObjectElement.OPTION_MULTILIFE ) || ( info.isMultiPlay && area.bossElements.Contains( o ) ) )
 			{
 				info.AddMultiLife( area.index, o.GetGuid(), o.GetLifeMax() );
 			}

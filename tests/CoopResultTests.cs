@@ -1,6 +1,7 @@
 // Co-op's result (issue 15, job 2): the result view of a cleared co-op battle of two players as the player drives it,
-// its multi-score, score, reward, rank-up and friend pages; the partner the friend page shows gets the friend request,
-// and the last page leaves for home.
+// its multi-score page naming the player whose blow felled the boss's shared life, its score, reward, rank-up and
+// friend pages; the partner the friend page shows gets the friend request, and the last page leaves for home.
+using System.IO;
 using UnityEngine;
 using Xunit;
 using static appGameParam.BattleInfo;
@@ -54,7 +55,22 @@ public class CoopResultTests : IClassFixture<HomeJobServer>
 		appCommon.instance.playerDesc.Add(0, 1, "10100101", host.leader_user_char_id, true);
 		new GameObject("appTeamManager").AddComponent<appTeamManager>().Initialize();
 		appTeamManager.instance.AddTeam(1, true, "Guest", 1, guest.id, appCommon.instance.playerDesc);
-		appCommon.instance.battleInfo.Result(0, new[] { new PlayerResult { id = 0 }, new PlayerResult { id = 1 } });
+		// The host's lane: its boss, once up, falls to the guest's (player 1's) blow through the shared life.
+		appGameParam.BattleInfo info = appCommon.instance.battleInfo;
+		info.isMultiPlay = info.isHostPlayer = true;   // as the host's appGameMultiView sets them
+		Assert.Null(appBossParam.DecodeSetting(StageTests.Table("packs", "pack_bosssettings", "boss_settings.txt")));   // the download cleared them
+		Assert.Null(appBossParam.DecodeParam(StageTests.Table("masters", "bosses.json")));
+		appTeam team = appTeamManager.localTeam;
+		team.SetResource(MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(HomeJobServer.Data, "stages", "610001.json"))));
+		team.LoadMap("69000001", false);
+		team.LoadAreaMapAll(false);
+		team.SetupAreaMap();
+		new GameObject("appBattleEvent").AddComponent<appBattleEvent>();   // as the game scene has it
+		appObjectElement boss = team.stageSetting.FindElement(1, "b0001");
+		boss.Instantiate(true);
+		Assert.True(TestUtil.Frames(() => boss.IsOption(appObjectElement.OPTION_MULTILIFE)), "boss not up");
+		boss.SetLife(1, 0f, false);
+		info.Result(team.stageSetting.GetAreaInfo(1).GetLastAttacker(), new[] { new PlayerResult { id = 0 }, new PlayerResult { id = 1 } });
 		appCommon.instance.valueList.SetField("multi", true);
 		appPlayerPrefs.prePlayerRank = host.rank;
 		host.rank++;
@@ -63,6 +79,9 @@ public class CoopResultTests : IClassFixture<HomeJobServer>
 		appGameResultWindowView result = new appGameResultWindowView("result");
 		scene.viewController.Push("result", result);
 		Assert.True(TestUtil.Frames(() => Player.Find("ResultLogNoDeath/Player02NoDeath") != null && Player.Find("ResultLogNoDeath/Player03NoDeath") == null, 30), "no details; " + Player.Screen());   // a row for each player
+		GameObject finisher = Player.Find("ResultLogBossFinished/Name2");   // the boss-finish row names the guest, not a draw
+		Assert.True(finisher != null && Player.Find("ResultLogBossFinished/Draw") == null, Player.Screen());
+		Assert.Equal("Player 2", finisher.GetComponent<UILabel>().text);
 		Next("Btn_ResultMultiScoreNext", "Btn_ScoreBg", result);
 		Next("Btn_ScoreBg", "Btn_RewardDetailNext", result);
 		Next("Btn_RewardDetailNext", "RankUpNumberAfterLabel", result);
