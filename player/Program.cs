@@ -12,6 +12,10 @@ using UnityEngine;
 public static class Player
 {
 	const float FrameTime = 1f / 30f;
+	// The battle camera's field of view: from the areas' distance (appStageSetting's zoom, 100) it shows the world's
+	// metres about 17 high and 30 wide (a stage area's view), as the game's other battle cameras keep about that distance
+	// (the cut-in 100 from its target, the result 130, the boss focus 200); the engine's default 60 showed 115 high.
+	public const float BattleFieldOfView = 10f;
 
 	// The scene classes by the names the game loads, and the scene objects each one expects beside it.
 	static readonly Dictionary<string, Type[]> Scenes = new Dictionary<string, Type[]>
@@ -58,7 +62,7 @@ public static class Player
 		camera.tag = "MainCamera";
 		camera.AddComponent<Camera>();
 		camera.AddComponent<UICamera>();
-		if (name == "game") camera.AddComponent<appCameraOperator>();
+		if (name == "game") { camera.AddComponent<appCameraOperator>(); camera.GetComponent<Camera>().fieldOfView = BattleFieldOfView; }
 		GameObject root = new GameObject("UI Root");
 		root.tag = "UIROOT";
 		root.AddComponent<UIRoot>();

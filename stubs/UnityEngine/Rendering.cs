@@ -7,9 +7,10 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		internal bool orthographic;
-		internal float fieldOfView = 60f, nearClipPlane = 0.3f;
+		internal float nearClipPlane = 0.3f;
 		internal Rect rect = new Rect(0f, 0f, 1f, 1f);
 
+		public float fieldOfView { get; set; } = 60f;
 		public float orthographicSize { get; set; } = 5f;
 		public int cullingMask { get; set; } = -1;
 
