@@ -352,6 +352,7 @@ public class appGameCameraActView : sysViewBase
 		// This pops the last act's camera; it assumes at least one act was pushed while the view
 		// was open.
 		appCameraOperator.instance.PopCamera(true);
+		m_IsInited = false;
 	}
 
 	/*--------------------------------------------------------------------------*/
