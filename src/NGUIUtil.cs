@@ -354,10 +354,10 @@ public static class NGUIUtil
 			{
 				if (sw > 0)
 				{
-					// Padding values are copied directly from spriteSourceSize x, y, w and h. No
-					// subtraction against sourceSize takes place.
+					// Left and top padding come from spriteSourceSize x and y; right and bottom
+					// padding are what remains of sourceSize after the trimmed rectangle.
 					int leftPadding = source.GetFieldInt("x");
-					int rightPadding = source.GetFieldInt("w");
+					int rightPadding = original.GetFieldInt("w") - (source.GetFieldInt("x") + source.GetFieldInt("w"));
 					sprite.paddingLeft = leftPadding;
 					sprite.paddingRight = rightPadding;
 				}
@@ -365,7 +365,7 @@ public static class NGUIUtil
 				if (sh > 0)
 				{
 					int topPadding = source.GetFieldInt("y");
-					int bottomPadding = source.GetFieldInt("h");
+					int bottomPadding = original.GetFieldInt("h") - (source.GetFieldInt("y") + source.GetFieldInt("h"));
 					sprite.paddingTop = topPadding;
 					sprite.paddingBottom = bottomPadding;
 				}
