@@ -233,6 +233,8 @@ public class NGUIWindowBase : MonoBehaviour
       {
         return closeGroup.IsDisable();
       }
+      // With no close group, the window counts as closed at once.
+      return true;
     }
 
     return false;
