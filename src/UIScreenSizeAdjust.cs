@@ -109,7 +109,7 @@ public class UIScreenSizeAdjust : MonoBehaviour
             m_SclRatio = baseScrSclRatio / rsclRatio;
 
             //スクリーンベースサイズを基準に、実際のサイズを調整
-            m_CutVertical = (Screen.height - ( Screen.width / baseScrSclRatio ));
+            m_CutVertical = (scrh - ( scrw / baseScrSclRatio ));
         }
         m_IsInitialize = true;
     }
