@@ -13,9 +13,10 @@ public class UVScroll : MonoBehaviour
     {
         get
         {
-            // Renderer.material gives a per-renderer material instance, so the offset only changes
-            // this object.
-            return GetComponent<Renderer>().material;
+            // Renderer.material gives a per-renderer material instance, so in play mode the offset
+            // only changes this object. In edit mode the shared material is used instead.
+            Renderer renderer = GetComponent<Renderer>();
+            return Application.isPlaying ? renderer.material : renderer.sharedMaterial;
         }
     }
 

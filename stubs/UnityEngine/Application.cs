@@ -17,6 +17,8 @@ namespace UnityEngine
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 		// The game never sets it and counts frames with it; 60 as on its devices.
 		public static int targetFrameRate { get; set; } = 60;
+		// The player is always a running game, never the editor.
+		public static bool isPlaying { get { return true; } }
 
 		// The level loads at the end of the current frame (EngineHost.loadLevel builds it).
 		public static void LoadLevel(string name) { EngineHost.s_PendingLevel = name; }

@@ -92,6 +92,9 @@ namespace UnityEngine
 			set { Instance(); if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; }
 		}
 
+		// The materials this renderer shares with others (its own copies once material has been read).
+		public Material sharedMaterial { get { return m_Materials.Length > 0 ? m_Materials[0] : null; } }
+
 		public Material[] materials
 		{
 			get { Instance(); return (Material[])m_Materials.Clone(); }
