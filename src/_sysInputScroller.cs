@@ -143,10 +143,9 @@ public class sysInputScroller
                             m_PinchZoom = m_PinchStartZoom + (len - m_PinchLength) * m_ZoomRatio * 0.0025f;
                         }
 
-                        // This gap must exceed 5 before the zoom is applied, and each application
-                        // moves only 10% of the gap. So the 2.5 change in that example is not
-                        // applied until the fingers spread further.
-                        if (Mathf.Abs(m_PinchZoom - m_Zoom) > 5.0f)
+                        // While any gap remains, each frame moves the zoom 10% of the gap, so the
+                        // 2.5 change in that example is reached gradually.
+                        if (Mathf.Abs(m_PinchZoom - m_Zoom) > 0.0f)
 						{
 							float zoom = m_Zoom + (m_PinchZoom - m_Zoom) * 0.1f;
 
