@@ -177,11 +177,11 @@ public class appAttackController : sysMonoBehaviour
 					{
 						// 衝突オブジェクト
 						sysHitController.Result result = hit.GetResult(i);
-						// Every live result this frame is sent damage. isDamageSend keeps only the
-						// outcome of the last one sent.
+						// Every live result this frame is sent damage. isDamageSend is true if any
+						// one of them was sent.
 						if (result != null && appObjectUtil.IsAlive(result))
 						{
-							isDamageSend = SendDamage(result);
+							isDamageSend |= SendDamage(result);
 						}
 					}
 				}
