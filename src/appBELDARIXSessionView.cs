@@ -174,10 +174,11 @@ public class appBELDARIXSessionView : sysViewBase
         {
             appUIUtil.CloseConnectingIcon();
         };
-        // On error the phase stays GetTokenWait and nothing in this view moves it on, so the
-        // screen is never popped.
+        // On error the phase moves to End, so the screen is popped without opening the
+        // partner app.
         api.OnError = (elm) =>
         {
+            SetPhase(Phase.End);
         };
         api.OnSuccess = (elm) =>
         {
