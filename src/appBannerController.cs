@@ -250,7 +250,7 @@ public class appBannerController
 
         if (m_IsSingle)
         {
-            appNetworkElement.DataBanner param = m_ParamTbl[0];
+            appNetworkElement.DataBanner param = m_ParamTbl[m_Idx];
 
             if (!string.IsNullOrEmpty(param.asset))
             {
