@@ -124,10 +124,9 @@ public static class appBannerParam
                         // priority.
                         appEventParam.Data d = data[0];
                         appStageParam.Data stageData = appStageParam.GetData(d.GetStageId().ToString());
-                        // stageData is dereferenced here before its null check further down, so a
-                        // missing stage throws here.
-                        appNetworkElement.DataBanner banner = m_QuestDatas.Find(o => o.id == stageData.GetBannerId());
-                        if (appNetworkUtil.IsValidServerId(banner.id))
+                        // A missing stage skips the lookup and reaches the warning further down.
+                        appNetworkElement.DataBanner banner = stageData != null ? m_QuestDatas.Find(o => o.id == stageData.GetBannerId()) : default(appNetworkElement.DataBanner);
+                        if (stageData == null || appNetworkUtil.IsValidServerId(banner.id))
                         {
                             if (stageData != null)
                             {
