@@ -191,7 +191,7 @@ public class appBattleEventData {
 
             // A null constructor (ASSIST) adds nothing and does not advance n. Any payload bytes
             // for that type would then be read as the next type byte.
-            Request req = this.CREATE_TBL[type]();
+            Request req = this.CREATE_TBL[type] != null ? this.CREATE_TBL[type]() : null;
             if (req != null) {
                 try {
                     // Each request returns its own byte length so the cursor can advance. A short
