@@ -488,12 +488,11 @@ public class appBossAction_Attack : appBossAction
         int num = m_ListAdditionalProcess.Count;
         for( int i = 0; i < num; i++ ) {
             AdditionalProcess.ProcessType type = m_ListAdditionalProcess[i].Process;
-            // A NONE process would index at -1 here and throw, so every listed process needs a
-            // real type.
-            if( m_DoneAddProcessTypes[(int)type] ) {
+            // A NONE process has no done slot; it still updates so DoProcess can report it.
+            if( (int)type >= 0 && m_DoneAddProcessTypes[(int)type] ) {
                 continue;
             }
-            if( m_ListAdditionalProcess[i].Update( boss, this ) ) {
+            if( m_ListAdditionalProcess[i].Update( boss, this ) && (int)type >= 0 ) {
                 m_DoneAddProcessTypes[(int)type]  = true;
             }
         }
