@@ -195,7 +195,7 @@ public class appBossAction_ChargeAttack : appBossAction_Attack
                 m_ChargeEffect = null;
             }
 
-            string effName = m_EffPrefix;
+            string effName = m_EffPrefix + EFF_SURFIX[m_EffCount];
 
             if( m_EffAttachDst != null )
             {
