@@ -105,6 +105,11 @@ public class appBossAction_ConditionDamage : appBossAction
         {
             m_Owner.PlayAnim(appCharaAnim.DAMAGE, 1.0f);
             m_Phase = (int)ProcessPhase.LOOP;
+
+            if( boss != null )
+            {
+                boss.ResetDizzy(type);
+            }
         }
     }
 
