@@ -36,6 +36,20 @@ public class appBossAction_ConditionDamageForAir : appBossAction_ConditionDamage
         base._Dizzy_Begin();
 
         m_FallHeight = m_Owner.GetPos().y;
+
+        // 開始アニメが無い場合も落下から始める
+        if( m_Phase != (int)ProcessPhase.START )
+        {
+            boss.SetFall( true );
+
+            m_Owner.PlayAnim(ANIM_FALL, 1.0f);
+            m_Phase = (int)ProcessPhase.FALL;
+
+            if( boss != null )
+            {
+                boss.ResetDizzy(type);
+            }
+        }
     }
 
     //--------------------------------------------------------------------------
