@@ -44,11 +44,11 @@ public class appBossAction_ConditionDamageForNineTails : appBossAction_Condition
 		}
 		else
 		{
-			// While the boss is in the air, the fall state is cleared so that the fall can go
+			// While the boss is in the air, the fall state is set so that the fall can go
 			// ahead under gravity.
-			if (boss.GetFall())
+			if (!boss.GetFall())
 			{
-				boss.SetFall( false );
+				boss.SetFall( true );
 			}
 		}
 	}
