@@ -105,9 +105,9 @@ public class appBossAction_MoveAirToTarget : appBossAction {
 					float sign_x = distance.x * result.x;
 					float sign_y = distance.y * result.y;
 
-					// Both axes must still be short of the target, so a move with zero x or y
-					// distance completes on the first frame.
-					if(sign_x > 0.0f && sign_y > 0.0f)
+					// Every axis with a distance must still be short of the target; an axis with
+					// zero distance is ignored.
+					if((sign_x > 0.0f || distance.x == 0.0f) && (sign_y > 0.0f || distance.y == 0.0f) && (sign_x > 0.0f || sign_y > 0.0f))
 					{
 						m_Owner.SetMoveVct(speed);
 					}
@@ -278,8 +278,8 @@ public class appBossAction_MoveAirToTarget : appBossAction {
 
 											float distance = Vector3.Distance(m_StartPos,pos);
 
-											// Keeps the element farthest from the start position.
-											if(distanceMax < distance)
+											// Keeps the element nearest to the start position.
+											if(distance < distanceMax)
 											{
 												distanceMax = distance;
 												m_TargetPos = pos;
