@@ -284,6 +284,11 @@ public class appBossAction_ZakoSummon : appBossAction_ChargeAttack
                         }
                     }
                 }
+                // コピー元が見つからなければ召喚情報も空にする.
+                if( m_RefSummonParamList.Count <= 0 )
+                {
+                    m_ListSummonInfo.Clear();
+                }
             }
         }
     }
