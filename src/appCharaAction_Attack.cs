@@ -96,8 +96,8 @@ public class appCharaAction_Attack : appCharaAction
 	{
 		// A character without an element drops back to idle here. Everything below dereferences
 		// element.
-		if ( m_Owner.element == null && m_Owner.RequestAction( Type.NUT ) == true ) {
-			return true;
+		if ( m_Owner.element == null ) {
+			return m_Owner.RequestAction( Type.NUT );
 		}
 
 		// Enemies never take player-input cancels or follow moves.
