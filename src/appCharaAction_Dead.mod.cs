@@ -120,7 +120,6 @@ public class appCharaAction_Dead : appCharaAction
         else
         {
             m_State.Reset( "begin" );
-            m_Owner.UpdateGambitForce( appGambitCondition.Type.OBJECT_DEAD );
         }
 
         // 空中移動しない
