@@ -78,7 +78,7 @@ public class appCharaKobunAction_Attack : appCharaKobunAction
 				appCharaElement leader = kobun.GetLeader();
 
 				// 追跡対象.
-				appChara target = leader.GetOwner() as appChara;
+				appChara target = leader != null ? leader.GetOwner() as appChara : null;
 
 				// By default the follower returns after attacking. It does not return if it uses
 				// projectiles or if the leader is running.
@@ -150,15 +150,15 @@ public class appCharaKobunAction_Attack : appCharaKobunAction
 		// タイプキャスト.
 		appCharaKobun kobun = m_Owner as appCharaKobun;
 
-		// Leader stays null if the owner is not an appCharaKobun. SetAttackInfo below still reads
-		// leader.attackHit.
+		// Leader stays null if the owner is not an appCharaKobun. SetAttackInfo below then uses
+		// the owner's own hit controller.
 		appChara leader = null;
 
 		// 攻撃対象の取得
 		if( kobun != null ){
 			appCharaElement leaderCharaElement = kobun.GetLeader();
 
-			leader = leaderCharaElement.GetOwner() as appChara;
+			leader = leaderCharaElement != null ? leaderCharaElement.GetOwner() as appChara : null;
 
 			if( leader != null ){
 				// 移動方向.
@@ -183,10 +183,10 @@ public class appCharaKobunAction_Attack : appCharaKobunAction
 
 			// 攻撃情報を設定.
 			m_Owner.ClearAttackInfo();
-			// The attack uses the leader's hit controller, not the follower's own.
+			// The attack uses the leader's hit controller when there is a leader, else the follower's own.
 			m_Owner.SetAttackInfo( appObject.DamageType.NORMAL
 								, m_Owner.GetAttackParam( "default" )
-								, leader.attackHit
+								, leader != null ? leader.attackHit : m_Owner.attackHit
 								, result != null ? result.result.intersection : Vector3.zero
 								);
 		}
