@@ -36,7 +36,7 @@ public class appCharaKobunAction_BackStep : appCharaKobunAction
 		{
 			appCharaElement leader = kobun.GetLeader();
 
-			appChara owner = leader.GetOwner() as appChara;
+			appChara owner = ( leader != null ) ? leader.GetOwner() as appChara : null;
 
 			if( owner != null )
 			{
