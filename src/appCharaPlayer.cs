@@ -227,8 +227,9 @@ public class appCharaPlayer : appChara {
     }
 
     public bool IsCom() {
-        // GetPlayer() is used here without a null check, unlike the other callers in this class.
-        return GetPlayer().isCom;
+        // With no team, the character is not treated as a computer character.
+        appTeamPlayer team = GetPlayer();
+        return team != null && team.isCom;
     }
 
     public bool IsAutoBattle() {
@@ -443,9 +444,8 @@ public class appCharaPlayer : appChara {
         switch(GetAutoBattle()) {
         case AutoMode.ADVANCE:
             {
-                // Here team is used without a null check, even though the block above allows it to
-                // be null.
-                appObject.OperationType operationType = team.operation.GetOperationType();
+                // With no team there is no attack request, so the character advances.
+                appObject.OperationType operationType = team != null ? team.operation.GetOperationType() : appObject.OperationType.STOP;
                 //auto_battle攻撃操作
                 if(operationType == appObject.OperationType.ATTACK_1 && 
                    IsOperationUpdate() == true) {
