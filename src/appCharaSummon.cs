@@ -93,10 +93,11 @@ public class appCharaSummon : appChara {
         }
         
         if(GetActionType() == (int)appCharaAction.Type.NUT) {
-        	// The interval is never reset here. After 0.5s in NUT it requests ATTACK_1 on every
-        	// frame NUT is still active.
+        	// The interval is reset on each request. After 0.5s in NUT it requests ATTACK_1, then
+        	// waits another 0.5s while NUT is still active.
         	m_AttackInterval += sysTimerManager.DeltaTime;
             if(m_AttackInterval > 0.5f) {
+                m_AttackInterval = 0f;
                 m_Element.SetAttackId("default");
                 m_Element.SetOperationType(OperationType.ATTACK_1);
             }
