@@ -235,15 +235,14 @@ public static class appCollectionParam
 			
 			if( data.Decode( node ) )
 			{
-				if( m_Datas.ContainsKey( key ) )
+				if( m_Datas.ContainsKey( data.GetCharaId() ) )
 				{
 					appDebugMenu.LogWarning( "同名のID値を持つ図鑑データが存在します > "+key );
 				}
 				else
 				{
-					// Entries are stored under their chara_id, but the duplicate check above tests
-					// the "id" value, so two entries sharing a chara_id with different ids would
-					// make Add throw.
+					// Entries are stored under their chara_id, and the duplicate check above tests
+					// the same chara_id value.
 					m_Datas.Add( data.GetCharaId(), data );
 				}
 			}
