@@ -586,11 +586,13 @@ public class appCommonWindowView : appUIWindowViewBase
 						luck.SetLuckMax("LuckMax");
 						luck.SetExtLuckLabel("ExtLuck");
 						
-						// Unlike the id, which is read through a null check above, charParams[i]
-						// is read here with no check, so a null entry throws.
-						luck.SetLuckValue(charParams[i].luck,
-										charParams[i].bonusLuck,
-										charParams[i].extLuck);
+						// As with the id above, a null entry in charParams leaves the luck value unset.
+						if(charParams[i] != null)
+						{
+							luck.SetLuckValue(charParams[i].luck,
+											charParams[i].bonusLuck,
+											charParams[i].extLuck);
+						}
 
 						container.luckIcon = luck;
 					}
@@ -663,10 +665,10 @@ public class appCommonWindowView : appUIWindowViewBase
 				}
 				else
 				{
-					// With maxPerLine 4 and 6 children the width is (6 % 4) * cellWidth, which is
-					// 2 cells, and the height is 6 / 4 = 1 row. Both use integer division.
-					iconWindow.width = (int)((childCount % grid.maxPerLine) * grid.cellWidth);
-					iconWindow.height = (int)((childCount / grid.maxPerLine) * grid.cellHeight);
+					// With maxPerLine 4 and 6 children the width is 4 cells (one full row) and the
+					// height is 2 rows, counting the partial last row.
+					iconWindow.width = (int)(Mathf.Min(childCount, grid.maxPerLine) * grid.cellWidth);
+					iconWindow.height = (int)(((childCount + grid.maxPerLine - 1) / grid.maxPerLine) * grid.cellHeight);
 
 				}
 			}
@@ -678,8 +680,8 @@ public class appCommonWindowView : appUIWindowViewBase
 				}
 				else
 				{
-					iconWindow.width = (int)((childCount / grid.maxPerLine) * grid.cellWidth);
-					iconWindow.height = (int)((childCount % grid.maxPerLine) * grid.cellHeight);
+					iconWindow.width = (int)(((childCount + grid.maxPerLine - 1) / grid.maxPerLine) * grid.cellWidth);
+					iconWindow.height = (int)(Mathf.Min(childCount, grid.maxPerLine) * grid.cellHeight);
 				}
 			}
 		}
@@ -1081,10 +1083,10 @@ public class appCommonWindowView : appUIWindowViewBase
 	{
 		if(m_Labels[(int)m_Type].buttons == null)
 		{
-			// The first call sets button 0 no matter what index is given. For example,
-			// SetButtonLabel("OK", 1) on an empty set puts the text on slot 0.
-			m_Labels[(int)m_Type].buttons = new LabelExt[1] { new LabelExt() };
-			m_Labels[(int)m_Type].buttons[0].SetText(msg);
+			// The first call sizes the set to index + 1 and puts the text on the given slot.
+			m_Labels[(int)m_Type].buttons = new LabelExt[index + 1];
+			m_Labels[(int)m_Type].buttons[index] = new LabelExt();
+			m_Labels[(int)m_Type].buttons[index].SetText(msg);
 			return;
 		}
 
@@ -1104,10 +1106,12 @@ public class appCommonWindowView : appUIWindowViewBase
 		else
 		{
 			LabelExt labelButton = m_Labels[(int)m_Type].buttons[index];
-			if(labelButton != null)
+			if(labelButton == null)
 			{
-				labelButton.SetText(msg);
+				labelButton = new LabelExt();
+				m_Labels[(int)m_Type].buttons[index] = labelButton;
 			}
+			labelButton.SetText(msg);
 		}
 	}
 
