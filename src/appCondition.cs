@@ -179,6 +179,13 @@ public class appCondition
 							else if ( Single.TryParse( str, out vf ) ) work.Add( kv.Key, vf );
 							else work.Add( kv.Key, str );
 						}
+						else if ( kv.Value.isFloat )
+						{
+							var vf = workJson.GetFieldFloat( kv.Key );
+							var vi = workJson.GetFieldInt( kv.Key );
+							if ( vi == vf ) work.Add( kv.Key, vi );
+							else work.Add( kv.Key, vf );
+						}
 					}
 				}
 			}
