@@ -364,7 +364,7 @@ public class appDropItem : sysMonoBehaviour
 	public void SetReflectParams( UnityEngine.Vector3 rate, int count )
 	{
 		m_ReflectRate = rate;
-		m_BoundCount = count;
+		m_BoundCountMax = count;
 	}
 
 	//! 重力の倍率をセットする
