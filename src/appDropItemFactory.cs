@@ -324,7 +324,7 @@ public class appDropItemFactory
 	public void SetCreateParam( float createTime, float interval, CreateParam.CreateType createType )
 	{
 		m_Param.createTime = createTime;
-		m_Param.interval = interval;
+		CreateInterval = interval;
 		m_Param.createType = createType;
 	}
 
