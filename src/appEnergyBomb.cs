@@ -805,6 +805,10 @@ public class appEnergyBomb {
 
         for (int i = 0; i < EFFECT_NUM; i++)
         {
+            if (m_Effects[i] == null)
+            {
+                continue;
+            }
             if (index == i)
             {
                 m_Effects[i].gameObject.SetActive(true);
@@ -1167,7 +1171,10 @@ public class appEnergyBomb {
         m_CoreObject.SetActive(false);
         foreach (sysEffect effect in m_Effects)
         {
-            effect.DrawDisable();
+            if (effect != null)
+            {
+                effect.DrawDisable();
+            }
         }
         appSoundManager.instance.PlaySE("genkiHitExplo");
     }
