@@ -195,10 +195,17 @@ static public class appEventParam
         break;
       }
 
+      ClearInfo next = null;
       for(int i = 0; i < info.postConds.Count; i ++){
-        if(info.postConds[i].category != appCommonParam.StageCategory.HARD)
-          info = info.postConds[0];
+        if(info.postConds[i].category != appCommonParam.StageCategory.HARD){
+          next = info.postConds[i];
+          break;
+        }
       }
+      if(next == null){
+        break;
+      }
+      info = next;
     }
     return info.stageId;
   }
