@@ -1856,15 +1856,18 @@ public class appGambit {
                     // decoded child's condition is registered with the controller, but its own
                     // children's conditions are registered one level down by this same call.
                     childs   = new Param[list.Count];
+                    int     count   = 0;
                     
                     for ( int i = 0; i < list.Count; i++ ) {
                         Param   param   = new Param();
 
                         if ( param.Decode( parent, (IDictionary)list[i] ) ) {
-                            childs[i]   = param;
+                            childs[count++]   = param;
                             parent.controller.AddCondition( param.cond );
                         }
                     }
+                    
+                    Array.Resize( ref childs, count );
                 }
                 
                 return true;
