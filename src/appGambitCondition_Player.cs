@@ -118,7 +118,8 @@ public class appGambitCondition_PlayerPosDirc : appGambitCondition
 	{
 		get
 		{
-			appObjectElement _player = m_Element.GetTeam().GetPlayerLeader().GetObjectMostRight();
+			appTeam _team = m_Element.GetTeam();
+			appObjectElement _player = (_team != null) ? _team.GetPlayerLeader().GetObjectMostRight() : null;
 			if (_player != null)
 			{
 				if (m_Type == Type.PLAYER_POS_DIRC_LEFT)
