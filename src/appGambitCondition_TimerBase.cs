@@ -85,6 +85,7 @@ public class appGambitCondition_TimerBase : appGambitCondition_Float
 		if (instance != null)
 		{
 			this.m_iValue = instance.m_iValue;
+			this.m_originalLimit = instance.m_originalLimit;
 		}
 	}
 
