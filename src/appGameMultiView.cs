@@ -275,6 +275,7 @@ public class appGameMultiView : appGameMainView
 							appPhotonManager.instance.Disconnect();
 							// After 30 seconds in this state, the guest drops the room and starts
 							// the quest on its own, without the host id.
+							RequestApiQuestStart();
 							SetPhase( Phase.START_API_WAIT );
 						}
 						return;
