@@ -342,10 +342,9 @@ public class BattleInfo {
 			}
 
 			// 敵の怒りカウントを進める.
-			if ( appTeamManager.localTeam != null )
+			if ( appTeamManager.localTeam != null && appTeamManager.localPlayer != null )
             {
-				// Checks localTeam but calls on localPlayer, so localPlayer must not be null when
-				// localTeam is set.
+				// Anger advances only when both localTeam and localPlayer are set.
 				appTeamManager.localPlayer.CallElement( (o) =>
                 {
 					// Anger grows in milliseconds of frame time and only while the timer runs.
