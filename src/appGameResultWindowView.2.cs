@@ -215,10 +215,9 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 					if (!waveRanking.isPlayedOpenSE && state.time > 0.2f && m_WaveRankList != null && m_WaveBonusIndex < m_WaveRankList.Count)
 					{
 						int[] array2 = (m_WaveRankList[m_WaveBonusIndex] == null) ? null : m_WaveRankList[m_WaveBonusIndex].playerRanks;
-						// array2 is null when this wave's entry is null, and reading Length would
-						// then throw; the catch below logs that and skips the rest of this frame's
-						// phase step.
-						if (m_OwnIndex < array2.Length)
+						// array2 is null when this wave's entry is null, and the open sound is
+						// then skipped.
+						if (array2 != null && m_OwnIndex < array2.Length)
 						{
 							int num2 = array2[m_OwnIndex];
 							// A rank of 1 or below plays the winning sound, and any rank above 1
@@ -375,7 +374,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 					}
 					if (state.time > num7)
 					{
-						contribute.Out();
+						if (contribute != null) contribute.Out();
 						SetPhase(Phase.MULTI_SCORE_CONTRIBUTE_TEXT_OUT);
 					}
 				}
@@ -471,7 +470,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 					}
 					if (state.time > num9)
 					{
-						noDeath.Out();
+						if (noDeath != null) noDeath.Out();
 						SetPhase(Phase.MULTI_SCORE_NO_DEATH_TEXT_OUT);
 					}
 				}
@@ -563,7 +562,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 					}
 					if (state.time > num11)
 					{
-						lastAttack.Out();
+						if (lastAttack != null) lastAttack.Out();
 						SetPhase(Phase.MULTI_SCORE_LAST_ATTACK_TEXT_OUT);
 					}
 				}
