@@ -172,7 +172,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 					if( nameObj != null )
 					{
 						bool isActive = false;
-						if( i < startingPlys.Length && battle != null )
+						if( i < startingPlys.Length && startingPlys[i] != null && battle != null )
 						{
 							int id = startingPlys[i].GetId();
 							appGameParam.BattleInfo.PlayerResult result = battle.GetPlayerResult( id );
