@@ -781,9 +781,8 @@ public partial class appGameResultWindowView : appUIWindowViewBase {
 					return ;
 				}
 				// The value is clamped to 0..3. A value of 0 hides the window, so
-				// RANK_SPRITE[value - 1] is only reached with 1..3 when the window is active. A
-				// Rank child that is active while the window is hidden is still looked up, though;
-				// when value is 0 that index would be -1.
+				// RANK_SPRITE[value - 1] is only reached with 1..3. A Rank child that is active
+				// while the window is hidden is not looked up when value is 0.
 				value = Mathf.Clamp( value, 0, 3 );
 				windowRoot.SetActive( value > 0 );
 
@@ -791,7 +790,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase {
 				if( js != null )
 				{
 					js.SetActive(type == DropType.CONTRIBUTE);
-					if( js.activeSelf )
+					if( js.activeSelf && value > 0 )
 					{
 						var sprite = NGUIUtil.FindChildComponentAll<UISprite>( js, "RankSprite", true );
 						if( sprite != null ) sprite.spriteName = RANK_SPRITE[value - 1];
