@@ -521,6 +521,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
             // Coins are spawned no faster than GENERATE_INTERVAL, at most one per call.
             if (m_ElapsedTime >= GENERATE_INTERVAL)
             {
+                m_ElapsedTime = 0f;
                 if (m_Origin != null)
                 {
                     if (m_GenerateParamList.Count > 0)
