@@ -232,7 +232,7 @@ public class appGimmick : appObject
 		appObjectData.AssetBase asset = m_Element.data.GetAsset();
 		if(asset != null) {
 			// Moves on to set-up only after the load finishes; without an asset there is no
-			// request and the state stays in load.
+			// request and set-up follows at once.
 			m_LoadRequest = appAsset.loader.LoadBuiltinFile(true, "prefabs/gimmick/" + asset.GetFileName(), null);
 		}
                 
@@ -240,7 +240,7 @@ public class appGimmick : appObject
 
 	protected override void StateLoad(sysStateMachine state)
 	{
-		if (m_LoadRequest != null && !m_LoadRequest.isBusy)
+		if (m_LoadRequest == null || !m_LoadRequest.isBusy)
 		{
 			RequestState("setup");
 		}
