@@ -151,11 +151,13 @@ public static class appGimmickParam
 			if (lv <= 1) {
 				return m_Launchers[0];
 			}
-			// The clamp uses GetLvMax() from the base data, not the last launcher's level. If
-			// GetLvMax() is above the highest launcher level, i lands on the last entry and i+1
-			// runs past the end.
+			// The clamp uses GetLvMax() from the base data, and then the last launcher's level, so
+			// a level above the highest launcher reuses the top definition.
 			if (lv > GetLvMax()) {
 				lv = GetLvMax();
+			}
+			if (lv > m_Launchers[m_Launchers.Length-1].GetLv()) {
+				lv = m_Launchers[m_Launchers.Length-1].GetLv();
 			}
 
 			int i = m_Launchers.Length-1;
