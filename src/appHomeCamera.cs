@@ -41,7 +41,7 @@ public class appHomeCamera : MonoBehaviour
 	private sysStateMachine m_State;
 
 	/// <summary>
-	/// The ids stay -1 until the states are added in the constructor.
+	/// The ids stay -1 until the states are added in Awake.
 	/// </summary>
 	int m_InitState = -1;
 	int m_IdleState = -1;
@@ -54,6 +54,13 @@ public class appHomeCamera : MonoBehaviour
 	/// コンストラクタ.
 	/// </summary>
 	public appHomeCamera()
+	{
+	}
+
+	/// <summary>
+	/// 初期化処理.
+	/// </summary>
+	private void Awake()
 	{
 		// If no Camera is on this object, Position reads as zero and writes are ignored.
 		Camera component = gameObject.GetComponent<Camera>();
