@@ -865,9 +865,8 @@ public class appHomeDeckSelectView : sysViewBase
 		bool isBuddy = !(m_BuddyData == null);
 		appPlayerPrefs.UserDeckParam.MemberParam buddyParam = null;
 
-		// Only the first GetValidMemberCount slots are read, so empty slots are never handed to
-		// the sort.
-		for (int i = 0; decks != null && i < decks.GetValidMemberCount(); ++i)
+		// Every slot is read, and empty slots are skipped, so they are never handed to the sort.
+		for (int i = 0; decks != null && i < decks.count; ++i)
 		{
 			// バディは最後尾固定
 			if(isBuddy && (i >= 3))		//スロットは　+1している.
@@ -878,7 +877,7 @@ public class appHomeDeckSelectView : sysViewBase
 			}
 
 			appPlayerPrefs.UserDeckParam.MemberParam memberParam = decks.GetParam(i);
-			if (memberParam != null)
+			if (memberParam != null && memberParam.isValid)
 			{
 				appNetworkElement.DataChara unitData;
 				if (appPlayerPrefs.TryGetCharaData(memberParam.id, out unitData))
@@ -1405,8 +1404,11 @@ public class appHomeDeckSelectView : sysViewBase
 		UITeam team = m_UI.Current;
 		// The selected deck is saved before the four-member check, so it is kept even when the
 		// start is refused.
-		appPlayerPrefs.selectedDeckIndex = m_SelectDeckIndex;
-		appPlayerPrefs.SavePlayer();
+		if(m_SelectDeckIndex >= 0)
+		{
+			appPlayerPrefs.selectedDeckIndex = m_SelectDeckIndex;
+			appPlayerPrefs.SavePlayer();
+		}
 
 		// クエスト画面に行けないかどうかチェック(4人そろっていないといけない)
 		if(team.GetCharaNum() < 4)
