@@ -129,10 +129,10 @@ public class appHomeEventQuestDetailsView : sysViewBase
         m_UI.Target.SetParamId((int)charaIds[cnt++]);
 
         // 取得系ID設定
-        for (int i = 0; i < Mathf.Min(charaIds.Length, 8); i++)
+        for (int i = 0; i < Mathf.Min(charaIds.Length - 1, 8); i++)
         {
-            // The cursor starts at 1 while i runs up to min(length, 8), so the last pass reads
-            // charaIds[length] when length is 8 or less; with 3 ids, i = 2 asks for charaIds[3].
+            // The cursor starts at 1, so i stops at min(length - 1, 8) and the last pass reads
+            // charaIds[length - 1] at most.
             m_UI.Taker.SetParamId(i, (int)charaIds[cnt++]);
         }
         // Hidden from the start; it is shown only while an icon is held.
