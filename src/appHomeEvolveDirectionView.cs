@@ -339,8 +339,8 @@ public class appHomeEvolveDirectionView : sysViewBase
 		}
 		m_EvolvedChara.gameObject.transform.parent = pivot.transform;
 		m_EvolvedChara.SetDisp( false );
-		// The evolved model is kept hidden and off to the side here; this code never turns it on
-		// again, and only its roar plays in StateWait_Begin.
+		// The evolved model is kept hidden and far below the view until it has loaded;
+		// StateEvolvedCharaLoad_Main then shows it at its body radius.
 		m_EvolvedChara.gameObject.transform.localPosition = Vector3.down*1000f;
 
 		// 素材を消す
@@ -354,6 +354,8 @@ public class appHomeEvolveDirectionView : sysViewBase
 	{
 		if( m_EvolvedChara != null && m_EvolvedChara.isValid )
 		{
+			m_EvolvedChara.gameObject.transform.localPosition = Vector3.down*m_EvolvedChara.GetBodyRadius();
+			m_EvolvedChara.SetDisp( true );
 			state.RequestState( "flashOut" );
 		}
 	}
