@@ -363,8 +363,8 @@ public class appHomeFriendInviteView : sysViewBase
 			return false;
 		}
 
-		// Cleared before the request goes out and set back to true only by the wait state, so a
-		// second tap before then is rejected by the check above.
+		// Cleared before the request goes out and set back to true by the wait state or on a
+		// failed request, so a second tap before then is rejected by the check above.
 		m_IsEndInvite = false;
 		m_State.RequestState( "invite" );
 		appNetElm_InvitationGenerate.Request req = new appNetElm_InvitationGenerate.Request();
@@ -399,9 +399,15 @@ public class appHomeFriendInviteView : sysViewBase
 					NGUILoading.Destroy();
 				}
 			};
-			// On failure the view stays in the invite state with m_IsEndInvite false, so both
-			// invite buttons keep returning early until the view is reopened.
+			// On failure the indicator the invite state kept up is removed and the view returns to
+			// the main state with m_IsEndInvite true, so both invite buttons can be used again.
 			elm.OnError = delegate( appNetworkElement element ) {
+				if( NGUILoading.HasInstance() )
+				{
+					NGUILoading.Destroy();
+				}
+				m_IsEndInvite = true;
+				m_State.RequestState( "main" );
 				OnInputEnable();
 			};
 		}
@@ -467,6 +473,12 @@ public class appHomeFriendInviteView : sysViewBase
 				}
 			};
 			elm.OnError = delegate( appNetworkElement element ) {
+				if( NGUILoading.HasInstance() )
+				{
+					NGUILoading.Destroy();
+				}
+				m_IsEndInvite = true;
+				m_State.RequestState( "main" );
 				OnInputEnable();
 			};
 		}
