@@ -115,6 +115,7 @@ public class appHomeGachaDetailView : sysViewBase {
 	// 開く
 	//-------------------------------------------------------------------------
 	protected override void StateOpen_Begin (sysStateMachine state) {
+    m_BtnContainer.RootObject.SetActive(true);
   }
 	
 	//---------------------------------------------
