@@ -847,10 +847,15 @@ public class appHomeGachaDirectionView : sysViewBase
 		// 集まるエフェクトを解放.
 		if(m_GatherEffects != null)
 		{
-			// Entries are null where a connector "item_orb_N" was not found, and this loop calls
-			// members on each entry.
+			// Entries are null where a connector "item_orb_N" was not found, and this loop skips
+			// those entries.
 			foreach(sysEffect effect in m_GatherEffects)
 			{
+				if(effect == null)
+				{
+					continue;
+				}
+
 				// 描画しなくする.
 				effect.DrawDisable();
 
@@ -1360,8 +1365,11 @@ public class appHomeGachaDirectionView : sysViewBase
 				{
 					for(int i = 0; m_GatherEffects != null && i < m_GatherEffects.Length; ++i)
 					{
-						// Null entries from missing connectors are not skipped here.
-						m_GatherEffects[i].Stop();
+						// Null entries from missing connectors are skipped here.
+						if(m_GatherEffects[i] != null)
+						{
+							m_GatherEffects[i].Stop();
+						}
 					}
 
 					// エフェクトを作成.
@@ -1409,7 +1417,10 @@ public class appHomeGachaDirectionView : sysViewBase
 			// which case this loop does nothing.
 			for(int i = 0; i < m_GatherEffects.Length; ++i)
 			{
-				m_GatherEffects[i].Stop();
+				if(m_GatherEffects[i] != null)
+				{
+					m_GatherEffects[i].Stop();
+				}
 			}
 	
 			// 集まったオーブを破棄.
