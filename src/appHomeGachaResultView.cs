@@ -70,9 +70,8 @@ public class appHomeGachaResultView : sysViewBase
 		bool isLoadAdditional = false;
 		
 		// For several results the word atlas is needed only if some character is a first get; a
-		// single result always loads it. A null array would throw at this Length check before the
-		// loop's null test is reached.
-		if( datas.Length > 1 )
+		// single result always loads it. A null array loads nothing.
+		if( datas != null && datas.Length > 1 )
 		{
 			for( int i=0; datas != null && i < datas.Length ; i++ )
 			{
@@ -90,7 +89,7 @@ public class appHomeGachaResultView : sysViewBase
 				}
 			}
 		}
-		else if( datas.Length == 1 ) isLoadAdditional = true;
+		else if( datas != null && datas.Length == 1 ) isLoadAdditional = true;
 		
 		if( isLoadAdditional )
 		{
@@ -586,7 +585,7 @@ public class appHomeGachaResultView : sysViewBase
 		//	Input events.
 	protected override bool OnTouchReturn(sysEventController.Message msg)
 	{
-		if( !m_IsBonusDisp )
+		if( !m_IsBonusDisp && m_Gets != null )
 		{
 			appNetworkElement.DataItem[] bonus = m_Gets.getBonus;
 			if( bonus != null
