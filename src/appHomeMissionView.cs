@@ -749,9 +749,8 @@ public class appHomeMissionView : sysViewBase {
 			if (m_Message != null) { UILabelExtUtil.SetTagText(m_Message, data.desc); }
 
 			if (m_Button != null) {
-				// The button shows only when the mission is cleared with its reward unclaimed. The
-				// isEnabled logic below covers the other states.
-				m_Button.gameObject.SetActive(tmpStatus.state == appNetworkElement.DataAchievement.State.Achieved);
+				// The button shows only when it is enabled: a cleared mission with its reward
+				// unclaimed, or an OpenURL mission with no server status.
 
 				bool isRecieve = false;
 				string msg = string.Empty;
@@ -769,6 +768,7 @@ public class appHomeMissionView : sysViewBase {
 					msg = appMessageParam.GetString(appMessageParam.Category.UI, "HomeTop", "Mission", "buttonRecieve");
 				}
 				m_Button.isEnabled = isRecieve;
+				m_Button.gameObject.SetActive(isRecieve);
 
 				if (m_BtnMessage != null) { m_BtnMessage.text = msg; }
 			}
@@ -1769,11 +1769,13 @@ public class appHomeMissionView : sysViewBase {
 				m_CurrentIndex = (m_CurrentIndex <= 0)? 0 : m_CurrentIndex - 1;
 				m_NewOpenId = m_Datas[m_CurrentIndex].Id;
 			}
+		} else {
+			Refresh(m_Datas);
 		}
 		m_State.RequestState("bodyClose");
 		// Set after the bodyClose request but before that state starts, so bodyClose sees it when
 		// it begins.
-		m_IsRefreshWithList = true;
+		m_IsRefreshWithList = appNetworkUtil.IsValidServerId(m_NewOpenId);
 	}
 
 	private void OnRecieveErrorBegin() {
