@@ -383,9 +383,9 @@ public class appHomeOtherWindowView : appUIWindowViewBase
 
 			case 10:
 			{
-				// The stored flag is inverted rather than read from the toggle, so each decision
-				// flips the saved value once no matter what the checkbox shows.
-				appPlayerPrefs.ScreenReverse	= !appPlayerPrefs.ScreenReverse;
+				// The stored flag is read from the toggle, so the saved value matches what the
+				// checkbox shows.
+				appPlayerPrefs.ScreenReverse	= m_UI.ScreenReverse.GetCheck();
 				appPlayerPrefs.SaveOption();
 				state.proc	= 20;
 				// Resets the state timer so the half-second wait in step 20 counts from the moment
