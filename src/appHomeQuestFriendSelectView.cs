@@ -672,12 +672,12 @@ public class appHomeQuestFriendSelectView : sysViewBase
 
 		// Non-friends are not filtered by last-played time. If any chosen one is still inside the
 		// interval, the method returns true so the caller fetches a fresh list.
-		bool ret = true;
+		bool ret = false;
 		foreach( var info in otherBuddy)
 		{
 			// 前回プレイ日時から一定時間経過していない.
 			if( !info.CheckElapsedLastPlayedWith(now) ) {
-				ret = false;
+				ret = true;
 				break;
 			}
 		}
