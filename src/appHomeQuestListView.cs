@@ -504,7 +504,7 @@ public class appHomeQuestListView : sysViewBase {
 
                 UIWidget wdgt = (m_StagePivots[i] != null) ? m_StagePivots[i].widget : null;
                 if(wdgt != null) {
-                    wdgt.gameObject.SetActive((i <= m_ValidStages.Length));
+                    wdgt.gameObject.SetActive((i < m_ValidStages.Length));
                 }
             }
 
@@ -2162,7 +2162,9 @@ public class appHomeQuestListView : sysViewBase {
 
             // Events of the chosen phase from every entry are combined into one list for the
             // schedule.
-            datas.AddRange(targets);
+            if(targets != null) {
+                datas.AddRange(targets);
+            }
         }
 
         return datas.ToArray();
