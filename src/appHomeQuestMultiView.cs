@@ -1406,9 +1406,12 @@ public class appHomeQuestMultiView : sysViewBase
 	private void StateMainRoom_End(sysStateMachine state)
 	{
 		OnInputDisable();
-		// Leaving the main room state always leaves the Photon room, whatever the reason for the
-		// exit.
-		appPhotonManager.instance.LeaveRoom();
+		// Leaving the main room state always leaves the Photon room while a manager exists,
+		// whatever the reason for the exit.
+		if( appPhotonManager.instance != null )
+		{
+			appPhotonManager.instance.LeaveRoom();
+		}
 	}
 
 	/// <summary>
