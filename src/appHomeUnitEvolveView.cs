@@ -335,8 +335,8 @@ public class appHomeUnitEvolveView : sysViewBase
 
 		if(isEvolved==true && msg.valueList.TryGetField("index", out index) == true)
 		{
-			// Evolved targets open in PARAM mode using the param id; the base and material
-			// characters open in DATA mode further down.
+			// Evolved and material targets open in PARAM mode using the param id; the base
+			// character opens in DATA mode further down.
 			int id = m_UI.GetEvolvedId(index.v_int);
 
 			viewController.ClosePush("unitStatus", new appHomeUnitStatusView("unitStatus", id, appHomeUnitStatusView.ViewMode.PARAM));
@@ -368,6 +368,10 @@ public class appHomeUnitEvolveView : sysViewBase
 				if(success == true)
 				{
 					selected = m_UI.GetCharMaterialId(iPage, iMat);
+
+					viewController.ClosePush("unitStatus", new appHomeUnitStatusView("unitStatus", (int)selected, appHomeUnitStatusView.ViewMode.PARAM));
+
+					return false;
 				}
 			}
 		}
@@ -1437,7 +1441,7 @@ public class appHomeUnitEvolveView : sysViewBase
 				return false;
 			}
 
-			for(int i = 0; i < m_Pages.Length; i++)
+			for(int i = 0; m_Pages != null && i < m_Pages.Length; i++)
 			{
 				if(m_Pages[i].IsIconsSetuped() == false)
 				{
