@@ -2886,7 +2886,7 @@ public class appHomeUnitListView : appUIWindowViewBase
                 }
                 List<Icon> icons = category.icons;
 
-                for (int j = 0; icons != null && j < icons.Count; j++)
+                for (int j = (icons != null) ? icons.Count - 1 : -1; j >= 0; j--)
                 {
                     Icon tmpIcon = icons[j];
                     if (tmpIcon == null)
