@@ -248,6 +248,15 @@ public class appHomeUnitReferenceDetailsView : sysViewBase
 		{
 			m_UI.Release();
 		}
+
+		if(m_BtnContainer != null)
+		{
+			if(m_BtnContainer.RootObject != null)
+			{
+				Object.Destroy(m_BtnContainer.RootObject);
+			}
+			m_BtnContainer = null;
+		}
 	}
 
 	void CreateClone()
