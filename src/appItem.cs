@@ -783,7 +783,7 @@ public class appItem : sysMonoBehaviour {
 
 		// 特にダメだった場合
 		if(isStateMain) {
-			Vector2 pos = m_Pos;
+			Vector2 pos = finalPos;
 			float dist = (pos - touchPos).sqrMagnitude;
 			float rad = appItemController.instance.itemHitRadius;
 			if(dist <= rad * rad) {
