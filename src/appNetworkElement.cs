@@ -821,7 +821,7 @@ public class appNetworkElement : sysNetworkElement {
 				foreach ( KeyValuePair<string, sysJson> fieldJson in field.dict ) {
 					DataDropBox idata;
 					idata = new DataDropBox();
-					idata.Parse(fieldJson.Value);
+					idata.Decode(fieldJson.Value);
 					boxes[i] = idata;
 					
 					// カウントアップ
