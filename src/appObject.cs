@@ -5401,14 +5401,14 @@ public class appObject : sysMonoBehaviour
 
 	public appObject.DamageMessage SendDamage(appObject sender, float pow, appAttackParam.Damage dmg, Vector3 pos, Vector3 dirc, appObject.DamageType damageType)
 	{
-		appObject.DamageMessage damageMessage = (pow != 0f) ? new appObject.DamageMessage(sender, pow, dmg, pos, dirc, damageType) : new appObject.DamageMessage(this, sender, dmg, pos, dirc, damageType);
+		appObject.DamageMessage damageMessage = (pow != 0f) ? new appObject.DamageMessage(this, sender, pow, dmg, pos, dirc, damageType) : new appObject.DamageMessage(this, sender, dmg, pos, dirc, damageType);
 		this.SendDamage(damageMessage);
 		return damageMessage;
 	}
 
 	public appObject.DamageMessage SendDamage(appObject sender, float pow, appAttackParam.Damage dmg, Vector3 pos, Vector3 dirc, appConditionProcessor.Result condition, appObject.DamageType damageType)
 	{
-		appObject.DamageMessage damageMessage = (pow != 0f) ? new appObject.DamageMessage(sender, pow, dmg, pos, dirc, damageType) : new appObject.DamageMessage(this, sender, dmg, pos, dirc, damageType);
+		appObject.DamageMessage damageMessage = (pow != 0f) ? new appObject.DamageMessage(this, sender, pow, dmg, pos, dirc, damageType) : new appObject.DamageMessage(this, sender, dmg, pos, dirc, damageType);
 		damageMessage.condition = condition;
 		this.SendDamage(damageMessage);
 		return damageMessage;
