@@ -242,6 +242,7 @@ public class appObjectElement : sysElement
 	protected float m_DepthOffset;
 	protected appObject.MoveType m_MoveType;
 	protected int m_Option;
+	private bool m_DamageSharing;
 
 	/// <summary>
 	/// Raw gambit data held until SetupGambit builds m_Gambit from it and then clears it.
@@ -447,9 +448,8 @@ public class appObjectElement : sysElement
 		if(m_AirRange != 1.0f){
 			json.AddField("airrange", (float)m_AirRange);
 		}
-		// Because OPTION_STATE_4 is the sign bit, an option value with it set fails this test and
-		// no opt field is written at all.
-		if(m_Option > 0){
+		// Written whenever any persistent bit is set, whatever the state bits hold.
+		if((m_Option & ~(appObjectElement.OPTION_FLAG_MASK | appObjectElement.OPTION_STATE_MASK)) != 0){
 			// Dynamic flag and state bits are left out so a reload starts without them.
 			json.AddField("opt", m_Option & ~(appObjectElement.OPTION_FLAG_MASK | appObjectElement.OPTION_STATE_MASK));
 		}
@@ -513,7 +513,8 @@ public class appObjectElement : sysElement
 			}
 		}
 		SetMoveAirHeight(m_AirRange);		
-
+		sysJson jsonRefId = json.GetField("refId");
+		m_RefId = (jsonRefId != null)? jsonRefId.str: string.Empty;
 	}
 	/// <summary>
 	/// ライフオーバーライト.
@@ -595,11 +596,11 @@ public class appObjectElement : sysElement
 	{
 		m_Option &= ~optionBit;
 		
-		// Clearing either bit re-enables the owner's damage hit even if the other bit is still
+		// Clearing either bit re-enables the owner's damage hit only when the other bit is not
 		// set.
 		if((optionBit & (appObjectElement.OPTION_SLEEP | appObjectElement.OPTION_DAMAGEHIT_DISABLE)) != 0+0){
 			//! 他からもセットされるのでオーナーに必要.
-			if(m_Owner != null){
+			if(m_Owner != null && !IsOption(appObjectElement.OPTION_SLEEP | appObjectElement.OPTION_DAMAGEHIT_DISABLE)){
 				m_Owner.damageHit.SetIgnore(false);
 			}
 		}
@@ -833,19 +834,24 @@ public class appObjectElement : sysElement
 		if(IsOption(appObjectElement.OPTION_DAMAGESHARE)){
 			var damageShares = GetDamageShares();
 			if(damageShares != null && damageShares.Length > 0){
+				m_DamageSharing = true;
+				try{
 				for(int i = 0; i < damageShares.Length; i++){
 					appObjectElement element = damageShares[i].element;
 					// Dead or missing share targets are skipped; a target with an owner gets
 					// damage through it, otherwise directly.
-					if(element != null && element.isAlive){
+					if(element != null && element.isAlive && !element.m_DamageSharing){
 						if(element.hasOwner){
 							element.GetOwner().OnDamageLifeDown(msgReg, damage);
 						}else{
-							// Two elements that share with each other and have no owners keep
-							// passing damage back until one dies.
+							// Elements already passing on this hit are skipped, so each one
+							// takes it once.
 							element.SendDamage(msgReg, damage);
 						}
 					}
+				}
+				}finally{
+					m_DamageSharing = false;
 				}
 			}
 		}
