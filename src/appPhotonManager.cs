@@ -252,7 +252,6 @@ public class appPhotonManager : MonoBehaviour
 			}
 			// 1/T  1000/10 = 100Hz
 			Thread.Sleep(10);
-			break;
 		}
 	}
 	
