@@ -653,8 +653,8 @@ public static class appPlayerPrefs
 		}
 
 		foreach (appNetworkElement.DataChara data in charaDatas) {
-			if (data.char_id == id) {
-				return condition.Invoke(data);
+			if (data.char_id == id && condition.Invoke(data)) {
+				return true;
 			}
 		}
 		return false;
@@ -1283,6 +1283,7 @@ public static class appPlayerPrefs
 		}
 
 		public void Decode(sysJson json) {
+			Clear();
 			if (json == null || json.count <= 0) {
 				return;
 			}
