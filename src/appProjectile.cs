@@ -444,6 +444,10 @@ public class appProjectile : sysMonoBehaviour
 			return;
 		}
 
+		// 時間スケール・スローの経過.
+		UpdateTimeScale();
+		UpdateSlowScale();
+
 		// オンファイアSE.
 		if (m_IsOnStartSE) {
 			UpdateOnStartSE();
@@ -1692,7 +1696,7 @@ public class appProjectile : sysMonoBehaviour
 		m_Velocity += own_param.additionalSpeed * m_ActionTimeScale ;
 		if (action.data.basicParam.brakeRate > 0.01f) {
 			// 減速度を受け取る.
-			m_Velocity *= ( 1.0f - own_param.brakeRate ) * m_ActionTimeScale ;
+			m_Velocity *= ( 1.0f - own_param.brakeRate * m_ActionTimeScale ) ;
 		}
 
 		// 重力加速度を受け取る.
@@ -2661,7 +2665,7 @@ public class appProjectile : sysMonoBehaviour
 		float result = Vector3.Dot( ownMove.normalized, destVec.normalized ) ;
 
 		// When the view range is 0 or at least 360, homing is never restricted.
-		return( result <= viewAngle * Mathf.Deg2Rad ) ;
+		return( result >= Mathf.Cos( viewAngle * 0.5f * Mathf.Deg2Rad ) ) ;
 	}
 
 	//==================================================================================
@@ -3180,7 +3184,7 @@ public class appProjectile : sysMonoBehaviour
 				{
 					// Only axis-aligned boxes swap their axes. For an OBB the rotation in
 					// UpdateOBB turns the box instead.
-					if( m_IsOBBHit[ i ] == false && Vector2.Dot( (Vector2)m_Direction, Vector2.right ) < Mathf.Epsilon )
+					if( m_IsOBBHit[ i ] == false && Mathf.Abs( Vector2.Dot( (Vector2)m_Direction, Vector2.right ) ) < Mathf.Epsilon )
 					{
 						// When moving straight up, width and height trade places and so does the
 						// offset, so the box follows the motion.
@@ -4296,6 +4300,7 @@ public class appProjectile : sysMonoBehaviour
 	}
 	protected virtual void EventChara_Success(appProjectileParam.Data.ActionParamData.EventParam eventParam) {
 		if (m_IsHitSuccess) {
+			m_IsHitSuccess = false;
 			EventProcess(eventParam.eventChara.success);
 		}
 	}
@@ -4760,7 +4765,7 @@ public class appProjectile : sysMonoBehaviour
 		int		num = m_OrgParam.resourceParam.Length ;
 		
 		m_ResourceModel = new ModelInfo[ num ] ;
-		m_ResourceEffect = new sysEffect[ num ] ;
+		m_ResourceEffect = new sysEffect[ m_OrgParam.effectParam.Length ] ;
 		
 		//----------
 		// モデルを生成してからアニメーション付加.
@@ -4905,7 +4910,7 @@ public class appProjectile : sysMonoBehaviour
 			tmpEff = appEffectFactory.Create( effName, ownTrans, isToPos, isToRot ) ;
 			
 			// The effect is mirrored on the x axis when the direction points left.
-			if( tmpEff != null && m_Direction.x < -1.0f ) {
+			if( tmpEff != null && m_Direction.x < 0.0f ) {
 				tmpEff.MulSclX( -1.0f ) ;
 				
 				// スケールの変化で見た目が変わるのを調整(キャラは自前でやってるので要らない処理は外す).
