@@ -200,7 +200,7 @@ public class appProjectileManager : sysMonoBehaviour {
 		{//キャッシュ.
 			m_CacheCam = Camera.main;
 		}
-		if( m_FollowCam == null )
+		if( m_FollowCam == null && appCameraOperator.instance != null )
 		{
 			m_FollowCam = appCameraOperator.instance.GetCamera() as appGameCameraFollow;
 		}
@@ -232,7 +232,7 @@ public class appProjectileManager : sysMonoBehaviour {
 		{//キャッシュ.
 			m_CacheCam = Camera.main;
 		}
-		if( m_FollowCam == null )
+		if( m_FollowCam == null && appCameraOperator.instance != null )
 		{
 			m_FollowCam = appCameraOperator.instance.GetCamera() as appGameCameraFollow;
 		}
