@@ -550,7 +550,7 @@ public static partial class appProjectileParam
 						{
 							// Five slots are read whatever the array length, as with the other
 							// attribute arrays.
-							sysJson jsonSound = arrSound[i];
+							sysJson jsonSound = i < arrSound.Length ? arrSound[i] : null;
 							attrSound[i] = string.Empty;
 							if( jsonSound != null ) attrSound[i] = jsonSound.str;
 						}
