@@ -263,8 +263,8 @@ public class appShopAgeVeificationView : sysViewBase
 	}
 	/// <summary>
 	/// m_IsConnecting blocks repeated taps from sending duplicate requests. It is set only after
-	/// RequestAdd, and it is cleared on error, on the non-limited path, or by either button of the
-	/// limited dialog.
+	/// RequestAdd, and it is cleared on error, on a null response, on the non-limited path, or by
+	/// either button of the limited dialog.
 	/// </summary>
 	private void StartAPIRemainingAmount()
 	{
@@ -339,11 +339,19 @@ public class appShopAgeVeificationView : sysViewBase
 					this.m_IsConnecting = false;
 					this.ViewPopPush(new appShopOrbSelectView("orbSelect", false));
 				}
-				// A null response leaves the loading overlay up and m_IsConnecting set.
+				// The loading overlay is removed once the response has been handled.
 				if (NGUILoading.HasInstance())
 				{
 					NGUILoading.Destroy();
 				}
+			}
+			else
+			{
+				if (NGUILoading.HasInstance())
+				{
+					NGUILoading.Destroy();
+				}
+				this.m_IsConnecting = false;
 			}
 		};
 		appNetwork.instance.RequestAdd(appNetElm_MoneyRemainingAmount);
