@@ -154,10 +154,10 @@ public class appSpecialParam
 
         if (this.m_Attacks != null)
         {
-            // Removing first lets a new attack replace an existing one with the same id without
+            // Removing first lets a new attack replace an existing one with the same name without
             // Add throwing.
-            this.m_Attacks.Remove(attack.attackId);
-            this.m_Attacks.Add(attack.attackId, attack);
+            this.m_Attacks.Remove(attack.name);
+            this.m_Attacks.Add(attack.name, attack);
         }
     }
 
@@ -191,8 +191,8 @@ public class appSpecialParam
         // バフ・デバフのデコード
         list = MiniJSONUtil.GetSafeList(json, "buf");
         // A buffer entry whose name matches no attack is dropped. With buffers but no "atk" list,
-        // m_Attacks is still null here and TryGetValue throws.
-        if (list != null && list.Count > 0)
+        // all buffer entries are dropped.
+        if (list != null && list.Count > 0 && this.m_Attacks != null)
         {
             for (int i = 0; i < list.Count; i++)
             {
