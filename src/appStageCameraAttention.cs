@@ -170,10 +170,9 @@ public class appStageCameraAttention : sysCameraBase
 		Vector3 afterDirNor = afterDir.normalized;
 
 		float dot = Vector3.Dot(m_Dir, afterDirNor);
-		// Any drift from the original heading, including overshooting the target, ends the move
-		// and snaps to the target. Because of float rounding, this can also trigger before the
-		// target is reached.
-		if (dot < 1.0f)
+		// Reaching or passing the target (the remaining direction turns a right angle or more
+		// from the original heading) ends the move and snaps to the target.
+		if (dot <= 0.0f)
 		{
 			m_Pos = m_TagPos;
 			m_State.RequestState("end");
