@@ -118,6 +118,12 @@ public class appStageManager : sysMonoBehaviour
 		{
 			appObjectUtil.DestroyImmediate(m_Stages[i]);
 		}
+		// 管理遠景.
+		if (m_StageFar != null)
+		{
+			appObjectUtil.DestroyImmediate(m_StageFar);
+			m_StageFar = null;
+		}
 		// リストクリア.
 		m_StageAccessorys.Clear();
 		// リストクリア.
