@@ -81,9 +81,10 @@ public partial class appTeam
 			//空きが無ければ末尾に追加
 			if(list.Count < appTeamManager.TEAM_MAX)
 			{
-				// The new slot takes the list count as its index, which matches positions only
-				// while indexes stay 0..count-1.
-				list.Add(new Param(list.Count,id,user));
+				// The new slot takes the smallest index not yet used by another slot.
+				int newIndex = 0;
+				while(list.Exists((Param p) => {return p != null && p.index == newIndex;})) newIndex++;
+				list.Add(new Param(newIndex,id,user));
 			}
 			//インデックス順（昇順）ソート
 			list.Sort((Param p1,Param p2) => {return p1.index.CompareTo(p2.index);});
