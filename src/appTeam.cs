@@ -241,9 +241,9 @@ public partial class appTeam
 					}
 				}
 			};
-			// The flags are cleared before each player's objects are scanned, so only the leader
-			// skills of the last player in the list remain.
-			m_ActionFlag = 0;
+			// The flags are cleared once before the first player's objects are scanned, so the
+			// leader skills of every player in the list remain.
+			if( i == 0 ) m_ActionFlag = 0;
 
 			player.CallObject( InitPlayerAbility );
 
