@@ -107,8 +107,7 @@ public class appTeamPlayer
 				}
 			}
 			/// <summary>
-			/// Copies only valid, lv, id, dataId and leader. Friend and the stats return to
-			/// defaults (luck 1, extends 0), so Copy() drops them too.
+			/// Copies valid, lv, id, dataId, leader, friend, luck and the extend stats.
 			/// </summary>
 			public Param(appTeamPlayer.Desc.Param src)
 			{
@@ -117,6 +116,12 @@ public class appTeamPlayer
 				this._id = src._id;
 				this._dataId = src._dataId;
 				this.leader = src.leader;
+				this.friend = src.friend;
+				this._luck = src._luck;
+				this._extendLuck = src._extendLuck;
+				this._extendHp = src._extendHp;
+				this._extendAtk = src._extendAtk;
+				this._extendSpd = src._extendSpd;
             }
 
             // プロパティ
