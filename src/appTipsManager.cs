@@ -1140,10 +1140,13 @@ public class appTipsManager : MonoBehaviour
 		// No type or window change was made, so the tips may be swapped without closing.
 		if( m_RequestOpen == false ) {
 			if( this.IsOpened ) {
+				// The change and reload states read the requested card from the next index.
+				this.m_NextDispIndex = this.m_CurrentDispIndex;
+
 				// 使いたいAtlas名がカレントと同じなら入れ替え演出走らせる
 				{
 					UIAtlas atlasCurrent = m_TipsWindowList[ (int)m_CurrentWindowType ].GetAtlasBanner();
-					string atlasCheck = m_DispDataList[ m_CurrentDispIndex ].GetAtlasName();
+					string atlasCheck = m_DispDataList[ m_NextDispIndex ].GetAtlasName();
 					
 					// If the target card uses the same atlas as the current banner, or both have
 					// none, the reload is skipped and the current atlas is reused for the change
