@@ -79,12 +79,15 @@ public class appTitleMainView : sysViewBase
 	/// </summary>
 	public override void Release()
 	{
-        // The container is built in StateLoad_End. Release assumes loading finished, or this call
-        // throws.
+        // The container is built in StateLoad_End. If loading has not finished, there is no
+        // container to release.
         base.Release();
 
         // ボタンコンテナを破棄
-        m_BtnContainer.Release();
+        if(m_BtnContainer != null)
+        {
+            m_BtnContainer.Release();
+        }
         m_BtnContainer = null;
 	}
 
