@@ -944,6 +944,7 @@ public class appTitleRootView : sysViewBase
 						appUIUtil.CloseConnectingIcon();
 					};
 
+					m_State.proc = 100;
 					appNetwork.instance.RequestAdd( adjustTime );
 					appUIUtil.StartConnectingIcon();
 				}
