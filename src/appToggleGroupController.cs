@@ -50,7 +50,10 @@ public class appToggleGroupController
             Add( toggle );
         }
         //初期アクティブ設定.
-        Switch( m_StartActive );
+        if ( m_StartActive != null && m_StartActive.GroupId != 0 )
+        {
+            Switch( m_StartActive );
+        }
     }
 
     /// <summary>
