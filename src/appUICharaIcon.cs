@@ -583,9 +583,9 @@ public abstract class appUICharaIcon
 		if (m_IsSelected) return false;
 		m_IsSelected = true;
 
-		// This requires the Counter child to have been found in Initialize. Without it
+		// The number is set only when the Counter child was found in Initialize. Without it
 		// m_SelectIndex is null.
-		m_SelectIndex.SetIndex(index);
+		if( m_SelectIndex != null ) m_SelectIndex.SetIndex(index);
 
 		return true;
 	}
@@ -966,6 +966,7 @@ public class appUICharaBattleIcon : appUICharaIcon
 		appObjectData.AssetBase asset_base = paramData.GetAsset();
 		if( asset_base != null ){
 			// A character with no asset leaves the previous request in place.
+			UnloadAtlas();
 			m_LoadRequest = appAsset.loader.Load(true, "prefabs/chara/" + asset_base.GetFileName(), (sysAsset.Callback)null);
 		}
 	}
@@ -981,6 +982,8 @@ public class appUICharaBattleIcon : appUICharaIcon
 	public override void SetSprite()
 	{
 		base.SetSprite();
+
+		if( paramData == null ) return;
 
 		string atlas_name = string.Empty;
 		appObjectData.AssetBase asset_base = paramData.GetAsset();
