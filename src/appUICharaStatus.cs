@@ -160,9 +160,9 @@ public class appUICharaStatus : appUI3D
 	 */
 	public void SetPos( Vector3 pos )
 	{
-		// Note the offset is added here and again below, so the applied position includes the
-		// offset twice.
-		m_Pos = pos + m_Offset;
+		// Note the offset is added only when applying the position, so m_Pos holds the base
+		// position.
+		m_Pos = pos;
 		SetPos3D( m_Pos + m_Offset );
 	}
 
