@@ -298,13 +298,18 @@ public class appUIDoubleGauge : appUI3D
 
     public void SetValue(float now, bool isLerpStart)
     {
+        float inputedPrev = m_InputedValue;
         SetValue(now);
 
         if( isLerpStart )
         {
-            // Starting the lerp does not change the targets set by SetValue; resetting snaps both
-            // bars to their end.
-            StartLerp();
+            // An unchanged value leaves the running or finished lerp as it is.
+            if( m_InputedValue != inputedPrev )
+            {
+                // Starting the lerp does not change the targets set by SetValue; resetting snaps
+                // both bars to their end.
+                StartLerp();
+            }
         }
         else
         {
@@ -401,12 +406,13 @@ public class appUIDoubleGauge : appUI3D
         ResetLerpElapseTime();
 
         // イベントチェック
-        CallEvents(m_NowValue, now, m_LerpDir);
+        CallEvents(m_LerpDir == LERP_DIR.DAMAGE ? m_MiddleValue : m_NowValue, now, m_LerpDir);
 
         // 値のセット
         {
             m_NowValue = now;
             m_MiddleValue = now;
+            m_InputedValue = now;
             m_LerpStart = now;
             m_LerpEnd = now;
             m_LerpDir = LERP_DIR.NONE;
@@ -419,12 +425,12 @@ public class appUIDoubleGauge : appUI3D
 
     public void AddValue(float add, bool isLerpStart)
     {
-        SetValue(m_NowValue + add, isLerpStart);
+        SetValue(m_InputedValue + add, isLerpStart);
     }
 
     public void AddValue(float add)
     {
-        SetValue(m_NowValue + add);
+        SetValue(m_InputedValue + add);
     }
 
     public void SetLerpType(LERP_TYPE type)
