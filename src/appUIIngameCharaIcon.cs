@@ -124,12 +124,12 @@ public class appUIIngameCharaIcon : sysMonoBehaviour
 	
 	public void Open()
 	{
-		m_OpenCloseCtrl.Open();
+		if( m_OpenCloseCtrl != null )m_OpenCloseCtrl.Open();
 	}
 	
 	public void Close()
 	{
-		m_OpenCloseCtrl.Close();
+		if( m_OpenCloseCtrl != null )m_OpenCloseCtrl.Close();
 	}
 	
 	public void SetID(int id)
