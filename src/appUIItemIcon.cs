@@ -157,7 +157,7 @@ public class appUIItemIcon
 		if ( m_Balloon != null )
 		{
 			// The balloon is filled from m_Id, so callers must set m_Id before Setup. For currency
-			// items m_Id keeps whatever value the previous call left.
+			// items m_Id is 0 and the balloon is cleared.
 			m_Balloon.SetItem( m_Id );
 		}
 
@@ -186,6 +186,7 @@ public class appUIItemIcon
             m_MainSprite.SetColor(Color.white);
         }
 
+        m_Id = 0;
         switch ((appCommonParam.ItemType)item.item_type)
         {
             case appCommonParam.ItemType.MONEY:
@@ -730,6 +731,13 @@ public class appUIItemIcon
                 // Stars are set even when the message set is missing.
                 int rarity = itemData.GetRarity();
                 SetRarity(rarity);
+            }
+            else
+            {
+                SetName(null);
+                SetDesc(null);
+                SetStatus(null);
+                SetRarity(0);
             }
         }
 
