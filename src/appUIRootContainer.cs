@@ -280,6 +280,7 @@ public class appUIRootContainer : MonoBehaviour
 		}
 
 		CacheInfo info = m_Caches[key];
+		info.empty.Remove(instance);
 		info.AddUsed(instance);
 
 		return true;
