@@ -90,8 +90,13 @@ public class appUIWindowViewBase : sysViewBase
 	/// </summary>
 	protected NGUIWindowBase DisactivateWindow()
 	{
-		// Has no null check; it needs a window to have been loaded.
-		return m_Window.Disactivate();
+		// Returns null when no window has been loaded.
+		if( m_Window != null )
+		{
+			return m_Window.Disactivate();
+		}
+
+		return null;
 	}
 
 	/// <summary>
