@@ -541,6 +541,7 @@ public static class appUiEventMessageParse
 					}else{
 						// 文字列が指定されていなければ URL指定
 						s_StrValue1 = target;
+						s_StrValue2 = string.Empty;
 					}
 				}
 				else
@@ -570,6 +571,7 @@ public static class appUiEventMessageParse
 					}else{
 						// 文字列が指定されていなければ スプライト名指定
 						s_StrValue1 = target;
+						s_StrValue2 = string.Empty;
 					}
 					// A "b" banner always uses the fixed info-image atlas; only "xb" names its
 					// atlas.
@@ -620,6 +622,7 @@ public static class appUiEventMessageParse
 						}else{
 							// 文字列が指定されていなければ スプライト名指定
 							s_StrValue1 = target;
+							s_StrValue2 = string.Empty;
 						}
 					}
 					else
@@ -739,13 +742,13 @@ public static class appUiEventMessageParse
 			}
 			case FORMAT_CODE.URL:
 			{
-				// The link shows strValue1 when set, otherwise strValue2.
-				if( !string.IsNullOrEmpty( s_StrValue1 ) ){
-					str = "[u][" + appUIUtil.ColorToHexStringRGB(s_LinkColor) + "]"
-						  + s_StrValue1 + "[-][/u]";	// 色付け		
-				}else{
+				// The link shows strValue2 (the label) when set, otherwise strValue1.
+				if( !string.IsNullOrEmpty( s_StrValue2 ) ){
 					str = "[u][" + appUIUtil.ColorToHexStringRGB(s_LinkColor) + "]"
 						  + s_StrValue2 + "[-][/u]";	// 色付け		
+				}else{
+					str = "[u][" + appUIUtil.ColorToHexStringRGB(s_LinkColor) + "]"
+						  + s_StrValue1 + "[-][/u]";	// 色付け		
 				}
 				break;
 			}
