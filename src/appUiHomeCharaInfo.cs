@@ -354,9 +354,9 @@ public class appUiHomeCharaInfo
 
 			// ゲージバーの数値を決定する際に使用する数値が五角形CGのレアリティ表示と一致しないためここでゲージを操作する
             // For use in determining the value of a gauge pentagonal CG rarity should not be consistent because in order to operate the gauge here
-			float tasValMax_HP = Mathf.Floor(param.GetExtLifeMax() * 0.001f);
-			float tasValMax_ATK = Mathf.Floor(param.GetExtAtkMax() * 0.001f);
-			float tasValMax_SPD = Mathf.Floor(param.GetExtSpdMax() * 0.001f);
+			float tasValMax_HP = (param != null) ? Mathf.Floor(param.GetExtLifeMax() * 0.001f) : 0f;
+			float tasValMax_ATK = (param != null) ? Mathf.Floor(param.GetExtAtkMax() * 0.001f) : 0f;
+			float tasValMax_SPD = (param != null) ? Mathf.Floor(param.GetExtSpdMax() * 0.001f) : 0f;
 			isTasMax = true;
 			// This reads m_ExtHp etc. from the previous call, because the Setup(DataChara)
 			// overload stores them before calling here. Other Setup overloads leave the values
