@@ -232,9 +232,7 @@ public class
 					}
 				}
 
-				// This return means timed events never fire while playing backward, even though
-				// the reverse branch in the event update exists.
-				return;
+				// Timed events are updated below with the reverse flag set.
 			}
 
 			// アニメイベント更新処理(前→後)
@@ -343,9 +341,14 @@ public class
 					// Convert the saved world position into the object's local space so it can be
 					// compared with the bone's local position. The difference is then turned back
 					// to world space.
-					Vector3 localPos = m_Animation.transform.worldToLocalMatrix * nowPos;
+					Vector3 localPos = m_Animation.transform.worldToLocalMatrix.MultiplyPoint3x4(nowPos);
 
 					Vector3 diff = localPos - tf.localPosition;
+					// イベント通知
+					if( m_Event != null )
+					{	
+						m_Event.SetAnim( state );
+					}
 					return m_Animation.transform.localToWorldMatrix * diff;
 				}
 				else
