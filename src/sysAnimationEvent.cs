@@ -122,7 +122,7 @@ sysAnimationEvent
 				{
 					m_Current.Reset();
 
-					if( prevTime > actionTime && actionTime <= 0f
+					if( prevTime > actionTime && actionTime >= 0f
 					||  actionTime >= nowTime )
 					{
 						callEvent = true;
