@@ -411,14 +411,13 @@ public class sysAssetLoader
 					// goes 0, then back to -1, then to 0, which is now b.
 					for(int i = 0; i < req.loadfiles.Count; i ++) {
 						// Loaded entries are keyed by bundle name plus "@" plus entry name, for
-						// example "ui@icon". The cache lookup two lines below uses req.path
-						// instead of req.name, so it only hits when the path has no directory
-						// part.
+						// example "ui@icon". The cache lookup two lines below uses the same
+						// key.
 						req.info = GetLoadedInfo(req.name + "@" + req.loadfiles[i]);
 						if(req.info != null) {
 							sysDebugMenu.Log("Loaded > " + req.info.name);
 						} else if(m_SafeDisable) {
-							LoadedCache cache = GetLoadedCache(req.path + "@" + req.loadfiles[i]);
+							LoadedCache cache = GetLoadedCache(req.name + "@" + req.loadfiles[i]);
 							if(cache != null) {
 								sysDebugMenu.Log("Find Cache > " + cache.info.name);
 								req.info = cache.info;
@@ -543,7 +542,7 @@ public class sysAssetLoader
 							// Unlike the foreground path, a cache hit here is only counted and is
 							// not revived, so a background prefetch never changes refCounts or
 							// cache contents.
-							LoadedCache cache = GetLoadedCache(req.path + "@" + req.loadfiles[i]);
+							LoadedCache cache = GetLoadedCache(req.name + "@" + req.loadfiles[i]);
 							if(cache != null) {
 								req.info = cache.info;
 							}
@@ -703,7 +702,7 @@ public class sysAssetLoader
 		}
 
         // Text files may be stored as zip or gzip. The first is matched by the whole tag, the
-        // second only by the upper 16 bits of the tag. Any other content is kept as raw bytes.
+        // second by its magic in the lower 16 bits of the tag. Any other content is kept as raw bytes.
         if(ext == ".txt") {
             int tag = sysFileUtil.GetFileTag(byteArray);
             if(tag == sysFileUtil.ZIP_TAG)
@@ -718,7 +717,7 @@ public class sysAssetLoader
 			    }
             }
             else
-            if((tag & 0xffff0000) == sysFileUtil.GZIP_TAG)
+            if((uint)(tag & 0xffff) == (sysFileUtil.GZIP_TAG >> 16))
             {
                 yield return m_Asset.StartCoroutine(DecodeGZip(byteArray, (byte[] data) => {
                     byteArray = data;
@@ -982,12 +981,14 @@ public class sysAssetLoader
         // zip or gzip.
         if(ext == ".txt") {
             req.info = AddLoadedInfo(req, path, byteArray);
+            req.phase = sysAsset.Phase.END;
 		} else
 		if(ext == ".png") {
 			Texture2D texture = new Texture2D(1, 1);
 			texture.LoadImage(byteArray);
 			
 			req.info = AddLoadedInfo(req, path, texture);
+			req.phase = sysAsset.Phase.END;
         } else
         if(string.IsNullOrEmpty(ext)) {
             int tag = sysFileUtil.GetFileTag(byteArray);
@@ -1967,9 +1968,9 @@ public class sysAssetLoader
         yield return null;
 
         // The first eight bytes are read as one little-endian long and compared with the three
-        // bundle tags above. A payload shorter than eight bytes makes BitConverter throw instead
-        // of falling through to the raw byte path.
-        long tag = BitConverter.ToInt64(byteArray, 0);
+        // bundle tags above. A payload shorter than eight bytes gets tag 0 and falls through to
+        // the raw byte path.
+        long tag = (byteArray.Length >= 8) ? BitConverter.ToInt64(byteArray, 0) : 0;
         
         if(tag == ASSETBUNDLE_UNITYWEB || tag == ASSETBUNDLE_UNITYRAW || tag == ASSETBUNDLE_UNITYFS) {
             AssetBundleCreateRequest assetCreator = null;
@@ -1999,7 +2000,7 @@ public class sysAssetLoader
             // Payloads whose first four bytes match the PNG signature become textures. They are
             // compressed on the main thread and made non-readable by Apply(true, true), which
             // frees their CPU copy.
-            if(byteArray[0] == 0x89 && byteArray[1] == 0x50 && byteArray[2] == 0x4E && byteArray[3] == 0x47) {
+            if(byteArray.Length >= 4 && byteArray[0] == 0x89 && byteArray[1] == 0x50 && byteArray[2] == 0x4E && byteArray[3] == 0x47) {
                 Texture2D texture = new Texture2D(1, 1, TextureFormat.ASTC_RGB_6x6, false, true);
                 texture.LoadImage(byteArray);
                 texture.Compress(false);
