@@ -285,20 +285,19 @@ public class sysEffect : sysMonoBehaviour
 		// In depth mode the offset z is replaced by the render depth; otherwise the depth is
 		// added, e.g. z 2 with depth 0.5 gives 2.5.
 		if(m_DrawDepthMode) {
-			// This reads the serialized m_RenderDepth, not the working m_DrawDepth that
-			// SetRenderDepth changes.
-			m_Offset.z = m_RenderDepth;
+			// This reads the working m_DrawDepth that SetRenderDepth changes.
+			m_Offset.z = m_DrawDepth;
 		}
 		else {
-			m_Offset.z += m_RenderDepth;
+			m_Offset.z += m_DrawDepth;
 		}
 
-		// Local values are set before parenting; Unity's parent setter keeps world pose, so the
-		// final local values can differ from these.
+		// Parenting is done before the local values are set, so these values are kept relative
+		// to the target.
+		m_Transform.parent = target;
 		m_Transform.localPosition = m_Offset;
 		m_Transform.localRotation = Quaternion.Euler(m_Rot);
 		m_Transform.localScale = m_Scl;
-		m_Transform.parent = target;
 	}
 
 	/// <summary>
