@@ -159,12 +159,14 @@ public class sysEffectController : sysMonoBehaviour
 			Buffer buffer = p.Value;
 			if(buffer != null) {
 				for(int i = 0; i < buffer.used.Count; ++i) {
+					if(buffer.used[i] == null) continue;
 					buffer.used[i].Release();
 					UnityEngine.Object.Destroy(buffer.used[i].gameObject);
 				}
 				buffer.used.Clear();
 
 				for(int i = 0; i < buffer.empty.Count; ++i) {
+					if(buffer.empty[i] == null) continue;
 					buffer.empty[i].Release();
 					UnityEngine.Object.Destroy(buffer.empty[i].gameObject);
 				}
