@@ -160,9 +160,9 @@ public class sysEffectParticle : sysEffect
 					rp.alphaMax = flash.alphaMax;
 					rp.time = flash.duration;
 					bool isFlashing = sysFlash.IsRunning;
-					// A flash already running, or one with the same id, only adds this alpha to
-					// the request count instead of restarting.
-					if( isFlashing || sysFlash.CurrentId == rp.id )
+					// A flash already running only adds this alpha to the request count instead of
+					// restarting.
+					if( isFlashing )
 					{
 						// 現在フラッシュ中の場合はリクエスト数を加算.
 						sysFlash.ReqestAdd(rp.alpha);
