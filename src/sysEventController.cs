@@ -571,7 +571,9 @@ public class sysEventController
 		// メッセージを優先度順に並び替えて実行する
 		m_Messages.Sort();
 
-		foreach( Message m in m_Messages )
+		List<Message> msgs = new List<Message>( m_Messages );
+
+		foreach( Message m in msgs )
 		{
 			if( m != null )
 			{
@@ -584,9 +586,9 @@ public class sysEventController
 			}
 		}
 
-		// Every queued message is discarded after one pass, including any skipped by the break
-		// above.
-		m_Messages.Clear();
+		// Every message queued before this pass is discarded after it, including any skipped by
+		// the break above. Messages sent during the pass stay for the next Update.
+		m_Messages.RemoveAll( o => msgs.Contains( o ) );
 	}
 
 	//----------------------------------
