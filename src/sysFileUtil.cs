@@ -70,7 +70,7 @@ public static class sysFileUtil
     // ヘッダありデータをファイル出力
     public static void Write(string filePath, byte[] header, byte[] data)
     {
-        FileStream file = File.OpenWrite(filePath);
+        FileStream file = File.Create(filePath);
         
         file.Write(header, 0, header.Length);
         file.Write(data, 0, data.Length);
@@ -261,7 +261,7 @@ public static class sysFileUtil
                 // 従来のZipファイル
                 buf = sysZip.Decompress(info.isPass ? zip_pass : null, buf);
             }
-            else if ((fileTag & 0xFFFF0000) == GZIP_TAG)
+            else if ((uint)(fileTag & 0xFFFF) == (GZIP_TAG >> 16))
             {
                 // 従来のGzip圧縮済み
                 buf = sysZip.Decompress(buf);
