@@ -140,7 +140,7 @@ public static class sysHelper
 				}
 			}
 		}
-		return 0;
+		return -1;
 	}
 
 	/// <summary>
