@@ -189,7 +189,7 @@ public class sysHitGeoReceiver {
 			}
 		}
 		// With no crossed wall, falls back to an overlap test at the target point.
-		return CheckWall( ref intersection, intersection, radius );
+		return CheckWall( ref intersection, orgPosNext, radius );
 	}
 	public sysHitObject CheckWall( ref Vector3 intersection, Vector3 orgPos, float radius ) {
 		Vector3 org = orgPos;
