@@ -594,9 +594,9 @@ public class sysHitObject
 		m_HitCallback = src.m_HitCallback;
 		
 		m_Category = src.m_Category;
-		// The mask list is shared, not copied, so AddMask or RemoveMask on either object changes
-		// both lists while each keeps its own m_MaskBit.
-		m_Mask = src.m_Mask;
+		// The mask list is copied, so AddMask or RemoveMask on either object changes only its own
+		// list and its own m_MaskBit.
+		m_Mask = new List<Category>(src.m_Mask);
 		m_MaskBit = src.m_MaskBit;
 		
 		m_Name = src.m_Name;
