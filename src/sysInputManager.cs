@@ -121,6 +121,12 @@ public static class sysInputManager
 			{
 				this.frame ++;
 				this.time += sysTimerManager.DeltaTime;
+
+				// The previous frame's move is applied here so callers could read it as moveAmtFrame.
+				if ( phase == Phase.MOVE )
+				{
+					prevpos = this.pos;
+				}
 					
 				// マウスで動いているかどうか
 				this.pos = Input.mousePosition;
@@ -136,7 +142,6 @@ public static class sysInputManager
 				// reached, so slow drift builds up until it passes 2 pixels.
 				if ( sqrMag >= 4 )
 				{
-					prevpos = this.pos;
 					waitFrame = 0;
 					phase = Phase.MOVE;
 
