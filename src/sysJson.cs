@@ -439,7 +439,7 @@ public class sysJson
 		}
 		set
 		{
-			if (isObject)
+			if (isContainer)
 			{
 				dict[index.ToString()] = value;
 			}
@@ -529,7 +529,7 @@ public class sysJson
 		{
 			return dict.GetEnumerator();
 		}
-		return new Dictionary<string, sysJson>.Enumerator();
+		return new Dictionary<string, sysJson>().GetEnumerator();
 	}
 
 	public void RemoveField(string key)
@@ -703,6 +703,7 @@ public class sysJson
 		}
 		else
 		{
+			RemoveField(key);
 			AddField(key, value);
 		}
 	}
@@ -716,6 +717,7 @@ public class sysJson
 		}
 		else
 		{
+			RemoveField(key);
 			AddField(key, value);
 		}
 	}
@@ -729,6 +731,7 @@ public class sysJson
 		}
 		else
 		{
+			RemoveField(key);
 			AddField(key, value);
 		}
 	}
@@ -742,6 +745,7 @@ public class sysJson
 		}
 		else
 		{
+			RemoveField(key);
 			AddField(key, value);
 		}
 	}
@@ -755,6 +759,7 @@ public class sysJson
 		}
 		else
 		{
+			RemoveField(key);
 			AddField(key, value);
 		}
 	}
@@ -768,6 +773,7 @@ public class sysJson
 		}
 		else
 		{
+			RemoveField(key);
 			AddField(key, value);
 		}
 	}
@@ -781,6 +787,7 @@ public class sysJson
 		}
 		else
 		{
+			RemoveField(key);
 			AddField(key, value);
 		}
 	}
@@ -794,6 +801,7 @@ public class sysJson
 		}
 		else
 		{
+			RemoveField(key);
 			AddField(key, value);
 		}
 	}
@@ -807,6 +815,7 @@ public class sysJson
 		}
 		else
 		{
+			RemoveField(key);
 			AddField(key, value);
 		}
 	}
@@ -815,7 +824,7 @@ public class sysJson
 	{
 		if (isObject || isArray)
 		{
-			if (HasField(key))
+			if (dict.ContainsKey(key))
 			{
 				dict[key] = obj;
 			}
@@ -1231,10 +1240,10 @@ public class sysJson
 		{
 			type = Type.FLOAT;
 			f_value = tryLong;
-			// Above 9999999 a float can no longer hold every integer, so the original digits are
-			// kept. 12345678901 stored as a float becomes 12345678848, while s_value keeps
-			// 12345678901. Smaller integers leave s_value null and are not isLong.
-			if (tryLong > MAX_FOAT)
+			// Above 9999999 in magnitude a float can no longer hold every integer, so the original
+			// digits are kept. 12345678901 stored as a float becomes 12345678848, while s_value keeps
+			// 12345678901. Integers of smaller magnitude leave s_value null and are not isLong.
+			if (tryLong > MAX_FOAT || tryLong < -MAX_FOAT)
 			{
 				s_value = text;
 			}
@@ -1263,7 +1272,7 @@ public class sysJson
 		}
 
 		float tryFloat;
-		if (float.TryParse(text, out tryFloat))
+		if (float.TryParse(text, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out tryFloat))
 		{
 			type = Type.FLOAT;
 			f_value = tryFloat;
@@ -1427,7 +1436,7 @@ public class sysJson
 					}
 					else
 					{
-						value = f_value.ToString();
+						value = f_value.ToString(System.Globalization.CultureInfo.InvariantCulture);
 					}
 				}
 				break;
