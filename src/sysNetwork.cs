@@ -127,14 +127,15 @@ public class sysNetwork : sysMonoSingleton<sysNetwork>
 	{
 		base.Update();
 
-        // A cancelled current request is dropped before the switch. RemoveAt(0) relies on the
-        // current request being the head of the list.
+        // A cancelled current request is dropped before the switch. It is removed from the list
+        // by reference, wherever it is.
         if (m_CurrentRequest != null && m_CurrentRequest.IsCancel)
         {
+            sysNetworkElement cancelledRequest = m_CurrentRequest;
             m_CurrentRequest = null;
 
             if (m_ConnectRequestList != null && m_ConnectRequestList.Count > 0)
-                m_ConnectRequestList.RemoveAt(0);
+                m_ConnectRequestList.Remove(cancelledRequest);
 
             ParamInitialize();
             m_UpdateState = UpdateState.Wait;
@@ -251,6 +252,9 @@ public class sysNetwork : sysMonoSingleton<sysNetwork>
 				// Retries only when the request has been put into Retry. Wait then starts the head
 				// of the list again after OnRetry has cleared the results.
 				if( m_CurrentRequest.IsRetry ) {
+					if( !m_ConnectRequestList.Contains( m_CurrentRequest ) ) {
+						m_ConnectRequestList.Insert( 0, m_CurrentRequest );
+					}
 					m_UpdateState = UpdateState.Wait;
 					m_CurrentRequest.OnRetry();
 				}
