@@ -819,8 +819,6 @@ public class sysResources : sysMonoSingleton<sysResources>
 			return true;
 		}
 
-		req.SetState( RequestInfo.State.DOWNLOADED );
-
 		bool	hold;
 		do
 		{
@@ -868,8 +866,6 @@ public class sysResources : sysMonoSingleton<sysResources>
 			m_DownloadRequests.RemoveAt( 0 );
 			return true;
 		}
-
-		req.SetState( RequestInfo.State.DOWNLOADED );
 
 		bool	hold;
 		do
@@ -921,11 +917,6 @@ public class sysResources : sysMonoSingleton<sysResources>
 		{
 			m_LoadRequests.RemoveAt( 0 );
 			return true;
-		}
-
-		if( req.GetType() != RequestInfo.Type.LOAD_BUILTIN )
-		{
-			req.SetState( RequestInfo.State.LOADED );
 		}
 
 		bool	hold;
@@ -1667,6 +1658,7 @@ public class sysResources : sysMonoSingleton<sysResources>
 		{
 			AddDownloadCache( ConvertNameToCipherName( req.keyName ), req.keyName, timestamp, md5, false );
 		}
+		req.cache = FindDownloadCache( req.keyName );
 	}
 
 	// ダウンロードキャッシュの削除
@@ -2913,7 +2905,8 @@ public class sysResources : sysMonoSingleton<sysResources>
 	// 指定したファイル名からパックオブジェクトを返す
 	public PackObject LoadPackObject( int language, string filePath, string objectName, System.Type type, bool cacheFlag )
 	{
-		RequestInfo	req = FindRequestInfo( filePath );
+		string	keyName = GetLanguagePath( language, filePath );
+		RequestInfo	req = FindRequestInfo( keyName );
 		if( req == null )
 		{
 			sysDebugMenu.LogError( "パックファイルがロードされていません > " + filePath );
