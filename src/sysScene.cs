@@ -98,7 +98,7 @@ public class sysScene : sysMonoBehaviour
     protected virtual IEnumerator Preparation()
     {
         //- 初期化待ち -//
-        if( sysMonoSingleton<sysGameManager>.instance.isInitialized == false )
+        while( sysMonoSingleton<sysGameManager>.instance.isInitialized == false )
         {
             yield return null;
         }
