@@ -517,11 +517,11 @@ public class sysSoundManager : sysMonoSingleton<sysSoundManager>
                                                     // フェードタイムがあればフェード処理を行う
                                                     if (fadeTime > 0.0f)
                                                     {
-                                                        this.FadeinBGM(clip, volume, fadeTime);
+                                                        this.FadeinBGM(clip, info.volume * volume, fadeTime);
                                                     }
                                                     else
                                                     {
-                                                        this.PlayBGMInLoaded(clip, volume);
+                                                        this.PlayBGMInLoaded(clip, info.volume * volume);
                                                     }
                                                 }
                                             }
@@ -1071,12 +1071,13 @@ public class sysSoundManager : sysMonoSingleton<sysSoundManager>
         var info = this.SearchSE(name);
         if (info != null)
         {
-            // The key is looked up with an "SE_" prefix against the clip name, and only the first
+            // The key is looked up with an "SE_" prefix against the clip name, and every
             // matching channel is stopped.
             int index = this.GetSESourceIndex(info.key);
-            if (index != INVALID_CHANNEL)
+            while (index != INVALID_CHANNEL)
             {
                 this.StopChannelSE(index);
+                index = this.GetSESourceIndex(info.key);
             }
         }
     }
@@ -1140,10 +1141,10 @@ public class sysSoundManager : sysMonoSingleton<sysSoundManager>
         }
 
         sysSoundSource.SourceInfo info = this.SearchSE(name);
-        if (info != null && info.clip != null)
+        if (info != null && (info.clip != null || info.cache != null))
         {  
             // 再生ソースが存在するかどうか
-            if (this.GetSESourceIndex(info.clip) != INVALID_CHANNEL)
+            if (this.GetSESourceIndex(info.clip != null ? info.clip : info.cache) != INVALID_CHANNEL)
             {
                 return true;
             }
@@ -1168,7 +1169,7 @@ public class sysSoundManager : sysMonoSingleton<sysSoundManager>
             var maxPlay = info.maxPlay;
             var playing = 0;
             float playTime = 0.0f;
-            int playIndex = 0;
+            int playIndex = INVALID_CHANNEL;
 
             // すでに再生されているものにあらたに再生できるかどうかを判定
             for (int i = 0; i < m_SourcesSE.Length; i++)
@@ -1199,7 +1200,7 @@ public class sysSoundManager : sysMonoSingleton<sysSoundManager>
                         playing++;
 
                         // 再生時間が長い物を記録しておく
-                        if (playTime < source.time)
+                        if (playIndex == INVALID_CHANNEL || playTime < source.time)
                         {
                             playTime = source.time;
                             playIndex = i;
@@ -1208,8 +1209,8 @@ public class sysSoundManager : sysMonoSingleton<sysSoundManager>
                         // 規定値以上の数が同じクリップが再生されているかどうか判定
                         if (playing >= maxPlay)
                         {
-                            // playIndex starts at 0. If every matching source has time 0, channel
-                            // 0 is returned here even when it holds a different clip.
+                            // playIndex holds the first matching channel unless a later match
+                            // has played longer.
                             index = playIndex;     // もっとも再生時間の長い物を止める
                             break;
                         }
@@ -1631,7 +1632,7 @@ public class sysSoundManager : sysMonoSingleton<sysSoundManager>
 
         int chActive = 0;
         float chTime = 0.0f;
-        int chMaxActiveIndex = 0;
+        int chMaxActiveIndex = INVALID_CHANNEL;
 
         // すでに再生されているものにあらたに再生できるかどうかを判定
         for (int i = 0; i < m_SourcesVOICE.Length; i++)
@@ -1653,7 +1654,7 @@ public class sysSoundManager : sysMonoSingleton<sysSoundManager>
                     chActive++;
 
                     // 再生時間が長い物を記録しておく
-                    if (chTime < source.time)
+                    if (chMaxActiveIndex == INVALID_CHANNEL || chTime < source.time)
                     {
                         chTime = source.time;
                         chMaxActiveIndex = i;
@@ -1662,8 +1663,8 @@ public class sysSoundManager : sysMonoSingleton<sysSoundManager>
                     // 規定値以上の数が同じクリップが再生されているかどうか判定
                     if (chActive >= chMax)
                     {
-                        // chMaxActiveIndex starts at 0, so matches that all sit at time 0 return
-                        // channel 0.
+                        // chMaxActiveIndex holds the first matching channel unless a later match
+                        // has played longer.
                         index = chMaxActiveIndex;     // もっとも再生時間の長い物を止める
                         break;
                     }
