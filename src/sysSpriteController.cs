@@ -1489,7 +1489,8 @@ public class sysSpriteController : sysMonoBehaviour
 
 				// A single key is held for the whole clip; no keys at all throws.
 				if( keys.Count < 2 ) {
-					return keys[0].value;
+					value = keys[0].value;
+					return value;
 				}
 
 
@@ -1498,10 +1499,10 @@ public class sysSpriteController : sysMonoBehaviour
 				// keys at 0, 0.1 and 0.2 s and time 0.15, before is 0.1, after is 0.2 and t is
 				// 0.5.
 				while(time >= keys[index].time) {
-					index++;
 					if( index+1 >= keys.Count) {
 						break;
 					}
+					index++;
 				}
 
 				Key before = keys[index-1];
@@ -2280,7 +2281,7 @@ public class sysSpriteController : sysMonoBehaviour
 			this.m_Animation           = null;
 			this.m_Client             = null;
 			this.m_Billboarded        = false;
-			this.hidden         = false;
+			this.m_hidden___DoNotAccessExternally = false;
 			this.SetColor( Color.white );
 			offset = Vector3.zero;
 		}
