@@ -288,9 +288,9 @@ public class sysSpriteControllerKeyAnm : sysSpriteControllerAnm
             // object's flag being set.
             m_Sprite.SetOpacity(m_Opacity * opacity);
             updateOpacity = false;
-            // The matrix is applied only when this object changed; a moved root alone does not
-            // move a rooted child.
-            if (updateMtx)
+            // The matrix is applied when this object changed, and every call for a rooted child so
+            // it follows the root.
+            if (updateMtx || rootChildren)
             {
                 m_Sprite.SetMatrix(p, q, s);
                 m_Sprite.Update();
@@ -309,7 +309,7 @@ public class sysSpriteControllerKeyAnm : sysSpriteControllerAnm
                 m_Sprite.SetOpacity(m_Opacity);
                 updateOpacity = false;
             }
-            if (updateMtx)
+            if (updateMtx || rootChildren)
             {
                 m_Sprite.SetMatrix(p, q, s);
                 m_Sprite.Update();
