@@ -165,6 +165,10 @@ public class sysThreadManager : sysMonoSingleton<sysThreadManager>
 					catch( Exception e )
 					{
 						appDebugMenu.LogError( e.ToString() + ", count > " + index  );
+						lock( m_SyncObj )
+						{
+							m_ActiveJobList.Remove( job );
+						}
 						// After a start failure every later job runs on the main thread. This job
 						// stays at the head of the queue and runs that way on the next frame.
 						m_Threads = null;
