@@ -198,7 +198,7 @@ public class sysViewController
 	public bool IsCurrentView<T>() where T : sysViewBase {
 		sysViewLayer layer = GetCurrentLayer();
 		if( layer != null ){
-			if( layer is T ){
+			if( layer.GetView<T>() != null ){
 				return true;
 			}
 		}
