@@ -45,7 +45,7 @@ public class appCharaKobunAction_Nut : appCharaKobunAction
 		if( kobun != null )
 		{
 			// リーダー位置を取得.
-			 leader = kobun.GetLeader().GetOwner() as appChara;
+			 leader = kobun.GetLeader() != null ? kobun.GetLeader().GetOwner() as appChara : null;
 
 			if( leader != null ){
 
