@@ -38,7 +38,7 @@ public class appCharaKobunAction_Run : appCharaKobunAction
 		}
 
 		// 追跡対象.
-		appChara target = kobun.GetLeader().GetOwner() as appChara;
+		appChara target = kobun.GetLeader() != null ? kobun.GetLeader().GetOwner() as appChara : null;
 		if( target == null )
 		{
 			return;
