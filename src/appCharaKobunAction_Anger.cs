@@ -58,7 +58,7 @@ public class appCharaKobunAction_Anger : appCharaKobunAction
 		appCharaKobun kobun = m_Owner as appCharaKobun;
 		if( kobun != null )
 		{
-			appChara leader = kobun.GetLeader().GetOwner() as appChara;
+			appChara leader = kobun.GetLeader() != null ? kobun.GetLeader().GetOwner() as appChara : null;
 			// The follower leaves rage only at a loop boundary after the leader has left ANGER.
 			if( leader != null && !leader.IsAction( appCharaAction.Type.ANGER ) )
 			{
