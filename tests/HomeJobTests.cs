@@ -79,6 +79,38 @@ public class HomeJobTests : IClassFixture<HomeJobServer>
 		})).user;
 	}
 
+	/// <summary>The "latest quest" banner's stage once the first stage is cleared, whose only next stage is the hard one:
+	/// the walk stays on the cleared stage (it skips hard stages), with the clear graph the title builds.</summary>
+	[Fact]
+	public void LatestQuestStopsAtTheClearedStageBeforeAHardOne()
+	{
+		DataUser user = NewUser();
+		Assert.True(appStageParam.Decode(StageTests.Table("masters", "stages.json")));
+		sysMonoSingleton<sysSecurityLog>.instance.Initialize();   // as the game scene does; the finish carries its log
+		JToken stage = Master("stages")[0];
+		foreach (JToken q in stage["quests"])
+		{
+			uint quest = (uint)q["quest_id"];
+			long run = Call<appNetElm_QuestPrepare.Response>(new appNetElm_QuestPrepare(new appNetElm_QuestPrepare.Request { quest_id = quest })).user_quest_id;
+			Call<object>(new appNetElm_QuestStart(new appNetElm_QuestStart.Request
+			{
+				user_quest_id = run, quest_id = quest, is_host = true, weather_type = appCommonParam.INVALID_WEATHER_ID,
+				parties = new[] { new DataSendParty(user.id) },
+			}));
+			Call<object>(new appNetElm_QuestFinish(new appNetElm_QuestFinish.Request
+			{
+				user_quest_id = run, status = appNetElm_QuestFinish.Request.FinishStatus.CLEAR, clear_time = 30f,
+				finish_users = new[] { new DataSendFinishUser(user.id, 0) }, contribute_rank = 1,
+			}));
+		}
+		appEventParam.CreateStageClearGraph(Call<appNetElm_UserQuestStatuses.Response>(new appNetElm_UserQuestStatuses()).user_quest_groups);
+		long latest = -1;
+		System.Threading.Thread walk = new System.Threading.Thread(() => latest = appEventParam.GetLatestQuestId()) { IsBackground = true };
+		walk.Start();
+		Assert.True(walk.Join(5000), "the walk never ends");
+		Assert.Equal((long)stage["id"], latest);
+	}
+
 	[Fact]
 	public void InvitationJoinNamesTheInviter()
 	{
