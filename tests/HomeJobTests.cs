@@ -173,4 +173,24 @@ public class HomeJobTests : IClassFixture<HomeJobServer>
 		Assert.Equal(user.id, moved.id);
 		Assert.Equal(user.friend_code, moved.friend_code);
 	}
+
+	/// <summary>The restore then loads the backed-up saved data over the device's: a team saved with one member holds
+	/// only that member, not the device team's later ones.</summary>
+	[Fact]
+	public void RestoredTeamHoldsOnlyTheBackedUpMembers()
+	{
+		Fresh();
+		appPlayerPrefs.isInit = false;
+		appPlayerPrefs.ownDecks = null;
+		appPlayerPrefs.Initialize();
+		appPlayerPrefs.UserDeckParam team = appPlayerPrefs.ownDecks[0];
+		team.Add(0, 11, true);
+		appPlayerPrefs.SavePlayer();
+		sysJson backup = new sysJson(sysSecurityPlayerPrefs.GetEncrypt(appPlayerPrefs.PLAYER_KEY, string.Empty));
+		team.Add(1, 12);
+		team.Add(2, 13);
+		appPlayerPrefs.LoadPlayerFromJson(backup);
+		Assert.Equal(1, appPlayerPrefs.ownDecks[0].GetValidMemberCount());
+		Assert.Equal(11, appPlayerPrefs.ownDecks[0].GetParam(0).id);
+	}
 }
