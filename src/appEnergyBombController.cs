@@ -431,7 +431,7 @@ public class appEnergyBombController
 		if(m_CacheCam == null){
 			m_CacheCam = Camera.main;
 		}
-		if(m_FollowCam == null){
+		if(m_FollowCam == null && appCameraOperator.instance != null){
 			m_FollowCam = appCameraOperator.instance.GetCamera() as appGameCameraFollow;
 		}
 
@@ -456,7 +456,7 @@ public class appEnergyBombController
 		if(m_CacheCam == null){
 			m_CacheCam = Camera.main;
 		}
-		if(m_FollowCam == null){
+		if(m_FollowCam == null && appCameraOperator.instance != null){
 			m_FollowCam = appCameraOperator.instance.GetCamera() as appGameCameraFollow;
 		}
 		
