@@ -522,12 +522,12 @@ public static partial class appProjectileParam
 					if( jsonArrModel != null && jsonArrModel.count > 0 )
 					{
 						sysJson[] arrModel = jsonArrModel.ToArray();
-						// Five slots are read regardless of what the file holds; an array shorter
-						// than five would read past its end.
+						// Five slots are read regardless of what the file holds; slots past the end
+						// of a shorter array are left empty.
 						attrModel = new string[5];
 						for( int i=0; i<attrModel.Length; i++ )
 						{
-							sysJson jsonModel = arrModel[i];
+							sysJson jsonModel = i < arrModel.Length ? arrModel[i] : null;
 							attrModel[i] = string.Empty;
 							// An empty-object placeholder yields its str value, taken as the
 							// slot's name.
@@ -846,7 +846,7 @@ public static partial class appProjectileParam
 						this.attrEffect = new string[5];
 						for( int i=0; i<attrEffect.Length; i++ )
 						{
-							sysJson jsonEffectName = arrEffectName[i];
+							sysJson jsonEffectName = i < arrEffectName.Length ? arrEffectName[i] : null;
 							attrEffect[i] = string.Empty;
 							if( jsonEffectName != null ) attrEffect[i] = jsonEffectName.str;
 						}
