@@ -33,6 +33,32 @@ public class StageTests
 		Assert.Null(appBossParam.DecodeParam(Table("masters", "bosses.json")));
 	}
 
+	/// <summary>Two enemies of one area that share their damage with each other (OPTION_DAMAGESHARE, 'dmgsh') each lose a
+	/// hit once.</summary>
+	[Fact]
+	public void SharedDamageLandsOnEachSharerOnce()
+	{
+		LoadBattleTables();
+		appObjectLayer.Create();
+		new GameObject("appCharaManager").AddComponent<appCharaManager>().Initialize();
+		new GameObject("appTeamManager").AddComponent<appTeamManager>().Initialize();
+		appCommon.instance.battleInfo.Initialize();
+		appTeam team = appTeamManager.localTeam;
+		team.SetResource(MiniJSON.Json.Deserialize(("{'maps':[{'id':'8','areas':[{'id':1,'offset':[0,0,0],'end':[20,0,0],'elements':["
+			+ "{'guid':'a','kind':'chara','id':'11102101','pos':[6,0],'work':{'life':100,'opt':32,'dmgsh':['b']}},"
+			+ "{'guid':'b','kind':'chara','id':'11102101','pos':[8,0],'work':{'life':100,'opt':32,'dmgsh':['a']}}]}]}]}").Replace('\'', '"')));
+		team.LoadMap("8", false);
+		team.LoadAreaMapAll(false);
+		team.SetupAreaMap();
+
+		sysMonoSingleton<sysSecurityLog>.instance.Initialize();   // as the game scene does
+		appObjectElement a = team.stageSetting.FindElement(0, "a"), b = team.stageSetting.FindElement(0, "b");
+		Assert.Equal(100f, b.GetLife());
+		a.SendDamage(null, 10f);
+		Assert.Equal(90f, a.GetLife());
+		Assert.Equal(90f, b.GetLife());
+	}
+
 	[Theory]
 	[InlineData(MarkedMap, "7", "t1")]
 	[InlineData("stages/610001.json", "69000001", "b0001")]
