@@ -51,6 +51,21 @@ public class BattleJobTests
 			Assert.True(stage.GetAreaInfo(0).CreateElementGimmick("box", 1, box, Vector3.zero, null).isTreasureBox);
 	}
 
+	/// <summary>A gimmick whose data has no model (no "asset") still sets up, so the gimmicks the battle's load waits for
+	/// become valid.</summary>
+	[Fact]
+	public void GimmickWithoutModelSetsUp()
+	{
+		appStageSetting stage = LoadHardStage();
+		Assert.Null(appGimmickParam.DecodeSetting((System.Collections.IList)MiniJSON.Json.Deserialize("[{\"id\": 23700002, \"base\": {\"class\": \"\", \"gambit\": \"\"}}]")));
+		Assert.Null(appGimmickParam.DecodeParam((System.Collections.IList)MiniJSON.Json.Deserialize("[{\"id\": 23700002, \"base\": {\"gm_type\": 1, \"attr\": 0, \"rare\": 1}, "
+			+ "\"levels\": [{\"lv\": 1, \"life\": 40, \"atk\": 0, \"def\": 0, \"heal\": 0, \"spd\": 1.0, \"mov\": 0.0}]}]")));
+		appGimmickElement gimmick = stage.GetAreaInfo(0).CreateElementGimmick("plain", 1, "23700002", Vector3.zero, null);
+		gimmick.Instantiate(true);
+		Assert.True(TestUtil.Frames(() => gimmick.GetOwner() != null && gimmick.GetOwner().isValid), "gimmick not set up");
+		Assert.True(appGimmickManager.instance.isValid);
+	}
+
 	/// <summary>A beaten enemy's box opens on its dead clip's action event and its coins reach the battle's counters.</summary>
 	[Fact]
 	public void DroppedBoxOpensAndItsCoinsReachTheCounters()
