@@ -92,6 +92,29 @@ public class OtherMenuJobTests : IClassFixture<OtherMenuJobTests.Fixture>
 		Assert.Null(Player.Find("Btn_Receive"));
 	}
 
+	/// <summary>Claiming the last open mission leaves the list empty and shows the empty label, and the view takes taps.</summary>
+	[Fact]
+	public void ClaimingTheLastMissionShowsTheEmptyLabel()
+	{
+		sysScene scene = NewPlayer();
+		appAchievementParam.Decode((IList)MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(TestUtil.Root, "stubs", "GameServer", "data", "masters", "achievements.json"))));
+		foreach (int id in new[] { 1, 2 }) TestUtil.Call<object>(new appNetElm_AchievementAchieve(new appNetElm_AchievementAchieve.Request { achievement_id = id }));
+		appNetElm_AchievementList.Response list = TestUtil.Call<appNetElm_AchievementList.Response>(new appNetElm_AchievementList());
+		appPlayerPrefs.SetAchievementDatas(list.user_achievements);
+		appPlayerPrefs.SetAchievementProgressData(list.mission_progress);
+		appHomeMissionView view = Open(scene, "mission", new appHomeMissionView("mission"));
+		Assert.Null(Player.Find("LabelNone"));
+		for (int left = 1; left >= 0; left--)
+		{
+			Assert.True(TestUtil.Frames(() => Player.Find("Btn_Receive") != null && view.isInput), "no claim button; " + Player.Screen());
+			Tap("Btn_Receive");
+			Assert.True(TestUtil.Frames(() => Player.Find("SingleButton") != null && scene.viewController.GetCurrentView().isInput), "no reward window; " + Player.Screen());
+			Tap("SingleButton");
+			Assert.True(TestUtil.Frames(() => Missions().Count == left && view.isInput), "claimed mission still listed; " + Player.Screen());
+		}
+		Assert.True(TestUtil.Frames(() => Player.Find("LabelNone") != null), "no empty label; " + Player.Screen());
+	}
+
 	/// <summary>Options: a new nickname is sent to the server, and a switched toggle is still on when its window opens again.</summary>
 	[Fact]
 	public void OptionsSendTheNicknameAndKeepTheToggle()
