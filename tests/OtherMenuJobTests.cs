@@ -140,6 +140,23 @@ public class OtherMenuJobTests : IClassFixture<OtherMenuJobTests.Fixture>
 		}
 	}
 
+	/// <summary>The screen-reverse window saves what its box shows: a decision with the box untouched keeps the setting,
+	/// one with the box ticked turns it on.</summary>
+	[Fact]
+	public void ScreenReverseSavesWhatTheBoxShows()
+	{
+		sysScene scene = NewPlayer();
+		appPlayerPrefs.ScreenReverse = false;
+		appHomeOtherWindowView view = Open(scene, "screenReverse", new appHomeOtherWindowView("screenReverse", appHomeOtherWindowView.ViewMode.SCREEN_REVERSE));
+		foreach (bool tick in new[] { false, true })
+		{
+			if (tick) Tap("CheckBox");
+			Tap("Btn_Decision");
+			Assert.True(TestUtil.Frames(() => !view.isInput) && TestUtil.Frames(() => view.isInput), "no decision; " + Player.Screen());
+			Assert.Equal(tick, appPlayerPrefs.ScreenReverse);
+		}
+	}
+
 	/// <summary>The download window switches from bundle to split download, which its next opening shows.</summary>
 	[Fact]
 	public void DownloadWindowSwitchesToSplitDownload()
