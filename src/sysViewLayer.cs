@@ -224,7 +224,7 @@ public class sysViewLayer
 	public T GetView<T>() where T : sysViewBase {
 		for( int i=0; i<m_Views.Count; i++ ){
 			// The match needs the exact runtime type, so subclasses of T are not found. The
-			// controller's IsCurrentView<T> checks the layer's type with "is" instead.
+			// controller's IsCurrentView<T> uses this match too.
 			if( m_Views[i].GetType() == typeof(T) ){
 				return m_Views[i] as T;
 			}
