@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.Threading;
 using Xunit;
 
 // sysJson as the network layer reads a response (appNetElm_*.Response.Decode) and writes a request body (Request.ToJson).
@@ -62,5 +64,24 @@ public class JsonTests
 		string printed = new sysJson(Response).Print();
 		Assert.Equal(printed, new sysJson(printed).Print());
 		Assert.Equal(12345678901L, new sysJson(printed).GetFieldLongSafe("next_day_at"));
+	}
+
+	// A device set to a language that writes decimals with a comma (de-DE) reads the reply's -2.5 as -2.5 and prints the
+	// saved settings so that they parse back.
+	[Fact]
+	public void FloatsReadAndPrintTheSameUnderADecimalCommaCulture()
+	{
+		CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+		Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			sysJson json = new sysJson(Response);
+			Assert.Equal(-2.5f, json.GetFieldFloatSafe("rate"));
+			Assert.Equal(-2.5f, new sysJson(json.Print()).GetFieldFloatSafe("rate"));
+		}
+		finally
+		{
+			Thread.CurrentThread.CurrentCulture = culture;
+		}
 	}
 }
