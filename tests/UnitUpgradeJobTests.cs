@@ -144,6 +144,21 @@ public class UnitUpgradeJobTests : IClassFixture<HomeJobServer>
 		Assert.True(TestUtil.Frames(() => Player.Find("HPPlusMaxLabel") != null && Text("HPPlusMaxLabel") == "(80 left)"), Player.Screen());   // its ext_life_max 80000 at 1/1000
 	}
 
+	// Holding the mutation's material, a character of the table rather than one of the player's units, shows its status.
+	[Fact]
+	public void HoldingTheMutationsMaterialShowsItsStatus()
+	{
+		sysScene scene = NewPlayer();
+		DataChara top = appPlayerPrefs.charaDatas.First(c => c.char_id == 10100101 && c.level == 15);
+		Open(scene, "unitEvolve", new appHomeUnitEvolveView("unitEvolve", top.id));
+		Taps("Btn_Tab_02");
+		GameObject material = null;
+		Assert.True(TestUtil.Frames(() => (material = Player.Find("Page_02/Materials/MaterialCharaButton_01")) != null), Player.Screen());
+		material.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);   // the finger stays down
+		Assert.True(TestUtil.Frames(() => scene.viewController.GetView("unitStatus") != null), "no status; " + Player.Screen());
+		Assert.True(TestUtil.Frames(() => Player.Find("CharaName") != null && Text("CharaName") == appCharaParam.GetData(11102101).GetName()), Player.Screen());
+	}
+
 	// The exchange screens: the first reward wants units of rarity 1 or more, of 30 luck together; a new player's unit (luck
 	// 1), picked on the unit list, falls short and the exchange button stays off, as the server's luck rule would refuse it.
 	[Fact]
