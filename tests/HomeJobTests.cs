@@ -79,6 +79,38 @@ public class HomeJobTests : IClassFixture<HomeJobServer>
 		})).user;
 	}
 
+	/// <summary>The "latest quest" banner's stage once the first stage is cleared, whose only next stage is the hard one:
+	/// the walk stays on the cleared stage (it skips hard stages), with the clear graph the title builds.</summary>
+	[Fact]
+	public void LatestQuestStopsAtTheClearedStageBeforeAHardOne()
+	{
+		DataUser user = NewUser();
+		Assert.True(appStageParam.Decode(StageTests.Table("masters", "stages.json")));
+		sysMonoSingleton<sysSecurityLog>.instance.Initialize();   // as the game scene does; the finish carries its log
+		JToken stage = Master("stages")[0];
+		foreach (JToken q in stage["quests"])
+		{
+			uint quest = (uint)q["quest_id"];
+			long run = Call<appNetElm_QuestPrepare.Response>(new appNetElm_QuestPrepare(new appNetElm_QuestPrepare.Request { quest_id = quest })).user_quest_id;
+			Call<object>(new appNetElm_QuestStart(new appNetElm_QuestStart.Request
+			{
+				user_quest_id = run, quest_id = quest, is_host = true, weather_type = appCommonParam.INVALID_WEATHER_ID,
+				parties = new[] { new DataSendParty(user.id) },
+			}));
+			Call<object>(new appNetElm_QuestFinish(new appNetElm_QuestFinish.Request
+			{
+				user_quest_id = run, status = appNetElm_QuestFinish.Request.FinishStatus.CLEAR, clear_time = 30f,
+				finish_users = new[] { new DataSendFinishUser(user.id, 0) }, contribute_rank = 1,
+			}));
+		}
+		appEventParam.CreateStageClearGraph(Call<appNetElm_UserQuestStatuses.Response>(new appNetElm_UserQuestStatuses()).user_quest_groups);
+		long latest = -1;
+		System.Threading.Thread walk = new System.Threading.Thread(() => latest = appEventParam.GetLatestQuestId()) { IsBackground = true };
+		walk.Start();
+		Assert.True(walk.Join(5000), "the walk never ends");
+		Assert.Equal((long)stage["id"], latest);
+	}
+
 	[Fact]
 	public void InvitationJoinNamesTheInviter()
 	{
@@ -140,5 +172,25 @@ public class HomeJobTests : IClassFixture<HomeJobServer>
 		DataUser moved = NetworkTests.Login(newUuid);
 		Assert.Equal(user.id, moved.id);
 		Assert.Equal(user.friend_code, moved.friend_code);
+	}
+
+	/// <summary>The restore then loads the backed-up saved data over the device's: a team saved with one member holds
+	/// only that member, not the device team's later ones.</summary>
+	[Fact]
+	public void RestoredTeamHoldsOnlyTheBackedUpMembers()
+	{
+		Fresh();
+		appPlayerPrefs.isInit = false;
+		appPlayerPrefs.ownDecks = null;
+		appPlayerPrefs.Initialize();
+		appPlayerPrefs.UserDeckParam team = appPlayerPrefs.ownDecks[0];
+		team.Add(0, 11, true);
+		appPlayerPrefs.SavePlayer();
+		sysJson backup = new sysJson(sysSecurityPlayerPrefs.GetEncrypt(appPlayerPrefs.PLAYER_KEY, string.Empty));
+		team.Add(1, 12);
+		team.Add(2, 13);
+		appPlayerPrefs.LoadPlayerFromJson(backup);
+		Assert.Equal(1, appPlayerPrefs.ownDecks[0].GetValidMemberCount());
+		Assert.Equal(11, appPlayerPrefs.ownDecks[0].GetParam(0).id);
 	}
 }
