@@ -21,8 +21,8 @@ static partial class Server
 	/// <summary>
 	/// data/masters/NAME.json   a master table, served as it is (the client wraps it itself); NAME is what the game loads as params/NAME
 	/// data/stages/ID.json      the maps of stage ID (the game's map/stage_ID): {"stage_id", "maps": [{"id", "areas": [...]}]} (appStageSetting's map format)
-	/// data/packs/NAME/*        the files of pack NAME, served in the game's PACK container (entries in its NIBU container)
-	/// data/bundles/NAME/*      the files of asset bundle NAME (engine stand-in form: "UnityFS\0" + zip), served in a NIBU container
+	/// data/packs/NAME/*        the files of pack NAME, served in the game's PACK container (entries in its BINARY container)
+	/// data/bundles/NAME/*      the files of asset bundle NAME (engine stand-in form: "UnityFS\0" + zip), served in a BINARY container
 	/// data/server.json         this server's own rules: a new user's holdings, helpers, gacha line-ups, shop items, exchanges, notices
 	/// </summary>
 	static void LoadData(string dir)
@@ -39,9 +39,9 @@ static partial class Server
 			foreach (JObject map in JObject.Parse(File.ReadAllText(f))["maps"]) Maps[(long)map["id"]] = map;
 		}
 		foreach (string d in Directory.GetDirectories(Path.Combine(dir, "packs")))
-			Resources[Path.GetFileName(d)] = Serve(Pack(Files(d).Select(f => Nibu(File.ReadAllBytes(f))).ToArray(), Files(d)), Newest(d));
+			Resources[Path.GetFileName(d)] = Serve(Pack(Files(d).Select(f => Binary(File.ReadAllBytes(f))).ToArray(), Files(d)), Newest(d));
 		foreach (string d in Directory.GetDirectories(Path.Combine(dir, "bundles")))
-			Resources[Path.GetFileName(d)] = Serve(Nibu(Bundle(d)), Newest(d));
+			Resources[Path.GetFileName(d)] = Serve(Binary(Bundle(d)), Newest(d));
 		Rules = JObject.Parse(File.ReadAllText(Path.Combine(dir, "server.json")));
 	}
 
@@ -50,7 +50,7 @@ static partial class Server
 	static Served Serve(byte[] bytes, DateTime at) { return new Served { Bytes = bytes, Version = new DateTimeOffset(at).ToUnixTimeSeconds() }; }
 
 	/// <summary>The game's BINARY container (sysFileUtil): 32-byte header "NIBU", options 0 (plain), offset 32, length, original length.</summary>
-	static byte[] Nibu(byte[] payload)
+	static byte[] Binary(byte[] payload)
 	{
 		MemoryStream m = new MemoryStream();
 		foreach (int v in new[] { 0x5542494E, 0, 32, payload.Length, payload.Length, 0, 0, 0 }) m.Write(BitConverter.GetBytes(v), 0, 4);
