@@ -323,7 +323,7 @@ public class appBossAction_MoveAttack : appBossAction_Attack
             }
 
             // 撃つまでは回転が地面にあわせてあるので戻す。
-            // Bug4793対策　表示向きに移動向きを合わせる初期実装で動作していなかったので動くようにしておく。
+            // 表示向きに移動向きを合わせる初期実装で動作していなかったので動くようにしておく。
             m_Owner.SetMoveDirc( m_Owner.GetDispDirc() );
         }
     }
@@ -458,7 +458,7 @@ public class appBossAction_MoveAttack : appBossAction_Attack
                     // ボスのカウントダウン算出を直接上書きしておく。
                     boss.OverwriteCountdown(m_Owner.animation.GetState().length + m_StartLoopTime + m_ReadyLoopTime, float.MaxValue, Color.red);
 
-                    // 射撃期間無限。移動で終了させるので。		Bug4794暫定対策
+                    // 射撃期間無限。移動で終了させるので。
                     m_FireLoopTime = float.MaxValue;
                 }
 

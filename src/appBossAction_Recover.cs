@@ -175,7 +175,7 @@ public class appBossAction_Recover : appBossAction
 
                     // The new life total goes to other clients only when a boss element resolves.
                     var element = appTeamManager.localTeam.stageSetting.GetBossElementCurrent();
-                    // Bug4918対策 BossElementではなくPartsElementを指す場合がある様子？
+                    // BossElementではなくPartsElementを指す場合がある様子？
                     if (element != null)
                     {
                         appBattleEvent.instance.ObjectMultiLife(appBattleEvent.ReceiverGroup.OTHERS,

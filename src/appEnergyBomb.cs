@@ -366,7 +366,7 @@ public class appEnergyBomb {
 				//ダメージ倍率
 				m_DamageRate = bombParam.GetDamageRate();
 			} else {
-				//移行対応用	SV2NG#2419
+				//移行対応用
 				m_BufData = appBombEffectParam.GetData(37000100);
 				m_ProjectileId = 39123460;
 

@@ -1,4 +1,4 @@
-// Co-op's result (issue 15, job 2): the result view of a cleared co-op battle of two players as the player drives it,
+// Co-op's result: the result view of a cleared co-op battle of two players as the player drives it,
 // its multi-score page naming the player whose blow felled the boss's shared life, its score, reward, rank-up and
 // friend pages; the partner the friend page shows gets the friend request, and the last page leaves for home.
 using System.IO;
