@@ -1704,7 +1704,7 @@ public class appGameMainView : sysViewBase
 		appCameraOperator.instance.InputEnable();
 		if (this.m_Tweens != null)
 		{
-			NGUITweenList.Group group = this.m_Tweens.GetGroup(41);
+			NGUITweenList.Group group = this.m_Tweens.GetGroup(TWEEN_OPEN_BUTTONS);
 			if (group != null)
 			{
 				group.Play(true);
@@ -3625,7 +3625,7 @@ public class appGameMainView : sysViewBase
 			}
 		}
 		this.m_OpenClose.Initialize(this.m_BtnContainer.RootObject);
-		this.m_OpenClose.Open(41);
+		this.m_OpenClose.Open(TWEEN_OPEN_BUTTONS);
 		this.m_BtnContainer.BindButtonToEvent("AutoBtn", appGameMainView.TouchEvent.AUTO_MODE);
 		this.m_BtnContainer.BindButtonToEvent("But_Time", appGameMainView.TouchEvent.SWITCH_TIME);
 	}
@@ -3810,14 +3810,14 @@ public class appGameMainView : sysViewBase
 	{
 		// A tap is ignored while the tween for the current display is still playing. Otherwise it
 		// plays the tween toward the other display and flips the flag.
-		int groupNum = (!this.m_IsTimeRecord) ? 81 : 80;
+		int groupNum = (!this.m_IsTimeRecord) ? TWEEN_SWITCH_TIME_FASTEST : TWEEN_SWITCH_TIME_SPEED;
 		NGUITweenList.Group group = this.m_Tweens.GetGroup(groupNum);
 		if (group != null && group.IsEnable())
 		{
 			return false;
 		}
 		appSoundManager.instance.PlaySE("btnNext", 1f);
-		int groupNum2 = (!this.m_IsTimeRecord) ? 80 : 81;
+		int groupNum2 = (!this.m_IsTimeRecord) ? TWEEN_SWITCH_TIME_SPEED : TWEEN_SWITCH_TIME_FASTEST;
 		group = this.m_Tweens.GetGroup(groupNum2);
 		if (group != null)
 		{
@@ -3942,7 +3942,7 @@ public class appGameMainView : sysViewBase
 			if (this.m_Alert.IsActive)
 			{
 				// Above 30% life the alert is fully transparent.
-				if (num > 0.3f)
+				if (num > UIDamageAlert.LIFE_PARCENTAGE_THRESHOLD)
 				{
 					this.m_Alert.widget.alpha = 0f;
 				}
@@ -3951,8 +3951,8 @@ public class appGameMainView : sysViewBase
 					// The pulse speed grows as life falls. At 15% life num2 = 0.5, so the phase
 					// advances at 2.5 radians per second. At 0% it advances at 5. The alpha stays
 					// between 0.1 and 1.0.
-					float num2 = 1f - num / 0.3f;
-					this.m_Alert.sinCount += num2 * sysTimerManager.DeltaTime * 5f;
+					float num2 = 1f - num / UIDamageAlert.LIFE_PARCENTAGE_THRESHOLD;
+					this.m_Alert.sinCount += num2 * sysTimerManager.DeltaTime * UIDamageAlert.MAX_ANIM_SPEED;
 					this.m_Alert.widget.alpha = Mathf.Abs(Mathf.Sin(this.m_Alert.sinCount)) * 0.9f + 0.1f;
 				}
 			}
@@ -4087,12 +4087,12 @@ public class appGameMainView : sysViewBase
 			{
 				if (this.m_OpenClose.IsOpen)
 				{
-					this.m_OpenClose.CloseOnly(42);
+					this.m_OpenClose.CloseOnly(TWEEN_CLOSE_BUTTONS);
 				}
 			}
 			else if (this.m_OpenClose.IsClose)
 			{
-				this.m_OpenClose.Open(41);
+				this.m_OpenClose.Open(TWEEN_OPEN_BUTTONS);
 			}
 		}
 	}
@@ -4458,7 +4458,7 @@ public class appGameMainView : sysViewBase
 		{
 			gameObject.SetActive(true);
 		}
-		NGUITweenList.Group group = this.m_Tweens.GetGroup(50);
+		NGUITweenList.Group group = this.m_Tweens.GetGroup(TWEEN_OPEN_LUCK_BONUS);
 		if (group != null)
 		{
 			group.Play(true);
@@ -4500,7 +4500,7 @@ public class appGameMainView : sysViewBase
 
 	private void CloseLuckBonus()
 	{
-		NGUITweenList.Group group = this.m_Tweens.GetGroup(51);
+		NGUITweenList.Group group = this.m_Tweens.GetGroup(TWEEN_CLOSE_LUCK_BONUS);
 		if (group != null)
 		{
 			group.Play(true);
@@ -4543,7 +4543,7 @@ public class appGameMainView : sysViewBase
 			uILabel2.text = text2.Replace(".", ":");
 			uILabel2.gameObject.SetActive(isDispPrev);
 		}
-		NGUITweenList.Group group = this.m_Tweens.GetGroup(52);
+		NGUITweenList.Group group = this.m_Tweens.GetGroup(TWEEN_OPEN_NEW_RECORD);
 		if (group != null)
 		{
 			group.Play(true);
@@ -4758,12 +4758,12 @@ public class appGameMainView : sysViewBase
 				this.message.SetActive(false);
 			}
 			NGUITweenList.Group group = null;
-			group = this.tweens.GetGroup(26);
+			group = this.tweens.GetGroup(TWEEN_MESSAGE_OPEN);
 			if (group != null)
 			{
 				group.tweens[0].SetOnFinished(new EventDelegate(new EventDelegate.Callback(this.OnMsgOpened)));
 			}
-			group = this.tweens.GetGroup(27);
+			group = this.tweens.GetGroup(TWEEN_MESSAGE_CLOSE);
 			if (group != null)
 			{
 				group.tweens[0].SetOnFinished(new EventDelegate(new EventDelegate.Callback(this.OnMsgClosed)));
@@ -4784,7 +4784,7 @@ public class appGameMainView : sysViewBase
 				this.msgElapsed += sysTimerManager.DeltaTime;
 				if (this.msgElapsed > 2f)
 				{
-					NGUITweenList.Group group = this.tweens.GetGroup(27);
+					NGUITweenList.Group group = this.tweens.GetGroup(TWEEN_MESSAGE_CLOSE);
 					if (group != null)
 					{
 						group.Play(true);
@@ -4874,7 +4874,7 @@ public class appGameMainView : sysViewBase
 			{
 				this.message.SetActive(true);
 			}
-			NGUITweenList.Group group = this.tweens.GetGroup(26);
+			NGUITweenList.Group group = this.tweens.GetGroup(TWEEN_MESSAGE_OPEN);
 			if (group != null)
 			{
 				group.Play(true);
@@ -5088,13 +5088,13 @@ public class appGameMainView : sysViewBase
 		{
 			if (rarity <= 3)
 			{
-				return 0.6f;
+				return CRYSTAL_SCALE_RARITY_LOWER_3;
 			}
 			if (rarity <= 4)
 			{
-				return 0.8f;
+				return CRYSTAL_SCALE_RARITY_4;
 			}
-			return 1f;
+			return CRYSTAL_SCALE_RARITY_UPPER_5;
 		}
 	}
 
@@ -5174,7 +5174,7 @@ public class appGameMainView : sysViewBase
 				this.m_Root.SetActive(true);
 			}
 			// The light tweens are reset so a reused item does not start lit.
-			NGUITweenList.Group group = this.m_Tweens.GetGroup(30);
+			NGUITweenList.Group group = this.m_Tweens.GetGroup(TWEEN_ENABLE_LIGHT);
 			if (group != null && group.tweens != null)
 			{
 				foreach (UITweener current in group.tweens)
@@ -5251,7 +5251,7 @@ public class appGameMainView : sysViewBase
 			NGUITweenList.Group group = null;
 			if (this.m_Type == appGameMainView.UIDirectionItem.TweenType.MOVE_TO_CENTER)
 			{
-				group = this.m_Tweens.GetGroup(60);
+				group = this.m_Tweens.GetGroup(TWEEN_APPER);
 				if (group != null && group.tweens != null)
 				{
 					foreach (UITweener current in group.tweens)
@@ -5269,7 +5269,7 @@ public class appGameMainView : sysViewBase
 			}
 			else if (this.m_Type == appGameMainView.UIDirectionItem.TweenType.APPER_ON_CENTER)
 			{
-				group = this.m_Tweens.GetGroup(28);
+				group = this.m_Tweens.GetGroup(TWEEN_TO_CENTER);
 				if (group != null && group.tweens != null)
 				{
 					foreach (UITweener current2 in group.tweens)
@@ -5282,7 +5282,7 @@ public class appGameMainView : sysViewBase
 				}
 			}
 			// A center-move item uses the group for that type (28/29). An appear item uses 60/61.
-			int groupNum = (this.m_Type != appGameMainView.UIDirectionItem.TweenType.MOVE_TO_CENTER) ? 60 : 28;
+			int groupNum = (this.m_Type != appGameMainView.UIDirectionItem.TweenType.MOVE_TO_CENTER) ? TWEEN_APPER : TWEEN_TO_CENTER;
 			group = this.m_Tweens.GetGroup(groupNum);
 			if (group != null)
 			{
@@ -5292,7 +5292,7 @@ public class appGameMainView : sysViewBase
 
 		protected virtual void StateToCenter_Main(sysStateMachine state)
 		{
-			int groupNum = (this.m_Type != appGameMainView.UIDirectionItem.TweenType.MOVE_TO_CENTER) ? 60 : 28;
+			int groupNum = (this.m_Type != appGameMainView.UIDirectionItem.TweenType.MOVE_TO_CENTER) ? TWEEN_APPER : TWEEN_TO_CENTER;
 			NGUITweenList.Group group = this.m_Tweens.GetGroup(groupNum);
 			if (group == null || group.IsDisable())
 			{
@@ -5303,7 +5303,7 @@ public class appGameMainView : sysViewBase
 
 		protected virtual void StateWait_Begin(sysStateMachine state)
 		{
-			NGUITweenList.Group group = this.m_Tweens.GetGroup(30);
+			NGUITweenList.Group group = this.m_Tweens.GetGroup(TWEEN_ENABLE_LIGHT);
 			if (group != null)
 			{
 				group.Play(true);
@@ -5319,7 +5319,7 @@ public class appGameMainView : sysViewBase
 			if (state.GetTime() > 1f)
 			{
 				state.RequestState("toCounter");
-				NGUITweenList.Group group = this.m_Tweens.GetGroup(31);
+				NGUITweenList.Group group = this.m_Tweens.GetGroup(TWEEN_DISABLE_LIGHT);
 				if (group != null)
 				{
 					group.Play(true);
@@ -5329,7 +5329,7 @@ public class appGameMainView : sysViewBase
 
 		protected virtual void StateToCounter_Begin(sysStateMachine state)
 		{
-			int groupNum = (this.m_Type != appGameMainView.UIDirectionItem.TweenType.MOVE_TO_CENTER) ? 61 : 29;
+			int groupNum = (this.m_Type != appGameMainView.UIDirectionItem.TweenType.MOVE_TO_CENTER) ? TWEEN_DISAPPER : TWEEN_TO_COUNTER;
 			NGUITweenList.Group group = this.m_Tweens.GetGroup(groupNum);
 			if (group != null)
 			{
@@ -5339,7 +5339,7 @@ public class appGameMainView : sysViewBase
 
 		protected virtual void StateToCounter_Main(sysStateMachine state)
 		{
-			int groupNum = (this.m_Type != appGameMainView.UIDirectionItem.TweenType.MOVE_TO_CENTER) ? 61 : 29;
+			int groupNum = (this.m_Type != appGameMainView.UIDirectionItem.TweenType.MOVE_TO_CENTER) ? TWEEN_DISAPPER : TWEEN_TO_COUNTER;
 			NGUITweenList.Group group = this.m_Tweens.GetGroup(groupNum);
 			if (group == null || group.IsDisable())
 			{
@@ -5526,16 +5526,16 @@ public class appGameMainView : sysViewBase
 		public void Update(float delta)
 		{
 			this.m_Time += delta;
-			if (this.m_Time > 0.6f)
+			if (this.m_Time > SUFFIX_INTERVAL)
 			{
 				this.m_SuffixCount++;
-				if (this.m_SuffixCount > 4)
+				if (this.m_SuffixCount > SUFFIX_MAX)
 				{
 					this.m_SuffixCount = 0;
 				}
 				this.m_Time = 0f;
 				string text = string.Empty;
-				for (int i = 0; i < 4; i++)
+				for (int i = 0; i < SUFFIX_MAX; i++)
 				{
 					text += ((i >= this.m_SuffixCount) ? " " : ".");
 				}
@@ -5550,7 +5550,7 @@ public class appGameMainView : sysViewBase
 		{
 			if (this.m_OpenClose != null)
 			{
-				this.m_OpenClose.Open(3);
+				this.m_OpenClose.Open(TWEEN_OPEN);
 			}
 		}
 
@@ -5558,7 +5558,7 @@ public class appGameMainView : sysViewBase
 		{
 			if (this.m_OpenClose != null)
 			{
-				this.m_OpenClose.Close(4);
+				this.m_OpenClose.Close(TWEEN_CLOSE);
 			}
 		}
 

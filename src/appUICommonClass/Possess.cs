@@ -29,13 +29,13 @@ namespace appUICommonClass
 					UITweener[] components = this.labelCurrent.GetComponents<UITweener>();
 					for (int i = 0; i < components.Length; i++)
 					{
-						if (components[i].tweenGroup == 41)
+						if (components[i].tweenGroup == OVER_TWEEN_START_GROUP)
 						{
 							this.m_OverTweenStart = components[i];
 						}
 						else
 						{
-							if (components[i].tweenGroup == 40)
+							if (components[i].tweenGroup == OVER_TWEEN_END_GROUP)
 							{
 								this.m_OverTweenEnd = components[i];
 							}
