@@ -3233,13 +3233,13 @@ public class appGameMainView : sysViewBase
 		this.m_MaterialLabel = NGUIUtil.FindChildComponentAll<UILabel>(this.m_BtnContainer.RootObject, "material_cnt", true);
 		this._UpdateLabels();
 		this._UpdateCrystalGauge();
-		GameObject gameObject5 = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "ArmyControllerCollider");
-		if (gameObject5 != null)
+		GameObject armyControllerCollider = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "ArmyControllerCollider");
+		if (armyControllerCollider != null)
 		{
-			this.m_ArmyController = gameObject5.AddComponent<appUIFlickPanelIngame>();
+			this.m_ArmyController = armyControllerCollider.AddComponent<appUIFlickPanelIngame>();
 			this.m_ArmyController.Initialize();
 			this.m_ArmyController.SetOperateDelegate(new appUIFlickPanel.OnOperateFunc(appItemController.instance.CheckTouch), new appUIFlickPanel.OperateTrigger[1]);
-			this.m_BtnContainer.BindCollider2DToEvent(gameObject5.GetComponent<BoxCollider2D>(), appGameMainView.TouchEvent.DISP_TAP_ICON, null, 1f, UIButtonViewMessage.Trigger.OnClick);
+			this.m_BtnContainer.BindCollider2DToEvent(armyControllerCollider.GetComponent<BoxCollider2D>(), appGameMainView.TouchEvent.DISP_TAP_ICON, null, 1f, UIButtonViewMessage.Trigger.OnClick);
 		}
 		GameObject uIRoot = NGUIUtil.GetUIRoot();
 		if (uIRoot != null)
@@ -3287,10 +3287,10 @@ public class appGameMainView : sysViewBase
 				this.m_LifeIconCtrl.Initialize(gameObject, "Icon", "Blank", num2, num2);
 			}
 		}
-		GameObject gameObject6 = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "CheerRoot", true);
-		if (gameObject6 != null)
+		GameObject cheerRoot = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "CheerRoot", true);
+		if (cheerRoot != null)
 		{
-			appUICheerController.Create(gameObject6);
+			appUICheerController.Create(cheerRoot);
 		}
 		this.m_Alert.widget = NGUIUtil.FindChildComponentAll<UIWidget>(this.m_BtnContainer.RootObject, "Damage", true);
 		if (this.m_Alert.widget != null)
@@ -3343,14 +3343,14 @@ public class appGameMainView : sysViewBase
 				}
 			}
 		}
-		GameObject gameObject8 = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "LuckBonus", true);
-		if (gameObject8 != null)
+		GameObject luckBonus = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "LuckBonus", true);
+		if (luckBonus != null)
 		{
 			List<appTeamPlayer> playerList3 = appTeamManager.instance.GetPlayerList();
 			for (int n = 0; n < 3; n++)
 			{
 				string name = "Player" + (n + 1).ToString("00");
-				GameObject gameObject9 = NGUIUtil.FindChildAll(gameObject8, name, true);
+				GameObject gameObject9 = NGUIUtil.FindChildAll(luckBonus, name, true);
 				if (gameObject9 != null)
 				{
 					if (n >= playerList3.Count)
@@ -3363,21 +3363,21 @@ public class appGameMainView : sysViewBase
 					}
 				}
 			}
-			gameObject8.SetActive(false);
+			luckBonus.SetActive(false);
 		}
-		GameObject gameObject10 = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "MultiLoading", true);
-		if (gameObject10 != null)
+		GameObject multiLoading = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "MultiLoading", true);
+		if (multiLoading != null)
 		{
-			this.m_MultiWait = new appGameMainView.UIMultiWait(gameObject10);
+			this.m_MultiWait = new appGameMainView.UIMultiWait(multiLoading);
 			if (this.m_MultiWait != null)
 			{
 				this.m_MultiWait.SetActive(false);
 			}
 		}
-		GameObject gameObject11 = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "BaseTime", true);
-		if (gameObject11 != null)
+		GameObject baseTime = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "BaseTime", true);
+		if (baseTime != null)
 		{
-			UILabel uILabel = NGUIUtil.FindChildComponentAll<UILabel>(gameObject11, "timeLabel", true);
+			UILabel uILabel = NGUIUtil.FindChildComponentAll<UILabel>(baseTime, "timeLabel", true);
 			if (uILabel != null)
 			{
 				appStageParam.QuestData questData = appCommon.instance.battleInfo.questData;
@@ -3391,17 +3391,17 @@ public class appGameMainView : sysViewBase
 			}
 		}
 		bool flag2 = false;
-		GameObject gameObject12 = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "TimeRecord", true);
-		if (gameObject12 != null)
+		GameObject timeRecord = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "TimeRecord", true);
+		if (timeRecord != null)
 		{
 			appGameParam.BattleInfo battleInfo = appCommon.instance.battleInfo;
 			if (battleInfo == null || battleInfo.isMultiPlay)
 			{
-				gameObject12.SetActive(false);
+				timeRecord.SetActive(false);
 			}
 			else
 			{
-				UILabel uILabel2 = NGUIUtil.FindChildComponentAll<UILabel>(gameObject12, "timeLabel", true);
+				UILabel uILabel2 = NGUIUtil.FindChildComponentAll<UILabel>(timeRecord, "timeLabel", true);
 				if (uILabel2 != null)
 				{
 					appStageParam.QuestData questData2 = battleInfo.questData;
@@ -3426,13 +3426,13 @@ public class appGameMainView : sysViewBase
 		{
 			searchButton.isEnabled = flag2;
 		}
-		GameObject gameObject13 = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "AutoBtn", true);
-		if (gameObject13 != null)
+		GameObject autoBtn = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "AutoBtn", true);
+		if (autoBtn != null)
 		{
 			// The auto button is shown only in single play.
-			gameObject13.SetActive(!flag);
-			this.m_BtnOnAuto = NGUIUtil.FindChildAll(gameObject13, "ActiveBtn", true);
-			this.m_BtnOffAuto = NGUIUtil.FindChildAll(gameObject13, "NonactiveBtn", true);
+			autoBtn.SetActive(!flag);
+			this.m_BtnOnAuto = NGUIUtil.FindChildAll(autoBtn, "ActiveBtn", true);
+			this.m_BtnOffAuto = NGUIUtil.FindChildAll(autoBtn, "NonactiveBtn", true);
 			this.SetAutoModeButtons(appCommon.instance.IsAutoMode());
 		}
 		this.m_Tweens = new NGUITweenList();

@@ -295,10 +295,10 @@ public class appGimmick : appObject
 
 		m_Element.OnGambitEvent(appGambitCondition.Type.OBJECT_APPEAR);
 		
-		appObjectData.EffectBase efbs  = element.data.GetEffect("constant");
-		if(efbs != null)
+		appObjectData.EffectBase constantEffect  = element.data.GetEffect("constant");
+		if(constantEffect != null)
 		{
-			string[] effects = efbs.GetEffectNames();
+			string[] effects = constantEffect.GetEffectNames();
 			if(effects != null)
 			{
 				foreach(string eff in effects)

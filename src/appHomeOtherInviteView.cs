@@ -416,8 +416,8 @@ public class appHomeOtherInviteView : appUIWindowViewBase {
 			friend_id = appPlayerPrefs.invitePlayerData.id
 		});
 		if (elm != null) {
-			elm.OnSuccess = new System.Action<appNetworkElement>((appNetworkElement eres) => {
-				appNetElm_FriendAccept.Response res = eres.GetResponse<appNetElm_FriendAccept.Response>();
+			elm.OnSuccess = new System.Action<appNetworkElement>((appNetworkElement e) => {
+				appNetElm_FriendAccept.Response res = e.GetResponse<appNetElm_FriendAccept.Response>();
 				if (res != null) {
 					appPlayerPrefs.SetBuddyFriend(res.friend_list);
 					appPlayerPrefs.receivedFriendDatas = res.receiverd_friend_request_list;
@@ -432,7 +432,7 @@ public class appHomeOtherInviteView : appUIWindowViewBase {
 			elm.OnErrBegin = new System.Action(() => {
 				CloseConnectingIcon();
 			});
-			elm.OnError = new System.Action<appNetworkElement>((appNetworkElement eres) => {
+			elm.OnError = new System.Action<appNetworkElement>((appNetworkElement e) => {
 				SetPhase(Phase.FailureBeFirstFriend);
 				OnInputEnable();
 			});
@@ -572,8 +572,8 @@ public class appHomeOtherInviteView : appUIWindowViewBase {
 		elm.SetMaintenanceCountProc(appNetworkElement.MaintenanceCountProc.Update);
 		
 		StartConnectingIcon();
-		elm.OnSuccess = new System.Action<appNetworkElement>(eres => {
-			appNetElm_InvitationJoin.Response res = eres.GetResponse<appNetElm_InvitationJoin.Response>();
+		elm.OnSuccess = new System.Action<appNetworkElement>(e => {
+			appNetElm_InvitationJoin.Response res = e.GetResponse<appNetElm_InvitationJoin.Response>();
 			if (res != null) {
 				appPlayerPrefs.invitePlayerData = res.invite_user;
 			}
@@ -586,7 +586,7 @@ public class appHomeOtherInviteView : appUIWindowViewBase {
 		elm.OnErrBegin = new System.Action(() => {
 			CloseConnectingIcon();
 		});
-		elm.OnError = new System.Action<appNetworkElement>(eres => {
+		elm.OnError = new System.Action<appNetworkElement>(e => {
 			SetPhase(Phase.NotFoundInviter);
 			OnInputEnable();
 		});

@@ -1730,8 +1730,8 @@ public class appHomeUnitCompositeView : sysViewBase
 
 		// 属性の取得
 		appCommonParam.AttrType type = appCommonParam.AttrType.NONE;
-		appCharaParam.Data paramChará = dataChara.param.root as appCharaParam.Data;
-		if( paramChará != null ) type = paramChará.GetAttrType();
+		appCharaParam.Data paramChara = dataChara.param.root as appCharaParam.Data;
+		if( paramChara != null ) type = paramChara.GetAttrType();
 
 		// レベル、絆演出
 		bool isChangeSelect = m_State.GetCurrentStateName() == "direction";
@@ -1811,7 +1811,7 @@ public class appHomeUnitCompositeView : sysViewBase
 		m_UI.Cost.SetValue( sumCost );
 
 		// キャラ情報
-		if( paramChará != null )
+		if( paramChara != null )
 		{
 			if( m_State.GetCurrentStateName() != "direction" )
 			{
@@ -1819,12 +1819,12 @@ public class appHomeUnitCompositeView : sysViewBase
 				float extHp		= (int)dataChara.extend_hp		+ (sumHp		* 1000.0f);
 				float extAtk	= (int)dataChara.extend_attack	+ (sumAttack	* 1000.0f);
 				float extSpd	= (int)dataChara.extend_speed	+ (sumSpeed		* 1000.0f);
-				m_UI.Chara.SetAfterLevel( paramChará, beLv, paramChará.GetLvMax(), extHp, extAtk, extSpd );
+				m_UI.Chara.SetAfterLevel( paramChara, beLv, paramChara.GetLvMax(), extHp, extAtk, extSpd );
 			}
 			else
 			{
 				// エクステンド情報.
-				m_UI.Chara.SetAfterLevel( paramChará, beLv, paramChará.GetLvMax(), (int)dataChara.extend_hp, (int)dataChara.extend_attack, (int)dataChara.extend_speed );
+				m_UI.Chara.SetAfterLevel( paramChara, beLv, paramChara.GetLvMax(), (int)dataChara.extend_hp, (int)dataChara.extend_attack, (int)dataChara.extend_speed );
 			}
 
 			// 絆情報を更新.
@@ -1832,7 +1832,7 @@ public class appHomeUnitCompositeView : sysViewBase
 			int luckBonus	= 0;
 			int luckExtend	= 0;
 
-			appRarityParam.Rarity paramRare = appRarityParam.GetRarityParam( paramChará.GetRarity() );
+			appRarityParam.Rarity paramRare = appRarityParam.GetRarityParam( paramChara.GetRarity() );
 			if( paramRare != null )
 			{
 				int luckMax = paramRare.GetLuckMax();
@@ -1857,7 +1857,7 @@ public class appHomeUnitCompositeView : sysViewBase
 		if( info != null )
 		{
 			info.SetExtAdd( sumHp, sumAttack, sumSpeed );
-			info.SetupExt( paramChará, (int)dataChara.level, dataChara.realExtHp, dataChara.realExtAtk, dataChara.realExtSpd );
+			info.SetupExt( paramChara, (int)dataChara.level, dataChara.realExtHp, dataChara.realExtAtk, dataChara.realExtSpd );
 
 			if( isChangeSelect )
 			{

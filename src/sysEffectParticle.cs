@@ -69,12 +69,12 @@ public class sysEffectParticle : sysEffect
 			}
 		}
 		
-		Component[] gtor = gameObject.GetComponentsInChildren (typeof(TrailRenderer));
-		m_TrailRenders = new TrailRenderer[gtor.Length];
-		m_TrailRendersTime = new float[gtor.Length];
-		if (gtor != null && gtor.Length > 0) {
-			for( int i = 0; i < gtor.Length; i++ ){
-				m_TrailRenders[i] = gtor[i] as TrailRenderer;
+		Component[] trailRenderers = gameObject.GetComponentsInChildren (typeof(TrailRenderer));
+		m_TrailRenders = new TrailRenderer[trailRenderers.Length];
+		m_TrailRendersTime = new float[trailRenderers.Length];
+		if (trailRenderers != null && trailRenderers.Length > 0) {
+			for( int i = 0; i < trailRenderers.Length; i++ ){
+				m_TrailRenders[i] = trailRenderers[i] as TrailRenderer;
 				if( m_TrailRenders[i] != null )
 				{
 					// Authored trail lengths are kept so they can be restored after pause or hide,

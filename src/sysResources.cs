@@ -521,11 +521,11 @@ public class sysResources : sysMonoSingleton<sysResources>
 
 		char xorE = ( name.Length > 0 ? name[(name.Length - 1)] : 'a' );
 		char xorE2 = ( name.Length > 1 ? name[(name.Length - 2)] : 'b' );
-		int xorMinς = ( xor - xorE );
-		if( xorMinς < 0 ) xorMinς &= 0xff;
-		xorMinς |= xorE2;
-		xorMinς &= 0xff;
-		chts[0] = (char)xorMinς;
+		int xorKey = ( xor - xorE );
+		if( xorKey < 0 ) xorKey &= 0xff;
+		xorKey |= xorE2;
+		xorKey &= 0xff;
+		chts[0] = (char)xorKey;
 
 		for( int i = 0; i < name.Length; i++ )
 		{
