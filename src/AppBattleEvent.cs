@@ -157,45 +157,45 @@ public class appBattleEvent : sysMonoBehaviour
         evCtrl.Initialize((int)EventCode.MAX);
 
         // 各イベントに関数を設定
-        evCtrl.SetProcess((int)sysEventController.Stage.IN, (object)EventCode.TOP, OnEvent_ObjectMove);
-        evCtrl.SetProcess((int)sysEventController.Stage.IN, (object)EventCode.OBJECT_DAMAGE, OnEvent_ObjectDamage);
-        evCtrl.SetProcess((int)sysEventController.Stage.IN, (object)EventCode.OBJECT_DEAD, OnEvent_ObjectDead);
-        evCtrl.SetProcess((int)sysEventController.Stage.IN, (object)EventCode.OBJECT_REVIVE, OnEvent_ObjectRevive);
-        evCtrl.SetProcess((int)sysEventController.Stage.IN, (object)EventCode.OBJECT_ACTION, OnEvent_ObjectAction);
-        evCtrl.SetProcess((int)sysEventController.Stage.IN, (object)EventCode.OBJECT_ACTION_POSDIRC, OnEvent_ObjectActionPosDirc);
-        evCtrl.SetProcess((int)sysEventController.Stage.IN, (object)EventCode.OBJECT_ACTION_EVENT, OnEvent_ObjectActionEvent);
-        evCtrl.SetProcess((int)sysEventController.Stage.IN, (object)EventCode.OBJECT_CONDITION, OnEvent_ObjectCondition);
-        evCtrl.SetProcess((int)sysEventController.Stage.IN, (object)EventCode.OBJECT_MULTILIFE, OnEvent_ObjectMultiLife);
+        evCtrl.SetProcess((int)sysEventController.Stage.IN, EventCode.TOP, OnEvent_ObjectMove);
+        evCtrl.SetProcess((int)sysEventController.Stage.IN, EventCode.OBJECT_DAMAGE, OnEvent_ObjectDamage);
+        evCtrl.SetProcess((int)sysEventController.Stage.IN, EventCode.OBJECT_DEAD, OnEvent_ObjectDead);
+        evCtrl.SetProcess((int)sysEventController.Stage.IN, EventCode.OBJECT_REVIVE, OnEvent_ObjectRevive);
+        evCtrl.SetProcess((int)sysEventController.Stage.IN, EventCode.OBJECT_ACTION, OnEvent_ObjectAction);
+        evCtrl.SetProcess((int)sysEventController.Stage.IN, EventCode.OBJECT_ACTION_POSDIRC, OnEvent_ObjectActionPosDirc);
+        evCtrl.SetProcess((int)sysEventController.Stage.IN, EventCode.OBJECT_ACTION_EVENT, OnEvent_ObjectActionEvent);
+        evCtrl.SetProcess((int)sysEventController.Stage.IN, EventCode.OBJECT_CONDITION, OnEvent_ObjectCondition);
+        evCtrl.SetProcess((int)sysEventController.Stage.IN, EventCode.OBJECT_MULTILIFE, OnEvent_ObjectMultiLife);
 
         // The assist codes are registered with no handler; a sender for them has nothing to run on
         // receipt.
-        evCtrl.SetProcess((int)sysEventController.Stage.IN, (object)EventCode.ASSIST_HELP, null);
-        evCtrl.SetProcess((int)sysEventController.Stage.IN, (object)EventCode.ASSIST_STANDBY, null);
-        evCtrl.SetProcess((int)sysEventController.Stage.IN, (object)EventCode.ASSIST_DISPATCH, null);
-        evCtrl.SetProcess((int)sysEventController.Stage.IN, (object)EventCode.ASSIST_RETURN, null);
+        evCtrl.SetProcess((int)sysEventController.Stage.IN, EventCode.ASSIST_HELP, null);
+        evCtrl.SetProcess((int)sysEventController.Stage.IN, EventCode.ASSIST_STANDBY, null);
+        evCtrl.SetProcess((int)sysEventController.Stage.IN, EventCode.ASSIST_DISPATCH, null);
+        evCtrl.SetProcess((int)sysEventController.Stage.IN, EventCode.ASSIST_RETURN, null);
 
         // All three energy bomb codes share one handler. The payload's own evType tells them
         // apart.
-        evCtrl.SetProcess((int)sysEventController.Stage.IN, (object)EventCode.ENERGYBOMB_ADD, OnEvent_EnergyBomb);
-        evCtrl.SetProcess((int)sysEventController.Stage.IN, (object)EventCode.ENERGYBOMB_FIRE, OnEvent_EnergyBomb);
-        evCtrl.SetProcess((int)sysEventController.Stage.IN, (object)EventCode.ENERGYBOMB_SHAKED, OnEvent_EnergyBomb);
+        evCtrl.SetProcess((int)sysEventController.Stage.IN, EventCode.ENERGYBOMB_ADD, OnEvent_EnergyBomb);
+        evCtrl.SetProcess((int)sysEventController.Stage.IN, EventCode.ENERGYBOMB_FIRE, OnEvent_EnergyBomb);
+        evCtrl.SetProcess((int)sysEventController.Stage.IN, EventCode.ENERGYBOMB_SHAKED, OnEvent_EnergyBomb);
 
         // One handler covers every checkpoint kind; the check field set by the senders selects the
         // kind.
-        evCtrl.SetProcess((int)sysEventController.Stage.IN, (object)EventCode.CHECKPOINT, OnEvent_CheckPoint);
-        evCtrl.SetProcess((int)sysEventController.Stage.IN, (object)EventCode.PLAYER_DEAD, OnEvent_PlayerDead);
-        evCtrl.SetProcess((int)sysEventController.Stage.IN, (object)EventCode.PLAYER_REVIVE, OnEvent_PlayerRevive);
-        evCtrl.SetProcess((int)sysEventController.Stage.IN, (object)EventCode.PLAYER_TIMER, OnEvent_PlayerTimer);
+        evCtrl.SetProcess((int)sysEventController.Stage.IN, EventCode.CHECKPOINT, OnEvent_CheckPoint);
+        evCtrl.SetProcess((int)sysEventController.Stage.IN, EventCode.PLAYER_DEAD, OnEvent_PlayerDead);
+        evCtrl.SetProcess((int)sysEventController.Stage.IN, EventCode.PLAYER_REVIVE, OnEvent_PlayerRevive);
+        evCtrl.SetProcess((int)sysEventController.Stage.IN, EventCode.PLAYER_TIMER, OnEvent_PlayerTimer);
 
-        evCtrl.SetProcess((int)sysEventController.Stage.IN, (object)EventCode.CONTINUE, OnEvent_Continue);
+        evCtrl.SetProcess((int)sysEventController.Stage.IN, EventCode.CONTINUE, OnEvent_Continue);
 
-        evCtrl.SetProcess((int)sysEventController.Stage.IN, (object)EventCode.RESULT, OnEvent_Result);
+        evCtrl.SetProcess((int)sysEventController.Stage.IN, EventCode.RESULT, OnEvent_Result);
 
         // Boss action and boss dizzy share one handler. The payload's evType tells them apart.
-        evCtrl.SetProcess((int)sysEventController.Stage.IN, (object)EventCode.BOSS_ACTION, OnEvent_BossAction);
-        evCtrl.SetProcess((int)sysEventController.Stage.IN, (object)EventCode.BOSS_DIZZY, OnEvent_BossAction);
+        evCtrl.SetProcess((int)sysEventController.Stage.IN, EventCode.BOSS_ACTION, OnEvent_BossAction);
+        evCtrl.SetProcess((int)sysEventController.Stage.IN, EventCode.BOSS_DIZZY, OnEvent_BossAction);
 
-        evCtrl.SetProcess((int)sysEventController.Stage.IN, (object)EventCode.GAMEEVENT, OnEvent_GameEvent);
+        evCtrl.SetProcess((int)sysEventController.Stage.IN, EventCode.GAMEEVENT, OnEvent_GameEvent);
 
         return evCtrl;
     }

@@ -67,7 +67,7 @@ public class appChangeNextDayView : sysViewBase
 		// Sized by MAX so the single OK event fits in the table.
 		touchEvent.Initialize( (int)TouchEvent.MAX);
 		touchEvent.SetProcess((int)sysTouchEvent.Type.DEFAULT,
-								(object)TouchEvent.OK, 
+								TouchEvent.OK, 
 		                      		OnTouchOK);
 	}
 	

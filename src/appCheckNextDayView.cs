@@ -74,10 +74,10 @@ public class appCheckNextDayView : sysViewBase
 	{
 		touchEvent.Initialize( (int)TouchEvent.MAX);
 		touchEvent.SetProcess( (int)sysTouchEvent.Type.DEFAULT,
-								(object)TouchEvent.OK, 
+								TouchEvent.OK, 
 		                      		OnTouchOK);
         touchEvent.SetProcess((int)sysTouchEvent.Type.DEFAULT,
-                        (object)TouchEvent.TITLE,
+                        TouchEvent.TITLE,
                             OnTouchTitle);
     }
 	

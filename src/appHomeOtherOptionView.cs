@@ -49,15 +49,15 @@ public class appHomeOtherOptionView : sysViewBase
 		// before it.
 		touchEvent.Initialize((int)TouchEvent.MAX);		// タッチイベント.
 		// Handlers fire on touch Began, not on release, so a tap acts as soon as the finger lands.
-		touchEvent.SetProcess((int)sysEventController.TouchPhase.Began, (object)TouchEvent.RETURN, OnTouchReturn);
-		touchEvent.SetProcess((int)sysEventController.TouchPhase.Began, (object)TouchEvent.SOUND, OnSound);
-		touchEvent.SetProcess((int)sysEventController.TouchPhase.Began, (object)TouchEvent.NICK_NAME, OnNickName);
-		touchEvent.SetProcess((int)sysEventController.TouchPhase.Began, (object)TouchEvent.DIRECTION, OnDirection);
-		touchEvent.SetProcess((int)sysEventController.TouchPhase.Began, (object)TouchEvent.AUTO_LOCK, OnAutoLock);
-		touchEvent.SetProcess((int)sysEventController.TouchPhase.Began, (object)TouchEvent.SAFE_MODE, OnSafeMode);
-		touchEvent.SetProcess((int)sysEventController.TouchPhase.Began, (object)TouchEvent.SCREEN_REVERSE, OnScreenReverse);
-		touchEvent.SetProcess((int)sysEventController.TouchPhase.Began, (object)TouchEvent.MOVIE, OnMovie);
-		touchEvent.SetProcess((int)sysEventController.TouchPhase.Began, (object)TouchEvent.DOWNLOAD, OnDownload);
+		touchEvent.SetProcess((int)sysEventController.TouchPhase.Began, TouchEvent.RETURN, OnTouchReturn);
+		touchEvent.SetProcess((int)sysEventController.TouchPhase.Began, TouchEvent.SOUND, OnSound);
+		touchEvent.SetProcess((int)sysEventController.TouchPhase.Began, TouchEvent.NICK_NAME, OnNickName);
+		touchEvent.SetProcess((int)sysEventController.TouchPhase.Began, TouchEvent.DIRECTION, OnDirection);
+		touchEvent.SetProcess((int)sysEventController.TouchPhase.Began, TouchEvent.AUTO_LOCK, OnAutoLock);
+		touchEvent.SetProcess((int)sysEventController.TouchPhase.Began, TouchEvent.SAFE_MODE, OnSafeMode);
+		touchEvent.SetProcess((int)sysEventController.TouchPhase.Began, TouchEvent.SCREEN_REVERSE, OnScreenReverse);
+		touchEvent.SetProcess((int)sysEventController.TouchPhase.Began, TouchEvent.MOVIE, OnMovie);
+		touchEvent.SetProcess((int)sysEventController.TouchPhase.Began, TouchEvent.DOWNLOAD, OnDownload);
 	}
 
 	/// <summary>
@@ -80,15 +80,15 @@ public class appHomeOtherOptionView : sysViewBase
 	{
 		// Each button name must match a child in the panel prefab, and its label must be
 		// registered in Initialize, or taps do nothing.
-		m_BtnContainer.BindButtonToEvent("Btn_Return",			(object)TouchEvent.RETURN,			"btnBack", 1f);
-		m_BtnContainer.BindButtonToEvent("Btn_Sound",			(object)TouchEvent.SOUND);
-		m_BtnContainer.BindButtonToEvent("Btn_NickName",		(object)TouchEvent.NICK_NAME);
-		m_BtnContainer.BindButtonToEvent("Btn_Direction",		(object)TouchEvent.DIRECTION);
-		m_BtnContainer.BindButtonToEvent("Btn_AutoLock",		(object)TouchEvent.AUTO_LOCK);
-		m_BtnContainer.BindButtonToEvent("Btn_SafeMode",		(object)TouchEvent.SAFE_MODE);
-		m_BtnContainer.BindButtonToEvent("Btn_ScreenReverse",	(object)TouchEvent.SCREEN_REVERSE);
-		m_BtnContainer.BindButtonToEvent("Btn_Movie",			(object)TouchEvent.MOVIE);
-		m_BtnContainer.BindButtonToEvent("Btn_DownloadConfig",	(object)TouchEvent.DOWNLOAD);
+		m_BtnContainer.BindButtonToEvent("Btn_Return",			TouchEvent.RETURN,			"btnBack", 1f);
+		m_BtnContainer.BindButtonToEvent("Btn_Sound",			TouchEvent.SOUND);
+		m_BtnContainer.BindButtonToEvent("Btn_NickName",		TouchEvent.NICK_NAME);
+		m_BtnContainer.BindButtonToEvent("Btn_Direction",		TouchEvent.DIRECTION);
+		m_BtnContainer.BindButtonToEvent("Btn_AutoLock",		TouchEvent.AUTO_LOCK);
+		m_BtnContainer.BindButtonToEvent("Btn_SafeMode",		TouchEvent.SAFE_MODE);
+		m_BtnContainer.BindButtonToEvent("Btn_ScreenReverse",	TouchEvent.SCREEN_REVERSE);
+		m_BtnContainer.BindButtonToEvent("Btn_Movie",			TouchEvent.MOVIE);
+		m_BtnContainer.BindButtonToEvent("Btn_DownloadConfig",	TouchEvent.DOWNLOAD);
 	}
 
 	/// <summary>

@@ -41,9 +41,9 @@ public class appHomeOtherSuportView : sysViewBase
 		
 		// MAX must stay last in TouchEvent because it sets how many labels the table holds.
 		touchEvent.Initialize((int)TouchEvent.MAX);		// タッチイベント.
-		touchEvent.SetProcess((int)sysEventController.TouchPhase.Began, (object)TouchEvent.RETURN, OnTouchReturn);
-		touchEvent.SetProcess((int)sysEventController.TouchPhase.Began, (object)TouchEvent.HELP, OnHelp);
-		touchEvent.SetProcess((int)sysEventController.TouchPhase.Began, (object)TouchEvent.INQUIRY, OnInquiry);
+		touchEvent.SetProcess((int)sysEventController.TouchPhase.Began, TouchEvent.RETURN, OnTouchReturn);
+		touchEvent.SetProcess((int)sysEventController.TouchPhase.Began, TouchEvent.HELP, OnHelp);
+		touchEvent.SetProcess((int)sysEventController.TouchPhase.Began, TouchEvent.INQUIRY, OnInquiry);
 	}
 	
 	/// <summary>
@@ -61,9 +61,9 @@ public class appHomeOtherSuportView : sysViewBase
 	{
 		// Only the return button passes its own sound "btnBack" at volume 1; the others rely on
 		// the handlers to play "btnNext".
-		m_BtnContainer.BindButtonToEvent("Btn_Return",		(object)TouchEvent.RETURN,		"btnBack", 1f);
-		m_BtnContainer.BindButtonToEvent("Btn_Help",		(object)TouchEvent.HELP);
-		m_BtnContainer.BindButtonToEvent("Btn_Inquiry",		(object)TouchEvent.INQUIRY);
+		m_BtnContainer.BindButtonToEvent("Btn_Return",		TouchEvent.RETURN,		"btnBack", 1f);
+		m_BtnContainer.BindButtonToEvent("Btn_Help",		TouchEvent.HELP);
+		m_BtnContainer.BindButtonToEvent("Btn_Inquiry",		TouchEvent.INQUIRY);
 	}
 	
 	/// <summary>

@@ -92,12 +92,12 @@ public class appHomeQuestTop : sysViewBase
 
 		// タッチイベント設定.
 		touchEvent.Initialize((int)TouchEvent.MAX);
-		touchEvent.SetProcess(0, (object)TouchEvent.RETURN, OnTouchReturn);
-		touchEvent.SetProcess(0, (object)TouchEvent.ADVENT, OnAdvent);
-		touchEvent.SetProcess(0, (object)TouchEvent.NORMAL, OnNormal);
-		touchEvent.SetProcess(0, (object)TouchEvent.EVENT, OnEvent);
-		touchEvent.SetProcess(0, (object)TouchEvent.TICKET, OnTicket);
-		touchEvent.SetProcess(0, (object)TouchEvent.BANNER, OnTouchBanner);
+		touchEvent.SetProcess(0, TouchEvent.RETURN, OnTouchReturn);
+		touchEvent.SetProcess(0, TouchEvent.ADVENT, OnAdvent);
+		touchEvent.SetProcess(0, TouchEvent.NORMAL, OnNormal);
+		touchEvent.SetProcess(0, TouchEvent.EVENT, OnEvent);
+		touchEvent.SetProcess(0, TouchEvent.TICKET, OnTicket);
+		touchEvent.SetProcess(0, TouchEvent.BANNER, OnTouchBanner);
 
 		// バナーコントローラ初期化.
 		m_BannerCtrl = new appBannerController();
@@ -149,37 +149,37 @@ public class appHomeQuestTop : sysViewBase
 		// 戻る.
 		m_BtnContainer.BindButtonToEvent(
 			"Btn_Return",
-			(object)TouchEvent.RETURN,
+			TouchEvent.RETURN,
 			true );
 
 		// アドベント.
 		m_BtnContainer.BindButtonToEvent(
 			"Btn_Advent",
-			(object)TouchEvent.ADVENT,
+			TouchEvent.ADVENT,
 			false );
 
 		// 通常.
 		m_BtnContainer.BindButtonToEvent(
 			"Btn_Normal",
-			(object)TouchEvent.NORMAL,
+			TouchEvent.NORMAL,
 			true );
 
 		// イベント.
 		m_BtnContainer.BindButtonToEvent(
 			"Btn_Event",
-			(object)TouchEvent.EVENT,
+			TouchEvent.EVENT,
 			true );
 
 		// チケット.
 		m_BtnContainer.BindButtonToEvent(
 			"Btn_Ticket",
-			(object)TouchEvent.TICKET,
+			TouchEvent.TICKET,
 			true );
 
 		// バナー.
 		m_BtnContainer.BindCollider2DToEvent(
 			"BannerPanel",
-			(object)TouchEvent.BANNER,
+			TouchEvent.BANNER,
 			string.Empty,
 			1.0f,
 			UIButtonViewMessage.Trigger.OnClick);

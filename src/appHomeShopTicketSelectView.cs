@@ -108,7 +108,7 @@ public class appHomeShopTicketSelectView : sysViewBase
 
 		// タッチイベント設定.
 		touchEvent.Initialize((int)TouchEvent.MAX);
-		touchEvent.SetProcess(0, (object)TouchEvent.RETURN, OnTouchReturn);
+		touchEvent.SetProcess(0, TouchEvent.RETURN, OnTouchReturn);
 		touchEvent.SetProcess(0, (object)TouchEvent.BUY_TICKET, OnTicket);
 	}
 
@@ -136,7 +136,7 @@ public class appHomeShopTicketSelectView : sysViewBase
 	{
 		m_BtnContainer.BindButtonToEvent(
 			"Btn_Return",
-			(object)TouchEvent.RETURN,
+			TouchEvent.RETURN,
 			"btnBack",
 			1f);
 

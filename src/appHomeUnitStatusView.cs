@@ -111,8 +111,8 @@ public class appHomeUnitStatusView : sysViewBase
 		base.Initialize(controller);
 
 		touchEvent.Initialize((int)TouchEvent.MAX);
-		touchEvent.SetProcess((int)TouchEvent.RETURN, (System.Object)TouchEvent.RETURN, this.OnTouchReturn);
-		touchEvent.SetProcess((int)TouchEvent.RETURN, (System.Object)TouchEvent.LOCK, this.OnLock);
+		touchEvent.SetProcess((int)TouchEvent.RETURN, TouchEvent.RETURN, this.OnTouchReturn);
+		touchEvent.SetProcess((int)TouchEvent.RETURN, TouchEvent.LOCK, this.OnLock);
 
 		m_State.AddState("modelLoad", this.StateModelLoad_Begin, this.StateModelLoad_Main, null);	
 	}
@@ -261,9 +261,9 @@ public class appHomeUnitStatusView : sysViewBase
 	// ボタン
 	private void ButtonSetup()
 	{
-		m_BtnContainer.BindButtonToEvent("Btn_Return", (System.Object)TouchEvent.RETURN, "btnBack");
-		m_BtnContainer.BindButtonToEvent("Btn_ReturnBG", (System.Object)TouchEvent.RETURN, "btnBack");
-		m_BtnContainer.BindButtonToEvent("Btn_Key", (System.Object)TouchEvent.LOCK);
+		m_BtnContainer.BindButtonToEvent("Btn_Return", TouchEvent.RETURN, "btnBack");
+		m_BtnContainer.BindButtonToEvent("Btn_ReturnBG", TouchEvent.RETURN, "btnBack");
+		m_BtnContainer.BindButtonToEvent("Btn_Key", TouchEvent.LOCK);
 	}
 
 	// 更新

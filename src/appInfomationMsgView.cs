@@ -87,8 +87,8 @@ public class appInfomationMsgView : sysViewBase
 	private void SetupTouchEvent()
 	{
 		touchEvent.Initialize((int)TouchEvent.MAX);
-		touchEvent.SetProcess(0,						(object)TouchEvent.OK,						OnTouchOk);
-		touchEvent.SetProcess(0,			(object)TouchEvent.SELECT_MSG_CLOSE,		OnTouchSelectClose);
+		touchEvent.SetProcess(0,						TouchEvent.OK,						OnTouchOk);
+		touchEvent.SetProcess(0,			TouchEvent.SELECT_MSG_CLOSE,		OnTouchSelectClose);
 	}
 	
 	/** お知らせ画面に戻る.*/

@@ -64,9 +64,9 @@ public class appShopOrbSelectView : sysViewBase
 		// タッチイベントの初期化.
 		//----------------------------------------
 		touchEvent.Initialize((int)TouchEvent.MAX);
-		touchEvent.SetProcess(0,		(object)TouchEvent.RETURN,		OnTouchReturn);
+		touchEvent.SetProcess(0,		TouchEvent.RETURN,		OnTouchReturn);
 		touchEvent.SetProcess(0,		(object)TouchEvent.BUY_ORB,		OnBuyOrb);
-		touchEvent.SetProcess(0,	(object)TouchEvent.ORDINANCE,	OnOrdinance);
+		touchEvent.SetProcess(0,	TouchEvent.ORDINANCE,	OnOrdinance);
 		
 		//----------------------------------------
 		// ステート登録

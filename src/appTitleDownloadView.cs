@@ -139,6 +139,6 @@ public partial class appTitleDownloadView : sysViewBase {
 		if( appAsset.instance.IsDownloading() == true ){
 			return;
 		}
-		touchEvent.Send( (object)TouchEvent.RETURN);        
+		touchEvent.Send( TouchEvent.RETURN);        
     }
 }

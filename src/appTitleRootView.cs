@@ -96,24 +96,24 @@ public class appTitleRootView : sysViewBase
 		touchEvent.Initialize(
 			(int)TouchEvent.MAX
 		);
-		touchEvent.SetProcess( 0, (object)TouchEvent.MOVIE,            new sysEventController.EventProcess(OnTouchMovie) );
-		touchEvent.SetProcess( 0, (object)TouchEvent.CHANGE_DAY,       new sysEventController.EventProcess(OnTouchChangeDay) );
-		touchEvent.SetProcess( 0, (object)TouchEvent.CHECKVERSION,     new sysEventController.EventProcess(OnTouchCheckVersion) );
-		touchEvent.SetProcess( 0, (object)TouchEvent.CONTRACT,         new sysEventController.EventProcess(OnTouchContract) );
-		touchEvent.SetProcess( 0, (object)TouchEvent.TITLE,            new sysEventController.EventProcess(OnTouchTitle) );
-		touchEvent.SetProcess( 0, (object)TouchEvent.LOGIN,            new sysEventController.EventProcess(OnTouchLogin) );
-		touchEvent.SetProcess( 0, (object)TouchEvent.MIGRATE_SESSION,  new sysEventController.EventProcess(OnTouchMigrateSession) );
-		touchEvent.SetProcess( 0, (object)TouchEvent.DOWNLOAD,         new sysEventController.EventProcess(OnTouchDownload) );
-		touchEvent.SetProcess( 0, (object)TouchEvent.SETUPPARAM,       new sysEventController.EventProcess(OnTouchSetupParam) );
-		touchEvent.SetProcess( 0, (object)TouchEvent.GETUSERPARAM,     new sysEventController.EventProcess(OnTouchGetUserParam) );
+		touchEvent.SetProcess( 0, TouchEvent.MOVIE,            new sysEventController.EventProcess(OnTouchMovie) );
+		touchEvent.SetProcess( 0, TouchEvent.CHANGE_DAY,       new sysEventController.EventProcess(OnTouchChangeDay) );
+		touchEvent.SetProcess( 0, TouchEvent.CHECKVERSION,     new sysEventController.EventProcess(OnTouchCheckVersion) );
+		touchEvent.SetProcess( 0, TouchEvent.CONTRACT,         new sysEventController.EventProcess(OnTouchContract) );
+		touchEvent.SetProcess( 0, TouchEvent.TITLE,            new sysEventController.EventProcess(OnTouchTitle) );
+		touchEvent.SetProcess( 0, TouchEvent.LOGIN,            new sysEventController.EventProcess(OnTouchLogin) );
+		touchEvent.SetProcess( 0, TouchEvent.MIGRATE_SESSION,  new sysEventController.EventProcess(OnTouchMigrateSession) );
+		touchEvent.SetProcess( 0, TouchEvent.DOWNLOAD,         new sysEventController.EventProcess(OnTouchDownload) );
+		touchEvent.SetProcess( 0, TouchEvent.SETUPPARAM,       new sysEventController.EventProcess(OnTouchSetupParam) );
+		touchEvent.SetProcess( 0, TouchEvent.GETUSERPARAM,     new sysEventController.EventProcess(OnTouchGetUserParam) );
 		touchEvent.SetProcess( 0, (object)TouchEvent.CHECKPURCHASE,    new sysEventController.EventProcess(OnTouchCheckPurchase) );
-		touchEvent.SetProcess( 0, (object)TouchEvent.CHECKTUTORIAL,    new sysEventController.EventProcess(OnTouchCheckTutorial) );
-		touchEvent.SetProcess( 0, (object)TouchEvent.RESUME,           new sysEventController.EventProcess(OnTouchResume) );
-		touchEvent.SetProcess( 0, (object)TouchEvent.INFORMATION,      new sysEventController.EventProcess(OnTouchInformation) );
-		touchEvent.SetProcess( 0, (object)TouchEvent.TOHOME,           new sysEventController.EventProcess(OnTouchToHome) );
-		touchEvent.SetProcess( 0, (object)TouchEvent.TOTITLE,          new sysEventController.EventProcess(OnTouchToTitle) );
-		touchEvent.SetProcess( 0, (object)TouchEvent.MAINTENANCE,      new sysEventController.EventProcess(OnTouchMaintenance) );
-		touchEvent.SetProcess( 0, (object)TouchEvent.EXIST_LOGIN,      new sysEventController.EventProcess(OnTouchExistLogin) );
+		touchEvent.SetProcess( 0, TouchEvent.CHECKTUTORIAL,    new sysEventController.EventProcess(OnTouchCheckTutorial) );
+		touchEvent.SetProcess( 0, TouchEvent.RESUME,           new sysEventController.EventProcess(OnTouchResume) );
+		touchEvent.SetProcess( 0, TouchEvent.INFORMATION,      new sysEventController.EventProcess(OnTouchInformation) );
+		touchEvent.SetProcess( 0, TouchEvent.TOHOME,           new sysEventController.EventProcess(OnTouchToHome) );
+		touchEvent.SetProcess( 0, TouchEvent.TOTITLE,          new sysEventController.EventProcess(OnTouchToTitle) );
+		touchEvent.SetProcess( 0, TouchEvent.MAINTENANCE,      new sysEventController.EventProcess(OnTouchMaintenance) );
+		touchEvent.SetProcess( 0, TouchEvent.EXIST_LOGIN,      new sysEventController.EventProcess(OnTouchExistLogin) );
 		touchEvent.SetProcess( 0, (object)TouchEvent.SURVICE_END,      new sysEventController.EventProcess(OnTouchSurviceEnd) );
 		touchEvent.SetProcess( 0, (object)TouchEvent.CHECK_CONSTRAINT, new sysEventController.EventProcess(OnTouchCheckConstraint) );
 	}
@@ -716,44 +716,44 @@ public class appTitleRootView : sysViewBase
 	// メンテナンス
 	protected void StateMain_Maintenance()
 	{
-		touchEvent.Send( (object)TouchEvent.MAINTENANCE );
+		touchEvent.Send( TouchEvent.MAINTENANCE );
 	}
 
 
 	// ムービー確認
 	protected void StateMain_Movie()
 	{
-		touchEvent.Send( (object)TouchEvent.MOVIE );
+		touchEvent.Send( TouchEvent.MOVIE );
 	}
 
 	// 日付変更
 	protected void StateMain_ChangeDay()
 	{
-		touchEvent.Send( (object)TouchEvent.CHANGE_DAY );
+		touchEvent.Send( TouchEvent.CHANGE_DAY );
 	}
 
 	// 約款画面
 	protected void StateMain_Constract()
 	{
-		touchEvent.Send( (object)TouchEvent.CONTRACT );
+		touchEvent.Send( TouchEvent.CONTRACT );
 	}
 
 	// タイトル
 	protected void StateMain_Title()
 	{
-		touchEvent.Send( (object)TouchEvent.TITLE );
+		touchEvent.Send( TouchEvent.TITLE );
 	}
 
 	// バージョンチェック
 	protected void StateMain_CheckVersion()
 	{
-		touchEvent.Send( (object)TouchEvent.CHECKVERSION );
+		touchEvent.Send( TouchEvent.CHECKVERSION );
 	}
 
 	// ログイン
 	protected void StateMain_Login()
 	{
-		touchEvent.Send( (object)TouchEvent.LOGIN );
+		touchEvent.Send( TouchEvent.LOGIN );
 	}
 
 	// 引き継ぎセッション
@@ -763,7 +763,7 @@ public class appTitleRootView : sysViewBase
 		// session left, the phase moves to Download in the same step and no view is pushed.
 		if( appInterruptMigrateSession.HaveMigrateSession() )
 		{
-			touchEvent.Send( (object)TouchEvent.MIGRATE_SESSION );
+			touchEvent.Send( TouchEvent.MIGRATE_SESSION );
 		}
 		else
 		{
@@ -775,7 +775,7 @@ public class appTitleRootView : sysViewBase
 	// ダウンロード
 	protected void StateMain_Download()
 	{
-		touchEvent.Send( (object)TouchEvent.DOWNLOAD );
+		touchEvent.Send( TouchEvent.DOWNLOAD );
 	}
 
 	// パラメータセットアップ
@@ -793,7 +793,7 @@ public class appTitleRootView : sysViewBase
 			appTipsManager.CreateAndActive( appTipsParam.DispType.ADD_DOWNLOAD, appTipsManager.TipsWindowType.BIG_WINDOW, param );
 		}
 
-		touchEvent.Send( (object)TouchEvent.SETUPPARAM );
+		touchEvent.Send( TouchEvent.SETUPPARAM );
 	}
 
 	// ユーザーパラメータ取得
@@ -809,7 +809,7 @@ public class appTitleRootView : sysViewBase
 			appTipsManager.CreateAndActive( appTipsParam.DispType.GAMEOVER, appTipsManager.TipsWindowType.BIG_WINDOW, param );
 		}
 
-		touchEvent.Send( (object)TouchEvent.GETUSERPARAM );
+		touchEvent.Send( TouchEvent.GETUSERPARAM );
 	}
 
 	// 購入制限チェック
@@ -821,7 +821,7 @@ public class appTitleRootView : sysViewBase
 	// チュートリアルチェック
 	protected void StateMain_GetCheckTutorial()
 	{
-		touchEvent.Send( (object)TouchEvent.CHECKTUTORIAL );
+		touchEvent.Send( TouchEvent.CHECKTUTORIAL );
 	}
 
 	// リジューム
@@ -903,7 +903,7 @@ public class appTitleRootView : sysViewBase
 				{
 					appPlayerPrefs.resumeData = resume.resume;
 
-					touchEvent.Send( (object)TouchEvent.RESUME );
+					touchEvent.Send( TouchEvent.RESUME );
 				}
 			};
 
@@ -920,7 +920,7 @@ public class appTitleRootView : sysViewBase
 	// インフォメーション
 	protected void StateMain_Information()
 	{
-		touchEvent.Send( (object)TouchEvent.INFORMATION );
+		touchEvent.Send( TouchEvent.INFORMATION );
 	}
 
 	// 日付更新チェック
@@ -960,7 +960,7 @@ public class appTitleRootView : sysViewBase
 				// day-change flow runs from the beginning. Otherwise the flow heads to home.
 				if ( appPlayerPrefs.IsPassNewDay() )
 				{
-					touchEvent.Send( (object)TouchEvent.TOTITLE );
+					touchEvent.Send( TouchEvent.TOTITLE );
 				}
 				else
 				{
@@ -988,13 +988,13 @@ public class appTitleRootView : sysViewBase
 			appTipsManager.CreateAndActive( appTipsParam.DispType.GAMEOVER, appTipsManager.TipsWindowType.BIG_WINDOW, param );
 		}
 		
-		touchEvent.Send( (object)TouchEvent.TOHOME );
+		touchEvent.Send( TouchEvent.TOHOME );
 	}
 
 	// 再ダウンロード時（サインアップ）へ
 	protected void StateMain_ExistLogin()
 	{
-		touchEvent.Send( (object)TouchEvent.EXIST_LOGIN );
+		touchEvent.Send( TouchEvent.EXIST_LOGIN );
 	}
 
 	// 制限状態かチェック

@@ -50,7 +50,7 @@ public class appTitleSetupParamView : sysViewBase
 	private void SetupUITouchEvent()
 	{
 		touchEvent.Initialize( (int)TouchEvent.MAX );
-		touchEvent.SetProcess( (int)TouchEvent.END,            (object)TouchEvent.END,            new sysEventController.EventProcess(OnTouchLoadEnd) );
+		touchEvent.SetProcess( (int)TouchEvent.END,            TouchEvent.END,            new sysEventController.EventProcess(OnTouchLoadEnd) );
 	}
 
 	// ロード終了
@@ -235,7 +235,7 @@ public class appTitleSetupParamView : sysViewBase
 
 		// Sent once loading is done. The END handler pops this view, which hands control back to
 		// the view beneath it.
-		touchEvent.Send( (object)TouchEvent.END );
+		touchEvent.Send( TouchEvent.END );
 	}
 
 	// main-end の定義
@@ -248,6 +248,6 @@ public class appTitleSetupParamView : sysViewBase
 	// チェック
 	protected void StateMain_ParamLoad()
 	{
-		touchEvent.Send( (object)TouchEvent.END );
+		touchEvent.Send( TouchEvent.END );
 	}
 }
