@@ -486,7 +486,7 @@ public class appBattleEvent : sysMonoBehaviour
             {
                 // Offline, the same request is routed to the local controller and clone
                 // controllers by group.
-                SendEvent((appBattleEvent.ReceiverGroup)group,(appBattleEventData.Request)req);
+                SendEvent((appBattleEvent.ReceiverGroup)group,req);
             }
         }
     }
@@ -538,7 +538,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,(appBattleEventData.Request)req);
+                SendEvent((appBattleEvent.ReceiverGroup)group,req);
             }
         }
     }
@@ -583,7 +583,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,(appBattleEventData.Request)req);
+                SendEvent((appBattleEvent.ReceiverGroup)group,req);
             }
         }
     }
@@ -628,7 +628,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,(appBattleEventData.Request)req);
+                SendEvent((appBattleEvent.ReceiverGroup)group,req);
             }
         }
     }
@@ -674,7 +674,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,(appBattleEventData.Request)req);
+                SendEvent((appBattleEvent.ReceiverGroup)group,req);
             }
         }
     }
@@ -721,7 +721,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,(appBattleEventData.Request)req);
+                SendEvent((appBattleEvent.ReceiverGroup)group,req);
             }
         }
     }
@@ -751,7 +751,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,(appBattleEventData.Request)req);
+                SendEvent((appBattleEvent.ReceiverGroup)group,req);
             }
         }
     }
@@ -798,7 +798,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,(appBattleEventData.Request)req);
+                SendEvent((appBattleEvent.ReceiverGroup)group,req);
             }
         }
     }
@@ -855,7 +855,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,(appBattleEventData.Request)req);
+                SendEvent((appBattleEvent.ReceiverGroup)group,req);
             }
         }
     }
@@ -904,7 +904,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,(appBattleEventData.Request)req);
+                SendEvent((appBattleEvent.ReceiverGroup)group,req);
             }
         }
     }
@@ -1027,7 +1027,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,(appBattleEventData.Request)req);
+                SendEvent((appBattleEvent.ReceiverGroup)group,req);
             }
         }
     }
@@ -1062,7 +1062,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,(appBattleEventData.Request)req);
+                SendEvent((appBattleEvent.ReceiverGroup)group,req);
             }
         }
     }
@@ -1096,7 +1096,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,(appBattleEventData.Request)req);
+                SendEvent((appBattleEvent.ReceiverGroup)group,req);
             }
         }
     }
@@ -1130,7 +1130,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,(appBattleEventData.Request)req);
+                SendEvent((appBattleEvent.ReceiverGroup)group,req);
             }
         }
     }
@@ -1177,7 +1177,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,(appBattleEventData.Request)req);
+                SendEvent((appBattleEvent.ReceiverGroup)group,req);
             }
         }
     }
@@ -1223,7 +1223,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,(appBattleEventData.Request)req);
+                SendEvent((appBattleEvent.ReceiverGroup)group,req);
             }
         }
     }
@@ -1310,7 +1310,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,(appBattleEventData.Request)req);
+                SendEvent((appBattleEvent.ReceiverGroup)group,req);
             }
         }
     }
@@ -1361,7 +1361,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,(appBattleEventData.Request)req);
+                SendEvent((appBattleEvent.ReceiverGroup)group,req);
             }
         }
     }
@@ -1431,7 +1431,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,(appBattleEventData.Request)req);
+                SendEvent((appBattleEvent.ReceiverGroup)group,req);
             }
         }
     }
@@ -1478,7 +1478,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,(appBattleEventData.Request)req);
+                SendEvent((appBattleEvent.ReceiverGroup)group,req);
             }
         }
     }
@@ -1509,7 +1509,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,(appBattleEventData.Request)req);
+                SendEvent((appBattleEvent.ReceiverGroup)group,req);
             }
         }
     }

@@ -330,7 +330,7 @@ public static class NGUIUtil
 			UISpriteData sprite = new UISpriteData();
 			sprite.name = item.Key.ToString();
 
-			sysJson ss = (sysJson)item.Value;
+			sysJson ss = item.Value;
 
 			sysJson frame = ss["frame"];
 

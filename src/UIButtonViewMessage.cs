@@ -77,13 +77,13 @@ public class UIButtonViewMessage : MonoBehaviour
 			{
 				group.Send(
 					eventType,
-					(sysEventController.SenderCallback)((p) =>
+					(p) =>
 					{
 						for (int i = 0; i < values.list.Count; i++)
 						{
 							p.AddField(values.list[i]);
 						}
-					}));
+					});
 			}
 			else
 			{

@@ -351,7 +351,7 @@ public class appBossActionWorkInfoParam {
 					float conditionValue = MiniJSONUtil.GetSafeFloat( jsone , "ConditionValue" , 0 );
 
 					appBossAction_Attack.AdditionalProcess.ProcessType process = (appBossAction_Attack.AdditionalProcess.ProcessType)MiniJSONUtil.GetSafeInt( jsone , "Process" , (int)-1 );
-					string processWorkStr = MiniJSONUtil.GetSafeString( jsone , "ProcessWorkStr" , (string)null );
+					string processWorkStr = MiniJSONUtil.GetSafeString( jsone , "ProcessWorkStr" , null );
 					float processWorkValue = MiniJSONUtil.GetSafeFloat( jsone , "ProcessWorkValue" , 0 );
 					bool processWorkBool = MiniJSONUtil.GetSafeBool( jsone , "ProcessWorkBool" , false );
 
@@ -392,7 +392,7 @@ public class appBossActionWorkInfoParam {
 					float conditionValue = vals[i].GetFieldFloat( "ConditionValue" , 0 );
 
 					appBossAction_Attack.AdditionalProcess.ProcessType process = (appBossAction_Attack.AdditionalProcess.ProcessType)vals[i].GetFieldInt( "Process" , (int)-1 );
-					string processWorkStr = vals[i].GetFieldString( "ProcessWorkStr" , (string)null );
+					string processWorkStr = vals[i].GetFieldString( "ProcessWorkStr" , null );
 					float processWorkValue = vals[i].GetFieldFloat( "ProcessWorkValue" , 0 );
 					bool processWorkBool = vals[i].GetFieldBool( "ProcessWorkBool" , false );
 

@@ -36,12 +36,12 @@ public class appCharaAction_Dead : appCharaAction
             return false;
         }
 
-        m_State.AddState( "idle",   (sysStateMachine.StateMethod)null, StateIdle, (sysStateMachine.StateMethod)null );
+        m_State.AddState( "idle",   null, StateIdle, null );
         m_State.AddState( "clash", this.StateClash_Begin, this.StateClash, this.StateClash_End );
-        m_State.AddState( "begin",  (sysStateMachine.StateMethod)null, StateBegin, (sysStateMachine.StateMethod)null );
-        m_State.AddState( "main",   (sysStateMachine.StateMethod)null, StateMain, (sysStateMachine.StateMethod)null );
-        m_State.AddState( "end",    (sysStateMachine.StateMethod)null, StateEnd, (sysStateMachine.StateMethod)null );
-        m_State.AddState( "wait",   (sysStateMachine.StateMethod)null, StateWait, (sysStateMachine.StateMethod)null );
+        m_State.AddState( "begin",  null, StateBegin, null );
+        m_State.AddState( "main",   null, StateMain, null );
+        m_State.AddState( "end",    null, StateEnd, null );
+        m_State.AddState( "wait",   null, StateWait, null );
         m_State.Reset( "idle" );
 
         return true;

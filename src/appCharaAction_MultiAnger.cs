@@ -163,7 +163,7 @@ public class appCharaAction_MultiAnger : appCharaAction_MultiAttack
 		// 怒り発動.
 		{
 			// The effect attaches to the head bone and is skipped when the bone is missing.
-			GameObject o = NGUIUtil.FindChildAll( (Component)m_Owner.transform, "b_head" );
+			GameObject o = NGUIUtil.FindChildAll( m_Owner.transform, "b_head" );
 			if (o != null)
 			{
 				appEffectFactory.Create( "eff_special_start", o.transform, true, false );

@@ -223,7 +223,7 @@ public class appCharaBossActGrp : appCharaBoss
 					// entry is only logged.
 					if( m_LoadRequest != null )
 					{
-						IList list = MiniJSONUtil.GetSafeList(item, "obj") as IList;
+						IList list = MiniJSONUtil.GetSafeList(item, "obj");
 
 						if(list != null && list.Count > 0)
 						{

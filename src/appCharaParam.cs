@@ -371,13 +371,13 @@ public static class appCharaParam
 
 			public void Decode(IDictionary json)
 			{
-				m_Name = (string)MiniJSONUtil.GetSafeString(json, "name");
+				m_Name = MiniJSONUtil.GetSafeString(json, "name");
 				// The hash is cached here so GetUiParams(string) does not rehash every entry on
 				// each lookup. This assumes the "name" lookup returns a non-null string, or the
 				// call throws.
 				m_Hash = m_Name.GetHashCode();
 				
-				m_AtlasName = (string)MiniJSONUtil.GetSafeString(json, "atlas");
+				m_AtlasName = MiniJSONUtil.GetSafeString(json, "atlas");
 			}
 
 			public override string ToString()
@@ -418,7 +418,7 @@ public static class appCharaParam
 			{
 				m_BufId = (int)MiniJSONUtil.GetSafeInt(json, "buf");
 				m_ProjId = (long)MiniJSONUtil.GetSafeLong(json, "proj");
-				m_DispEffect = (string)MiniJSONUtil.GetSafeString(json, "disp");
+				m_DispEffect = MiniJSONUtil.GetSafeString(json, "disp");
 				// The 1.0 field default does not apply here, because the value read from "rate"
 				// always replaces it, even when the key is missing.
 				m_DamageRate = (float)MiniJSONUtil.GetSafeFloat(json, "rate");

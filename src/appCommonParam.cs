@@ -592,8 +592,8 @@ public static class appCommonParam
 	public static ConstBase GetConst(Category category, string key)
 	{
 		CategoryTable table = m_CategoryTable[(int)category];
-		// The cast is redundant; a category not loaded yet returns null instead of throwing.
-		return (ConstBase)(table != null ? table.GetConst(key) : null);
+		// A category not loaded yet returns null instead of throwing.
+		return table != null ? table.GetConst(key) : null;
 	}
 
 	/// <summary>
@@ -655,7 +655,7 @@ public static class appCommonParam
 		ConstBase constBase = GetConst(category, key);
 		// A missing key gives an empty string, while a present non-string constant that does not
 		// override GetString gives null.
-		return (string)(constBase != null ? constBase.GetString() : string.Empty);
+		return constBase != null ? constBase.GetString() : string.Empty;
 	}
 
 	/// <summary>

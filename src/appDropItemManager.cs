@@ -236,7 +236,7 @@ public class appDropItemManager : sysMonoBehaviour
 				// 収束位置を決める.
 				dropItemComp.DestPosGather = GetGatherDestPosition( type );
 				// モデル設置.
-				dropItemComp.SetupModel( (GameObject)GameObject.Instantiate( m_Prefabs[(int)type] ) );
+				dropItemComp.SetupModel( GameObject.Instantiate( m_Prefabs[(int)type] ) );
 
 				switch( type )
 				{

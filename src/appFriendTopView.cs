@@ -226,7 +226,7 @@ public class appFriendTopView : sysViewBase
     private void LoadResourceFriend()
     {
         string path = "Prefabs/UI/Home/CommonMenu/Panel_CommonFriend.prefab";
-        m_Requests.Add("cmnFriend", appAsset.loader.LoadBuiltin(true, path, (sysAsset.Callback)null));
+        m_Requests.Add("cmnFriend", appAsset.loader.LoadBuiltin(true, path, null));
     }
     //読み込み時に使うResourceの工程
 

@@ -318,7 +318,7 @@ public class appGachaTopView : sysViewBase {
     // 足りないラインアップを複製したり、使わないラインアップを無効にしたりする.
     for(int i = 0;i < m_LineupList.Count || i < lineups.Length; i++) {
       if(i >= m_LineupList.Count) {
-        GameObject newLineup = Object.Instantiate(baseLineup) as GameObject;
+        GameObject newLineup = Object.Instantiate(baseLineup);
         if(newLineup != null) {
           // The name follows the "LimitedGacha01" pattern, so SetupButtonGacha-style lookups by
           // index still match after cloning.

@@ -143,6 +143,6 @@ public class appGambitCondition_ObjectString : appGambitCondition
 			m_ObjectIndex = m_ObjectElement.GetIndex();
 		}
 		// Null default keeps an unset value distinct from an empty string.
-		m_sValue = MiniJSONUtil.GetSafeString(json,"sv",(string)null);
+		m_sValue = MiniJSONUtil.GetSafeString(json,"sv",null);
 	}
 }

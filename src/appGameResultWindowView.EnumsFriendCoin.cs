@@ -532,7 +532,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
                         Color color = m_GenerateParamList[0].color;
                         
                         // オブジェクト生成.
-                        GameObject coinObj = GameObject.Instantiate(m_Origin) as GameObject;
+                        GameObject coinObj = GameObject.Instantiate(m_Origin);
                         if (coinObj != null)
                         {
                             coinObj.SetActive(true);

@@ -37,7 +37,7 @@ public class appHomeDownloadView : sysViewBase
 			GameObject source = info.unityObject as GameObject;
 			if(source != null)
 			{
-				GameObject instance = Object.Instantiate(source) as GameObject;
+				GameObject instance = Object.Instantiate(source);
 				if(instance != null)
 				{
 					NGUIUtil.ChangeParentNGUI(instance.transform, appUIRootContainer.Anchor2D);

@@ -578,7 +578,7 @@ public class appHomeGachaDirectionView : sysViewBase
 			{
 				// A single result is placed on the "Slot06" slot of the large crystal instead of
 				// "Slot01", presumably the central slot of the model.
-				GameObject piece = GameObject.Instantiate(m_Crystal) as GameObject;
+				GameObject piece = GameObject.Instantiate(m_Crystal);
 
 				if(piece != null)
 				{
@@ -628,7 +628,7 @@ public class appHomeGachaDirectionView : sysViewBase
 			{
 				for(int i = 0; i < gets.Length; i++)
 				{
-					GameObject piece = GameObject.Instantiate(m_Crystal) as GameObject;
+					GameObject piece = GameObject.Instantiate(m_Crystal);
 
 					if(piece == null)
 					{
@@ -997,7 +997,7 @@ public class appHomeGachaDirectionView : sysViewBase
 
 				if(template != null)
 				{
-					GameObject model = GameObject.Instantiate(template) as GameObject; 
+					GameObject model = GameObject.Instantiate(template); 
 
 					// クリスタルルート.
 					if(model != null)
@@ -1283,7 +1283,7 @@ public class appHomeGachaDirectionView : sysViewBase
 
 				if(template != null)
 				{
-					GameObject model = GameObject.Instantiate(template) as GameObject; 
+					GameObject model = GameObject.Instantiate(template); 
 						
 					// メインオーブ.
 					if(model != null)

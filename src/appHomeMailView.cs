@@ -102,7 +102,7 @@ public class appHomeMailView : sysViewBase {
 			// Clones are made from the hidden template, placed under its parent and named Mail01,
 			// Mail02 and so on. The small downward offset sets their order before the grids
 			// reposition them.
-			GameObject instance = GameObject.Instantiate(m_Origin) as GameObject;
+			GameObject instance = GameObject.Instantiate(m_Origin);
 			if( instance != null ) {
 				instance.SetActive(true);
 				int count = m_Items.Count + 1;

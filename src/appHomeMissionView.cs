@@ -818,8 +818,8 @@ public class appHomeMissionView : sysViewBase {
 						if (m_CharaIcons.Count <= charaIndex) {
 							CharaIcon origIcon = new CharaIcon();
 							if (origIcon != null && m_CharaIcons.Count > 0) {
-								origIcon.dataIcon = SetupCharIcon(GameObject.Instantiate(m_CharaIcons[0].dataIcon.rootObject) as GameObject, m_CharaIcons[0].dataIcon.rootObject, m_CharaIcons.Count);
-								origIcon.luckIcon = SetupLuckIcon(GameObject.Instantiate(m_CharaIcons[0].luckIcon.Root) as GameObject, m_CharaIcons[0].luckIcon.Root);
+								origIcon.dataIcon = SetupCharIcon(GameObject.Instantiate(m_CharaIcons[0].dataIcon.rootObject), m_CharaIcons[0].dataIcon.rootObject, m_CharaIcons.Count);
+								origIcon.luckIcon = SetupLuckIcon(GameObject.Instantiate(m_CharaIcons[0].luckIcon.Root), m_CharaIcons[0].luckIcon.Root);
 							}
 							m_CharaIcons.Add(origIcon);
 						}
@@ -854,7 +854,7 @@ public class appHomeMissionView : sysViewBase {
 						if (m_ItemIcons.Count <= itemIndex) {
 							// Cloning relies on m_ItemIcons[0], the template added in the
 							// constructor.
-							appUIItemIcon origIcon = SetupItemIcon(GameObject.Instantiate(m_ItemIcons[0].Root) as GameObject, m_ItemIcons[0].Root, m_ItemIcons.Count);
+							appUIItemIcon origIcon = SetupItemIcon(GameObject.Instantiate(m_ItemIcons[0].Root), m_ItemIcons[0].Root, m_ItemIcons.Count);
 							if (origIcon != null) { m_ItemIcons.Add(origIcon); }
 						}
 

@@ -1643,7 +1643,7 @@ public class appHomeUnitCompositeView : sysViewBase
 	// ユニット合成成功
 	void OnCombineSuccess( appNetworkElement elm )
 	{
-		appNetElm_CharCombine.Response response = elm.GetResponse<appNetElm_CharCombine.Response>() as appNetElm_CharCombine.Response;
+		appNetElm_CharCombine.Response response = elm.GetResponse<appNetElm_CharCombine.Response>();
 		if( response != null )
 		{
 			m_IsGreatSuccess = response.isGreatSuccess;

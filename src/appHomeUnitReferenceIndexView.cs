@@ -80,7 +80,7 @@ public class appHomeUnitReferenceIndexView : sysViewBase
 			}
 			else
 			{
-				GameObject gameObject = GameObject.Instantiate(m_Origin) as GameObject;
+				GameObject gameObject = GameObject.Instantiate(m_Origin);
 				if(gameObject != null)
 				{
 					gameObject.SetActive(true);

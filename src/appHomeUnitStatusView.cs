@@ -369,7 +369,7 @@ public class appHomeUnitStatusView : sysViewBase
 		if( m_ParamId != 0 )
 		{
 			// キャラ作成
-			appHomeChara work = appHomeCharaManager.instance.Create( 1, m_ParamId.ToString(), this, appHomeCharaManager.CutInType.MAX ) as appHomeChara;
+			appHomeChara work = appHomeCharaManager.instance.Create( 1, m_ParamId.ToString(), this, appHomeCharaManager.CutInType.MAX );
 			if( work != null )
 			{
 				work.transform.parent	= dummyRoot != null ? dummyRoot.transform : null;

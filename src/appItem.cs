@@ -109,13 +109,13 @@ public class appItem : sysMonoBehaviour {
 
 		// Two copies of the same prefab let one form fade out ("sub") while the next form shows
 		// ("main"). Initialize relies on these objects existing, so this must run first.
-		m_MainObject = Instantiate( prefab ) as GameObject;
+		m_MainObject = Instantiate( prefab );
 		m_MainObject.name = "main";
 		m_MainTrans = m_MainObject.transform;
 		m_MainTrans.parent = trans;
 		m_MainAnim	= new sysAnimation( m_MainObject.GetComponent<Animation>() );
 
-		m_SubObject = Instantiate( prefab ) as GameObject;
+		m_SubObject = Instantiate( prefab );
 		m_SubObject.name = "sub";
 		m_SubTrans = m_SubObject.transform;
 		m_SubTrans.parent = trans;

@@ -27,7 +27,7 @@ public class appItemUi : appItem
 			return;
 		}
 		// The root keeps the prefab's position as its local offset under the item transform.
-		this.m_RootObj = (UnityEngine.Object.Instantiate(prefab) as GameObject);
+		this.m_RootObj = UnityEngine.Object.Instantiate(prefab);
 		this.m_RootObj.name = "root";
 		Vector3 position = this.m_RootObj.transform.position;
 		this.m_RootObj.transform.parent = base.trans;
@@ -39,7 +39,7 @@ public class appItemUi : appItem
 		// so the two can be swapped on change.
 		if (prefab != null)
 		{
-			this.m_MainObject = (UnityEngine.Object.Instantiate(prefab) as GameObject);
+			this.m_MainObject = UnityEngine.Object.Instantiate(prefab);
 			this.m_MainObject.name = "main";
 			this.m_MainTrans = this.m_MainObject.transform;
 			this.m_MainTrans.parent = this.m_RootObj.transform;

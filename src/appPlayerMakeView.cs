@@ -182,18 +182,18 @@ public class appPlayerMakeView : sysViewBase
 				appSystemWindow.SetTitleText(string.Empty);
 				appSystemWindow.SetMessageText(string.Empty);
 			}
-			(window as NGUIWindowBase).valueList.SetField("yes",   strYes);
-			(window as NGUIWindowBase).valueList.SetField("no",    strNo);
+			window.valueList.SetField("yes",   strYes);
+			window.valueList.SetField("no",    strNo);
 
-			(window as NGUIWindowBase).AddEvent(NGUIWindowBase.EVENT_CLOSED,(desc)=>
+			window.AddEvent(NGUIWindowBase.EVENT_CLOSED,(desc)=>
 				{
 					// The window is destroyed on close; StateHandoffCancel_Main waits on
 					// HasInstance, which depends on this step.
 					appSystemWindow.Destroy();
 				});
-			(window as NGUIWindowBase).SetChildActive("Close",false);
+			window.SetChildActive("Close",false);
 
-			(window as NGUIWindowBase).AddEvent(NGUIWindowBase.EVENT_YES,(desc)=>
+			window.AddEvent(NGUIWindowBase.EVENT_YES,(desc)=>
 				{
 					// The handoff view is pushed before the dialog is deactivated, so ClosePush
 					// runs while the dialog still exists.
@@ -203,7 +203,7 @@ public class appPlayerMakeView : sysViewBase
 					// 「決定」ボタンを押した効果音(予）
 					appSoundManager.instance.PlaySE("btnNext");
 				});
-			(window as NGUIWindowBase).AddEvent(NGUIWindowBase.EVENT_NO,(desc)=>
+			window.AddEvent(NGUIWindowBase.EVENT_NO,(desc)=>
 				{
 					// The cancel notice is not opened directly but through the state, which first
 					// waits for this dialog to disappear so two system windows never coexist.
@@ -256,15 +256,15 @@ public class appPlayerMakeView : sysViewBase
 				appSystemWindow.SetTitleText(string.Empty);
 				appSystemWindow.SetMessageText(string.Empty);
 			}
-			(window as NGUIWindowBase).valueList.SetField("ok",    strOK);
+			window.valueList.SetField("ok",    strOK);
 
-			(window as NGUIWindowBase).AddEvent(NGUIWindowBase.EVENT_CLOSED,(desc)=>
+			window.AddEvent(NGUIWindowBase.EVENT_CLOSED,(desc)=>
 			{
 			appSystemWindow.Destroy();
 			});
-			(window as NGUIWindowBase).SetChildActive("Close",false);
+			window.SetChildActive("Close",false);
 
-			(window as NGUIWindowBase).AddEvent(NGUIWindowBase.EVENT_ENTER,(desc)=>
+			window.AddEvent(NGUIWindowBase.EVENT_ENTER,(desc)=>
 			{
 				appSystemWindow.instance.Disactivate();
 				// 「はい」ボタンを押した時効果音（適当）

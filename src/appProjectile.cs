@@ -976,7 +976,7 @@ public class appProjectile : sysMonoBehaviour
 
 		if( element != null )
 		{
-			element.Setup( (appStageSetting.AreaInfo)null ) ;
+			element.Setup( null ) ;
 			element.SetCtrl( true ) ;
 
 			appChara	chara = appObjectLayer.defaultLayer.CreateChara( element ) ;
@@ -1005,7 +1005,7 @@ public class appProjectile : sysMonoBehaviour
 
 		if( element != null )
 		{
-			element.Setup( (appStageSetting.AreaInfo)null ) ;
+			element.Setup( null ) ;
 			element.SetCtrl( true ) ;
 
 			appGimmick	gimmck = appObjectLayer.defaultLayer.CreateGimmick( element ) ;

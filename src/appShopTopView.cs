@@ -792,7 +792,7 @@ public class appShopTopView : sysViewBase
 		// キュー.
 		appHomeParams.HomeInputQueue	home;
 		
-		home = (appHomeParams.HomeInputQueue)appHomeParams.Instance.GetTopQueue();
+		home = appHomeParams.Instance.GetTopQueue();
 		// A queued input for this view is replayed once it is open, then removed, so a tap
 		// recorded elsewhere on the home screen reaches this menu.
 		if (home != null && home.viewName==this.GetId())

@@ -967,7 +967,7 @@ public class appUICharaBattleIcon : appUICharaIcon
 		if( asset_base != null ){
 			// A character with no asset leaves the previous request in place.
 			UnloadAtlas();
-			m_LoadRequest = appAsset.loader.Load(true, "prefabs/chara/" + asset_base.GetFileName(), (sysAsset.Callback)null);
+			m_LoadRequest = appAsset.loader.Load(true, "prefabs/chara/" + asset_base.GetFileName(), null);
 		}
 	}
 

@@ -609,7 +609,7 @@ public class appUIItemIcon
                                 continue;
                             }
 
-                            GameObject o = GameObject.Instantiate(m_SpriteRarity.gameObject) as GameObject;
+                            GameObject o = GameObject.Instantiate(m_SpriteRarity.gameObject);
                             if (o != null)
                             {
                                 // Reparenting can change the scale, so position and scale are

@@ -68,7 +68,7 @@ public static class appUIPowerUpFlashController
 		}
 		
 		// Requires Initialize first; m_Origin is null after Clear.
-		GameObject go = GameObject.Instantiate(m_Origin) as GameObject; 
+		GameObject go = GameObject.Instantiate(m_Origin); 
 		if( go == null ) return false;
 		
 		go.SetActive(true);

@@ -254,7 +254,7 @@ public class appUIRootContainer : MonoBehaviour
 
 		GameObject cache = GetCache(key);
 		if( cache != null ) {
-			GameObject gobj = Instantiate(cache) as GameObject;
+			GameObject gobj = Instantiate(cache);
 			if( gobj != null ) {
 				appUI3D i3d = gobj.GetComponent<appUI3D>();
 				if( i3d != null ) {

@@ -1072,7 +1072,7 @@ public class appUISpecialDamageCount : appUI3D
 			// Spriteの数を増やす
 			for(int i = 0, miss = valueStrCount - list.Count;  i < miss; i++)
 			{
-				GameObject spriteObj = GameObject.Instantiate(dmg.originSprite) as GameObject;
+				GameObject spriteObj = GameObject.Instantiate(dmg.originSprite);
 				if(spriteObj != null)
 				{
 					Transform originTransform = dmg.originSprite.transform;

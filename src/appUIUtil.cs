@@ -80,7 +80,7 @@ public static class appUIUtil
         objects[0] = self;
         for (int index = 1; index < num; index++)
         {
-            GameObject newObject = Object.Instantiate(self) as GameObject;
+            GameObject newObject = Object.Instantiate(self);
             NGUIUtil.ChangeParentNGUI(newObject.transform, parent);
             objects[index] = newObject;
         }

@@ -439,7 +439,7 @@ public class appUnitTopView : sysViewBase
 		
 		// キュー.
 		appHomeParams.HomeInputQueue	home;
-		home = (appHomeParams.HomeInputQueue)appHomeParams.Instance.GetTopQueue();
+		home = appHomeParams.Instance.GetTopQueue();
 		if (home != null && home.viewName==this.GetId())
 		{
 			// A queued home input aimed at this view is sent once the menu is open, then removed

@@ -198,7 +198,7 @@ public class sysLoader
         }
         else
         {
-            sysResources.RequestInfo abinfo = sysMonoSingleton<sysResources>.instance.Load(language, union, filePath, (sysResources.LoadCallback)null, false);
+            sysResources.RequestInfo abinfo = sysMonoSingleton<sysResources>.instance.Load(language, union, filePath, null, false);
             // If the load returns null, nothing is recorded and null is returned.
             if (abinfo != null)
             {
@@ -226,7 +226,7 @@ public class sysLoader
         }
         else
         {
-            sysResources.RequestInfo abinfo = sysMonoSingleton<sysResources>.instance.Load(language, union, filePath, (sysResources.LoadCallback)null, true);
+            sysResources.RequestInfo abinfo = sysMonoSingleton<sysResources>.instance.Load(language, union, filePath, null, true);
             if (abinfo != null)
             {
                 info = new RequestInfo(key, abinfo);

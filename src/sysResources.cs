@@ -2787,7 +2787,7 @@ public class sysResources : sysMonoSingleton<sysResources>
 		// キャッシュに登録
 		if( cacheFlag == true )
 		{
-			m_ObjectCache.Add( req.keyName + "@" + objectName, (System.Object)obj );
+			m_ObjectCache.Add( req.keyName + "@" + objectName, obj );
 		}
 
 		// 返す
@@ -2895,7 +2895,7 @@ public class sysResources : sysMonoSingleton<sysResources>
 		// キャッシュに登録
 		if( cacheFlag == true )
 		{
-			m_ObjectCache.Add( req.keyName + "@" + objectName, (System.Object)obj );
+			m_ObjectCache.Add( req.keyName + "@" + objectName, obj );
 		}
 
 		// 返す
