@@ -257,7 +257,7 @@ public class appBattleEvent : sysMonoBehaviour
         // This overload goes only to the local player's controller; clones never see it.
         if(m_EventController != null)
         {
-            m_EventController.Send((int)req.code, req);
+            m_EventController.Send(req.code, req);
         }
     }
     public void SendEvent(ReceiverGroup group, appBattleEventData.Request req)
@@ -268,7 +268,7 @@ public class appBattleEvent : sysMonoBehaviour
         {
             if(m_EventController != null)
             {
-                m_EventController.Send((int)req.code, req);
+                m_EventController.Send(req.code, req);
             }
         }
         else if(group == ReceiverGroup.OTHERS)
@@ -282,7 +282,7 @@ public class appBattleEvent : sysMonoBehaviour
                     appBattleEventData.Request clone = req.Clone(pair.Key);
                     if(clone != null)
                     {
-                        pair.Value.Send((int)clone.code, clone);
+                        pair.Value.Send(clone.code, clone);
                     }
                 }
             }
@@ -291,7 +291,7 @@ public class appBattleEvent : sysMonoBehaviour
         {
             if(m_EventController != null)
             {
-                m_EventController.Send((int)req.code, req);
+                m_EventController.Send(req.code, req);
             }
 
             if(m_EventClones != null)
@@ -301,7 +301,7 @@ public class appBattleEvent : sysMonoBehaviour
                     appBattleEventData.Request clone = req.Clone(pair.Key);
                     if(clone != null)
                     {
-                        pair.Value.Send((int)clone.code, clone);
+                        pair.Value.Send(clone.code, clone);
                     }
                 }
             }
@@ -486,7 +486,7 @@ public class appBattleEvent : sysMonoBehaviour
             {
                 // Offline, the same request is routed to the local controller and clone
                 // controllers by group.
-                SendEvent((appBattleEvent.ReceiverGroup)group,req);
+                SendEvent(group,req);
             }
         }
     }
@@ -538,7 +538,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,req);
+                SendEvent(group,req);
             }
         }
     }
@@ -583,7 +583,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,req);
+                SendEvent(group,req);
             }
         }
     }
@@ -628,7 +628,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,req);
+                SendEvent(group,req);
             }
         }
     }
@@ -674,7 +674,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,req);
+                SendEvent(group,req);
             }
         }
     }
@@ -721,7 +721,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,req);
+                SendEvent(group,req);
             }
         }
     }
@@ -751,7 +751,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,req);
+                SendEvent(group,req);
             }
         }
     }
@@ -798,7 +798,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,req);
+                SendEvent(group,req);
             }
         }
     }
@@ -855,7 +855,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,req);
+                SendEvent(group,req);
             }
         }
     }
@@ -904,7 +904,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,req);
+                SendEvent(group,req);
             }
         }
     }
@@ -1027,7 +1027,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,req);
+                SendEvent(group,req);
             }
         }
     }
@@ -1062,7 +1062,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,req);
+                SendEvent(group,req);
             }
         }
     }
@@ -1096,7 +1096,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,req);
+                SendEvent(group,req);
             }
         }
     }
@@ -1130,7 +1130,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,req);
+                SendEvent(group,req);
             }
         }
     }
@@ -1177,7 +1177,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,req);
+                SendEvent(group,req);
             }
         }
     }
@@ -1223,7 +1223,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,req);
+                SendEvent(group,req);
             }
         }
     }
@@ -1310,7 +1310,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,req);
+                SendEvent(group,req);
             }
         }
     }
@@ -1361,7 +1361,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,req);
+                SendEvent(group,req);
             }
         }
     }
@@ -1431,7 +1431,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,req);
+                SendEvent(group,req);
             }
         }
     }
@@ -1478,7 +1478,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,req);
+                SendEvent(group,req);
             }
         }
     }
@@ -1509,7 +1509,7 @@ public class appBattleEvent : sysMonoBehaviour
             }
             else
             {
-                SendEvent((appBattleEvent.ReceiverGroup)group,req);
+                SendEvent(group,req);
             }
         }
     }

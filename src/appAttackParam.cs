@@ -627,7 +627,7 @@ public static class appAttackParamUtil
     {
         // Relies on the MAGIC_* effects following MAGIC_DEF in the same order as AttrType, so
         // adding attr picks the effect for that attribute.
-        return (appAttackParam.EffectType)(self + (int)attr);
+        return self + (int)attr;
     }
 
     /// <summary>
@@ -644,6 +644,6 @@ public static class appAttackParamUtil
     public static appAttackParam.SeType GetDmgSetAttr(this appAttackParam.SeType self, appCommonParam.AttrType attr)
     {
         // Relies on the HIT_MGS_* entries following HIT_MGS_DEF in AttrType order.
-        return (appAttackParam.SeType)(self + (int)attr);
+        return self + (int)attr;
     }
 }

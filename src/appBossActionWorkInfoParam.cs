@@ -347,10 +347,10 @@ public class appBossActionWorkInfoParam {
 
 					appBossAction_Attack.Phase timing = (appBossAction_Attack.Phase)MiniJSONUtil.GetSafeInt( jsone , "Timing" , 0 );
 
-					appBossAction_Attack.AdditionalProcess.ConditionType condition = (appBossAction_Attack.AdditionalProcess.ConditionType)MiniJSONUtil.GetSafeInt( jsone , "Condition" , (int)-1 );
+					appBossAction_Attack.AdditionalProcess.ConditionType condition = (appBossAction_Attack.AdditionalProcess.ConditionType)MiniJSONUtil.GetSafeInt( jsone , "Condition" , -1 );
 					float conditionValue = MiniJSONUtil.GetSafeFloat( jsone , "ConditionValue" , 0 );
 
-					appBossAction_Attack.AdditionalProcess.ProcessType process = (appBossAction_Attack.AdditionalProcess.ProcessType)MiniJSONUtil.GetSafeInt( jsone , "Process" , (int)-1 );
+					appBossAction_Attack.AdditionalProcess.ProcessType process = (appBossAction_Attack.AdditionalProcess.ProcessType)MiniJSONUtil.GetSafeInt( jsone , "Process" , -1 );
 					string processWorkStr = MiniJSONUtil.GetSafeString( jsone , "ProcessWorkStr" , null );
 					float processWorkValue = MiniJSONUtil.GetSafeFloat( jsone , "ProcessWorkValue" , 0 );
 					bool processWorkBool = MiniJSONUtil.GetSafeBool( jsone , "ProcessWorkBool" , false );
@@ -388,10 +388,10 @@ public class appBossActionWorkInfoParam {
 
 					appBossAction_Attack.Phase timing = (appBossAction_Attack.Phase)vals[i].GetFieldInt( "Timing" , 0 );
 
-					appBossAction_Attack.AdditionalProcess.ConditionType condition = (appBossAction_Attack.AdditionalProcess.ConditionType)vals[i].GetFieldInt( "Condition" , (int)-1 );
+					appBossAction_Attack.AdditionalProcess.ConditionType condition = (appBossAction_Attack.AdditionalProcess.ConditionType)vals[i].GetFieldInt( "Condition" , -1 );
 					float conditionValue = vals[i].GetFieldFloat( "ConditionValue" , 0 );
 
-					appBossAction_Attack.AdditionalProcess.ProcessType process = (appBossAction_Attack.AdditionalProcess.ProcessType)vals[i].GetFieldInt( "Process" , (int)-1 );
+					appBossAction_Attack.AdditionalProcess.ProcessType process = (appBossAction_Attack.AdditionalProcess.ProcessType)vals[i].GetFieldInt( "Process" , -1 );
 					string processWorkStr = vals[i].GetFieldString( "ProcessWorkStr" , null );
 					float processWorkValue = vals[i].GetFieldFloat( "ProcessWorkValue" , 0 );
 					bool processWorkBool = vals[i].GetFieldBool( "ProcessWorkBool" , false );

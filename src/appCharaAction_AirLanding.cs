@@ -229,7 +229,7 @@ public class appCharaAction_AirLanding : appCharaAction
 		if (m_Owner.isAlly)
 		{
 			// Operation type 0 is treated together with MOVE_RIGHT.
-			if (((int)HoldType) == 0 || HoldType == appObject.OperationType.MOVE_RIGHT)
+			if (HoldType == 0 || HoldType == appObject.OperationType.MOVE_RIGHT)
 			{
 				if (m_Owner.GetRangeType() == appCommonParam.RangeType.LONG)
 				{

@@ -136,16 +136,16 @@ public class appCharaAction_MultiBlow : appCharaAction
 			if(eventData.work != null){
 				if(eventData.work.Length >= 1){
 					// Work values are sent as hundredths: 150 gives 1.5.
-					m_OwnerMulti.SetMultiHitStop((float)eventData.work[0] * 0.01f);
+					m_OwnerMulti.SetMultiHitStop(eventData.work[0] * 0.01f);
 				}
 			
 				// Direction and upward speed need all five values; with fewer, only the hit stop
 				// is applied.
 				if(eventData.work.Length >= 5){
-					m_Dirc.x = (float)eventData.work[1] * 0.01f;
-					m_Dirc.y = (float)eventData.work[2] * 0.01f;
-					m_Dirc.z = (float)eventData.work[3] * 0.01f;
-					m_Owner.SetUpperSpeed((float)eventData.work[4] * 0.01f);
+					m_Dirc.x = eventData.work[1] * 0.01f;
+					m_Dirc.y = eventData.work[2] * 0.01f;
+					m_Dirc.z = eventData.work[3] * 0.01f;
+					m_Owner.SetUpperSpeed(eventData.work[4] * 0.01f);
 				}
 			}
 		}

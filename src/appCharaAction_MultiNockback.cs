@@ -129,7 +129,7 @@ public class appCharaAction_MultiNockback : appCharaAction
 
 			if(eventData.work != null){
 				if(eventData.work.Length >= 1){
-					m_OwnerMulti.SetMultiHitStop((float)eventData.work[0] * 0.01f);
+					m_OwnerMulti.SetMultiHitStop(eventData.work[0] * 0.01f);
 				}
 			
 				// Three values are needed: hit stop, mode, then direction (1 means right, anything

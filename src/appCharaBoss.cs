@@ -841,7 +841,7 @@ public class appCharaBoss : appCharaEnemy
 
     public void RequestActionNeutral()
     {
-        RequestAction((appBossAction.Type)(isAnger ? appBossAction.Type.STN_ANGER : appBossAction.Type.STN));
+        RequestAction(isAnger ? appBossAction.Type.STN_ANGER : appBossAction.Type.STN);
     }
 
 	//--------------------------------------------------------------------.

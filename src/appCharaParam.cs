@@ -416,12 +416,12 @@ public static class appCharaParam
 			
 			public void Decode(IDictionary json)
 			{
-				m_BufId = (int)MiniJSONUtil.GetSafeInt(json, "buf");
-				m_ProjId = (long)MiniJSONUtil.GetSafeLong(json, "proj");
+				m_BufId = MiniJSONUtil.GetSafeInt(json, "buf");
+				m_ProjId = MiniJSONUtil.GetSafeLong(json, "proj");
 				m_DispEffect = MiniJSONUtil.GetSafeString(json, "disp");
 				// The 1.0 field default does not apply here, because the value read from "rate"
 				// always replaces it, even when the key is missing.
-				m_DamageRate = (float)MiniJSONUtil.GetSafeFloat(json, "rate");
+				m_DamageRate = MiniJSONUtil.GetSafeFloat(json, "rate");
 			}
 			
 			public override string ToString()
@@ -468,17 +468,17 @@ public static class appCharaParam
 
 			public void Decode(IDictionary json)
 			{
-				m_CharaId = (int)MiniJSONUtil.GetSafeInt(json, "char_id");
-				m_PatternId = (int)MiniJSONUtil.GetSafeInt(json, "pattern_id");
-				m_Coin = (int)MiniJSONUtil.GetSafeInt(json, "coin");
+				m_CharaId = MiniJSONUtil.GetSafeInt(json, "char_id");
+				m_PatternId = MiniJSONUtil.GetSafeInt(json, "pattern_id");
+				m_Coin = MiniJSONUtil.GetSafeInt(json, "coin");
 
 				IList list = MiniJSONUtil.GetSafeList(json, "materials");
 				if (list != null && list.Count > 0) {
 					List<EvolveParam.Material> materials = new List<EvolveParam.Material>();
 					for (int i = 0; i < list.Count; i++) {
 						IDictionary item = (IDictionary)list[i];
-						int ItemId = (int)MiniJSONUtil.GetSafeInt(item, "item_id");
-						int Cnt = (int)MiniJSONUtil.GetSafeInt(item, "cnt");
+						int ItemId = MiniJSONUtil.GetSafeInt(item, "item_id");
+						int Cnt = MiniJSONUtil.GetSafeInt(item, "cnt");
 						materials.Add(new EvolveParam.Material(ItemId, Cnt));
 					}
 					m_Materials = materials.ToArray();
@@ -537,9 +537,9 @@ public static class appCharaParam
 
 			private void Decode(IDictionary json)
 			{
-				m_CharaId = (int)MiniJSONUtil.GetSafeInt(json, "char_id");
-				m_PatternId = (int)MiniJSONUtil.GetSafeInt(json, "pattern_id");
-				m_Coin = (int)MiniJSONUtil.GetSafeInt(json, "coin");
+				m_CharaId = MiniJSONUtil.GetSafeInt(json, "char_id");
+				m_PatternId = MiniJSONUtil.GetSafeInt(json, "pattern_id");
+				m_Coin = MiniJSONUtil.GetSafeInt(json, "coin");
 
 				IList list = null;
 				list = MiniJSONUtil.GetSafeList(json, "materials");
@@ -547,9 +547,9 @@ public static class appCharaParam
 					List<CharMaterial> materials = new List<CharMaterial>();
 					for (int i = 0; i < list.Count; i++) {
 						IDictionary item = (IDictionary)list[i];
-						int charaId = (int)MiniJSONUtil.GetSafeInt(item, "char_id");
+						int charaId = MiniJSONUtil.GetSafeInt(item, "char_id");
 						// The JSON "cnt" value is stored as the material's Luck, not as a count.
-						int luck = (int)MiniJSONUtil.GetSafeInt(item, "cnt");
+						int luck = MiniJSONUtil.GetSafeInt(item, "cnt");
 						materials.Add(new CharMaterial(charaId, luck));
 					}
 					m_CharMaterials = materials.ToArray();
@@ -560,8 +560,8 @@ public static class appCharaParam
 					List<ItemMaterial> materials = new List<ItemMaterial>();
 					for (int i = 0; i < list.Count; i++) {
 						IDictionary item = (IDictionary)list[i];
-						int id = (int)MiniJSONUtil.GetSafeInt(item, "item_id");
-						int cnt = (int)MiniJSONUtil.GetSafeInt(item, "cnt");
+						int id = MiniJSONUtil.GetSafeInt(item, "item_id");
+						int cnt = MiniJSONUtil.GetSafeInt(item, "cnt");
 						materials.Add(new ItemMaterial(id, cnt));
 					}
 					m_ItemMaterials = materials.ToArray();

@@ -79,7 +79,7 @@ public static class appCommonParam
 		/// <returns>The long.</returns>
 		public virtual long GetLong()
 		{
-			return (long)0;
+			return 0;
 		}
 
 		/// <summary>
@@ -163,7 +163,7 @@ public static class appCommonParam
 		public override bool GetBool()
 		{
 			// Only exactly 1 reads as true; 2 or -1 read as false.
-			return (m_Value == (long)1);
+			return (m_Value == 1);
 		}
 
 		public override long GetLong()
@@ -212,7 +212,7 @@ public static class appCommonParam
 		public override bool GetBool()
 		{
 			// Exact float comparison, so 1.0 reads as true but 0.999 reads as false.
-			return (m_Value == (float)1);
+			return (m_Value == 1);
 		}
 
 		public override long GetLong()
@@ -629,7 +629,7 @@ public static class appCommonParam
 	public static long GetConstLong(Category category, string key)
 	{
 		ConstBase constBase = GetConst(category, key);
-		return (long)(constBase != null ? constBase.GetLong() : (long)0);
+		return constBase != null ? constBase.GetLong() : 0;
 	}
 
 	/// <summary>

@@ -549,7 +549,7 @@ public class appCommonWindowView : appUIWindowViewBase
 					charIcons[i].name = "CharaIcon" + (i + 1).ToString("00");
 					
 					// 配置設定(1つ分空ける)
-					charIcons[i].transform.localPosition = Vector3.right * (float)i;
+					charIcons[i].transform.localPosition = Vector3.right * i;
 					
 					// キャラアイコン初期化
 					var icon = new appUICharaDataIcon(charIcons[i], appUICharaDataIcon.IconType.LIST);

@@ -46,7 +46,7 @@ public class appDropItemManager : sysMonoBehaviour
 	class Gather
 	{
 		public GameObject obj;
-		public Vector2 pos = Vector2.right * (float)Screen.width;
+		public Vector2 pos = Vector2.right * Screen.width;
 	}
 
 	// 画面ドロップアイテム数を記録.
@@ -179,10 +179,10 @@ public class appDropItemManager : sysMonoBehaviour
 				if( tagCrystal != null )
 				{
 					Vector2 pos = Vector2.zero;
-					pos.x = tagCrystal.transform.localPosition.x * parcentW + (float)Screen.width * 0.5f;
+					pos.x = tagCrystal.transform.localPosition.x * parcentW + Screen.width * 0.5f;
 					// y is scaled by the width ratio as well, which fits a layout that scales
 					// uniformly with width.
-					pos.y = tagCrystal.transform.localPosition.y * parcentW + (float)Screen.height * 0.5f;
+					pos.y = tagCrystal.transform.localPosition.y * parcentW + Screen.height * 0.5f;
 					m_Crystal = new Gather();
 					m_Crystal.obj = tagCrystal.gameObject;
 					m_Crystal.pos = pos;
@@ -191,8 +191,8 @@ public class appDropItemManager : sysMonoBehaviour
 				if( tagCrystal != null )
 				{
 					Vector2 pos = Vector2.zero;
-					pos.x = tagCrystal.transform.localPosition.x * parcentW + (float)Screen.width * 0.5f;
-					pos.y = tagCrystal.transform.localPosition.y * parcentW + (float)Screen.height * 0.5f;
+					pos.x = tagCrystal.transform.localPosition.x * parcentW + Screen.width * 0.5f;
+					pos.y = tagCrystal.transform.localPosition.y * parcentW + Screen.height * 0.5f;
 					m_CrystalShard = new Gather();
 					m_CrystalShard.obj = tagCrystal.gameObject;
 					m_CrystalShard.pos = pos;
@@ -201,8 +201,8 @@ public class appDropItemManager : sysMonoBehaviour
 				if( tagCrystal != null )
 				{
 					Vector2 pos = Vector2.zero;
-					pos.x = tagCrystal.transform.localPosition.x * parcentW + (float)Screen.width * 0.5f;
-					pos.y = tagCrystal.transform.localPosition.y * parcentW + (float)Screen.height * 0.5f;
+					pos.x = tagCrystal.transform.localPosition.x * parcentW + Screen.width * 0.5f;
+					pos.y = tagCrystal.transform.localPosition.y * parcentW + Screen.height * 0.5f;
 					m_Material = new Gather();
 					m_Material.obj = tagCrystal.gameObject;
 					m_Material.pos = pos;
@@ -211,8 +211,8 @@ public class appDropItemManager : sysMonoBehaviour
 				if( tagCrystal != null )
 				{
 					Vector2 pos = Vector2.zero;
-					pos.x = tagCrystal.transform.localPosition.x * parcentW + (float)Screen.width * 0.5f;
-					pos.y = tagCrystal.transform.localPosition.y * parcentW + (float)Screen.height * 0.5f;
+					pos.x = tagCrystal.transform.localPosition.x * parcentW + Screen.width * 0.5f;
+					pos.y = tagCrystal.transform.localPosition.y * parcentW + Screen.height * 0.5f;
 					m_Coin = new Gather();
 					m_Coin.obj = tagCrystal.gameObject;
 					m_Coin.pos = pos;

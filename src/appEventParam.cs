@@ -501,7 +501,7 @@ static public class appEventParam
       }
       else
       {
-        info = dict[(long)stageId];
+        info = dict[stageId];
       }
       info.AddData(data);
     }

@@ -689,7 +689,7 @@ public class appGachaTopView : sysViewBase {
           one.name = "LimitedGacha" + (i + 1).ToString("00");
           // Each row gets a provisional vertical offset. The grid Reposition below sets the final
           // layout.
-          one.transform.localPosition = Vector3.down * (float)i;
+          one.transform.localPosition = Vector3.down * i;
 
           appGachaTopView.UILineup lineupUI = new UILineup(one);
           if(lineupUI != null) {

@@ -638,10 +638,10 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 								// The gauge is set to the previous bond points on a scale from 0
 								// to kizuna_max, then animated to the new value over 2 seconds.
 								// For example, from 30 to 50 with a maximum of 100.
-								gauge.InitValue( pre_buddyValue , 0f , (float)appCommonParam.GetConstInt( appCommonParam.Category.SYSTEM, "kizuna_max" ) );
+								gauge.InitValue( pre_buddyValue , 0f , appCommonParam.GetConstInt( appCommonParam.Category.SYSTEM, "kizuna_max" ) );
 								gauge.SetLerpType(appUIDoubleGauge.LERP_TYPE.TIME);
 								gauge.LerpTime = 2.0f;
-								gauge.SetValue( (float)buddyValue , true );
+								gauge.SetValue( buddyValue , true );
 								sw = true;
 							}
 						}

@@ -288,7 +288,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase {
 
 						if ((cnt - 1) < param_evols.Length )
 						{
-							var data = appItemParam.GetEvolutionData((long)param_evols[(cnt - 1)].id);
+							var data = appItemParam.GetEvolutionData(param_evols[(cnt - 1)].id);
 
 							if (data != null)
 							{

@@ -690,7 +690,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 				// tall at rate 1.0, so value 30 of max 120 gives a 40-pixel bar.
 				float rate = value / max;
 
-				graph.height = (int)((float)MAX_HEIGHT_IN_SPRITE * rate);
+				graph.height = (int)(MAX_HEIGHT_IN_SPRITE * rate);
 
 				// ポイント表示（グラフ用変数から算出する）
 
@@ -699,7 +699,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 					value = target;
 					rate = target / max;
 
-					graph.height = (int)((float)MAX_HEIGHT_IN_SPRITE * rate);
+					graph.height = (int)(MAX_HEIGHT_IN_SPRITE * rate);
 					state.RequestState( "idle" );
 				}
 
@@ -738,7 +738,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 
 				float rate = value / max;
 
-				graph.height = (int)((float)MAX_HEIGHT_IN_SPRITE * rate);
+				graph.height = (int)(MAX_HEIGHT_IN_SPRITE * rate);
 
 				// ポイント表示（グラフ用変数から算出する）
 
@@ -747,7 +747,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 					value = target;
 					rate = target / max;
 
-					graph.height = (int)((float)MAX_HEIGHT_IN_SPRITE * rate);
+					graph.height = (int)(MAX_HEIGHT_IN_SPRITE * rate);
 					state.RequestState( "idle" );
 				}
 
@@ -775,7 +775,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 				// The speed is fixed at 160 / 3.0 ≈ 53.3 per second, not derived from the
 				// remaining distance. A full-height bar takes about 3 seconds and shorter bars
 				// finish sooner.
-				m_Contribute.delta = (float)MAX_HEIGHT_IN_SPRITE / GRAPH_DURATION_IF_MAX;	// 固定の速度（毎回ちゃんと取ると途中レートだと酷い）
+				m_Contribute.delta = MAX_HEIGHT_IN_SPRITE / GRAPH_DURATION_IF_MAX;	// 固定の速度（毎回ちゃんと取ると途中レートだと酷い）
 				m_Contribute.isEnable = true;
 			}
 

@@ -553,7 +553,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 					rank = validPlayerNum - 1;
 				}
 				//テーブルに格納された順位に応じたボーナスポイントを取得する
-				int numRev = (int)validPlayerNum - rank - 1;
+				int numRev = validPlayerNum - rank - 1;
 				int bonusPoint = numRev >= 0 && numRev < rankBonusData.Length ? rankBonusData[numRev] : 0;
 				// The shown rank is one-based, so rank index 0 becomes 1st.
 				ply.SetRank(rank+1, bonusPoint); // 1位が表示0からスタートなので調整

@@ -526,7 +526,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
                                 // Luck shown is held in the range 1 to the rarity's maximum; the
                                 // bonus luck is added only once the raw luck reaches that maximum.
                                 int curLuck = Mathf.Clamp(member.GetLuck(), 1, rarity.GetLuckMax());
-                                int bonusLuck = (int)(member.GetLuck() >= rarity.GetLuckMax() ? rarity.GetBonusLuck() : 0);
+                                int bonusLuck = member.GetLuck() >= rarity.GetLuckMax() ? rarity.GetBonusLuck() : 0;
                                 int szLuck = member.GetExtendLuck();
                                 icon.SetLuck(curLuck, bonusLuck, szLuck);
                             }
@@ -812,7 +812,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
                 // 900 gives 33.
                 if (scoreRates[i] > 10)
                 {
-                    scoreRates[i] = (long)Mathf.FloorToInt(((float)scoreRates[i] / (float)scores) * 100.0f);
+                    scoreRates[i] = Mathf.FloorToInt(((float)scoreRates[i] / (float)scores) * 100.0f);
                 }
                 else
                 {

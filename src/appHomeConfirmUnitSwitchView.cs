@@ -219,7 +219,7 @@ public class appHomeConfirmUnitSwitchView : sysViewBase
         // The callback runs before Pop, so the caller receives the replacing character's id while
         // this view is still on the stack; with no callback set, OK behaves like a plain close.
         if (m_CallBackOnOK != null) {
-            m_CallBackOnOK((long)m_AfterId);
+            m_CallBackOnOK(m_AfterId);
         }
 
         appSoundManager.instance.PlaySE("btnNext");

@@ -81,7 +81,7 @@ public class appHomeEvolutionItemView : sysViewBase
 			if( itemTop == null ) continue;
 
 			UIItem item = new UIItem();
-			item.id = (int)param.GetIdToInt();
+			item.id = param.GetIdToInt();
 			item.name = NGUIUtil.FindChildComponentAll<UILabel>( itemTop, "MaterialLabel", true );
 			item.cnt = NGUIUtil.FindChildComponentAll<UILabel>( itemTop, "NumberLabel", true );
 			item.evolAnim = NGUIUtil.FindChildAll( itemTop, "EvolveAnimation", true );
@@ -121,7 +121,7 @@ public class appHomeEvolutionItemView : sysViewBase
 			{
 				// The id stored on the button is what OnItem reads back to learn which material
 				// was pressed.
-				messager.values.SetField( "id", (int)param.GetIdToInt() );
+				messager.values.SetField( "id", param.GetIdToInt() );
 			}
 		}
 	}

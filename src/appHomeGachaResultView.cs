@@ -120,7 +120,7 @@ public class appHomeGachaResultView : sysViewBase
 				cloned[i].name = "Item" + (i+1).ToString("00");
 				cloned[i].transform.parent			= item.transform.parent;
 				// A placeholder offset only; the grids repositioned below set the final layout.
-				cloned[i].transform.localPosition	= Vector3.right * (float)i;
+				cloned[i].transform.localPosition	= Vector3.right * i;
 				cloned[i].transform.localScale		= Vector3.one;
 				cloned[i].transform.localRotation	= Quaternion.identity;
 			}
@@ -918,7 +918,7 @@ public class appHomeGachaResultView : sysViewBase
 				// A character icon is always built in the constructor, so this returns the
 				// character id even for item entries unless m_DataIcon has been released.
 				if( m_DataIcon != null )	return m_DataIcon.paramId;
-				if( m_ItemIcon != null )	return (int)m_ItemIcon.GetId();
+				if( m_ItemIcon != null )	return m_ItemIcon.GetId();
 				
 				return 0;
 			}

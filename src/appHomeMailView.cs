@@ -108,7 +108,7 @@ public class appHomeMailView : sysViewBase {
 				int count = m_Items.Count + 1;
 				instance.name = "Mail" + count.ToString("00");
 				instance.transform.parent = m_Origin.transform.parent;
-				instance.transform.localPosition = Vector3.down*(float)count;
+				instance.transform.localPosition = Vector3.down*count;
 				instance.transform.localScale = Vector3.one;
 				instance.transform.localRotation = Quaternion.identity;
 
@@ -511,7 +511,7 @@ public class appHomeMailView : sysViewBase {
 			GameObject[] clones = appUIUtil.DuplicateObject(origin, num);
 			for( int i=0; i<clones.Length; ++i ) {
 				clones[i].name = "Mail" + (i+1).ToString("00");
-				clones[i].transform.localPosition = Vector3.down * (float)i;
+				clones[i].transform.localPosition = Vector3.down * i;
 			}
 		}
 	}
@@ -1133,7 +1133,7 @@ public class appHomeMailView : sysViewBase {
 					if( y.id == m_SelectMail.id ) yStatus = -1;
 				}
 
-				int result = (int)xStatus - (int)yStatus;//ステータスのキューのチェックを先にして、その後に日付、それがダメならidで比較　
+				int result = xStatus - yStatus;//ステータスのキューのチェックを先にして、その後に日付、それがダメならidで比較　
 				
 				if( result == 0 ) {
 

@@ -844,7 +844,7 @@ public class appHomeOtherWindowView : appUIWindowViewBase
 		// the text reads 2 minutes then 30 seconds.
 		int sec		= time % 60;
 		int min		= time >= 60
-							? Mathf.FloorToInt( (float)time / 60.0f )
+							? Mathf.FloorToInt( time / 60.0f )
 							: 0;
 
 		// ロードメッセージを取得.

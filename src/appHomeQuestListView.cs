@@ -208,7 +208,7 @@ public class appHomeQuestListView : sysViewBase {
                     // stageUiId on the button, so the touch handler finds the object by it.
                     obj.name = "Btn_Stage" + (i + 1).ToString("00");
                     obj.transform.parent = stage.transform.parent;
-                    obj.transform.localPosition = Vector3.down * (float)i;
+                    obj.transform.localPosition = Vector3.down * i;
                     obj.transform.localScale = Vector3.one;
                     obj.transform.localRotation = Quaternion.identity;
 
@@ -234,7 +234,7 @@ public class appHomeQuestListView : sysViewBase {
                             var trans = uiStage.Root.transform;
                             // Pooled objects wait under DisableRoot until a pivot connects them.
                             trans.parent = m_DisableRoot.transform;
-                            trans.localPosition = Vector3.down * (float)i;
+                            trans.localPosition = Vector3.down * i;
                             trans.localScale = Vector3.one;
                             trans.localRotation = Quaternion.identity;
                         }
@@ -269,7 +269,7 @@ public class appHomeQuestListView : sysViewBase {
 
                         obj.name = "StagePivot" + (i + 1).ToString("00");
                         obj.transform.parent = stage.transform.parent;
-                        obj.transform.localPosition = Vector3.down * (float)i;
+                        obj.transform.localPosition = Vector3.down * i;
                         obj.transform.localScale = Vector3.one;
                         obj.transform.localRotation = Quaternion.identity;
 
@@ -1408,7 +1408,7 @@ public class appHomeQuestListView : sysViewBase {
             int requiredStamina = quest.GetStamina();
             // The stage id is used as the key for the event lookups below and for finding the
             // ticket count.
-            int requiredTiming = (int)stage.GetIdToInt();
+            int requiredTiming = stage.GetIdToInt();
 
             appEventParam.Data[] eventDatas = null;
 

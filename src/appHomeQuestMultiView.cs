@@ -2357,7 +2357,7 @@ public class appHomeQuestMultiView : sysViewBase
 
 			// id
 			info.SetCharParamId(charParamId);
-			info.SetLevel((int)teamParam.lv);
+			info.SetLevel(teamParam.lv);
 			info.SetLuck(teamParam.luck, teamParam.extendLuck, teamParam.id);
 
 			// チームラック

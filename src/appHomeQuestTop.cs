@@ -693,7 +693,7 @@ public class appHomeQuestTop : sysViewBase
 				if (o.cnt <= 0) {
 					return false;
 				}
-				appItemParam.TicketData ticketData = appItemParam.GetTicketData((long)o.item_id);
+				appItemParam.TicketData ticketData = appItemParam.GetTicketData(o.item_id);
 				if (ticketData == null) {
 					return false;
 				}

@@ -819,7 +819,7 @@ public class appHomeUnitCompositeView : sysViewBase
 			if( wordSet != null )
 			{
 				titleMessage		= wordSet.GetString( "title" );
-				string keyMsg = ((int)m_Type == (int)CompositeType.UNIT) ? "unitMessage" : "itemMessage";
+				string keyMsg = (m_Type == (int)CompositeType.UNIT) ? "unitMessage" : "itemMessage";
 				msgMessage	= wordSet.GetString( keyMsg );
 			}
 
@@ -852,7 +852,7 @@ public class appHomeUnitCompositeView : sysViewBase
 			window.SetItemParams( appHomeParams.Instance.GetCompositeItems() );
 
 			// プッシュ
-			Action actionLeft = ((int)m_Type == (int)CompositeType.UNIT) ? OnCombineCheckCharaRarity : new Action( OnCombineCheckParams );
+			Action actionLeft = (m_Type == (int)CompositeType.UNIT) ? OnCombineCheckCharaRarity : new Action( OnCombineCheckParams );
 			window.SetOnIconLeft ( actionLeft );
 			window.SetOnIconRight( delegate { OnInputEnable(); } );
 			viewController.Push( "warning", window );
@@ -2235,12 +2235,12 @@ public class appHomeUnitCompositeView : sysViewBase
 
 		public void SetMinMax( int min, int max )
 		{
-			exp.SetMaxMinValue( (int)min, (int)max );
+			exp.SetMaxMinValue( min, max );
 		}
 
 		public void SetExpValue( int value )
 		{
-			exp.SetValue( (float)value );
+			exp.SetValue( value );
 		}
 
 		public void SetBeforeLevel( appCharaParam.Data data, int lv, int lvMax, float extHp, float extAtk, float extSpd )

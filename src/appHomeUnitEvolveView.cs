@@ -2123,7 +2123,7 @@ public class appHomeUnitEvolveView : sysViewBase
 						icon.SetCharaParamId((int)charMats[i].id, true);
 						// The required luck is shown in the luck slot with the bonus and extend
 						// values set to 0.
-						icon.SetLuck((int)charMats[i].num, 0, 0);
+						icon.SetLuck(charMats[i].num, 0, 0);
 
 						icon.ChangeDispType(appUICharaDataIcon.DispType.LUCK);
 
@@ -2214,11 +2214,11 @@ public class appHomeUnitEvolveView : sysViewBase
 					// Each extended stat is clamped to the range from 0 to the target's maximum.
 					// When there is no param, the upper bound is the value itself, so only
 					// negative values change.
-					float extHp = Mathf.Clamp((float)chara.realExtHp, 0, param != null ? param.GetExtLifeMax() : chara.realExtHp);
+					float extHp = Mathf.Clamp(chara.realExtHp, 0, param != null ? param.GetExtLifeMax() : chara.realExtHp);
 					
-					float extAtk = Mathf.Clamp((float)chara.realExtAtk, 0, param != null ? param.GetExtAtkMax() : chara.realExtAtk);
+					float extAtk = Mathf.Clamp(chara.realExtAtk, 0, param != null ? param.GetExtAtkMax() : chara.realExtAtk);
 					
-					float extSpd = Mathf.Clamp((float)chara.realExtSpd, 0, param != null ? param.GetExtSpdMax() : chara.realExtSpd);
+					float extSpd = Mathf.Clamp(chara.realExtSpd, 0, param != null ? param.GetExtSpdMax() : chara.realExtSpd);
 					
 					m_CharaInfo.SetupExt(param, 1, extHp, extAtk, extSpd);
 				}

@@ -6096,7 +6096,7 @@ public class appHomeUnitListView : appUIWindowViewBase
         int gridWidth   = row    * cellWidth;
         int gridHeight  = column * cellHeight;
 
-        return new Vector2((float)gridWidth, (float)gridHeight);
+        return new Vector2(gridWidth, gridHeight);
     }
 
     /// <summary>

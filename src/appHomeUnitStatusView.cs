@@ -684,10 +684,10 @@ public class appHomeUnitStatusView : sysViewBase
 				}
 				else
 				{
-					float kizunaBarMax			= (float)appCommonParam.GetConstInt(appCommonParam.Category.SYSTEM, "kizuna_max");
+					float kizunaBarMax			= appCommonParam.GetConstInt(appCommonParam.Category.SYSTEM, "kizuna_max");
 					// The fill is the ratio of points to the configured maximum; for example, 30
 					// points with a maximum of 100 gives 0.3.
-					sprite.fillAmount			= (float)friend.buddy_point / kizunaBarMax;
+					sprite.fillAmount			= friend.buddy_point / kizunaBarMax;
 				}
 			}
 
@@ -713,21 +713,21 @@ public class appHomeUnitStatusView : sysViewBase
 					itemName = appMessageParam.GetString(appMessageParam.Category.UI, "Common", "Item", appCommonParam.ItemType.MONEY.ToString());
 					break;
 				case appCommonParam.ItemType.BUILDUP:
-					appItemParam.BuildupData buildup = appItemParam.GetBuildupData((long)item.item_id);
+					appItemParam.BuildupData buildup = appItemParam.GetBuildupData(item.item_id);
 					if ( buildup != null )
 					{
 						itemName = buildup.GetName();
 					}
 					break;
 				case appCommonParam.ItemType.EVOLUTION:
-					appItemParam.EvolutionData evo = appItemParam.GetEvolutionData((long)item.item_id);
+					appItemParam.EvolutionData evo = appItemParam.GetEvolutionData(item.item_id);
 					if ( evo != null )
 					{
 						itemName = evo.GetName();
 					}
 					break;
 				case appCommonParam.ItemType.QUEST_TICKET:
-					appItemParam.TicketData ticket = appItemParam.GetTicketData((long)item.item_id);
+					appItemParam.TicketData ticket = appItemParam.GetTicketData(item.item_id);
 					if ( ticket != null )
 					{
 						itemName = ticket.GetName();

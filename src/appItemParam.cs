@@ -342,7 +342,7 @@ public static class appItemParam
 					m_Pow      = MiniJSONUtil.GetSafeFloat(data, "pow", 0f);
 					m_Speed     = MiniJSONUtil.GetSafeFloat(data, "spd", 0f);
 					m_Attr     = (appCommonParam.AttrType)MiniJSONUtil.GetSafeInt(data, "attr", 0);
-					m_Rarity   = (int)MiniJSONUtil.GetSafeInt(data, "rare", 1);
+					m_Rarity   = MiniJSONUtil.GetSafeInt(data, "rare", 1);
 					m_UiAtlas   = MiniJSONUtil.GetSafeString(data, "ui_atlas", string.Empty);
 					m_UiThumbnail    = MiniJSONUtil.GetSafeString(data, "ui_thum", string.Empty);
 				}
@@ -426,7 +426,7 @@ public static class appItemParam
 				if (data != null && data.Count > 0) {
 					m_UiAtlas   = MiniJSONUtil.GetSafeString(data, "ui_atlas", string.Empty);
 					m_UiThumbnail    = MiniJSONUtil.GetSafeString(data, "ui_thum", string.Empty);
-					m_Rarity   = (int)MiniJSONUtil.GetSafeInt(data, "rare", 1);
+					m_Rarity   = MiniJSONUtil.GetSafeInt(data, "rare", 1);
 				}
 			}
 			if (json.Contains("exchange")) {

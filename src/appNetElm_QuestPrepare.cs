@@ -12,7 +12,7 @@ public class appNetElm_QuestPrepare : appNetworkElement
 		{
 			sysJson json = new sysJson();
 			// The unsigned id is widened to long, so values above int's range keep their sign.
-			json.AddField( "quest_id", (long)quest_id );
+			json.AddField( "quest_id", quest_id );
 			return json;
 		}
 	}

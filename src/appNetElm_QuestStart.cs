@@ -25,7 +25,7 @@ public class appNetElm_QuestStart : appNetworkElement
 			sysJson json = new sysJson();
 			json.AddField( "user_quest_id",       user_quest_id );
 			json.AddField( "host_user_quest_id",  host_user_quest_id );
-			json.AddField( "quest_id",            (long)quest_id      );
+			json.AddField( "quest_id",            quest_id      );
 			json.AddField( "time_period_id",      time_period_id    );
 			json.AddField( "weather_pattern_id",  weather_pattern_id);
 			json.AddField( "weather_type",        weather_type      );

@@ -289,17 +289,17 @@ public class appNetworkElement : sysNetworkElement {
 			this.id = json.GetFieldLongSafe("id");
 			this.user_id = json.GetFieldLongSafe("user_id");
 			this.char_id = (int)json.GetFieldLongSafe("char_id");
-			this.level = (int)json.GetFieldIntSafe("level");
+			this.level = json.GetFieldIntSafe("level");
 			this.experience = json.GetFieldIntSafe("experience");
 			this.luck = json.GetFieldIntSafe("luck");
 			this.extend_luck = json.GetFieldIntSafe("extend_luck");
 			this.bonus_luck = json.GetFieldIntSafe("bonus_luck");
-			this.extend_hp = (Int32)json.GetFieldIntSafe("extend_hp");
-			this.extend_attack = (Int32)json.GetFieldIntSafe("extend_attack");
-			this.extend_speed = (Int32)json.GetFieldIntSafe("extend_speed");
+			this.extend_hp = json.GetFieldIntSafe("extend_hp");
+			this.extend_attack = json.GetFieldIntSafe("extend_attack");
+			this.extend_speed = json.GetFieldIntSafe("extend_speed");
 			
 			Int64 fixNum = 0;
-			var tempCol = appCollectionParam.GetData((int)this.char_id);
+			var tempCol = appCollectionParam.GetData(this.char_id);
 			if ( tempCol != null ) {
 				// chara_num is collection number times 100000 plus the low five digits of char_id.
 				// Example: number 3 with char_id 11102101 gives 300000 + 2101 = 302101. Without a
@@ -325,7 +325,7 @@ public class appNetworkElement : sysNetworkElement {
 			if ( this.nodata ) {
 				appDebugMenu.LogError( "changed char_id >> " + 11102101 + " from " + char_id );
 				// キャラが見つからなかった場合ゴブリンで初期化
-				char_id = (int)11102101;
+				char_id = 11102101;
 				charaData = appCharaParam.GetData(char_id);
 				if ( charaData == null ) {
 					appDebugMenu.LogError( "火属性剣☆１のゴブリンが存在しない" );
@@ -775,7 +775,7 @@ public class appNetworkElement : sysNetworkElement {
 		/** 絞り込みバイナリ用 */
 		public MiniJSONUtil.Serializer EncodeMiniJson() {
 			MiniJSONUtil.Serializer dropData = new MiniJSONUtil.Serializer(MiniJSONUtil.Serializer.Type.OBJECT);
-			dropData.AddField("block_id", (Int64)this.block_id);
+			dropData.AddField("block_id", this.block_id);
 			dropData.AddField("guid", this.guid);
 
 			if ( boxes != null && 0 < boxes.Length ) {
@@ -791,7 +791,7 @@ public class appNetworkElement : sysNetworkElement {
 		/** JSON用(sysJson型) */
 		public sysJson Encode() {
 			sysJson dropData = new sysJson(sysJson.Type.OBJECT);
-			dropData.AddField("block_id", (Int64)this.block_id);
+			dropData.AddField("block_id", this.block_id);
 			dropData.AddField("guid", this.guid);
 
 			if ( boxes != null && 0 < boxes.Length ) {

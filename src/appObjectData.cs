@@ -960,11 +960,11 @@ public class appObjectData : appParamData
 	}
 
 	protected appGambit.Template				m_GambitTemplate    = appGambit.Template.NONE;
-	protected appCommonParam.SpeciesType		m_SpeciesType       = (appCommonParam.SpeciesType)0;
-	protected appCommonParam.WeaponType			m_WeaponType        = (appCommonParam.WeaponType)0;
-	protected appCommonParam.AttrType			m_AttrType          = (appCommonParam.AttrType)0;
+	protected appCommonParam.SpeciesType		m_SpeciesType       = 0;
+	protected appCommonParam.WeaponType			m_WeaponType        = 0;
+	protected appCommonParam.AttrType			m_AttrType          = 0;
 	protected int								m_Rarity            = 1;
-	protected appCommonParam.RenderDepth		m_RenderDepth       = (appCommonParam.RenderDepth)0;
+	protected appCommonParam.RenderDepth		m_RenderDepth       = 0;
 	protected float								m_View              = 0.0f;
 	protected long								m_GroupId           = 0;
 	protected float								m_ExtLifeMax        = 0.0f;

@@ -437,16 +437,16 @@ public class appObjectElement : sysElement
 			json.AddField("life", (long)m_OverwriteLife);
 		}
 		if (Mathf.Abs(m_DepthOffset) > 0.0f){
-			json.AddField("depth", (float)m_DepthOffset);
+			json.AddField("depth", m_DepthOffset);
 		}
 		if(m_MoveType != appObject.MoveType.GROUND){
 			json.AddField("movai", (int)m_MoveType);
 		}
 		if(m_AirHeight != 2.0f){
-			json.AddField("airht", (float)m_AirHeight);
+			json.AddField("airht", m_AirHeight);
 		}
 		if(m_AirRange != 1.0f){
-			json.AddField("airrange", (float)m_AirRange);
+			json.AddField("airrange", m_AirRange);
 		}
 		// Written whenever any persistent bit is set, whatever the state bits hold.
 		if((m_Option & ~(appObjectElement.OPTION_FLAG_MASK | appObjectElement.OPTION_STATE_MASK)) != 0){
@@ -477,12 +477,12 @@ public class appObjectElement : sysElement
 		}
 		// Missing keys read as zero, so a decoded element returns to ground move type, no depth
 		// offset and no options.
-		this.m_OverwriteLife	= (float)MiniJSONUtil.GetSafeFloat(json, "life");
-		this.m_DepthOffset		= (float)MiniJSONUtil.GetSafeFloat(json, "depth");
+		this.m_OverwriteLife	= MiniJSONUtil.GetSafeFloat(json, "life");
+		this.m_DepthOffset		= MiniJSONUtil.GetSafeFloat(json, "depth");
 		this.m_MoveType			= (appObject.MoveType)MiniJSONUtil.GetSafeInt(json, "movai");
-		this.m_AirHeight		= (float)MiniJSONUtil.GetSafeFloat(json, "airht",2.0f);
-		this.m_AirRange			= (float)MiniJSONUtil.GetSafeFloat(json, "airrange",2.0f);
-		this.m_Option			= (int)MiniJSONUtil.GetSafeInt(json, "opt");
+		this.m_AirHeight		= MiniJSONUtil.GetSafeFloat(json, "airht",2.0f);
+		this.m_AirRange			= MiniJSONUtil.GetSafeFloat(json, "airrange",2.0f);
+		this.m_Option			= MiniJSONUtil.GetSafeInt(json, "opt");
 		this.m_DamageShareRes	= MiniJSONUtil.GetSafeList(json, "dmgsh");
 		// Picks a new random flight height from the loaded height and range, so each load can give
 		// a different value.
@@ -498,12 +498,12 @@ public class appObjectElement : sysElement
 		if(json == null || json.count == 0){
 			return;
 		}
-		this.m_OverwriteLife	= (float)json.GetFieldFloat("life");
-		this.m_DepthOffset		= (float)json.GetFieldFloat("depth");
+		this.m_OverwriteLife	= json.GetFieldFloat("life");
+		this.m_DepthOffset		= json.GetFieldFloat("depth");
 		this.m_MoveType			= (appObject.MoveType)json.GetFieldInt("movai");
-		this.m_AirHeight		= (float)json.GetFieldFloat("airht",2.0f);
-		this.m_AirRange			= (float)json.GetFieldFloat("airrange",2.0f);
-		this.m_Option			= (int)json.GetFieldInt("opt");
+		this.m_AirHeight		= json.GetFieldFloat("airht",2.0f);
+		this.m_AirRange			= json.GetFieldFloat("airrange",2.0f);
+		this.m_Option			= json.GetFieldInt("opt");
 		// The array is walked through its dict entries and only each value's str is kept.
 		sysJson jsonDamageShare = json.GetField("dmgsh");
 		if(jsonDamageShare != null){

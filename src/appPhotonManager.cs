@@ -616,7 +616,7 @@ public class appPhotonManager : MonoBehaviour
 					if(appBattleEvent.HasInstance() == true)
 					{
 						object dataObj = null;
-						if(photonEvent.Parameters.TryGetValue((byte)ParameterCode.CustomEventContent, out dataObj) == true)
+						if(photonEvent.Parameters.TryGetValue(ParameterCode.CustomEventContent, out dataObj) == true)
 						{
 							appBattleEventData.Request req = dataObj as appBattleEventData.Request;
 							if(req != null)
@@ -628,13 +628,13 @@ public class appPhotonManager : MonoBehaviour
 								ExitGames.Client.Photon.Hashtable addEvData = dataObj as ExitGames.Client.Photon.Hashtable;
 								if( addEvData != null )
 								{
-									appBattleEvent.instance.SendEvent( (int)photonEvent.Code, addEvData );
+									appBattleEvent.instance.SendEvent( photonEvent.Code, addEvData );
 								}
 							}
 						}
 						else
 						{
-							appBattleEvent.instance.SendEvent( (int)photonEvent.Code, null );
+							appBattleEvent.instance.SendEvent( photonEvent.Code, null );
 						}
 						break;	// DEFAULT処理呼び出さないで次へ。
 					}
@@ -736,7 +736,7 @@ public class appPhotonManager : MonoBehaviour
 	}
 	private void OnEvent_AddTeamMemberAuto( EventData photonEvent )
 	{
-		ExitGames.Client.Photon.Hashtable evData = photonEvent.Parameters[ (byte)ParameterCode.CustomEventContent ] as ExitGames.Client.Photon.Hashtable;
+		ExitGames.Client.Photon.Hashtable evData = photonEvent.Parameters[ ParameterCode.CustomEventContent ] as ExitGames.Client.Photon.Hashtable;
 		int  playerId	= (int)	(evData[ (byte)0 ]);
 		long userId		= (long)(evData[ (byte)1 ]);
 
@@ -771,7 +771,7 @@ public class appPhotonManager : MonoBehaviour
 	}
 	private void OnEvent_AddTeamMember( EventData photonEvent )
 	{
-		ExitGames.Client.Photon.Hashtable evData = photonEvent.Parameters[ (byte)ParameterCode.CustomEventContent ] as ExitGames.Client.Photon.Hashtable;
+		ExitGames.Client.Photon.Hashtable evData = photonEvent.Parameters[ ParameterCode.CustomEventContent ] as ExitGames.Client.Photon.Hashtable;
 		int  teamNum		= (int)	(evData[ (byte)0 ]);
 		int  playerId		= (int)	(evData[ (byte)1 ]);
 		long userId			= (long)(evData[ (byte)2 ]);
@@ -805,7 +805,7 @@ public class appPhotonManager : MonoBehaviour
 	}
 	private void OnEvent_RemoveTeamMember( EventData photonEvent )
 	{
-		ExitGames.Client.Photon.Hashtable evData = photonEvent.Parameters[ (byte)ParameterCode.CustomEventContent ] as ExitGames.Client.Photon.Hashtable;
+		ExitGames.Client.Photon.Hashtable evData = photonEvent.Parameters[ ParameterCode.CustomEventContent ] as ExitGames.Client.Photon.Hashtable;
 		int playerId = (int)(evData[ (byte)0 ]);
 
 		ExitGames.Client.Photon.LoadBalancing.Room roomData = GetRoom();
@@ -836,7 +836,7 @@ public class appPhotonManager : MonoBehaviour
 
 	private void OnEvent_Pack( EventData photonEvent )
 	{
-		appBattleEventData customData = photonEvent.Parameters[ (byte)ParameterCode.CustomEventContent ] as appBattleEventData;
+		appBattleEventData customData = photonEvent.Parameters[ ParameterCode.CustomEventContent ] as appBattleEventData;
 		if( customData != null )
 		{
 			int srcId = customData.GetId();

@@ -3778,7 +3778,7 @@ public class appProjectile : sysMonoBehaviour
 			dmg = new appAttackParam.Damage();
 			// NONE in the action data means inherit the projectile's current attribute, and
 			// likewise for the damage kind below.
-			dmg.attr = ((int)attackParam.attackAttribute == (int)appCommonParam.AttrType.NONE) ? m_MainAttrType : attackParam.attackAttribute;
+			dmg.attr = (attackParam.attackAttribute == (int)appCommonParam.AttrType.NONE) ? m_MainAttrType : attackParam.attackAttribute;
 			dmg.dmgSe = attackParam.hitSe;
 			dmg.hitEffect = attackParam.damageEffect;
 			dmg.reaction = attackParam.damageReaction;

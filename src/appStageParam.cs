@@ -661,7 +661,7 @@ public static class appStageParam
             {
                 for (var i = 0; i < m_MapIds.Length; ++i)
                 {
-                    if((long)m_MapIds[i].mapid == mapId)
+                    if(m_MapIds[i].mapid == mapId)
                     {
                         return true;
                     }

@@ -54,7 +54,7 @@ public class appStageSetting_AreaInfo_Param : IAreaInfo_Param
 		{
 			// Color is a struct held in a field, so this writes the component in place; doing the
 			// same through the BaseColor getter would change only a copy.
-			this.m_Color.r = (float)value;
+			this.m_Color.r = value;
 		}
 		
 		get
@@ -68,7 +68,7 @@ public class appStageSetting_AreaInfo_Param : IAreaInfo_Param
 	{
 		set
 		{
-			this.m_Color.g = (float)value;
+			this.m_Color.g = value;
 		}
 		
 		get
@@ -82,7 +82,7 @@ public class appStageSetting_AreaInfo_Param : IAreaInfo_Param
 	{
 		set
 		{
-			this.m_Color.b = (float)value;
+			this.m_Color.b = value;
 		}
 		
 		get
@@ -154,7 +154,7 @@ public class appStageSetting_AreaInfo_Param : IAreaInfo_Param
 		{
 			// Writes the field in place for the same reason as BaseColorR; alpha keeps its current
 			// value.
-			this.m_BlinkColor.r = (float)value;
+			this.m_BlinkColor.r = value;
 		}
 		
 		get
@@ -168,7 +168,7 @@ public class appStageSetting_AreaInfo_Param : IAreaInfo_Param
 	{
 		set
 		{
-			this.m_BlinkColor.g = (float)value;
+			this.m_BlinkColor.g = value;
 		}
 		
 		get
@@ -182,7 +182,7 @@ public class appStageSetting_AreaInfo_Param : IAreaInfo_Param
 	{
 		set
 		{
-			this.m_BlinkColor.b = (float)value;
+			this.m_BlinkColor.b = value;
 		}
 		
 		get

@@ -442,9 +442,9 @@ public class appUICheerController
 		}
 
 		// エフェクト発動確率計算.
-		float shakePt1w		= ( float )appCommonParam.GetConstInt( appCommonParam.Category.GAME, "cheer_weight_pt1" );
-		float shakePt2w		= ( float )appCommonParam.GetConstInt( appCommonParam.Category.GAME, "cheer_weight_pt2" );
-		float shakePt3w		= ( float )appCommonParam.GetConstInt( appCommonParam.Category.GAME, "cheer_weight_pt3" );
+		float shakePt1w		= appCommonParam.GetConstInt( appCommonParam.Category.GAME, "cheer_weight_pt1" );
+		float shakePt2w		= appCommonParam.GetConstInt( appCommonParam.Category.GAME, "cheer_weight_pt2" );
+		float shakePt3w		= appCommonParam.GetConstInt( appCommonParam.Category.GAME, "cheer_weight_pt3" );
 
 		int shakePt1		= appCommonParam.GetConstInt( appCommonParam.Category.GAME, "cheer_pt1" );
 		int shakePt2		= appCommonParam.GetConstInt( appCommonParam.Category.GAME, "cheer_pt2" );

@@ -341,17 +341,17 @@ public class appUIItemIcon
 	/// <returns></returns>
 	private string GetSpriteNameFromParam( int id )
 	{
-		appItemParam.EvolutionData evoData = appItemParam.GetEvolutionData( ( long )id );
+		appItemParam.EvolutionData evoData = appItemParam.GetEvolutionData( id );
 		if ( evoData != null )
 		{
 			return evoData.GetUiThumbnail();
 		}
-		appItemParam.BuildupData buildData = appItemParam.GetBuildupData( ( long )id );
+		appItemParam.BuildupData buildData = appItemParam.GetBuildupData( id );
 		if ( buildData != null )
 		{
 			return buildData.GetUiThumbnail();
 		}
-		appItemParam.TicketData ticketData = appItemParam.GetTicketData( ( long )id );
+		appItemParam.TicketData ticketData = appItemParam.GetTicketData( id );
 		if ( ticketData != null )
 		{
 			return ticketData.GetUiThumbnail();

@@ -93,8 +93,8 @@ public class appUITouchPos : appUI3D
 	public static void CreateEffect(Vector3 pos2D)
 	{
 		// 2D座標を変換す
-		pos2D.x = (float)Screen.width*0.5f + ((float)Screen.width*0.5f - pos2D.x);
-		pos2D.y = (float)Screen.height*0.5f + ((float)Screen.height*0.5f - pos2D.y);
+		pos2D.x = Screen.width*0.5f + (Screen.width*0.5f - pos2D.x);
+		pos2D.y = Screen.height*0.5f + (Screen.height*0.5f - pos2D.y);
 		pos2D.z = Camera.main.transform.position.z;
 		Vector3 pos3D = Camera.main.ScreenToWorldPoint(pos2D);
 		pos3D.z = -1f;

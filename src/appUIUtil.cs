@@ -248,7 +248,7 @@ public static class appUIUtil
     public static float CalcMainCameraZoomAdjust(float nowZoom)
     {
         // カメラの角度ズレが発生しているため、倍率を調整した数値で返す
-        float adjust = 1280f * (float)Screen.height / (720f * (float)Screen.width);
+        float adjust = 1280f * Screen.height / (720f * Screen.width);
         return adjust * nowZoom;
     }
 

@@ -342,7 +342,7 @@ public class appUiHomeCharaInfo
 				charaJob = message.GetString();
 			}
 
-			appCharaParam.Data.Param param = paramData.GetParam((int)lv);
+			appCharaParam.Data.Param param = paramData.GetParam(lv);
 			if(param != null)
 			{
 				charaHp = param.GetLife();

@@ -826,7 +826,7 @@ public class sysActionGroup
 				// the actions get 201, 202 and so on. Ids stay unique only while a group holds
 				// fewer than 100 actions. Export also writes these ids back into each ActionInfo,
 				// and the selector's compare depends on them.
-				int actInfoId = (int)((id * 100) + (i + 1));
+				int actInfoId = (id * 100) + (i + 1);
 				jsonActs.Add(actionInfos[i].Export(actInfoId));
 			}
 			json.AddField("actInfos", jsonActs);

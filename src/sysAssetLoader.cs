@@ -16,7 +16,7 @@ public class sysAssetLoader
 	/// Upper limit in bytes, 50 MiB, for the summed download sizes of cached entries. OnSceneChange
 	/// checks it and removes the older half of the cache once the total is above it.
 	/// </summary>
-	private const long LOADEDCACHE_SIZE_MAX = (long)(50 * 1024 * 1024);
+	private const long LOADEDCACHE_SIZE_MAX = 50 * 1024 * 1024;
 
 	/// <summary>
 	/// When true, unloaded entries marked cache are kept in m_LoadedCache for reuse. When false,

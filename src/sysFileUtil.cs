@@ -9,8 +9,8 @@ public static class sysFileUtil
     public const int     PACKING_HEADERSIZE = 16;		///!< ヘッダセクションサイズ
     public const int     PACKING_INFOSIZE = 16;			///!< 情報セクションサイズ
     public const uint     GZIP_TAG = 0x8b1f0000;			///!< Gzip ファイル判断用タグ
-    public const uint     ZIP_TAG = (uint)0x04034B50;			///!< ZIP ファイル判断用タグ
-    public const uint     BINARY_TAG = (uint)0x5542494E;		///!< バイナリ ファイル判断用タグ
+    public const uint     ZIP_TAG = 0x04034B50;			///!< ZIP ファイル判断用タグ
+    public const uint     BINARY_TAG = 0x5542494E;		///!< バイナリ ファイル判断用タグ
     public const int     BINARY_HEADERSIZE = 32;
 
     public enum Options : int

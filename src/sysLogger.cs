@@ -97,7 +97,7 @@ public class sysLogger
 		// テキスト分割
 		int limit = 1500;	// １行あたりの文字数
 		// The text is split only on '\n', so any '\r' stays at the end of each line.
-		string[] logs = log.Split((char)'\n');
+		string[] logs = log.Split('\n');
 		System.Collections.Generic.List<string> linelog = new System.Collections.Generic.List<string>();
 		for(int i = 0; i < logs.Length; ++i)
 		{
@@ -105,7 +105,7 @@ public class sysLogger
 			{
 				// Splits long lines into chunks of up to 1500 characters; for example, 3200
 				// characters gives 3 chunks of 1500, 1500 and 200.
-				int l = (int)(logs[i].Length/limit)+1;
+				int l = (logs[i].Length/limit)+1;
 				int remain = logs[i].Length;
 				for(int j=0; j<l; ++j)
 				{

@@ -1489,7 +1489,7 @@ public class sysResources : sysMonoSingleton<sysResources>
 				string md5 = sysHelper.CalcMd5( req.bytes );
 
 				// ファイルの保存日付
-				long timestamp = (long)sysTimerManager.GetUnixMilliSec( File.GetLastWriteTime( outputPath ) );
+				long timestamp = sysTimerManager.GetUnixMilliSec( File.GetLastWriteTime( outputPath ) );
 
 				// キャッシュの更新
 				SetDownloadCache( req, timestamp, md5 );
@@ -1539,7 +1539,7 @@ public class sysResources : sysMonoSingleton<sysResources>
 		}
 
 		// ファイルの保存日付
-		long timestamp = (long)sysTimerManager.GetUnixMilliSec( File.GetLastWriteTime( filePath ) );
+		long timestamp = sysTimerManager.GetUnixMilliSec( File.GetLastWriteTime( filePath ) );
 		if( cache.timestamp != timestamp )
 		{
 			sysDebugMenu.Log( "download ( local file illegal update ) > " + keyName );
@@ -1588,7 +1588,7 @@ public class sysResources : sysMonoSingleton<sysResources>
 		}
 
 		// ファイルの保存日付
-		long timestamp = (long)sysTimerManager.GetUnixMilliSec( File.GetLastWriteTime( filePath ) );
+		long timestamp = sysTimerManager.GetUnixMilliSec( File.GetLastWriteTime( filePath ) );
 		if( cache.timestamp != timestamp )
 		{
 			sysDebugMenu.Log( "re download ( local file illegal update ) > " + keyName );

@@ -1258,7 +1258,7 @@ public class sysSpriteController : sysMonoBehaviour
 		// Only the width ratio is used. 568 design units on a 1136 design with a 2048-pixel camera
 		// give 1024.
 		float rangeX = range/m_ScreenWidth;
-		float nX     = rangeX * (float)cam.pixelWidth;
+		float nX     = rangeX * cam.pixelWidth;
 
 		return nX;
 	}
@@ -1564,7 +1564,7 @@ public class sysSpriteController : sysMonoBehaviour
 				if( _frameRate == -1 ) {
 					_frameRate = 60;
 				}
-				time    = ( (1.0f/(float)_frameRate)) * (float)frame;
+				time    = ( (1.0f/(float)_frameRate)) * frame;
 			}
 
 

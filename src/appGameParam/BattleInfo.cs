@@ -805,7 +805,7 @@ public class BattleInfo {
 
 		// In-game, shard and crystal items are counted elsewhere and are not added to the list
 		// sent back.
-		switch( (appCommonParam.ItemType)item.type )
+		switch( item.type )
 		{
 			case appCommonParam.ItemType.INGAME :
 			case appCommonParam.ItemType.CRYSTAL_SHARD :
