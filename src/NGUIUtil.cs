@@ -112,8 +112,7 @@ public static class NGUIUtil
 			Vector3 cPos = new Vector3 (tpos.x + Screen.width * .5f, tpos.y + Screen.height * .5f, -cam.transform.position.z);
 
 		   
-			Vector3 retVect3 = Camera.main.ScreenToWorldPoint (cPos);
-			return retVect3;
+			return Camera.main.ScreenToWorldPoint (cPos);
 		}
 
 		return Vector3.zero;

@@ -1299,8 +1299,7 @@ public class appAbility
 			return int.MaxValue;
 		}
 
-		int priority = abilityPriorityDict[type];
-		return priority;
+		return abilityPriorityDict[type];
 	}
 
 	//----------------------------------------------------------------
@@ -1330,7 +1329,6 @@ public class appAbility
 			return int.MaxValue;
 		}
 
-		int priority = leaderSkillPriorityDict[type];
-		return priority;
+		return leaderSkillPriorityDict[type];
 	}
 }

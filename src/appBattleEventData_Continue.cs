@@ -58,9 +58,7 @@ public class appBattleEventData_Continue : appBattleEventData.Request {
     public static appBattleEventData.Request Create() { return new appBattleEventData_Continue(); }
     public override appBattleEventData.Request Clone(int playerId) {
 
-        appBattleEventData_Continue request = new appBattleEventData_Continue();
-
-        return request;
+        return new appBattleEventData_Continue();
     }
 
     // シリアライズ.

@@ -598,8 +598,7 @@ public class appBattleEventData_PlayerRevive : appBattleEventData.Request
 
 	public override appBattleEventData.Request Clone(int playerId)
 	{
-		appBattleEventData_PlayerRevive data = new appBattleEventData_PlayerRevive();
-		return data;
+		return new appBattleEventData_PlayerRevive();
 	}
 
 	public override void Serialize(MemoryStream ms)
@@ -745,8 +744,7 @@ public class appBattleEventData_Result : appBattleEventData.Request
 	public override appBattleEventData.Request Clone(int playerId)
 	{
 		// The clone carries no results: lastAttacker stays -1 and playerResults null.
-		appBattleEventData_Result data = new appBattleEventData_Result();
-		return data;
+		return new appBattleEventData_Result();
 	}
 
 	public override void Serialize(MemoryStream ms)

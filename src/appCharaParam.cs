@@ -382,8 +382,7 @@ public static class appCharaParam
 
 			public override string ToString()
 			{
-				string str = m_Name + "[ " + m_AtlasName + " ]";
-				return str;
+				return m_Name + "[ " + m_AtlasName + " ]";
 			}
 
 			public string GetName()
@@ -426,11 +425,10 @@ public static class appCharaParam
 			
 			public override string ToString()
 			{
-				string str = "Buf : " + m_BufId + 
+				return "Buf : " + m_BufId + 
 					" Proj : " + m_ProjId +
 						" Disp : " + m_DispEffect +
 						" Damage : " + m_DamageRate;
-				return str;
 			}
 		
 			public int GetBufId()

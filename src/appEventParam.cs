@@ -1036,8 +1036,7 @@ static public class appEventParam
 		//--------------------------------------------------------------
 		public override sysJson Encode()
 		{
-			sysJson json = base.Encode();
-			return json;
+			return base.Encode();
 		}
 
 		//--------------------------------------------------------------

@@ -183,8 +183,7 @@ public class appGimmick : appObject
 
 	public override UnityEngine.Vector3 GetDrawScl()
 	{
-		UnityEngine.Vector3 scl = m_ElementBase.GetScl();
-		return scl;
+		return m_ElementBase.GetScl();
 	}
 
     protected override void OnDeadReserve()

@@ -127,8 +127,7 @@ public static class appGimmickParam
 			// Reached only when lv falls strictly between two defined levels, so i+1 exists
 			// because lv was clamped to the top level. A new interpolated Generator is built on
 			// every call and is not cached.
-			Generator gen = CreateGenerator(lv,m_Generators[i], m_Generators[i+1]);
-			return gen;
+			return CreateGenerator(lv,m_Generators[i], m_Generators[i+1]);
 		}
 		
 		//--------------------------------------------.
@@ -174,8 +173,7 @@ public static class appGimmickParam
 
 			// Interpolating between two launchers only copies the lower entry's values, so the
 			// result behaves like a step function that keeps the previous defined level's attack.
-			Launcher lch = CreateLauncher(lv, m_Launchers[i], m_Launchers[i+1]);
-			return lch;
+			return CreateLauncher(lv, m_Launchers[i], m_Launchers[i+1]);
 		}
 		
 		//--------------------------------------------
@@ -343,8 +341,7 @@ public static class appGimmickParam
 			}
 
 			public override string ToString(){
-				string txt = m_Lv.ToString();
-				return txt;
+				return m_Lv.ToString();
 			}
 			
 			//--------------------------------------------.
@@ -415,8 +412,7 @@ public static class appGimmickParam
 			}
 			
 			public override string ToString(){
-				string txt = m_Lv.ToString();
-				return txt;
+				return m_Lv.ToString();
 			}
 			
 			//--------------------------------------------.

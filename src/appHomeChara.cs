@@ -610,8 +610,7 @@ public class appHomeChara : sysMonoBehaviour
 	/// </summary>
 	public Vector3 GetBaseObjectLayerPos()
 	{
-		Vector3 result = m_Pos;
-		return result;
+		return m_Pos;
 	}
 	/// <summary>
 	/// オフセット適応した座標取得.

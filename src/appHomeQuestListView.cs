@@ -4176,8 +4176,7 @@ public class appHomeQuestListView : sysViewBase {
                 return null;
             }
 
-            var temp = UnityEngine.Object.Instantiate(origin);
-            return temp;
+            return UnityEngine.Object.Instantiate(origin);
         }
 
         /// <summary>

@@ -1072,8 +1072,7 @@ public class appObjectElement : sysElement
 	public virtual float GetAtkSpeed()
 	{
 		if(m_ParamBase != null){
-			float speed = m_ParamBase.GetAtkSpeed() ;
-			return speed;
+			return m_ParamBase.GetAtkSpeed() ;
 		}
 		return 0.0f;
 	}

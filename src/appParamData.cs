@@ -61,8 +61,7 @@ public class appParamData : sysCheatChecker.CheckSum
 	{
 		// Throws when the key is not numeric. Product and bonus keys are numeric because they are
 		// built from ints.
-		int nId = int.Parse(m_Id);
-		return nId;
+		return int.Parse(m_Id);
 	}
 
 	/// <summary>
@@ -71,8 +70,7 @@ public class appParamData : sysCheatChecker.CheckSum
 	/// <returns></returns>
 	public long GetIdToLong()
 	{
-		long nId = long.Parse(m_Id);
-		return nId;
+		return long.Parse(m_Id);
 	}
 
 	/// <summary>

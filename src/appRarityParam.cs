@@ -319,8 +319,7 @@ public static class appRarityParam {
 			Rarity	data	= m_RarityTable[rare];
 			// The sum of the three values. For example, 50 + 10 + 5 gives 65. No upper bound is
 			// applied.
-			int		iLuck	= data.GetLuckMax() + data.GetBonusLuck() + data.GetExtendLuckMax();
-			return iLuck;
+			return data.GetLuckMax() + data.GetBonusLuck() + data.GetExtendLuckMax();
 		}
 		return 0;
 	}

@@ -109,8 +109,7 @@ public class appStageCameraEditor : sysCameraBase {
     
     // ゲーム上の座標.
     public override Vector3 GetPos() {
-		Vector3 ret = m_InputScroller.GetCameraPos();
-		return ret;
+		return m_InputScroller.GetCameraPos();
     }
 
     public override void SetPos(Vector3 pos) {

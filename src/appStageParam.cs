@@ -674,8 +674,7 @@ public static class appStageParam
         // エンコード
         public override sysJson Encode()
         {
-            sysJson json = base.Encode();
-            return json;
+            return base.Encode();
         }
 
         // デコード

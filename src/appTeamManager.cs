@@ -215,9 +215,7 @@ public class appTeamManager : sysMonoBehaviour
             m_Teams[teamIdx] = team = new appTeam(teamIdx, disp);
         }
 
-        appTeamPlayer newPlayer = team.AddPlayer(name, playerId, userId, playerDesc);
-
-        return newPlayer;
+        return team.AddPlayer(name, playerId, userId, playerDesc);
     }
 
     //! ルーム作成者プレイヤー（ホスト）を取得.

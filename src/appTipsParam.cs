@@ -384,9 +384,7 @@ public static class appTipsParam
 		 */
 		public override sysJson Encode()
 		{
-			sysJson	json = base.Encode();
-
-			return json;
+			return base.Encode();
 		}
 
 		/*

@@ -145,8 +145,7 @@ public class appViewerCamera : sysCameraBase {
     // ゲーム上の座標.
     public override Vector3 GetPos()
     {
-        Vector3 ret = m_InputScroller.GetCameraPos();
-        return ret;
+        return m_InputScroller.GetCameraPos();
     }
 
     public override void SetPos(Vector3 pos)

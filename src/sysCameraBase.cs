@@ -89,8 +89,7 @@ public class sysCameraBase {
 	//! ワールド座標をスクリーン座標に返す
 	public virtual Vector3	WorldPointToScreenPoint( Vector3 pos )
 	{
-		var screen = Camera.main.WorldToScreenPoint( pos );		
-		return screen;
+		return Camera.main.WorldToScreenPoint( pos );		
 	}
 	//! スクリーンからワールド座標を求める
 	public virtual Vector3	ScreenToWorldPoint( float x, float y, float depth)
@@ -107,8 +106,7 @@ public class sysCameraBase {
 	{
 		// Same depth rule as GetCenterWorldPoint.
 		var screen	= new Vector3( x, y, (z - Camera.main.transform.position.z) );
-		var world	= Camera.main.ScreenToWorldPoint( screen );
-		return world;
+		return Camera.main.ScreenToWorldPoint( screen );
 	}
 
 	//! カメラが動いているかどうか

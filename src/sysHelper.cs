@@ -565,8 +565,7 @@ public static class sysHelper
 		Vector2 pxVec = Vector2.zero;
 		pxVec.x = x / Screen.width * m_GUIScreen.x;
 		pxVec.y = y / Screen.height * m_GUIScreen.y;
-		Vector2 guiVec = ScreenToGUIScreen(pxVec.x, pxVec.y);
-		return guiVec;
+		return ScreenToGUIScreen(pxVec.x, pxVec.y);
 	}
 
 	/// <summary>

@@ -983,9 +983,7 @@ public class sysHitBehaviour : sysJsonBehaviour
 	public override sysJson Export()
 	{
 		// Adds no fields of its own; subclasses add their shape list under the key "obj".
-		var json = base.Export();
-		
-		return json;
+		return base.Export();
 	}
 
 	/// <summary>

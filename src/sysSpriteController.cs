@@ -410,8 +410,7 @@ public class sysSpriteController : sysMonoBehaviour
 	public virtual Sprite Create( GameObject client )
 	{
 		// Makes a 5 × 5 unit quad showing the 128 × 128 texel block at the texture's top-left.
-		Sprite sprite =  AddSprite(client,5,5,0,0,128,128,Vector3.zero,false);
-		return sprite;
+		return AddSprite(client,5,5,0,0,128,128,Vector3.zero,false);
 	}
 	
 	public virtual void Remove( Sprite obj ) {
@@ -1258,9 +1257,7 @@ public class sysSpriteController : sysMonoBehaviour
 		// Only the width ratio is used. 568 design units on a 1136 design with a 2048-pixel camera
 		// give 1024.
 		float rangeX = range/m_ScreenWidth;
-		float nX     = rangeX * cam.pixelWidth;
-
-		return nX;
+		return rangeX * cam.pixelWidth;
 	}
 
 	/// <summary>
@@ -1370,8 +1367,7 @@ public class sysSpriteController : sysMonoBehaviour
 	/// The y coordinate.
 	/// </param>
 	private Vector2 PixelSpaceToUVSpace( int x, int y ) {
-		Vector2 uv = PixelSpaceToUVSpace( new Vector2( x, y ) );
-		return uv;
+		return PixelSpaceToUVSpace( new Vector2( x, y ) );
 	}
 	
 	/// <summary>

@@ -124,9 +124,7 @@ public class sysSpriteSetting : sysMonoSingleton<sysSpriteSetting>
     public static float ScreenToCameraScreen(Camera cam, float range)
     {
         float rate = range / m_Instance.m_ScreenWidth;
-        float camSx = rate * cam.pixelWidth;
-
-        return camSx;
+        return rate * cam.pixelWidth;
     }
 
 

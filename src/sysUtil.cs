@@ -75,8 +75,7 @@ public static class sysUtil
 	public static float CalcDepth( int renderQueue )
 	{
 		float temp = (float)( renderQueue - m_RenderQueueMin ) / (float)m_RenderQueueRange;
-		float depth = m_RenderQueueDepthMin + m_RenderQueueDepthRange * temp;
-		return depth;
+		return m_RenderQueueDepthMin + m_RenderQueueDepthRange * temp;
 	}
 
 	public static float CalcDepth( object renderQueue )

@@ -36,9 +36,7 @@ public static class sysZip
 		fs.Read(buffer, 0, (int)fs.Length);
 		fs.Close();
 
-        byte[] compBin = Compress(buffer, level);
-
-        return compBin;
+        return Compress(buffer, level);
     }
 
 	// 圧縮 (gzip)
