@@ -177,16 +177,16 @@ public class appItemController : sysMonoBehaviour
 					}
 				}
 				this.m_BaseCamPos = position;
-				Vector3 vector = Camera.main.ScreenToWorldPoint(new Vector3(this.m_MoveRange2DTL.x, this.m_MoveRange2DTL.y, -this.m_RegCamPosZ));
-				Vector3 vector2 = Camera.main.ScreenToWorldPoint(new Vector3(this.m_MoveRange2DRB.x, this.m_MoveRange2DRB.y, -this.m_RegCamPosZ));
-				this.m_MoveRange3DRect.Set(vector.x, vector.y, vector2.x - vector.x, vector2.y - vector.y);
-				vector = Camera.main.ScreenToWorldPoint(new Vector3(this.m_CreateRange2DTL.x, this.m_CreateRange2DTL.y, -this.m_RegCamPosZ));
-				vector2 = Camera.main.ScreenToWorldPoint(new Vector3(this.m_CreateRange2DRB.x, this.m_CreateRange2DRB.y, -this.m_RegCamPosZ));
-				this.m_CreateRange3DRect.Set(vector.x, vector.y, vector2.x - vector.x, vector2.y - vector.y);
+				Vector3 topLeft = Camera.main.ScreenToWorldPoint(new Vector3(this.m_MoveRange2DTL.x, this.m_MoveRange2DTL.y, -this.m_RegCamPosZ));
+				Vector3 bottomRight = Camera.main.ScreenToWorldPoint(new Vector3(this.m_MoveRange2DRB.x, this.m_MoveRange2DRB.y, -this.m_RegCamPosZ));
+				this.m_MoveRange3DRect.Set(topLeft.x, topLeft.y, bottomRight.x - topLeft.x, bottomRight.y - topLeft.y);
+				topLeft = Camera.main.ScreenToWorldPoint(new Vector3(this.m_CreateRange2DTL.x, this.m_CreateRange2DTL.y, -this.m_RegCamPosZ));
+				bottomRight = Camera.main.ScreenToWorldPoint(new Vector3(this.m_CreateRange2DRB.x, this.m_CreateRange2DRB.y, -this.m_RegCamPosZ));
+				this.m_CreateRange3DRect.Set(topLeft.x, topLeft.y, bottomRight.x - topLeft.x, bottomRight.y - topLeft.y);
 			}
-			Vector3 vector3 = position - this.m_BaseCamPos;
+			Vector3 camDrift = position - this.m_BaseCamPos;
 			Rect result = default(Rect);
-			result.Set(this.m_MoveRange3DRect.xMin + vector3.x, this.m_MoveRange3DRect.yMin + vector3.y, this.m_MoveRange3DRect.width, this.m_MoveRange3DRect.height);
+			result.Set(this.m_MoveRange3DRect.xMin + camDrift.x, this.m_MoveRange3DRect.yMin + camDrift.y, this.m_MoveRange3DRect.width, this.m_MoveRange3DRect.height);
 			return result;
 		}
 		// Without a main camera this returns the last cached rectangle unshifted.
@@ -217,16 +217,16 @@ public class appItemController : sysMonoBehaviour
 					}
 				}
 				this.m_BaseCamPos = position;
-				Vector3 vector = Camera.main.ScreenToWorldPoint(new Vector3(this.m_MoveRange2DTL.x, this.m_MoveRange2DTL.y, -this.m_RegCamPosZ));
-				Vector3 vector2 = Camera.main.ScreenToWorldPoint(new Vector3(this.m_MoveRange2DRB.x, this.m_MoveRange2DRB.y, -this.m_RegCamPosZ));
-				this.m_MoveRange3DRect.Set(vector.x, vector.y, vector2.x - vector.x, vector2.y - vector.y);
-				vector = Camera.main.ScreenToWorldPoint(new Vector3(this.m_CreateRange2DTL.x, this.m_CreateRange2DTL.y, -this.m_RegCamPosZ));
-				vector2 = Camera.main.ScreenToWorldPoint(new Vector3(this.m_CreateRange2DRB.x, this.m_CreateRange2DRB.y, -this.m_RegCamPosZ));
-				this.m_CreateRange3DRect.Set(vector.x, vector.y, vector2.x - vector.x, vector2.y - vector.y);
+				Vector3 topLeft = Camera.main.ScreenToWorldPoint(new Vector3(this.m_MoveRange2DTL.x, this.m_MoveRange2DTL.y, -this.m_RegCamPosZ));
+				Vector3 bottomRight = Camera.main.ScreenToWorldPoint(new Vector3(this.m_MoveRange2DRB.x, this.m_MoveRange2DRB.y, -this.m_RegCamPosZ));
+				this.m_MoveRange3DRect.Set(topLeft.x, topLeft.y, bottomRight.x - topLeft.x, bottomRight.y - topLeft.y);
+				topLeft = Camera.main.ScreenToWorldPoint(new Vector3(this.m_CreateRange2DTL.x, this.m_CreateRange2DTL.y, -this.m_RegCamPosZ));
+				bottomRight = Camera.main.ScreenToWorldPoint(new Vector3(this.m_CreateRange2DRB.x, this.m_CreateRange2DRB.y, -this.m_RegCamPosZ));
+				this.m_CreateRange3DRect.Set(topLeft.x, topLeft.y, bottomRight.x - topLeft.x, bottomRight.y - topLeft.y);
 			}
-			Vector3 vector3 = position - this.m_BaseCamPos;
+			Vector3 camDrift = position - this.m_BaseCamPos;
 			Rect result = default(Rect);
-			result.Set(this.m_CreateRange3DRect.xMin + vector3.x, this.m_CreateRange3DRect.yMin + vector3.y, this.m_CreateRange3DRect.width, this.m_CreateRange3DRect.height);
+			result.Set(this.m_CreateRange3DRect.xMin + camDrift.x, this.m_CreateRange3DRect.yMin + camDrift.y, this.m_CreateRange3DRect.width, this.m_CreateRange3DRect.height);
 			return result;
 		}
 		return this.m_CreateRange3DRect;
@@ -306,16 +306,16 @@ public class appItemController : sysMonoBehaviour
 			return;
 		}
 		// Ended items are collected first, so the list is not modified while it is being searched.
-		List<appItem> list = this.m_ItemList.FindAll((appItem o) => o.isEnd);
-		if (list != null && list.Count > 0)
+		List<appItem> endedItems = this.m_ItemList.FindAll((appItem o) => o.isEnd);
+		if (endedItems != null && endedItems.Count > 0)
 		{
 			int i = 0;
-			int count = list.Count;
+			int count = endedItems.Count;
 			while (i < count)
 			{
-				this.m_ItemList.Remove(list[i]);
-				list[i].Release();
-				UnityEngine.Object.Destroy(list[i].gameObject);
+				this.m_ItemList.Remove(endedItems[i]);
+				endedItems[i].Release();
+				UnityEngine.Object.Destroy(endedItems[i].gameObject);
 				i++;
 			}
 		}
@@ -332,16 +332,16 @@ public class appItemController : sysMonoBehaviour
 		{
 			return false;
 		}
-		int num = 0;
+		int hitCount = 0;
 		bool result = false;
-		Vector3 vector = Camera.main.ScreenToWorldPoint(new Vector3(pos.x, pos.y, -Camera.main.transform.position.z));
+		Vector3 worldPos = Camera.main.ScreenToWorldPoint(new Vector3(pos.x, pos.y, -Camera.main.transform.position.z));
 		for (int i = 0; i < count; i++)
 		{
-			if (this.m_ItemList[i].CheckTouch(vector))
+			if (this.m_ItemList[i].CheckTouch(worldPos))
 			{
 				result = true;
-				num++;
-				if (num >= this.m_CheckCountMax)
+				hitCount++;
+				if (hitCount >= this.m_CheckCountMax)
 				{
 					break;
 				}
@@ -355,14 +355,14 @@ public class appItemController : sysMonoBehaviour
 		{
 			return null;
 		}
-		int num;
-		if (!int.TryParse(itemType, out num))
+		int itemId;
+		if (!int.TryParse(itemType, out itemId))
 		{
 			return null;
 		}
 		// Auto-weapon ids are replaced by a rolled id. If the roll yields nothing, no item is
 		// spawned.
-		if (num == appItemController.AUTO_WEAPON_LV1 || num == appItemController.AUTO_WEAPON_LV2 || num == appItemController.AUTO_WEAPON_LV3)
+		if (itemId == appItemController.AUTO_WEAPON_LV1 || itemId == appItemController.AUTO_WEAPON_LV2 || itemId == appItemController.AUTO_WEAPON_LV3)
 		{
 			itemType = this.ConvWeaponItem(itemType);
 			if (string.IsNullOrEmpty(itemType))
@@ -417,16 +417,16 @@ public class appItemController : sysMonoBehaviour
 		{
 			return null;
 		}
-		List<appItemParam.QuestData.EffectInfo> list = new List<appItemParam.QuestData.EffectInfo>();
+		List<appItemParam.QuestData.EffectInfo> lotteryEffects = new List<appItemParam.QuestData.EffectInfo>();
 		for (int i = 0; i < effectDatas.Length; i++)
 		{
 			float changeTime = effectDatas[i].changeTime;
 			if (changeTime < 1f)
 			{
-				list.Add(effectDatas[i]);
+				lotteryEffects.Add(effectDatas[i]);
 			}
 		}
-		int num = -1;
+		int pick = -1;
 		sysProbSelector<int> sysProbSelector = new sysProbSelector<int>((int p1, int p2) => p1 == p2);
 		sysProbSelector.Initialize();
 		appTeamManager.localPlayer.CallElement(delegate(appCharaElement element)
@@ -434,31 +434,31 @@ public class appItemController : sysMonoBehaviour
 			appCommonParam.WeaponType weaponType = element.GetWeaponType();
 			sysProbSelector.Add((int)weaponType, 1000f);
 		});
-		for (int j = 0; j < list.Count; j++)
+		for (int j = 0; j < lotteryEffects.Count; j++)
 		{
-			int num2 = 0;
-			if (int.TryParse(list[j].changeDst, out num2))
+			int dstId = 0;
+			if (int.TryParse(lotteryEffects[j].changeDst, out dstId))
 			{
-				sysProbSelector.Add(num2, 1000f * list[j].changeTime);
+				sysProbSelector.Add(dstId, 1000f * lotteryEffects[j].changeTime);
 			}
 		}
-		num = sysProbSelector.Select();
-		if (num > 0)
+		pick = sysProbSelector.Select();
+		if (pick > 0)
 		{
 			// Picks from 1 to 7 are matched against effects whose integer changeTime equals the
 			// pick, and that effect's changeDst is returned. Any other positive pick is returned
 			// as the item id itself.
-			if (num < 1 || num >= 8)
+			if (pick < 1 || pick >= 8)
 			{
-				return num.ToString();
+				return pick.ToString();
 			}
 			for (int k = 0; k < effectDatas.Length; k++)
 			{
 				float changeTime2 = effectDatas[k].changeTime;
 				if (changeTime2 >= 1f)
 				{
-					int num3 = (int)changeTime2;
-					if (num3 == num)
+					int effectPick = (int)changeTime2;
+					if (effectPick == pick)
 					{
 						return effectDatas[k].changeDst;
 					}
@@ -483,13 +483,13 @@ public class appItemController : sysMonoBehaviour
 		sysInputManager.TouchInfo[] touchInfo = sysInputManager.touchInfo;
 		if (touchInfo != null && touchInfo.Length > 0)
 		{
-			List<sysInputManager.TouchInfo> list = new List<sysInputManager.TouchInfo>();
+			List<sysInputManager.TouchInfo> unboundTouches = new List<sysInputManager.TouchInfo>();
 			for (int i = 0; i < touchInfo.Length; i++)
 			{
 				sysInputManager.TouchInfo touchInfo2 = touchInfo[i];
 				if (touchInfo2 != null)
 				{
-					bool flag = false;
+					bool bound = false;
 					for (int j = 0; j < this.m_TouchDatas.Length; j++)
 					{
 						appItemController.TouchData touchData = this.m_TouchDatas[j];
@@ -500,18 +500,18 @@ public class appItemController : sysMonoBehaviour
 								// Refreshing the timer to TOUCH_ELAPSE keeps the sphere alive
 								// while the finger stays down.
 								touchData.SetEnable(this.cacheCam.GetWorldPointFromScreen(touchInfo2.pos.x, touchInfo2.pos.y, base.transform.position.z), 2f, touchInfo2.uniqid);
-								flag = true;
+								bound = true;
 								break;
 							}
 						}
 					}
-					if (!flag)
+					if (!bound)
 					{
-						list.Add(touchInfo2);
+						unboundTouches.Add(touchInfo2);
 					}
 				}
 			}
-			if (list.Count > 0)
+			if (unboundTouches.Count > 0)
 			{
 				for (int k = 0; k < this.m_TouchDatas.Length; k++)
 				{
@@ -523,17 +523,17 @@ public class appItemController : sysMonoBehaviour
 						// taken.
 						if (touchData2.hitTouchTime < 2f)
 						{
-							sysInputManager.TouchInfo touchInfo3 = list[0];
+							sysInputManager.TouchInfo touchInfo3 = unboundTouches[0];
 							touchData2.SetEnable(this.cacheCam.GetWorldPointFromScreen(touchInfo3.pos.x, touchInfo3.pos.y, base.transform.position.z), 2f, touchInfo3.uniqid);
-							list.RemoveAt(0);
-							if (list.Count == 0)
+							unboundTouches.RemoveAt(0);
+							if (unboundTouches.Count == 0)
 							{
 								break;
 							}
 						}
 					}
 				}
-				list.Clear();
+				unboundTouches.Clear();
 			}
 		}
 		// Spheres count down every frame; when the time passes zero the hit is disabled and the
