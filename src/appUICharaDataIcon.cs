@@ -502,7 +502,7 @@ public class appUICharaDataIcon
 		{
 			if (type == appUICharaDataIcon.DispType.LEVEL)
 			{
-				bool flag2 = true;
+				bool extMaxReached = true;
 				appNetworkElement.DataChara charaData = this.GetCharaData();
 				// GetCharaData returns a default struct when the lookup fails or for PARAM icons,
 				// so a user_id that is not a valid server id means there is no owned stats record
@@ -512,36 +512,36 @@ public class appUICharaDataIcon
 					float extLifeMax = this.paramData.GetExtLifeMax();
 					float extAtkMax = this.paramData.GetExtAtkMax();
 					float extSpdMax = this.paramData.GetExtSpdMax();
-					flag2 = true;
+					extMaxReached = true;
 					// Each of the three extension stats must reach its table maximum, and a
 					// maximum below 1 counts as not reached; for example extend_hp 50 with
 					// extLifeMax 50 passes, but extLifeMax 0 fails the whole check. The stored
 					// value is cast to int before the compare.
-					flag2 &= ((int)charaData.extend_hp >= extLifeMax && extLifeMax >= 1f);
-					flag2 &= ((int)charaData.extend_attack >= extAtkMax && extAtkMax >= 1f);
-					flag2 &= ((int)charaData.extend_speed >= extSpdMax && extSpdMax >= 1f);
+					extMaxReached &= ((int)charaData.extend_hp >= extLifeMax && extLifeMax >= 1f);
+					extMaxReached &= ((int)charaData.extend_attack >= extAtkMax && extAtkMax >= 1f);
+					extMaxReached &= ((int)charaData.extend_speed >= extSpdMax && extSpdMax >= 1f);
 				}
 				else
 				{
-					flag2 = false;
+					extMaxReached = false;
 				}
 				int lvMax = this.paramData.GetLvMax();
 				if (this.m_Level != null)
 				{
 					// Exactly one of the three level visuals is shown: the plain label below the
 					// cap, otherwise either the plain max badge or the extended max badge, chosen
-					// by flag2.
+					// by extMaxReached.
 					this.m_Level.gameObject.SetActive(this.level < lvMax);
 				}
 				if (this.m_LvMax != null)
 				{
-					this.m_LvMax.SetActive(this.level >= lvMax && !flag2);
+					this.m_LvMax.SetActive(this.level >= lvMax && !extMaxReached);
 				}
 				if (this.m_LvMaxWithTas != null)
 				{
 					// flag is always true here, so this is the same as showing the badge when
-					// level >= lvMax and flag2 is true.
-					this.m_LvMaxWithTas.SetActive(this.level >= lvMax && flag2 == flag);
+					// level >= lvMax and extMaxReached is true.
+					this.m_LvMaxWithTas.SetActive(this.level >= lvMax && extMaxReached == flag);
 				}
 				if (this.m_Icon != null)
 				{
@@ -698,21 +698,21 @@ public class appUICharaDataIcon
 		// badge rules. Unlike that branch it leaves the icon flash alone.
 		if (this.m_DispType == appUICharaDataIcon.DispType.LEVEL && this.paramData != null)
 		{
-			bool flag2 = true;
+			bool extMaxReached = true;
 			appNetworkElement.DataChara charaData = this.GetCharaData();
 			if (appNetworkUtil.IsValidServerId(charaData.user_id))
 			{
 				float extLifeMax = this.paramData.GetExtLifeMax();
 				float extAtkMax = this.paramData.GetExtAtkMax();
 				float extSpdMax = this.paramData.GetExtSpdMax();
-				flag2 = true;
-				flag2 &= ((int)charaData.extend_hp >= extLifeMax && extLifeMax >= 1f);
-				flag2 &= ((int)charaData.extend_attack >= extAtkMax && extAtkMax >= 1f);
-				flag2 &= ((int)charaData.extend_speed >= extSpdMax && extSpdMax >= 1f);
+				extMaxReached = true;
+				extMaxReached &= ((int)charaData.extend_hp >= extLifeMax && extLifeMax >= 1f);
+				extMaxReached &= ((int)charaData.extend_attack >= extAtkMax && extAtkMax >= 1f);
+				extMaxReached &= ((int)charaData.extend_speed >= extSpdMax && extSpdMax >= 1f);
 			}
 			else
 			{
-				flag2 = false;
+				extMaxReached = false;
 			}
 			int lvMax = this.paramData.GetLvMax();
 			if (this.m_Level != null)
@@ -721,11 +721,11 @@ public class appUICharaDataIcon
 			}
 			if (this.m_LvMax != null)
 			{
-				this.m_LvMax.SetActive(lv >= lvMax && !flag2);
+				this.m_LvMax.SetActive(lv >= lvMax && !extMaxReached);
 			}
 			if (this.m_LvMaxWithTas != null)
 			{
-				this.m_LvMaxWithTas.SetActive(lv >= lvMax && flag2 == flag);
+				this.m_LvMaxWithTas.SetActive(lv >= lvMax && extMaxReached == flag);
 			}
 		}
 	}
@@ -1025,11 +1025,11 @@ public class appUICharaDataIcon
 		float extLifeMax = this.paramData.GetExtLifeMax();
 		float extAtkMax = this.paramData.GetExtAtkMax();
 		float extSpdMax = this.paramData.GetExtSpdMax();
-		bool flag = true;
-		flag &= (extHp >= extLifeMax && extLifeMax >= 1f);
-		flag &= (extAtk >= extAtkMax && extAtkMax >= 1f);
-		flag &= (extSpd >= extSpdMax && extSpdMax >= 1f);
-		if (!flag)
+		bool extMaxReached = true;
+		extMaxReached &= (extHp >= extLifeMax && extLifeMax >= 1f);
+		extMaxReached &= (extAtk >= extAtkMax && extAtkMax >= 1f);
+		extMaxReached &= (extSpd >= extSpdMax && extSpdMax >= 1f);
+		if (!extMaxReached)
 		{
 			return false;
 		}
@@ -1103,27 +1103,27 @@ public class appUICharaDataIcon
 		case appUICharaDataIcon.DispType.HP:
 			if (this.m_HP != null)
 			{
-				float num = (chara.param != null) ? chara.param.GetLife() : 0f;
+				float life = (chara.param != null) ? chara.param.GetLife() : 0f;
 				// The shown value is the base stat at the record's level plus the real extension;
 				// with no level data only the extension is shown.
-				num += chara.realExtHp;
-				this.m_HP.text = num.ToString();
+				life += chara.realExtHp;
+				this.m_HP.text = life.ToString();
 			}
 			break;
 		case appUICharaDataIcon.DispType.ATTACK:
 			if (this.m_Attack != null)
 			{
-				float num2 = (chara.param != null) ? chara.param.GetAtk() : 0f;
-				num2 += chara.realExtAtk;
-				this.m_Attack.text = num2.ToString();
+				float attack = (chara.param != null) ? chara.param.GetAtk() : 0f;
+				attack += chara.realExtAtk;
+				this.m_Attack.text = attack.ToString();
 			}
 			break;
 		case appUICharaDataIcon.DispType.SPEED:
 			if (this.m_Speed != null)
 			{
-				float num3 = (chara.param != null) ? chara.param.GetMoveSpeed() : 0f;
-				num3 += chara.realExtSpd;
-				this.m_Speed.text = num3.ToString();
+				float speed = (chara.param != null) ? chara.param.GetMoveSpeed() : 0f;
+				speed += chara.realExtSpd;
+				this.m_Speed.text = speed.ToString();
 			}
 			break;
 		}
