@@ -53,16 +53,16 @@ public class appHomeUnitExchangeSelectView : sysViewBase
 		for (int i = 0; i < groups.Length; i++)
 		{
 			appHomeParams.ExchangeGroup exchangeGroup = appHomeParams.ExchangeParams[i];
-			UIGroup obj = groups[i];
-			obj.SetCaption(exchangeGroup.NeedLuckSum);
-			UIChara[] charas = obj.Charas;
+			UIGroup group = groups[i];
+			group.SetCaption(exchangeGroup.NeedLuckSum);
+			UIChara[] charas = group.Charas;
 			for (int j = 0; j < charas.Length; j++)
 			{
 				appHomeParams.ExchangeGroup.Params param = exchangeGroup.Param[j];
-				UIChara obj2 = charas[j];
-				obj2.SetId(param.RewardId);
-				obj2.SetNum(param.RewardNum);
-				obj2.SetInfo(param.Message);
+				UIChara chara = charas[j];
+				chara.SetId(param.RewardId);
+				chara.SetNum(param.RewardNum);
+				chara.SetInfo(param.Message);
 			}
 		}
 	}
@@ -89,41 +89,41 @@ public class appHomeUnitExchangeSelectView : sysViewBase
 	/// </summary>
 	private void CreateClone()
 	{
-		GameObject gameObject = NGUIUtil.FindChildAll(m_BtnContainer.RootObject, "Group");
-		if (!(gameObject == null))
+		GameObject groupTemplate = NGUIUtil.FindChildAll(m_BtnContainer.RootObject, "Group");
+		if (!(groupTemplate == null))
 		{
 			appHomeParams.ExchangeGroup[] exchangeParams = appHomeParams.ExchangeParams;
-			GameObject[] array = appUIUtil.DuplicateObject(gameObject, exchangeParams.Length);
-			for (int i = 0; i < array.Length; i++)
+			GameObject[] groups = appUIUtil.DuplicateObject(groupTemplate, exchangeParams.Length);
+			for (int i = 0; i < groups.Length; i++)
 			{
-				GameObject gameObject2 = array[i];
+				GameObject group = groups[i];
 				// Two-digit names are what the lookup loops search for; the counters stop at the
 				// first missing number, so a gap hides every later entry.
-				gameObject2.name = "Group" + (i + 1).ToString("00");
+				group.name = "Group" + (i + 1).ToString("00");
 				// Positions are only provisional offsets; the UIGrid reposition below sets the
 				// final layout.
-				gameObject2.transform.localPosition = Vector3.right * i;
-				gameObject2.transform.localScale = Vector3.one;
-				gameObject2.transform.localRotation = Quaternion.identity;
-				GameObject gameObject3 = NGUIUtil.FindChildAll(gameObject2, "Exchange");
-				if (!(gameObject3 == null))
+				group.transform.localPosition = Vector3.right * i;
+				group.transform.localScale = Vector3.one;
+				group.transform.localRotation = Quaternion.identity;
+				GameObject exchangeTemplate = NGUIUtil.FindChildAll(group, "Exchange");
+				if (!(exchangeTemplate == null))
 				{
-					GameObject[] array2 = appUIUtil.DuplicateObject(gameObject3, exchangeParams[i].Param.Length);
-					for (int j = 0; j < array2.Length; j++)
+					GameObject[] exchanges = appUIUtil.DuplicateObject(exchangeTemplate, exchangeParams[i].Param.Length);
+					for (int j = 0; j < exchanges.Length; j++)
 					{
-						GameObject gameObject4 = array2[j];
-						gameObject4.name = "Exchange" + (j + 1).ToString("00");
-						gameObject4.transform.localPosition = Vector3.down * j;
-						gameObject4.transform.localScale = Vector3.one;
-						gameObject4.transform.localRotation = Quaternion.identity;
+						GameObject exchange = exchanges[j];
+						exchange.name = "Exchange" + (j + 1).ToString("00");
+						exchange.transform.localPosition = Vector3.down * j;
+						exchange.transform.localScale = Vector3.one;
+						exchange.transform.localRotation = Quaternion.identity;
 					}
 				}
 			}
 			// Inactive grids are included so layout is done while the root is still hidden.
 			UIGrid[] componentsInChildren = m_BtnContainer.RootObject.GetComponentsInChildren<UIGrid>(true);
-			foreach (UIGrid obj in componentsInChildren)
+			foreach (UIGrid grid in componentsInChildren)
 			{
-				obj.Reposition();
+				grid.Reposition();
 			}
 		}
 	}
@@ -135,30 +135,30 @@ public class appHomeUnitExchangeSelectView : sysViewBase
 	private void BindEvent()
 	{
 		m_BtnContainer.BindButtonToEvent("Btn_Return", TouchEvent.RETURN, "btnBack");
-		int num = 1;
-		for (GameObject gameObject = NGUIUtil.FindChildAll(m_BtnContainer.RootObject, "Group" + num.ToString("00")); gameObject != null; gameObject = NGUIUtil.FindChildAll(m_BtnContainer.RootObject, "Group" + (++num).ToString("00")))
+		int groupNo = 1;
+		for (GameObject group = NGUIUtil.FindChildAll(m_BtnContainer.RootObject, "Group" + groupNo.ToString("00")); group != null; group = NGUIUtil.FindChildAll(m_BtnContainer.RootObject, "Group" + (++groupNo).ToString("00")))
 		{
-			int num2 = 1;
-			for (GameObject gameObject2 = NGUIUtil.FindChildAll(gameObject, "Exchange" + num2.ToString("00")); gameObject2 != null; gameObject2 = NGUIUtil.FindChildAll(gameObject, "Exchange" + (++num2).ToString("00")))
+			int exchangeNo = 1;
+			for (GameObject exchange = NGUIUtil.FindChildAll(group, "Exchange" + exchangeNo.ToString("00")); exchange != null; exchange = NGUIUtil.FindChildAll(group, "Exchange" + (++exchangeNo).ToString("00")))
 			{
-				UIButton component = gameObject2.GetComponent<UIButton>();
-				if (component != null)
+				UIButton button = exchange.GetComponent<UIButton>();
+				if (button != null)
 				{
-					UIButtonViewMessage uIButtonViewMessage = m_BtnContainer.BindButtonToEvent(component, TouchEvent.EXCHANGE, "btnNext");
+					UIButtonViewMessage uIButtonViewMessage = m_BtnContainer.BindButtonToEvent(button, TouchEvent.EXCHANGE, "btnNext");
 					if (uIButtonViewMessage != null)
 					{
 						// The index is zero-based "group-reward"; Group02/Exchange03 yields "1-2",
 						// which OnExchange splits on '-'.
-						uIButtonViewMessage.values.SetField("index", num - 1 + "-" + (num2 - 1));
+						uIButtonViewMessage.values.SetField("index", groupNo - 1 + "-" + (exchangeNo - 1));
 					}
 				}
-				component = NGUIUtil.FindChildComponentAll<UIButton>(gameObject2, "Btn_Exchange");
-				if (component != null)
+				button = NGUIUtil.FindChildComponentAll<UIButton>(exchange, "Btn_Exchange");
+				if (button != null)
 				{
-					UIButtonViewMessage uIButtonViewMessage2 = m_BtnContainer.BindButtonToEvent(component, TouchEvent.EXCHANGE, "btnNext");
+					UIButtonViewMessage uIButtonViewMessage2 = m_BtnContainer.BindButtonToEvent(button, TouchEvent.EXCHANGE, "btnNext");
 					if (uIButtonViewMessage2 != null)
 					{
-						uIButtonViewMessage2.values.SetField("index", num - 1 + "-" + (num2 - 1));
+						uIButtonViewMessage2.values.SetField("index", groupNo - 1 + "-" + (exchangeNo - 1));
 					}
 				}
 			}
@@ -270,15 +270,15 @@ public class appHomeUnitExchangeSelectView : sysViewBase
 		if (msg.valueList.TryGetField("index", out value))
 		{
 			string v_string = value.v_string;
-			string[] array = v_string.Split('-');
-			int num = int.Parse(array[0]);
-			int num2 = int.Parse(array[1]);
-			if (num >= 0 && num < appHomeParams.ExchangeParams.Length)
+			string[] indices = v_string.Split('-');
+			int groupIndex = int.Parse(indices[0]);
+			int exchangeIndex = int.Parse(indices[1]);
+			if (groupIndex >= 0 && groupIndex < appHomeParams.ExchangeParams.Length)
 			{
-				appHomeParams.ExchangeGroup exchangeGroup = appHomeParams.ExchangeParams[num];
-				if (exchangeGroup != null && num2 >= 0 && num2 < exchangeGroup.Param.Length)
+				appHomeParams.ExchangeGroup exchangeGroup = appHomeParams.ExchangeParams[groupIndex];
+				if (exchangeGroup != null && exchangeIndex >= 0 && exchangeIndex < exchangeGroup.Param.Length)
 				{
-					appHomeParams.ExchangeGroup.Params @params = exchangeGroup.Param[num2];
+					appHomeParams.ExchangeGroup.Params @params = exchangeGroup.Param[exchangeIndex];
 					appHomeUnitExchangeTopView appHomeUnitExchangeTopView = new appHomeUnitExchangeTopView("exchangeTop");
 					appHomeUnitExchangeTopView.SetPatternId(@params.PatternId);
 					viewController.ClosePush(appHomeUnitExchangeTopView.GetId(), appHomeUnitExchangeTopView);
@@ -310,15 +310,15 @@ public class appHomeUnitExchangeSelectView : sysViewBase
 
 		public UIExchangeSelect(GameObject root)
 		{
-			List<UIGroup> list = new List<UIGroup>();
-			int num = 1;
-			GameObject gameObject = NGUIUtil.FindChildAll(root, "Group" + num.ToString("00"));
-			while (gameObject != null)
+			List<UIGroup> groups = new List<UIGroup>();
+			int groupNo = 1;
+			GameObject group = NGUIUtil.FindChildAll(root, "Group" + groupNo.ToString("00"));
+			while (group != null)
 			{
-				list.Add(new UIGroup(gameObject));
-				gameObject = NGUIUtil.FindChildAll(root, "Group" + (++num).ToString("00"));
+				groups.Add(new UIGroup(group));
+				group = NGUIUtil.FindChildAll(root, "Group" + (++groupNo).ToString("00"));
 			}
-			m_Groups = list.ToArray();
+			m_Groups = groups.ToArray();
 		}
 
 		public void Update()
@@ -326,9 +326,9 @@ public class appHomeUnitExchangeSelectView : sysViewBase
 			if (m_Groups != null && m_Groups.Length > 0)
 			{
 				UIGroup[] groups = m_Groups;
-				foreach (UIGroup obj in groups)
+				foreach (UIGroup group in groups)
 				{
-					obj.Update();
+					group.Update();
 				}
 			}
 		}
@@ -338,9 +338,9 @@ public class appHomeUnitExchangeSelectView : sysViewBase
 			if (m_Groups != null && m_Groups.Length > 0)
 			{
 				UIGroup[] groups = m_Groups;
-				foreach (UIGroup obj in groups)
+				foreach (UIGroup group in groups)
 				{
-					obj.Release();
+					group.Release();
 				}
 				m_Groups = null;
 			}
@@ -382,20 +382,20 @@ public class appHomeUnitExchangeSelectView : sysViewBase
 		/// </summary>
 		public UIGroup(GameObject root)
 		{
-			GameObject gameObject = NGUIUtil.FindChildAll(root, "Caption");
-			if (gameObject != null)
+			GameObject caption = NGUIUtil.FindChildAll(root, "Caption");
+			if (caption != null)
 			{
-				m_Caption = NGUIUtil.FindChildComponentAll<UILabel>(gameObject, "Label");
+				m_Caption = NGUIUtil.FindChildComponentAll<UILabel>(caption, "Label");
 			}
-			List<UIChara> list = new List<UIChara>();
-			int num = 1;
-			GameObject gameObject2 = NGUIUtil.FindChildAll(root, "Exchange" + num.ToString("00"));
-			while (gameObject2 != null)
+			List<UIChara> charas = new List<UIChara>();
+			int exchangeNo = 1;
+			GameObject exchange = NGUIUtil.FindChildAll(root, "Exchange" + exchangeNo.ToString("00"));
+			while (exchange != null)
 			{
-				list.Add(new UIChara(gameObject2));
-				gameObject2 = NGUIUtil.FindChildAll(root, "Exchange" + (++num).ToString("00"));
+				charas.Add(new UIChara(exchange));
+				exchange = NGUIUtil.FindChildAll(root, "Exchange" + (++exchangeNo).ToString("00"));
 			}
-			m_Charas = list.ToArray();
+			m_Charas = charas.ToArray();
 		}
 
 		public void Update()
@@ -403,9 +403,9 @@ public class appHomeUnitExchangeSelectView : sysViewBase
 			if (m_Charas != null && m_Charas.Length > 0)
 			{
 				UIChara[] charas = m_Charas;
-				foreach (UIChara obj in charas)
+				foreach (UIChara chara in charas)
 				{
-					obj.Update();
+					chara.Update();
 				}
 			}
 		}
@@ -415,9 +415,9 @@ public class appHomeUnitExchangeSelectView : sysViewBase
 			if (m_Charas != null && m_Charas.Length > 0)
 			{
 				UIChara[] charas = m_Charas;
-				foreach (UIChara obj in charas)
+				foreach (UIChara chara in charas)
 				{
-					obj.Release();
+					chara.Release();
 				}
 				m_Charas = null;
 			}
