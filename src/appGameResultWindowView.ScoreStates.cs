@@ -185,21 +185,21 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 				appGameResultWindowView.UIMultiScoreWindow.UIRanking waveRanking2 = multiScoreWindow.WaveRanking;
 				if (waveRanking2 != null)
 				{
-					int num = 0;
-					int[] array = null;
+					int waveIndex = 0;
+					int[] ranks = null;
 					if (m_WaveRankList != null)
 					{
 						appGameResultWindowView.WaveClearInfo waveClearInfo = m_WaveRankList[m_WaveBonusIndex];
 						if (waveClearInfo != null)
 						{
-							num = waveClearInfo.waveIndex;
-							array = waveClearInfo.playerRanks;
+							waveIndex = waveClearInfo.waveIndex;
+							ranks = waveClearInfo.playerRanks;
 						}
 					}
 					string @string = appMessageParam.GetString(appMessageParam.Category.UI, "GameResult", "MultiScore", "waveCount");
-					@string = @string.Replace("<n>", (num + 1).ToString());
+					@string = @string.Replace("<n>", (waveIndex + 1).ToString());
 					waveRanking2.SetTitle(@string);
-					waveRanking2.SetRanking(array);
+					waveRanking2.SetRanking(ranks);
 					waveRanking2.In();
 				}
 				SetPhase(Phase.MULTI_SCORE_WAVE_BONUS_TEXT_WAIT);
@@ -214,27 +214,27 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 					// phase, so it falls after the panel starts to slide in.
 					if (!waveRanking.isPlayedOpenSE && state.time > 0.2f && m_WaveRankList != null && m_WaveBonusIndex < m_WaveRankList.Count)
 					{
-						int[] array2 = (m_WaveRankList[m_WaveBonusIndex] == null) ? null : m_WaveRankList[m_WaveBonusIndex].playerRanks;
-						// array2 is null when this wave's entry is null, and the open sound is
+						int[] ranks = (m_WaveRankList[m_WaveBonusIndex] == null) ? null : m_WaveRankList[m_WaveBonusIndex].playerRanks;
+						// ranks is null when this wave's entry is null, and the open sound is
 						// then skipped.
-						if (array2 != null && m_OwnIndex < array2.Length)
+						if (ranks != null && m_OwnIndex < ranks.Length)
 						{
-							int num2 = array2[m_OwnIndex];
+							int ownRank = ranks[m_OwnIndex];
 							// A rank of 1 or below plays the winning sound, and any rank above 1
 							// plays the other sound.
-							string name = (num2 > 1) ? "resultWindows23" : "resultWindows01";
+							string name = (ownRank > 1) ? "resultWindows23" : "resultWindows01";
 							appSoundManager.instance.PlaySE(name, 1f);
 							waveRanking.isPlayedOpenSE = true;
 						}
 					}
 					if (waveRanking.IsInEnd())
 					{
-						float num3 = 1f;
+						float waitTime = 1f;
 						if (m_IsAnimHighSpeed)
 						{
-							num3 /= 2f;
+							waitTime /= 2f;
 						}
-						if (state.time > num3)
+						if (state.time > waitTime)
 						{
 							waveRanking.Out();
 							SetPhase(Phase.MULTI_SCORE_WAVE_BONUS_TEXT_OUT);
@@ -279,15 +279,15 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 							}
 						}
 						appGameResultWindowView.WaveClearInfo waveClearInfo2 = (m_WaveBonusIndex >= m_WaveRankList.Count) ? null : m_WaveRankList[m_WaveBonusIndex];
-						int[] array3 = (waveClearInfo2 == null) ? null : waveClearInfo2.playerRanks;
-						if (array3 != null && i < array3.Length)
+						int[] waveRanks = (waveClearInfo2 == null) ? null : waveClearInfo2.playerRanks;
+						if (waveRanks != null && i < waveRanks.Length)
 						{
-							int num4 = array3[i];
+							int rank = waveRanks[i];
 							int rate = 0;
 							appCommonParam.Category category = appCommonParam.Category.GAME;
 							// Ranks outside 1 to 3 leave rate at 0, so those players' bars still
 							// start but grow by nothing.
-							switch (num4)
+							switch (rank)
 							{
 							case 1:
 								rate = appCommonParam.GetConstInt(category, "wave_first");
@@ -318,12 +318,12 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 				break;
 			case Phase.MULTI_SCORE_WAVE_BONUS_WAIT:
 			{
-				float num5 = 1.5f;
+				float waitTime = 1.5f;
 				if (m_IsAnimHighSpeed)
 				{
-					num5 = 0.75f;
+					waitTime = 0.75f;
 				}
-				if (state.time > num5)
+				if (state.time > waitTime)
 				{
 					if (m_WaveBonusIndex >= m_WaveRankList.Count)
 					{
@@ -345,17 +345,17 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 					contribute2.In();
 					if (m_BossScores != null && m_OwnIndex < m_BossScores.Length)
 					{
-						List<int> list = new List<int>();
-						list.AddRange(m_BossScores);
-						// The scores are sorted in descending order, so num6 is the player's
+						List<int> sortedScores = new List<int>();
+						sortedScores.AddRange(m_BossScores);
+						// The scores are sorted in descending order, so ownPlacing is the player's
 						// 0-based placing. When scores are tied, FindIndex returns the first
 						// match, which gives tied players the better placing. For example, scores
 						// {500, 800, 800} with own score 800 give index 0.
-						list.Sort((int a, int b) => b - a);
-						int num6 = list.FindIndex((int o) => o == m_BossScores[m_OwnIndex]);
+						sortedScores.Sort((int a, int b) => b - a);
+						int ownPlacing = sortedScores.FindIndex((int o) => o == m_BossScores[m_OwnIndex]);
 						// Placings 0 and 1, which are first and second place, play the winning
 						// sound.
-						string name2 = (num6 > 1) ? "resultWindows23" : "resultWindows01";
+						string name2 = (ownPlacing > 1) ? "resultWindows23" : "resultWindows01";
 						appSoundManager.instance.PlaySE(name2, 1f);
 					}
 				}
@@ -367,12 +367,12 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 				appGameResultWindowView.UIMultiScoreWindow.UIRanking contribute = multiScoreWindow.Contribute;
 				if (contribute == null || contribute.IsInEnd())
 				{
-					float num7 = 1f;
+					float waitTime = 1f;
 					if (m_IsAnimHighSpeed)
 					{
-						num7 = 0.5f;
+						waitTime = 0.5f;
 					}
-					if (state.time > num7)
+					if (state.time > waitTime)
 					{
 						if (contribute != null) contribute.Out();
 						SetPhase(Phase.MULTI_SCORE_CONTRIBUTE_TEXT_OUT);
@@ -408,14 +408,14 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 				break;
 			case Phase.MULTI_SCORE_CONTRIBUTE_WAIT:
 			{
-				float num8 = 1.5f;
+				float waitTime = 1.5f;
 				if (m_IsAnimHighSpeed)
 				{
-					num8 /= 2f;
+					waitTime /= 2f;
 				}
-				if (state.time > num8)
+				if (state.time > waitTime)
 				{
-					bool flag = false;
+					bool noDeathFound = false;
 					appGameParam.BattleInfo battleInfo2 = appCommon.instance.battleInfo;
 					if (battleInfo2 != null)
 					{
@@ -424,19 +424,19 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 							appGameParam.BattleInfo.PlayerResult playerResult2 = battleInfo2.GetPlayerResult(m_ValidPlayers[k].GetId());
 							if (playerResult2 != null)
 							{
-								// flag takes the value of the latest player who has a result, and
+								// noDeathFound takes the value of the latest player who has a result, and
 								// the loop breaks on the first player with no deaths. The no-death
 								// panel is therefore shown if at least one valid player never
 								// died.
-								flag = (playerResult2.dead <= 0);
+								noDeathFound = (playerResult2.dead <= 0);
 							}
-							if (flag)
+							if (noDeathFound)
 							{
 								break;
 							}
 						}
 					}
-					if (flag)
+					if (noDeathFound)
 					{
 						SetPhase(Phase.MULTI_SCORE_NO_DEATH_TEXT_IN);
 					}
@@ -463,12 +463,12 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 				appGameResultWindowView.UIMultiScoreWindow.UINoDeath noDeath = multiScoreWindow.NoDeath;
 				if (noDeath == null || noDeath.IsInEnd())
 				{
-					float num9 = 1f;
+					float waitTime = 1f;
 					if (m_IsAnimHighSpeed)
 					{
-						num9 = 0.5f;
+						waitTime = 0.5f;
 					}
-					if (state.time > num9)
+					if (state.time > waitTime)
 					{
 						if (noDeath != null) noDeath.Out();
 						SetPhase(Phase.MULTI_SCORE_NO_DEATH_TEXT_OUT);
@@ -497,8 +497,8 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 						appGameParam.BattleInfo.PlayerResult playerResult3 = battleInfo3.GetPlayerResult(players3[l].PlayerId);
 						// A player with no result is treated as having died, so that player gets
 						// no no-death bonus.
-						bool flag2 = playerResult3 == null || playerResult3.dead > 0;
-						if (!flag2)
+						bool died = playerResult3 == null || playerResult3.dead > 0;
+						if (!died)
 						{
 							appStageParam.QuestData questData = appCommon.instance.battleInfo.questData;
 							if (questData != null)
@@ -514,12 +514,12 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 			}
 			case Phase.MULTI_SCORE_NO_DEATH_WAIT:
 			{
-				float num10 = 1.5f;
+				float waitTime = 1.5f;
 				if (m_IsAnimHighSpeed)
 				{
-					num10 /= 2f;
+					waitTime /= 2f;
 				}
-				if (state.time > num10)
+				if (state.time > waitTime)
 				{
 					SetPhase(Phase.MULTI_SCORE_LAST_ATTACK_TEXT_IN);
 				}
@@ -531,7 +531,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 				if (lastAttack2 != null)
 				{
 					lastAttack2.In();
-					bool flag3 = false;
+					bool isOwnLastAttack = false;
 					appGameResultWindowView.UIMultiScoreWindow.UIPlayer[] players4 = multiScoreWindow.Players;
 					for (int m = 0; players4 != null && m < players4.Length; m++)
 					{
@@ -541,10 +541,10 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 						if (players4[m].PlayerId == m_LastAttacker)
 						{
 							multiScoreWindow.LastAttack.SetPlayer(m);
-							flag3 = (m_OwnIndex == m);
+							isOwnLastAttack = (m_OwnIndex == m);
 						}
 					}
-					string name3 = flag3 ? "resultWindows01" : "resultWindows23";
+					string name3 = isOwnLastAttack ? "resultWindows01" : "resultWindows23";
 					appSoundManager.instance.PlaySE(name3, 1f);
 				}
 				SetPhase(Phase.MULTI_SCORE_LAST_ATTACK_TEXT_WAIT);
@@ -555,12 +555,12 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 				appGameResultWindowView.UIMultiScoreWindow.UILastAttack lastAttack = multiScoreWindow.LastAttack;
 				if (lastAttack == null || lastAttack.IsInEnd())
 				{
-					float num11 = 1f;
+					float waitTime = 1f;
 					if (m_IsAnimHighSpeed)
 					{
-						num11 /= 2f;
+						waitTime /= 2f;
 					}
-					if (state.time > num11)
+					if (state.time > waitTime)
 					{
 						if (lastAttack != null) lastAttack.Out();
 						SetPhase(Phase.MULTI_SCORE_LAST_ATTACK_TEXT_OUT);
@@ -595,12 +595,12 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 				break;
 			case Phase.MULTI_SCORE_LAST_ATTACK_WAIT:
 			{
-				float num12 = 1.5f;
+				float waitTime = 1.5f;
 				if (m_IsAnimHighSpeed)
 				{
-					num12 /= 2f;
+					waitTime /= 2f;
 				}
-				if (state.time > num12)
+				if (state.time > waitTime)
 				{
 					int ownRank;
 					// FixRank settles the final ranks from the bar totals. The ownRank it returns
@@ -767,26 +767,26 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 			// bestClearTime is only treated as a recorded time when it is above zero; the line
 			// just after this block sets it to -1, so a later entry to this state without a fresh
 			// clear shows no new-record flag.
-			float num = appPlayerPrefs.bestClearTime;
-			bool flag = false;
-			if (num > 0f)
+			float bestTime = appPlayerPrefs.bestClearTime;
+			bool isNewRecord = false;
+			if (bestTime > 0f)
 			{
 				appGameParam.BattleInfo battleInfo = appCommon.instance.battleInfo;
 				// The new-record flag is never set for multiplayer clears, even when a best time
 				// was stored.
 				if (battleInfo != null && !battleInfo.isMultiPlay)
 				{
-					float num2 = appPlayerPrefs.bestClearTimePrev;
+					float prevBestTime = appPlayerPrefs.bestClearTimePrev;
 					// Both times are truncated to hundredths of a second before comparing, so only
 					// a gain of at least 0.01 s counts as a new best. For example, 62.349 and
 					// 62.341 both become 6234 and differ by 0, so no flag is set.
-					int num3 = Mathf.FloorToInt(num * 100f);
-					int num4 = Mathf.FloorToInt(num2 * 100f);
-					int num5 = num4 - num3;
-					flag = (num5 > 0);
+					int bestHundredths = Mathf.FloorToInt(bestTime * 100f);
+					int prevHundredths = Mathf.FloorToInt(prevBestTime * 100f);
+					int gain = prevHundredths - bestHundredths;
+					isNewRecord = (gain > 0);
 				}
 			}
-			m_UI.RewardDetailWindow.SetupNewRecord(flag);
+			m_UI.RewardDetailWindow.SetupNewRecord(isNewRecord);
 			m_UI.RewardDetailWindow.BeginDirection();
 		}
 		// This resets the stored time after it has been read, so the same clear is not reported as
