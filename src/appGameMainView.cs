@@ -319,55 +319,55 @@ public class appGameMainView : sysViewBase
 			return;
 		}
 		// At most four hit results are considered per tap.
-		sysHitController.Result[] array = new sysHitController.Result[4];
+		sysHitController.Result[] hits = new sysHitController.Result[4];
 		Ray ray = Camera.main.ScreenPointToRay(new Vector3(touchPos.x, touchPos.y, 0f));
 		if (defaultController.HitChecks(new sysHitObject.Category[]
 		{
 			sysHitObject.Category.ENEMY_DAMAGE,
 			sysHitObject.Category.GIMMICK_DAMAGE
-		}, ray, ref array) > 0)
+		}, ray, ref hits) > 0)
 		{
 			appObject appObject = null;
-			float num = 3.40282347E+38f;
-			for (int i = 0; i < array.Length; i++)
+			float nearest = 3.40282347E+38f;
+			for (int i = 0; i < hits.Length; i++)
 			{
-				if (array[i] != null)
+				if (hits[i] != null)
 				{
-					float z = array[i].obj.GetPos().z;
-					if (appObject == null || z < num)
+					float z = hits[i].obj.GetPos().z;
+					if (appObject == null || z < nearest)
 					{
-						num = z;
-						appObject = appObjectUtil.GetOwner(array[i].obj);
+						nearest = z;
+						appObject = appObjectUtil.GetOwner(hits[i].obj);
 					}
 				}
 			}
-			int num2 = 0;
-			num = 3.40282347E+38f;
-			// num2 starts at 0, so if no hit matches the chosen owner, index 0 is still examined
+			int nearestIndex = 0;
+			nearest = 3.40282347E+38f;
+			// nearestIndex starts at 0, so if no hit matches the chosen owner, index 0 is still examined
 			// below.
-			for (int j = 0; j < array.Length; j++)
+			for (int j = 0; j < hits.Length; j++)
 			{
-				if (array[j] != null)
+				if (hits[j] != null)
 				{
-					if (!(appObjectUtil.GetObject(array[j]) != appObject))
+					if (!(appObjectUtil.GetObject(hits[j]) != appObject))
 					{
-						Vector3 vector = array[j].result.intersection - array[j].obj.GetPos();
-						if (vector.sqrMagnitude < num)
+						Vector3 offset = hits[j].result.intersection - hits[j].obj.GetPos();
+						if (offset.sqrMagnitude < nearest)
 						{
-							num = vector.sqrMagnitude;
-							num2 = j;
+							nearest = offset.sqrMagnitude;
+							nearestIndex = j;
 						}
 					}
 				}
 			}
-			if (array[num2] != null)
+			if (hits[nearestIndex] != null)
 			{
-				sysHitObject obj = array[num2].obj;
-				if (obj != null)
+				sysHitObject hitObj = hits[nearestIndex].obj;
+				if (hitObj != null)
 				{
 					base.touchEvent.Send(appGameMainView.TouchEvent.SET_TARGET, new object[]
 					{
-						obj
+						hitObj
 					});
 				}
 			}
@@ -530,12 +530,12 @@ public class appGameMainView : sysViewBase
 	/// </summary>
 	private List<appNetworkElement.DataSendParty> GetPartyInfo()
 	{
-		List<appNetworkElement.DataSendParty> list = new List<appNetworkElement.DataSendParty>();
+		List<appNetworkElement.DataSendParty> parties = new List<appNetworkElement.DataSendParty>();
 		appTeamPlayer[] players = appTeamManager.instance.GetPlayers();
 		if (players != null && players.Length > 0)
 		{
-			int num = players.Length;
-			for (int i = 0; i < num; i++)
+			int playerCount = players.Length;
+			for (int i = 0; i < playerCount; i++)
 			{
 				appTeamPlayer appTeamPlayer = players[i];
 				if (appTeamPlayer != null)
@@ -549,18 +549,18 @@ public class appGameMainView : sysViewBase
 							userId = appPhotonUtil.GetUserId(networkPlayer);
 						}
 						appNetworkElement.DataSendParty dataSendParty = new appNetworkElement.DataSendParty(userId);
-						appNetworkElement.DataSendUserChara[] array = new appNetworkElement.DataSendUserChara[appTeamPlayer.desc.count];
+						appNetworkElement.DataSendUserChara[] userChars = new appNetworkElement.DataSendUserChara[appTeamPlayer.desc.count];
 						// The local user's characters are described differently (SetSelf*) from
 						// other users' characters (SetOther*).
-						bool flag = userId == appPlayerPrefs.GetUserId();
-						int num2 = 0;
+						bool isSelf = userId == appPlayerPrefs.GetUserId();
+						int leaderIndex = 0;
 						for (int j = 0; j < appTeamPlayer.desc.count; j++)
 						{
 							appTeamPlayer.Desc.Param param = appTeamPlayer.desc.GetParam(j);
 							if (param != null)
 							{
 								appNetworkElement.DataSendUserChara dataSendUserChara = new appNetworkElement.DataSendUserChara(userId);
-								if (flag)
+								if (isSelf)
 								{
 									if (param.isFriend)
 									{
@@ -576,48 +576,48 @@ public class appGameMainView : sysViewBase
 								}
 								else if (param.isFriend)
 								{
-									int idFacility2 = 0;
-									int.TryParse(param.id, out idFacility2);
-									dataSendUserChara.SetOtherFriend(param.friend, param.dataId, idFacility2);
+									int idFacility = 0;
+									int.TryParse(param.id, out idFacility);
+									dataSendUserChara.SetOtherFriend(param.friend, param.dataId, idFacility);
 								}
 								else
 								{
-									int idFacility3 = 0;
-									int.TryParse(param.id, out idFacility3);
-									dataSendUserChara.SetOtherUnit(param.dataId, idFacility3);
+									int idFacility = 0;
+									int.TryParse(param.id, out idFacility);
+									dataSendUserChara.SetOtherUnit(param.dataId, idFacility);
 								}
 								if (param.leader)
 								{
-									num2 = j;
+									leaderIndex = j;
 								}
 								// Slots with a null param stay null in the array sent to the
 								// server.
-								array[j] = dataSendUserChara;
+								userChars[j] = dataSendUserChara;
 							}
 						}
 						// Moves the leader to slot 0 by swapping. When no member is flagged
-						// leader, or the leader is already first, num2 stays 0 and the order is
+						// leader, or the leader is already first, leaderIndex stays 0 and the order is
 						// unchanged. If several members are flagged, the last one wins.
-						if (num2 > 0)
+						if (leaderIndex > 0)
 						{
-							appNetworkElement.DataSendUserChara dataSendUserChara2 = array[0];
-							array[0] = array[num2];
-							array[num2] = dataSendUserChara2;
+							appNetworkElement.DataSendUserChara dataSendUserChara2 = userChars[0];
+							userChars[0] = userChars[leaderIndex];
+							userChars[leaderIndex] = dataSendUserChara2;
 						}
-						dataSendParty.user_chars = array;
+						dataSendParty.user_chars = userChars;
 						if (appTeamPlayer.isMasterClient)
 						{
-							list.Insert(0, dataSendParty);
+							parties.Insert(0, dataSendParty);
 						}
 						else
 						{
-							list.Add(dataSendParty);
+							parties.Add(dataSendParty);
 						}
 					}
 				}
 			}
 		}
-		return list;
+		return parties;
 	}
 
 	/// <summary>
@@ -639,7 +639,7 @@ public class appGameMainView : sysViewBase
 		appGameParam.BattleInfo.PlayerResult[] playerResults = appCommon.instance.battleInfo.playerResults;
 		if (playerResults != null && playerResults.Length > 0)
 		{
-			List<appNetworkElement.DataSendFinishUser> list = new List<appNetworkElement.DataSendFinishUser>();
+			List<appNetworkElement.DataSendFinishUser> finishUsers = new List<appNetworkElement.DataSendFinishUser>();
 			long hostPlayerId = 0L;
 			foreach (appGameParam.BattleInfo.PlayerResult playerResult in playerResults)
 			{
@@ -653,17 +653,17 @@ public class appGameMainView : sysViewBase
 							hostPlayerId = player.GetUserId();
 						}
 						appStageParam.QuestData questData = appCommon.instance.battleInfo.questData;
-						list.Add(new appNetworkElement.DataSendFinishUser(player.GetUserId(), player.GetContributeRank(questData)));
+						finishUsers.Add(new appNetworkElement.DataSendFinishUser(player.GetUserId(), player.GetContributeRank(questData)));
 					}
 				}
 			}
 			// The contribute rank defaults to 1 when the local user is not in the finish list.
 			int contribute_rank = 1;
-			if (list.Count > 0)
+			if (finishUsers.Count > 0)
 			{
-				for (int j = 0; j < list.Count; j++)
+				for (int j = 0; j < finishUsers.Count; j++)
 				{
-					appNetworkElement.DataSendFinishUser dataSendFinishUser = list[j];
+					appNetworkElement.DataSendFinishUser dataSendFinishUser = finishUsers[j];
 					if (dataSendFinishUser.user_id == appPlayerPrefs.GetUserId())
 					{
 						contribute_rank = dataSendFinishUser.contribute_rank;
@@ -671,17 +671,17 @@ public class appGameMainView : sysViewBase
 				}
 				// Moves the host's entry to the front. An index of -1 (host not found) or 0
 				// (already first) leaves the list as it is.
-				int num = list.FindIndex((appNetworkElement.DataSendFinishUser o) => o.user_id == hostPlayerId);
-				if (0 < num && num < list.Count)
+				int hostIndex = finishUsers.FindIndex((appNetworkElement.DataSendFinishUser o) => o.user_id == hostPlayerId);
+				if (0 < hostIndex && hostIndex < finishUsers.Count)
 				{
-					appNetworkElement.DataSendFinishUser value = list[0];
-					list[0] = list[num];
-					list[num] = value;
+					appNetworkElement.DataSendFinishUser value = finishUsers[0];
+					finishUsers[0] = finishUsers[hostIndex];
+					finishUsers[hostIndex] = value;
 				}
 			}
-			if (list.Count > 0)
+			if (finishUsers.Count > 0)
 			{
-				request.finish_users = list.ToArray();
+				request.finish_users = finishUsers.ToArray();
 			}
 			request.contribute_rank = contribute_rank;
 			List<appNetworkElement.DataSendParty> partyInfo = this.GetPartyInfo();
@@ -788,8 +788,8 @@ public class appGameMainView : sysViewBase
 		int crystalShardMax = appCommon.instance.battleInfo.crystalShardMax;
 		// Maps player id to that player's crystal share. Add throws if two players report the same
 		// id.
-		Dictionary<int, int> dictionary = new Dictionary<int, int>();
-		int num = 0;
+		Dictionary<int, int> sharedCrystals = new Dictionary<int, int>();
+		int totalShared = 0;
 		int i = 0;
 		while (i < playerList.Count)
 		{
@@ -799,9 +799,9 @@ public class appGameMainView : sysViewBase
 				appTeamPlayer.Desc desc = appTeamPlayer.desc;
 				if (desc != null)
 				{
-					int num2 = this.CalcLuckToSharedCrystal(desc.GetTeamLuck());
-					dictionary.Add(appTeamPlayer.GetId(), num2);
-					num += num2;
+					int share = this.CalcLuckToSharedCrystal(desc.GetTeamLuck());
+					sharedCrystals.Add(appTeamPlayer.GetId(), share);
+					totalShared += share;
 				}
 			}
 			i++;
@@ -811,21 +811,21 @@ public class appGameMainView : sysViewBase
 		// and three players gives +1 to the first two players only. If the shortfall is larger
 		// than the player count, each player still gets at most one extra, so the total stays
 		// below the max.
-		if (crystalShardMax > num)
+		if (crystalShardMax > totalShared)
 		{
-			int num3 = crystalShardMax - num;
-			int num4 = 0;
+			int shortfall = crystalShardMax - totalShared;
+			int given = 0;
 			// Iterates over a copy of the keys because the dictionary values are written inside
 			// the loop.
-			List<int> list = new List<int>(dictionary.Keys);
-			foreach (int current in list)
+			List<int> playerIds = new List<int>(sharedCrystals.Keys);
+			foreach (int current in playerIds)
 			{
-				int num5 = 0;
-				if (dictionary.TryGetValue(current, out num5))
+				int share = 0;
+				if (sharedCrystals.TryGetValue(current, out share))
 				{
-					dictionary[current] = num5 + 1;
-					num4++;
-					if (num4 >= num3)
+					sharedCrystals[current] = share + 1;
+					given++;
+					if (given >= shortfall)
 					{
 						break;
 					}
@@ -838,7 +838,7 @@ public class appGameMainView : sysViewBase
 			this.SetPhase(appGameMainView.Phase.END_TREASURE_ERASE);
 			return false;
 		}
-		int num6 = 0;
+		int boxCount = 0;
 		for (int j = 0; j < playerResults.Length; j++)
 		{
 			appGameParam.BattleInfo.PlayerResult playerResult = playerResults[j];
@@ -847,8 +847,8 @@ public class appGameMainView : sysViewBase
 				appTeamPlayer player = appTeamManager.instance.GetPlayer(playerResult.id);
 				if (player != null)
 				{
-					int num7 = 0;
-					if (dictionary.TryGetValue(player.GetId(), out num7))
+					int crystalShare = 0;
+					if (sharedCrystals.TryGetValue(player.GetId(), out crystalShare))
 					{
 						// A fresh box per result entry, so each player gets at most one box. The
 						// crystal share and the item bonus go into that same box.
@@ -856,16 +856,16 @@ public class appGameMainView : sysViewBase
 						// The box position comes from the result index, not the player index, so
 						// the boxes line up in result order.
 						Vector3 position = this.CalcTreasurePos(j);
-						if (num7 > 0)
+						if (crystalShare > 0)
 						{
 							if (appGimmickTreasureBox == null)
 							{
 								appGimmickTreasureBox = this.CreateTreasureBox(position);
-								num6++;
+								boxCount++;
 							}
 							if (appGimmickTreasureBox != null)
 							{
-								appGimmickTreasureBox.AddDropParamCrystalShared(num7);
+								appGimmickTreasureBox.AddDropParamCrystalShared(crystalShare);
 							}
 						}
 						// When a network player exists, the Photon-side user id takes priority,
@@ -885,7 +885,7 @@ public class appGameMainView : sysViewBase
 								if (appGimmickTreasureBox == null)
 								{
 									appGimmickTreasureBox = this.CreateTreasureBox(position);
-									num6++;
+									boxCount++;
 								}
 								if (appGimmickTreasureBox != null)
 								{
@@ -902,10 +902,10 @@ public class appGameMainView : sysViewBase
 				}
 			}
 		}
-		// num6 counts created boxes. With zero boxes the luck-bonus panel is skipped.
-		if (num6 > 0)
+		// boxCount counts created boxes. With zero boxes the luck-bonus panel is skipped.
+		if (boxCount > 0)
 		{
-			this.OpenLuckBonus(dictionary, appTeamManager.instance.GetPlayerList());
+			this.OpenLuckBonus(sharedCrystals, appTeamManager.instance.GetPlayerList());
 			this.SetPhase(appGameMainView.Phase.END_CLOSE_LUCK_BONUS);
 			return true;
 		}
@@ -938,8 +938,8 @@ public class appGameMainView : sysViewBase
 			return false;
 		}
 		appEventParam.ClearInfo.RecordTimes clearTimes = appEventParam.GetClearTimes(questData.GetStageId());
-		bool flag = (float)battleInfo.timer < this.m_RecordTime;
-		if (flag)
+		bool isNewRecord = (float)battleInfo.timer < this.m_RecordTime;
+		if (isNewRecord)
 		{
 			// The previous time is treated as absent when there are no stored clear times, or when
 			// the stored single-play time counts as not cleared. In that case the difference label
@@ -1079,15 +1079,15 @@ public class appGameMainView : sysViewBase
 				}
 				if (eventInfo != null)
 				{
-					appEventParam.Data[] array = eventInfo.openEvents;
-					if (array != null)
+					appEventParam.Data[] openEvents = eventInfo.openEvents;
+					if (openEvents != null)
 					{
-						if (array.Length > 0)
+						if (openEvents.Length > 0)
 						{
-							appEventParam.Data data2 = Array.Find<appEventParam.Data>(array, (appEventParam.Data o) => o.isTypeWeather == true);
-							if (data2 != null)
+							appEventParam.Data weatherEvent = Array.Find<appEventParam.Data>(openEvents, (appEventParam.Data o) => o.isTypeWeather == true);
+							if (weatherEvent != null)
 							{
-								appCommon.instance.battleInfo.SetWeatherPatternId(data2.GetWeatherType());
+								appCommon.instance.battleInfo.SetWeatherPatternId(weatherEvent.GetWeatherType());
 							}
 						}
 					}
@@ -1115,10 +1115,10 @@ public class appGameMainView : sysViewBase
 		appGameParam.BattleInfo battleInfo = appCommon.instance.battleInfo;
 		appStageParam.QuestData questData = appCommon.instance.battleInfo.questData;
 		// Used when no quest data was resolved.
-		string text = "map/stage_69000000";
+		string mapPath = "map/stage_69000000";
 		if (questData != null)
 		{
-			text = "map/stage_" + questData.GetStageId();
+			mapPath = "map/stage_" + questData.GetStageId();
 		}
 		switch (this.GetPhase())
 		{
@@ -1224,7 +1224,7 @@ public class appGameMainView : sysViewBase
 				{
 					team.SetResource(null);
 				});
-				appAsset.loader.Load(text, null);
+				appAsset.loader.Load(mapPath, null);
 				state.proc = 5;
 				break;
 			case 5:
@@ -1232,7 +1232,7 @@ public class appGameMainView : sysViewBase
 				{
 					break;
 				}
-				sysAssetLoader.LoadedInfo loadedInfo = appAsset.loader.GetLoadedInfo(text);
+				sysAssetLoader.LoadedInfo loadedInfo = appAsset.loader.GetLoadedInfo(mapPath);
 				if (loadedInfo != null)
 				{
 					MiniJSONUtil.ThreadObject decode = new MiniJSONUtil.ThreadObject();
@@ -1403,10 +1403,10 @@ public class appGameMainView : sysViewBase
 		this.SetupUI();
 		// Grids are repositioned after the UI setup, because setup hides and shows children.
 		UIGrid[] componentsInChildren = this.m_BtnContainer.RootObject.GetComponentsInChildren<UIGrid>(true);
-		UIGrid[] array = componentsInChildren;
-		for (int i = 0; i < array.Length; i++)
+		UIGrid[] grids = componentsInChildren;
+		for (int i = 0; i < grids.Length; i++)
 		{
-			UIGrid grid = array[i];
+			UIGrid grid = grids[i];
 			grid.Reposition();
 		}
 		sysInputManager.SetShakeThreshold(appCommonParam.GetConstFloat(appCommonParam.Category.GAME, "shake_threshold"));
@@ -1475,11 +1475,11 @@ public class appGameMainView : sysViewBase
 			break;
 		case 100:
 		{
-			bool flag = true;
+			bool cacheLoaded = true;
 			appGameScene appGameScene2 = sysSceneManager.instance.current as appGameScene;
 			if (appGameScene2 != null && !appGameScene2.IsCacheLoaded())
 			{
-				flag = false;
+				cacheLoaded = false;
 			}
 			// After one second the camera direction is applied every frame even while the cache is
 			// still loading.
@@ -1487,7 +1487,7 @@ public class appGameMainView : sysViewBase
 			{
 				appTeamManager.localTeam.GetStageSetting().DirectionCamera(currentArea);
 			}
-			if (flag)
+			if (cacheLoaded)
 			{
 				appTeamManager.localTeam.GetStageSetting().DirectionCamera(currentArea);
 				appTeamManager.instance.CallTeam(delegate(appTeam team)
@@ -1500,19 +1500,19 @@ public class appGameMainView : sysViewBase
 		}
 		case 110:
 		{
-			bool flag2 = true;
+			bool allTeamsLoaded = true;
 			appTeam[] teams = appTeamManager.instance.GetTeams();
 			for (int i = 0; i < teams.Length; i++)
 			{
 				if (teams[i] != null && !teams[i].IsLoaded())
 				{
-					flag2 = false;
+					allTeamsLoaded = false;
 					break;
 				}
 			}
 			if (appStageManager.instance.isValid)
 			{
-				if (flag2)
+				if (allTeamsLoaded)
 				{
 					// On resume, everything in the areas before the saved one is killed so the
 					// earlier areas count as cleared.
@@ -1970,26 +1970,26 @@ public class appGameMainView : sysViewBase
 			// has not been set.
 			if (appTeamManager.localTeam.HasDashAttack())
 			{
-				long num = 22410916L;
-				if (!appPlayerPrefs.IsTutorialFlag(num.ToString()))
+				long tutorialId = 22410916L;
+				if (!appPlayerPrefs.IsTutorialFlag(tutorialId.ToString()))
 				{
-					this.StartTutorial(num);
+					this.StartTutorial(tutorialId);
 				}
 			}
 			else if (appTeamManager.localTeam.HasJumpCombo())
 			{
-				long num2 = 22410926L;
-				if (!appPlayerPrefs.IsTutorialFlag(num2.ToString()))
+				long tutorialId = 22410926L;
+				if (!appPlayerPrefs.IsTutorialFlag(tutorialId.ToString()))
 				{
-					this.StartTutorial(num2);
+					this.StartTutorial(tutorialId);
 				}
 			}
 			else if (appTeamManager.localTeam.HasGuardBuff())
 			{
-				long num3 = 22410936L;
-				if (!appPlayerPrefs.IsTutorialFlag(num3.ToString()))
+				long tutorialId = 22410936L;
+				if (!appPlayerPrefs.IsTutorialFlag(tutorialId.ToString()))
 				{
-					this.StartTutorial(num3);
+					this.StartTutorial(tutorialId);
 				}
 			}
 			// Main is requested in the same frame whether or not a tutorial was pushed.
@@ -2116,7 +2116,7 @@ public class appGameMainView : sysViewBase
 		}
 		case appGameMainView.Phase.END_ANIM_WAIT:
 		{
-			bool flag = false;
+			bool bossFinished = false;
 			appCharaElement bossElementCurrent = appTeamManager.localTeam.stageSetting.GetBossElementCurrent();
 			if (bossElementCurrent != null)
 			{
@@ -2126,20 +2126,20 @@ public class appGameMainView : sysViewBase
 					appCharaBoss.SetActionPause(false);
 					if (appCharaBoss.isDeadEnd)
 					{
-						flag = true;
+						bossFinished = true;
 					}
 				}
 				else if (bossElementCurrent.GetGameObject() == null)
 				{
 					// A boss element whose object is already gone counts as finished.
-					flag = true;
+					bossFinished = true;
 				}
 			}
 			else
 			{
-				flag = true;
+				bossFinished = true;
 			}
-			if (flag)
+			if (bossFinished)
 			{
 				this.SetPhase(appGameMainView.Phase.END_SLOW_WAIT);
 			}
@@ -3006,12 +3006,12 @@ public class appGameMainView : sysViewBase
 		appTeam localTeam = appTeamManager.localTeam;
 		appTeamPlayer localPlayer = appTeamManager.localPlayer;
 		appStageSetting appStageSetting = (localTeam != null) ? localTeam.stageSetting : null;
-		bool flag = appPhotonManager.HasInstance();
+		bool isMulti = appPhotonManager.HasInstance();
 		NGUITweenList.Group group = null;
 		GameObject gameObject = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "GaugePlayer");
 		if (gameObject != null)
 		{
-			float num = (localPlayer != null) ? localPlayer.GetLife() : 1f;
+			float life = (localPlayer != null) ? localPlayer.GetLife() : 1f;
 			float lifeMax = (localPlayer != null) ? localPlayer.GetLifeMax() : 1f;
 			this.m_PlayerGauge = gameObject.AddComponent<appUIDoubleGauge>();
 			if (this.m_PlayerGauge != null)
@@ -3025,14 +3025,14 @@ public class appGameMainView : sysViewBase
 					"gauge_bar_recover"
 				});
 				this.m_PlayerGauge.AddLabel("lifeLabel");
-				this.m_PlayerGauge.InitValue(num, 0f, lifeMax);
+				this.m_PlayerGauge.InitValue(life, 0f, lifeMax);
 				this.m_PlayerGauge.Open();
 			}
 		}
 		gameObject = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "GaugeMulti");
 		if (gameObject != null)
 		{
-			if (flag)
+			if (isMulti)
 			{
 				gameObject.SetActive(true);
 				// Multi gauges are collected while the player_01, player_02 … names are
@@ -3040,13 +3040,13 @@ public class appGameMainView : sysViewBase
 				for (int i = 1; i <= gameObject.transform.childCount; i++)
 				{
 					string name = "player_" + i.ToString("00");
-					Transform transform = gameObject.transform.FindChild(name);
-					if (transform == null)
+					Transform gaugeTrans = gameObject.transform.FindChild(name);
+					if (gaugeTrans == null)
 					{
 						break;
 					}
-					this.m_MultiGaugeList.Add(transform.gameObject);
-					transform.gameObject.SetActive(false);
+					this.m_MultiGaugeList.Add(gaugeTrans.gameObject);
+					gaugeTrans.gameObject.SetActive(false);
 				}
 			}
 			else
@@ -3060,25 +3060,25 @@ public class appGameMainView : sysViewBase
 			if (gameObject != null)
 			{
 				gameObject.SetActive(true);
-				string name2 = "Balloon_player01";
-				Transform transform2 = gameObject.transform.FindChild(name2);
-				if (transform2 != null)
+				string balloonName = "Balloon_player01";
+				Transform balloonTrans = gameObject.transform.FindChild(balloonName);
+				if (balloonTrans != null)
 				{
-					GameObject gameObject2 = transform2.gameObject;
-					if (gameObject2 != null)
+					GameObject balloon = balloonTrans.gameObject;
+					if (balloon != null)
 					{
-						gameObject2.SetActive(true);
-						NGUIWindowList component = gameObject2.GetComponent<NGUIWindowList>();
-						if (component != null)
+						balloon.SetActive(true);
+						NGUIWindowList windowList = balloon.GetComponent<NGUIWindowList>();
+						if (windowList != null)
 						{
-							component.Disable();
+							windowList.Disable();
 						}
-						GameObject gameObject3 = NGUIUtil.FindChildAll(gameObject2, "ClearTime", true);
-						if (gameObject3 != null)
+						GameObject clearTime = NGUIUtil.FindChildAll(balloon, "ClearTime", true);
+						if (clearTime != null)
 						{
-							gameObject3.SetActive(false);
+							clearTime.SetActive(false);
 						}
-						localPlayer.SetBalloon(gameObject2);
+						localPlayer.SetBalloon(balloon);
 					}
 				}
 			}
@@ -3086,19 +3086,19 @@ public class appGameMainView : sysViewBase
 		gameObject = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "Balloon");
 		if (gameObject != null)
 		{
-			if (flag)
+			if (isMulti)
 			{
 				gameObject.SetActive(true);
 				for (int j = 1; j <= gameObject.transform.childCount; j++)
 				{
-					string name3 = "Balloon_player" + j.ToString("00");
-					Transform transform3 = gameObject.transform.FindChild(name3);
-					if (transform3 == null)
+					string balloonName = "Balloon_player" + j.ToString("00");
+					Transform balloonTrans = gameObject.transform.FindChild(balloonName);
+					if (balloonTrans == null)
 					{
 						break;
 					}
-					this.m_MultiBalloonList.Add(transform3.gameObject);
-					transform3.gameObject.SetActive(false);
+					this.m_MultiBalloonList.Add(balloonTrans.gameObject);
+					balloonTrans.gameObject.SetActive(false);
 				}
 			}
 			else
@@ -3109,7 +3109,7 @@ public class appGameMainView : sysViewBase
 		gameObject = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "MultiCharIcon", true);
 		if (gameObject != null)
 		{
-			if (flag)
+			if (isMulti)
 			{
 				List<appTeamPlayer> playerList = appTeamManager.instance.GetPlayerList();
 				this.m_MultiPlayerIcons = new appGameMainView.UIMultiPlayerIcon[playerList.Count];
@@ -3117,17 +3117,17 @@ public class appGameMainView : sysViewBase
 				// more than three players, the later array entries stay null.
 				for (int k = 0; k < 3; k++)
 				{
-					string name4 = "Player" + (k + 1).ToString("00");
-					GameObject gameObject4 = NGUIUtil.FindChildAll(gameObject, name4, true);
-					if (gameObject4 != null)
+					string iconName = "Player" + (k + 1).ToString("00");
+					GameObject playerIcon = NGUIUtil.FindChildAll(gameObject, iconName, true);
+					if (playerIcon != null)
 					{
 						if (k >= playerList.Count)
 						{
-							gameObject4.SetActive(false);
+							playerIcon.SetActive(false);
 						}
 						else
 						{
-							this.m_MultiPlayerIcons[k] = new appGameMainView.UIMultiPlayerIcon(gameObject4, playerList[k].GetId());
+							this.m_MultiPlayerIcons[k] = new appGameMainView.UIMultiPlayerIcon(playerIcon, playerList[k].GetId());
 						}
 					}
 				}
@@ -3144,10 +3144,10 @@ public class appGameMainView : sysViewBase
 			if (this.m_EnemyGauge != null)
 			{
 				this.m_EnemyGauge.Attach2D();
-				List<appObjectElement> list = (appStageSetting != null) ? appStageSetting.GetBossElements() : null;
-				if (list != null)
+				List<appObjectElement> bossElements = (appStageSetting != null) ? appStageSetting.GetBossElements() : null;
+				if (bossElements != null)
 				{
-					foreach (appObjectElement current in list)
+					foreach (appObjectElement current in bossElements)
 					{
 						if (current != null)
 						{
@@ -3195,28 +3195,28 @@ public class appGameMainView : sysViewBase
 					// there is a boss. Otherwise it ends at the stage's rightmost position.
 					if (currentElement != null)
 					{
-						Vector3 vector = (currentElement != null) ? currentElement.GetPos() : Vector3.zero;
-						mostRightPos = vector.x;
+						Vector3 bossPos = (currentElement != null) ? currentElement.GetPos() : Vector3.zero;
+						mostRightPos = bossPos.x;
 					}
 					this.m_ProgressGauge.SetValueMinMax(startBasePos, mostRightPos);
 					List<appTeam> teamList = appTeamManager.instance.GetTeamList();
 					if (teamList != null)
 					{
-						foreach (appTeam current2 in teamList)
+						foreach (appTeam team in teamList)
 						{
-							if (current2 != null)
+							if (team != null)
 							{
-								int index = current2.GetIndex();
+								int index = team.GetIndex();
 								this.m_ProgressGauge.Activate(index);
 								this.m_ProgressGauge.SetValue(index, 0f);
-								appTeamPlayer playerLeader = current2.GetPlayerLeader();
+								appTeamPlayer playerLeader = team.GetPlayerLeader();
 								if (playerLeader != null)
 								{
 									appTeamPlayer.Member member = (playerLeader != null) ? playerLeader.GetLeaderMember() : null;
 									if (member != null)
 									{
 										float value = member.GetPos().x;
-										this.m_ProgressGauge.SetValue(current2.GetIndex(), value);
+										this.m_ProgressGauge.SetValue(team.GetIndex(), value);
 									}
 								}
 							}
@@ -3244,10 +3244,10 @@ public class appGameMainView : sysViewBase
 		GameObject uIRoot = NGUIUtil.GetUIRoot();
 		if (uIRoot != null)
 		{
-			UICamera componentInChildren = uIRoot.GetComponentInChildren<UICamera>();
-			if (componentInChildren != null)
+			UICamera uiCamera = uIRoot.GetComponentInChildren<UICamera>();
+			if (uiCamera != null)
 			{
-				componentInChildren.allowMultiTouch = true;
+				uiCamera.allowMultiTouch = true;
 			}
 		}
 		gameObject = null;
@@ -3256,35 +3256,35 @@ public class appGameMainView : sysViewBase
 		{
 			// In multiplayer the heart count shows the number of Photon players instead of the
 			// revive count.
-			int num2 = appTeamManager.instance.GetReviveNum();
-			if (flag)
+			int heartCount = appTeamManager.instance.GetReviveNum();
+			if (isMulti)
 			{
-				List<Player> playerList2 = appPhotonManager.instance.GetPlayerList();
-				if (playerList2 != null)
+				List<Player> photonPlayers = appPhotonManager.instance.GetPlayerList();
+				if (photonPlayers != null)
 				{
-					num2 = playerList2.Count;
+					heartCount = photonPlayers.Count;
 				}
 			}
-			UIGrid componentInChildren2 = gameObject.GetComponentInChildren<UIGrid>();
-			if (componentInChildren2 != null)
+			UIGrid heartGrid = gameObject.GetComponentInChildren<UIGrid>();
+			if (heartGrid != null)
 			{
 				int j = 0;
-				int childCount = componentInChildren2.transform.childCount;
+				int childCount = heartGrid.transform.childCount;
 				while (j < childCount)
 				{
-					Transform child = componentInChildren2.transform.GetChild(j);
+					Transform child = heartGrid.transform.GetChild(j);
 					if (child != null)
 					{
-						child.gameObject.SetActive(j < num2);
+						child.gameObject.SetActive(j < heartCount);
 					}
 					j++;
 				}
-				componentInChildren2.Reposition();
+				heartGrid.Reposition();
 			}
 			this.m_LifeIconCtrl = new appUIIconControl();
 			if (this.m_LifeIconCtrl != null)
 			{
-				this.m_LifeIconCtrl.Initialize(gameObject, "Icon", "Blank", num2, num2);
+				this.m_LifeIconCtrl.Initialize(gameObject, "Icon", "Blank", heartCount, heartCount);
 			}
 		}
 		GameObject cheerRoot = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "CheerRoot", true);
@@ -3328,11 +3328,11 @@ public class appGameMainView : sysViewBase
 				appTeamPlayer.Member member2 = appTeamManager.localPlayer.GetMember(i);
 				if (member2 != null)
 				{
-					GameObject gameObject7 = UnityEngine.Object.Instantiate<GameObject>(cache);
-					if (gameObject7 != null)
+					GameObject charaStatusObj = UnityEngine.Object.Instantiate<GameObject>(cache);
+					if (charaStatusObj != null)
 					{
-						gameObject7.name = "CharaStatus" + (i + 1).ToString("00");
-						appUICharaStatus appUICharaStatus = gameObject7.AddComponent<appUICharaStatus>();
+						charaStatusObj.name = "CharaStatus" + (i + 1).ToString("00");
+						appUICharaStatus appUICharaStatus = charaStatusObj.AddComponent<appUICharaStatus>();
 						if (appUICharaStatus != null)
 						{
 							appUICharaStatus.Initialize();
@@ -3346,20 +3346,20 @@ public class appGameMainView : sysViewBase
 		GameObject luckBonus = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "LuckBonus", true);
 		if (luckBonus != null)
 		{
-			List<appTeamPlayer> playerList3 = appTeamManager.instance.GetPlayerList();
+			List<appTeamPlayer> playerList = appTeamManager.instance.GetPlayerList();
 			for (int n = 0; n < 3; n++)
 			{
 				string name = "Player" + (n + 1).ToString("00");
-				GameObject gameObject9 = NGUIUtil.FindChildAll(luckBonus, name, true);
-				if (gameObject9 != null)
+				GameObject playerSlot = NGUIUtil.FindChildAll(luckBonus, name, true);
+				if (playerSlot != null)
 				{
-					if (n >= playerList3.Count)
+					if (n >= playerList.Count)
 					{
-						gameObject9.SetActive(false);
+						playerSlot.SetActive(false);
 					}
 					else
 					{
-						gameObject9.SetActive(true);
+						playerSlot.SetActive(true);
 					}
 				}
 			}
@@ -3377,20 +3377,20 @@ public class appGameMainView : sysViewBase
 		GameObject baseTime = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "BaseTime", true);
 		if (baseTime != null)
 		{
-			UILabel uILabel = NGUIUtil.FindChildComponentAll<UILabel>(baseTime, "timeLabel", true);
-			if (uILabel != null)
+			UILabel targetTimeLabel = NGUIUtil.FindChildComponentAll<UILabel>(baseTime, "timeLabel", true);
+			if (targetTimeLabel != null)
 			{
 				appStageParam.QuestData questData = appCommon.instance.battleInfo.questData;
 				if (questData != null)
 				{
 					// The target time uses the same 000:00 form as the timer, for example 90.5 is
 					// shown as 090:50.
-					string text = questData.GetSpeedClearTime().ToString("000.00");
-					uILabel.text = text.Replace(".", ":");
+					string targetTime = questData.GetSpeedClearTime().ToString("000.00");
+					targetTimeLabel.text = targetTime.Replace(".", ":");
 				}
 			}
 		}
-		bool flag2 = false;
+		bool hasSingleRecord = false;
 		GameObject timeRecord = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "TimeRecord", true);
 		if (timeRecord != null)
 		{
@@ -3401,22 +3401,22 @@ public class appGameMainView : sysViewBase
 			}
 			else
 			{
-				UILabel uILabel2 = NGUIUtil.FindChildComponentAll<UILabel>(timeRecord, "timeLabel", true);
-				if (uILabel2 != null)
+				UILabel recordTimeLabel = NGUIUtil.FindChildComponentAll<UILabel>(timeRecord, "timeLabel", true);
+				if (recordTimeLabel != null)
 				{
-					appStageParam.QuestData questData2 = battleInfo.questData;
-					appEventParam.ClearInfo.RecordTimes clearTimes = (questData2 != null) ? appEventParam.GetClearTimes(questData2.GetStageId()) : null;
+					appStageParam.QuestData questData = battleInfo.questData;
+					appEventParam.ClearInfo.RecordTimes clearTimes = (questData != null) ? appEventParam.GetClearTimes(questData.GetStageId()) : null;
 					if (clearTimes != null)
 					{
-						float clearTimeSingle = clearTimes.GetClearTimeSingle(questData2.GetIdToLong());
-						string text2 = clearTimeSingle.ToString("000.00");
-						uILabel2.text = text2.Replace(".", ":");
+						float clearTimeSingle = clearTimes.GetClearTimeSingle(questData.GetIdToLong());
+						string recordTime = clearTimeSingle.ToString("000.00");
+						recordTimeLabel.text = recordTime.Replace(".", ":");
 						// Parsing the two-decimal text back gives the record the same precision as
 						// the label, so comparisons in CalcNewRecord and OpenNewRecord work on
 						// displayed values.
-						this.m_RecordTime = float.Parse(text2);
+						this.m_RecordTime = float.Parse(recordTime);
 						// The time toggle button is enabled only when a single-play record exists.
-						flag2 = !appEventParam.ClearInfo.RecordTimes.IsNotClear(clearTimeSingle);
+						hasSingleRecord = !appEventParam.ClearInfo.RecordTimes.IsNotClear(clearTimeSingle);
 					}
 				}
 			}
@@ -3424,13 +3424,13 @@ public class appGameMainView : sysViewBase
 		UIButton searchButton = this.m_BtnContainer.GetSearchButton("But_Time");
 		if (searchButton != null)
 		{
-			searchButton.isEnabled = flag2;
+			searchButton.isEnabled = hasSingleRecord;
 		}
 		GameObject autoBtn = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "AutoBtn", true);
 		if (autoBtn != null)
 		{
 			// The auto button is shown only in single play.
-			autoBtn.SetActive(!flag);
+			autoBtn.SetActive(!isMulti);
 			this.m_BtnOnAuto = NGUIUtil.FindChildAll(autoBtn, "ActiveBtn", true);
 			this.m_BtnOffAuto = NGUIUtil.FindChildAll(autoBtn, "NonactiveBtn", true);
 			this.SetAutoModeButtons(appCommon.instance.IsAutoMode());
@@ -3522,12 +3522,12 @@ public class appGameMainView : sysViewBase
 	{
 		if (this.m_MultiGaugeList.Count > 0)
 		{
-			GameObject gameObject = this.m_MultiGaugeList[0];
-			if (gameObject != null)
+			GameObject gauge = this.m_MultiGaugeList[0];
+			if (gauge != null)
 			{
-				gameObject.name = "player_" + player.GetId();
-				gameObject.SetActive(true);
-				appUIDoubleGauge appUIDoubleGauge = gameObject.AddComponent<appUIDoubleGauge>();
+				gauge.name = "player_" + player.GetId();
+				gauge.SetActive(true);
+				appUIDoubleGauge appUIDoubleGauge = gauge.AddComponent<appUIDoubleGauge>();
 				appUIDoubleGauge.Attach2D();
 				appUIDoubleGauge.WaitLerpTime = 1.5f;
 				appUIDoubleGauge.AddFrontAndMiddleDamageSprite(new string[]
@@ -3548,27 +3548,27 @@ public class appGameMainView : sysViewBase
 				if (uISprite != null)
 				{
 					List<appTeamPlayer> playerList = appTeamManager.instance.GetPlayerList();
-					int num = playerList.FindIndex((appTeamPlayer o) => o == player);
+					int playerIndex = playerList.FindIndex((appTeamPlayer o) => o == player);
 					string newValue = "Result_<n>P";
 					// The sprite name uses the player's one-based list position, for example
 					// Result_2P for the second player.
-					newValue = newValue.Replace("<n>", (num + 1).ToString());
+					newValue = newValue.Replace("<n>", (playerIndex + 1).ToString());
 					uISprite.spriteName = newValue;
 				}
 				this.m_MultiGaugeList.RemoveAt(0);
 				this.m_MultiPlayerGauge.Add(player.GetId(), appUIDoubleGauge);
 				if (this.m_MultiBalloonList.Count > 0)
 				{
-					GameObject gameObject2 = this.m_MultiBalloonList[0];
-					if (gameObject2 != null)
+					GameObject balloon = this.m_MultiBalloonList[0];
+					if (balloon != null)
 					{
-						gameObject2.SetActive(true);
-						NGUIWindowList component = gameObject2.GetComponent<NGUIWindowList>();
-						if (component != null)
+						balloon.SetActive(true);
+						NGUIWindowList windowList = balloon.GetComponent<NGUIWindowList>();
+						if (windowList != null)
 						{
-							component.Disable();
+							windowList.Disable();
 						}
-						player.SetBalloon(gameObject2);
+						player.SetBalloon(balloon);
 					}
 					this.m_MultiBalloonList.RemoveAt(0);
 				}
@@ -3593,34 +3593,34 @@ public class appGameMainView : sysViewBase
 		}
 		this.m_BtnContainer.RootObject.SetActive(true);
 		this.m_BtnContainer.BindButtonToEvent("Pause", appGameMainView.TouchEvent.PAUSE);
-		int num = 4;
+		int buttonCount = 4;
 		UIButtonViewMessage uIButtonViewMessage = null;
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < buttonCount; i++)
 		{
-			int num2 = i + 1;
-			string text = "Button" + num2.ToString("00");
-			appTeamPlayer.Member member = appTeamManager.localPlayer.GetMember(num - i - 1);
+			int buttonNo = i + 1;
+			string buttonName = "Button" + buttonNo.ToString("00");
+			appTeamPlayer.Member member = appTeamManager.localPlayer.GetMember(buttonCount - i - 1);
 			if (member != null && member.IsCreate())
 			{
-				uIButtonViewMessage = this.m_BtnContainer.BindButtonToEvent(text, appGameMainView.TouchEvent.ANGER_ATTACK);
+				uIButtonViewMessage = this.m_BtnContainer.BindButtonToEvent(buttonName, appGameMainView.TouchEvent.ANGER_ATTACK);
 				if (uIButtonViewMessage != null)
 				{
 					uIButtonViewMessage.values.AddField("btnId", member.GetIndex());
 				}
-				GameObject gameObject = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "Chara" + text);
-				if (gameObject != null)
+				GameObject charaButton = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "Chara" + buttonName);
+				if (charaButton != null)
 				{
-					appUIIngameCharaIcon appUIIngameCharaIcon = gameObject.AddComponent<appUIIngameCharaIcon>();
-					appUIIngameCharaIcon.Setup(num2);
+					appUIIngameCharaIcon appUIIngameCharaIcon = charaButton.AddComponent<appUIIngameCharaIcon>();
+					appUIIngameCharaIcon.Setup(buttonNo);
 					appUIIngameCharaIcon.SetID(member.GetIndex());
 				}
 			}
 			else
 			{
-				GameObject gameObject2 = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "CharaButton" + num2.ToString("00"));
-				if (gameObject2 != null)
+				GameObject charaButton = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "CharaButton" + buttonNo.ToString("00"));
+				if (charaButton != null)
 				{
-					gameObject2.SetActive(false);
+					charaButton.SetActive(false);
 				}
 			}
 		}
@@ -3679,13 +3679,13 @@ public class appGameMainView : sysViewBase
 		if (this.m_CalledAngerAttack)
 		{
 			appTeam localTeam = appTeamManager.localTeam;
-			appTeamPlayer[] array = (localTeam != null) ? localTeam.GetPlayers() : null;
-			if (array != null)
+			appTeamPlayer[] teamPlayers = (localTeam != null) ? localTeam.GetPlayers() : null;
+			if (teamPlayers != null)
 			{
-				appTeamPlayer[] array2 = array;
-				for (int i = 0; i < array2.Length; i++)
+				appTeamPlayer[] players = teamPlayers;
+				for (int i = 0; i < players.Length; i++)
 				{
-					appTeamPlayer appTeamPlayer = array2[i];
+					appTeamPlayer appTeamPlayer = players[i];
 					if (appTeamPlayer != null)
 					{
 						int memberCount = appTeamPlayer.GetMemberCount();
@@ -3748,10 +3748,10 @@ public class appGameMainView : sysViewBase
 		if (fieldBool)
 		{
 			UIGrid[] componentsInChildren = this.m_BtnContainer.RootObject.GetComponentsInChildren<UIGrid>(true);
-			UIGrid[] array = componentsInChildren;
-			for (int i = 0; i < array.Length; i++)
+			UIGrid[] grids = componentsInChildren;
+			for (int i = 0; i < grids.Length; i++)
 			{
-				UIGrid grid = array[i];
+				UIGrid grid = grids[i];
 				grid.Reposition();
 			}
 		}
@@ -3844,14 +3844,14 @@ public class appGameMainView : sysViewBase
 		}
 		if (this.m_ProgressGauge != null && this.m_ProgressGauge.IsActive)
 		{
-			bool flag = appCommon.instance.battleInfo.isMultiPlay;
+			bool isMulti = appCommon.instance.battleInfo.isMultiPlay;
 			appTeam[] teams = appTeamManager.instance.GetTeams();
 			for (int i = 0; i < teams.Length; i++)
 			{
 				appTeam appTeam = teams[i];
 				// In multiplayer a team whose leader is missing or disconnected is removed from
 				// the progress bar.
-				if (flag)
+				if (isMulti)
 				{
 					appTeamPlayer playerLeader = appTeam.GetPlayerLeader();
 					if (playerLeader == null || !playerLeader.IsConnected())
@@ -3873,9 +3873,9 @@ public class appGameMainView : sysViewBase
 				}
 			}
 			// The progress bar ends once every connected team has reached a boss area.
-			if (flag)
+			if (isMulti)
 			{
-				bool flag2 = true;
+				bool allInBossArea = true;
 				appTeam[] array = teams;
 				for (int j = 0; j < array.Length; j++)
 				{
@@ -3890,9 +3890,9 @@ public class appGameMainView : sysViewBase
 					}
 					appStageSetting appStageSetting = appTeam2.GetStageSetting();
 					appStageSetting.AreaInfo currentArea = appStageSetting.GetCurrentArea();
-					flag2 &= (currentArea.bossElements.Count > 0);
+					allInBossArea &= (currentArea.bossElements.Count > 0);
 				}
-				if (flag2)
+				if (allInBossArea)
 				{
 					this.m_ProgressGauge.RequestEnd();
 				}
@@ -3938,21 +3938,21 @@ public class appGameMainView : sysViewBase
 			float life = appTeamManager.localPlayer.GetLife();
 			// Life at or below 1 is treated as a ratio of 0, so the alert runs at full speed
 			// before the gauge actually reaches zero.
-			float num = (life <= 1f) ? 0f : (life / lifeMax);
+			float lifeRate = (life <= 1f) ? 0f : (life / lifeMax);
 			if (this.m_Alert.IsActive)
 			{
 				// Above 30% life the alert is fully transparent.
-				if (num > UIDamageAlert.LIFE_PARCENTAGE_THRESHOLD)
+				if (lifeRate > UIDamageAlert.LIFE_PARCENTAGE_THRESHOLD)
 				{
 					this.m_Alert.widget.alpha = 0f;
 				}
 				else
 				{
-					// The pulse speed grows as life falls. At 15% life num2 = 0.5, so the phase
+					// The pulse speed grows as life falls. At 15% life pulseSpeed = 0.5, so the phase
 					// advances at 2.5 radians per second. At 0% it advances at 5. The alpha stays
 					// between 0.1 and 1.0.
-					float num2 = 1f - num / UIDamageAlert.LIFE_PARCENTAGE_THRESHOLD;
-					this.m_Alert.sinCount += num2 * sysTimerManager.DeltaTime * UIDamageAlert.MAX_ANIM_SPEED;
+					float pulseSpeed = 1f - lifeRate / UIDamageAlert.LIFE_PARCENTAGE_THRESHOLD;
+					this.m_Alert.sinCount += pulseSpeed * sysTimerManager.DeltaTime * UIDamageAlert.MAX_ANIM_SPEED;
 					this.m_Alert.widget.alpha = Mathf.Abs(Mathf.Sin(this.m_Alert.sinCount)) * 0.9f + 0.1f;
 				}
 			}
@@ -3960,24 +3960,24 @@ public class appGameMainView : sysViewBase
 		appDamageFlashController.Update();
 		if (appDamageFlashController.IsDamage)
 		{
-			Vector3 b = Vector3.zero;
-			Vector3 b2 = Vector3.zero;
+			Vector3 shakeUp = Vector3.zero;
+			Vector3 shakeLeft = Vector3.zero;
 			float hold = 1f;
 			float time = 1f;
 			if (appDamageFlashController.IsMaxmumDamage)
 			{
-				b = Vector3.up * 30f;
-				b2 = Vector3.left * 30f;
+				shakeUp = Vector3.up * 30f;
+				shakeLeft = Vector3.left * 30f;
 			}
 			else
 			{
-				b = Vector3.up * 10f;
-				b2 = Vector3.left * 10f;
+				shakeUp = Vector3.up * 10f;
+				shakeLeft = Vector3.left * 10f;
 			}
 			if (this.m_Shakers != null)
 			{
-				this.m_Shakers.playerLifeGauge.Shake(b, Vector3.up, hold, time);
-				this.m_Shakers.playerLifeGauge.Shake(b2, Vector3.left, hold, time);
+				this.m_Shakers.playerLifeGauge.Shake(shakeUp, Vector3.up, hold, time);
+				this.m_Shakers.playerLifeGauge.Shake(shakeLeft, Vector3.left, hold, time);
 			}
 		}
 		if (this.m_Shakers != null)
@@ -4001,12 +4001,12 @@ public class appGameMainView : sysViewBase
 		}
 		if (this.m_MultiPlayerIcons != null && this.m_MultiPlayerIcons.Length > 0)
 		{
-			List<appTeamPlayer> playerList2 = appTeamManager.instance.GetPlayerList();
-			using (List<appTeamPlayer>.Enumerator enumerator2 = playerList2.GetEnumerator())
+			List<appTeamPlayer> playerList = appTeamManager.instance.GetPlayerList();
+			using (List<appTeamPlayer>.Enumerator enumerator = playerList.GetEnumerator())
 			{
-				while (enumerator2.MoveNext())
+				while (enumerator.MoveNext())
 				{
-					appTeamPlayer ply = enumerator2.Current;
+					appTeamPlayer ply = enumerator.Current;
 					appGameMainView.UIMultiPlayerIcon uIMultiPlayerIcon = Array.Find<appGameMainView.UIMultiPlayerIcon>(this.m_MultiPlayerIcons, (appGameMainView.UIMultiPlayerIcon o) => o.Id == ply.GetId());
 					if (uIMultiPlayerIcon != null)
 					{
@@ -4122,10 +4122,10 @@ public class appGameMainView : sysViewBase
 			// The HUD timer is clamped to 0..999.99 and floored, not rounded, to hundredths. The
 			// dot becomes a colon. Example: 12.349 s becomes 1234 hundredths and is shown as
 			// 012:34.
-			float f = Mathf.Clamp((float)battleInfo.timer, 0f, 999.99f);
-			f = Mathf.FloorToInt(f * 100f) * 0.01f;
-			string text = f.ToString("000.00");
-			this.m_TimeLabel.text = text.Replace(".", ":");
+			float time = Mathf.Clamp((float)battleInfo.timer, 0f, 999.99f);
+			time = Mathf.FloorToInt(time * 100f) * 0.01f;
+			string timeText = time.ToString("000.00");
+			this.m_TimeLabel.text = timeText.Replace(".", ":");
 		}
 		if (this.m_CoinLabel != null)
 		{
@@ -4177,13 +4177,13 @@ public class appGameMainView : sysViewBase
 		appTeamPlayer.Operation operation = appTeamManager.localPlayer.operation;
 		if (this.m_ArmyController.IsChanged)
 		{
-			bool flag = false;
+			bool bombFired = false;
 			if (appTeamManager.localTeam.IsFireEnergyBombEnable() && this.m_ArmyController.isInputEnergyBomb)
 			{
 				base.touchEvent.Send(6);
-				flag = true;
+				bombFired = true;
 			}
-			if (!flag)
+			if (!bombFired)
 			{
 				if (this.m_ArmyController.IsSwipeOn)
 				{
@@ -4370,15 +4370,15 @@ public class appGameMainView : sysViewBase
 	private Vector3[] GetLuckBonusPos(List<appTeamPlayer> plys)
 	{
 		float z = -Camera.main.transform.position.z;
-		Vector3 vector = new Vector3((float)Screen.width * 0.4f, (float)Screen.height * 1.2f, z);
-		Vector3[] array = new Vector3[plys.Count];
+		Vector3 basePoint = new Vector3((float)Screen.width * 0.4f, (float)Screen.height * 1.2f, z);
+		Vector3[] positions = new Vector3[plys.Count];
 		for (int i = 0; i < plys.Count; i++)
 		{
-			Vector3 vector2 = vector;
-			vector2.x += (float)Screen.width * 0.1f * (float)i;
-			array[i] = Camera.main.ScreenToWorldPoint(vector2);
+			Vector3 point = basePoint;
+			point.x += (float)Screen.width * 0.1f * (float)i;
+			positions[i] = Camera.main.ScreenToWorldPoint(point);
 		}
-		return array;
+		return positions;
 	}
 
 	/// <summary>
@@ -4387,16 +4387,16 @@ public class appGameMainView : sysViewBase
 	/// </summary>
 	private Vector3 CalcTreasurePos(int idx)
 	{
-		Vector3 vector = new Vector3((float)Screen.width * 0.4f, (float)Screen.height * 1.2f, 0f);
+		Vector3 basePoint = new Vector3((float)Screen.width * 0.4f, (float)Screen.height * 1.2f, 0f);
 		Camera main = Camera.main;
 		if (main == null)
 		{
-			return vector;
+			return basePoint;
 		}
-		vector.z = -main.transform.position.z;
-		Vector3 vector2 = vector;
-		vector2.x += (float)Screen.width * 0.1f * (float)idx;
-		return main.ScreenToWorldPoint(vector2);
+		basePoint.z = -main.transform.position.z;
+		Vector3 point = basePoint;
+		point.x += (float)Screen.width * 0.1f * (float)idx;
+		return main.ScreenToWorldPoint(point);
 	}
 
 	/// <summary>
@@ -4411,23 +4411,23 @@ public class appGameMainView : sysViewBase
 		{
 			return 0;
 		}
-		int num = 0;
+		int crystals = 0;
 		// Integer division runs first, so only whole hundreds count here. For luck 250 this gives
 		// 2 * 10 = 20.
-		num = luck / 100 * 10;
+		crystals = luck / 100 * 10;
 		// Takes the whole hundreds back off, leaving the 0..99 remainder. For luck 250, 250 - 200
 		// leaves 50.
-		luck -= num * 10;
+		luck -= crystals * 10;
 		// A remainder of 99 rounds up to a full 10 rather than giving 9.
 		if (luck == 99)
 		{
-			num += 10;
+			crystals += 10;
 		}
 		else
 		{
-			num += luck / 10;
+			crystals += luck / 10;
 		}
-		return num;
+		return crystals;
 	}
 
 	private appGimmickTreasureBox CreateTreasureBox(Vector3 pos)
@@ -4453,10 +4453,10 @@ public class appGameMainView : sysViewBase
 
 	private void OpenLuckBonus(Dictionary<int, int> dict, List<appTeamPlayer> plys)
 	{
-		GameObject gameObject = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "LuckBonus", true);
-		if (gameObject != null)
+		GameObject luckBonus = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "LuckBonus", true);
+		if (luckBonus != null)
 		{
-			gameObject.SetActive(true);
+			luckBonus.SetActive(true);
 		}
 		NGUITweenList.Group group = this.m_Tweens.GetGroup(TWEEN_OPEN_LUCK_BONUS);
 		if (group != null)
@@ -4471,9 +4471,9 @@ public class appGameMainView : sysViewBase
 		for (int i = 0; i < plys.Count; i++)
 		{
 			appTeamPlayer appTeamPlayer = plys[i];
-			int num = 0;
-			GameObject gameObject2 = NGUIUtil.FindChildAll(gameObject, "Player" + (i + 1).ToString("00"), true);
-			if (!(gameObject2 == null))
+			int crystals = 0;
+			GameObject playerSlot = NGUIUtil.FindChildAll(luckBonus, "Player" + (i + 1).ToString("00"), true);
+			if (!(playerSlot == null))
 			{
 				appGameParam.BattleInfo.PlayerResult playerResult = battleInfo.GetPlayerResult(appTeamPlayer.GetId());
 				if (playerResult != null)
@@ -4481,18 +4481,18 @@ public class appGameMainView : sysViewBase
 					int id = appTeamPlayer.GetId();
 					if (dict.ContainsKey(id))
 					{
-						num = dict[id];
+						crystals = dict[id];
 					}
 				}
 				else
 				{
-					gameObject2.SetActive(false);
+					playerSlot.SetActive(false);
 					continue;
 				}
-				UILabel uILabel = NGUIUtil.FindChildComponentAll<UILabel>(gameObject2, "GetNumLabel", true);
+				UILabel uILabel = NGUIUtil.FindChildComponentAll<UILabel>(playerSlot, "GetNumLabel", true);
 				if (uILabel != null)
 				{
-					uILabel.text = num.ToString();
+					uILabel.text = crystals.ToString();
 				}
 			}
 		}
@@ -4515,33 +4515,33 @@ public class appGameMainView : sysViewBase
 	/// </summary>
 	private void OpenNewRecord(float time, float prevTime, bool isDispPrev)
 	{
-		int num = Mathf.FloorToInt(time * 100f);
-		int num2 = Mathf.FloorToInt(prevTime * 100f);
-		int num3 = num - num2;
-		if (Mathf.Abs(num3) <= 0)
+		int timeHundredths = Mathf.FloorToInt(time * 100f);
+		int prevHundredths = Mathf.FloorToInt(prevTime * 100f);
+		int diffHundredths = timeHundredths - prevHundredths;
+		if (Mathf.Abs(diffHundredths) <= 0)
 		{
 			return;
 		}
-		GameObject gameObject = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "NewTimeRecord", true);
-		if (gameObject == null)
+		GameObject newRecord = NGUIUtil.FindChildAll(this.m_BtnContainer.RootObject, "NewTimeRecord", true);
+		if (newRecord == null)
 		{
 			return;
 		}
-		gameObject.SetActive(true);
-		UILabel uILabel = NGUIUtil.FindChildComponentAll<UILabel>(gameObject, "NewTimeRecordLabel", true);
-		UILabel uILabel2 = NGUIUtil.FindChildComponentAll<UILabel>(gameObject, "TimeDifferenceLabel", true);
-		if (uILabel != null)
+		newRecord.SetActive(true);
+		UILabel timeLabel = NGUIUtil.FindChildComponentAll<UILabel>(newRecord, "NewTimeRecordLabel", true);
+		UILabel diffLabel = NGUIUtil.FindChildComponentAll<UILabel>(newRecord, "TimeDifferenceLabel", true);
+		if (timeLabel != null)
 		{
-			string text = ((float)num * 0.01f).ToString("000.00");
-			uILabel.text = text.Replace(".", ":");
+			string timeText = ((float)timeHundredths * 0.01f).ToString("000.00");
+			timeLabel.text = timeText.Replace(".", ":");
 		}
-		if (uILabel2 != null)
+		if (diffLabel != null)
 		{
 			// The difference is normally negative, since it is only called when the new time is
 			// lower. Its label is hidden when there is no previous clear to compare against.
-			string text2 = ((float)num3 * 0.01f).ToString("000.00");
-			uILabel2.text = text2.Replace(".", ":");
-			uILabel2.gameObject.SetActive(isDispPrev);
+			string diffText = ((float)diffHundredths * 0.01f).ToString("000.00");
+			diffLabel.text = diffText.Replace(".", ":");
+			diffLabel.gameObject.SetActive(isDispPrev);
 		}
 		NGUITweenList.Group group = this.m_Tweens.GetGroup(TWEEN_OPEN_NEW_RECORD);
 		if (group != null)
@@ -4568,10 +4568,10 @@ public class appGameMainView : sysViewBase
 			return;
 		}
 		this.m_CrystalNumOnDisp++;
-		int num2 = battleInfo.crystalDisp + battleInfo.crystalFromShardCntDisp + battleInfo.crystalDummyDisp;
-		if (this.m_CrystalNumOnDisp > num2)
+		int total = battleInfo.crystalDisp + battleInfo.crystalFromShardCntDisp + battleInfo.crystalDummyDisp;
+		if (this.m_CrystalNumOnDisp > total)
 		{
-			this.m_CrystalNumOnDisp = num2;
+			this.m_CrystalNumOnDisp = total;
 		}
 	}
 
@@ -4906,14 +4906,14 @@ public class appGameMainView : sysViewBase
 		{
 			for (int i = 0; i < 5; i++)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.m_Origin);
-				if (!(gameObject == null))
+				GameObject clone = UnityEngine.Object.Instantiate<GameObject>(this.m_Origin);
+				if (!(clone == null))
 				{
-					gameObject.transform.parent = this.m_Origin.transform.parent;
-					gameObject.transform.localPosition = this.m_Origin.transform.localPosition;
-					gameObject.transform.localScale = this.m_Origin.transform.localScale;
-					gameObject.transform.localRotation = this.m_Origin.transform.localRotation;
-					appGameMainView.UIDirectionItem uIDirectionItem = new appGameMainView.UIDirectionItem(gameObject, this);
+					clone.transform.parent = this.m_Origin.transform.parent;
+					clone.transform.localPosition = this.m_Origin.transform.localPosition;
+					clone.transform.localScale = this.m_Origin.transform.localScale;
+					clone.transform.localRotation = this.m_Origin.transform.localRotation;
+					appGameMainView.UIDirectionItem uIDirectionItem = new appGameMainView.UIDirectionItem(clone, this);
 					if (uIDirectionItem != null)
 					{
 						uIDirectionItem.DeactivateForce();
@@ -4950,19 +4950,19 @@ public class appGameMainView : sysViewBase
 			{
 				return null;
 			}
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.m_Origin);
-			if (gameObject == null)
+			GameObject clone = UnityEngine.Object.Instantiate<GameObject>(this.m_Origin);
+			if (clone == null)
 			{
 				return null;
 			}
-			gameObject.SetActive(true);
-			Transform transform = this.m_Origin.transform;
-			Transform transform2 = gameObject.transform;
-			transform2.parent = transform.parent;
-			transform2.localPosition = transform.localPosition;
-			transform2.localScale = transform.localScale;
-			transform2.localRotation = transform.localRotation;
-			uIDirectionItem = new appGameMainView.UIDirectionItem(gameObject, this);
+			clone.SetActive(true);
+			Transform originTrans = this.m_Origin.transform;
+			Transform cloneTrans = clone.transform;
+			cloneTrans.parent = originTrans.parent;
+			cloneTrans.localPosition = originTrans.localPosition;
+			cloneTrans.localScale = originTrans.localScale;
+			cloneTrans.localRotation = originTrans.localRotation;
+			uIDirectionItem = new appGameMainView.UIDirectionItem(clone, this);
 			this.m_Items.Add(uIDirectionItem);
 			return uIDirectionItem;
 		}
@@ -5039,8 +5039,8 @@ public class appGameMainView : sysViewBase
 				{
 					if (this.m_BeginNum < crystalDropTbl.Length)
 					{
-						bool flag = this.Add(crystalDropTbl[this.m_BeginNum]);
-						if (flag)
+						bool added = this.Add(crystalDropTbl[this.m_BeginNum]);
+						if (added)
 						{
 							this.m_BeginNum++;
 							this.m_Elapsed = 0f;
@@ -5424,21 +5424,21 @@ public class appGameMainView : sysViewBase
 				Vector2 baseScreenSize = UIScreenSizeAdjust.baseScreenSize;
 				baseScreenSize *= 0.5f;
 				baseScreenSize -= this.OFFSET;
-				Vector3 vector = this.m_Root.transform.localPosition;
-				Vector3 vector2 = vector;
-				vector2.x = Mathf.Clamp(vector2.x, -baseScreenSize.x, baseScreenSize.x);
-				vector2.y = Mathf.Clamp(vector2.y, -baseScreenSize.y, baseScreenSize.y);
-				this.m_Root.transform.localPosition = vector2;
+				Vector3 followPos = this.m_Root.transform.localPosition;
+				Vector3 clampedPos = followPos;
+				clampedPos.x = Mathf.Clamp(clampedPos.x, -baseScreenSize.x, baseScreenSize.x);
+				clampedPos.y = Mathf.Clamp(clampedPos.y, -baseScreenSize.y, baseScreenSize.y);
+				this.m_Root.transform.localPosition = clampedPos;
 				if (this.m_Rotate != null)
 				{
 					Quaternion quat = this.m_Rotate.transform.localRotation;
-					Quaternion a = Quaternion.identity;
-					Vector3 vector3 = vector2 - vector;
-					if (vector3 != Vector3.zero)
+					Quaternion lookRot = Quaternion.identity;
+					Vector3 clampDir = clampedPos - followPos;
+					if (clampDir != Vector3.zero)
 					{
-						a = Quaternion.LookRotation(Vector3.forward, vector3);
+						lookRot = Quaternion.LookRotation(Vector3.forward, clampDir);
 					}
-					this.m_Rotate.transform.localRotation = Quaternion.Lerp(quat, a, 0.5f);
+					this.m_Rotate.transform.localRotation = Quaternion.Lerp(quat, lookRot, 0.5f);
 				}
 			}
 		}
@@ -5514,8 +5514,8 @@ public class appGameMainView : sysViewBase
 				this.m_Msg.text = this.m_Text;
 				// Shifts the label left by half its width so the growing dots do not move the
 				// message.
-				Vector3 b = Vector3.left * (float)this.m_Msg.width * 0.5f;
-				this.m_Msg.transform.localPosition = b;
+				Vector3 shift = Vector3.left * (float)this.m_Msg.width * 0.5f;
+				this.m_Msg.transform.localPosition = shift;
 			}
 		}
 
@@ -5534,14 +5534,14 @@ public class appGameMainView : sysViewBase
 					this.m_SuffixCount = 0;
 				}
 				this.m_Time = 0f;
-				string text = string.Empty;
+				string suffix = string.Empty;
 				for (int i = 0; i < SUFFIX_MAX; i++)
 				{
-					text += ((i >= this.m_SuffixCount) ? " " : ".");
+					suffix += ((i >= this.m_SuffixCount) ? " " : ".");
 				}
 				if (this.m_Msg != null)
 				{
-					this.m_Msg.text = this.m_Text + text;
+					this.m_Msg.text = this.m_Text + suffix;
 				}
 			}
 		}
