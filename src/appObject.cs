@@ -1293,9 +1293,9 @@ public class appObject : sysMonoBehaviour
 		this.UpdateSlow();
 		// During hit stop, attacks, movement and collision are skipped, but damage, gambits and
 		// the state machine still run. The action controller receives the flag.
-		bool flag = this.UpdateHitStop();
+		bool isHitStop = this.UpdateHitStop();
 		this.UpdateInvin();
-		if (!flag)
+		if (!isHitStop)
 		{
 			this.UpdateAttack();
 		}
@@ -1312,11 +1312,11 @@ public class appObject : sysMonoBehaviour
 		this.m_State.Update();
 		if (this.m_Action != null)
 		{
-			this.m_Action.Update(flag);
+			this.m_Action.Update(isHitStop);
 		}
 		this.m_Shaker.Update();
 		// CalcMove must run before CheckHit, which consumes m_MoveVct.
-		if (!flag && this.m_ElementBase.IsCtrl())
+		if (!isHitStop && this.m_ElementBase.IsCtrl())
 		{
 			this.CalcMove();
 			this.CheckHit();
@@ -1395,20 +1395,20 @@ public class appObject : sysMonoBehaviour
 			this.m_MoveVctValue = Vector3.zero;
 			return;
 		}
-		float num = sysTimerManager.DeltaTime * this.timerRate;
+		float delta = sysTimerManager.DeltaTime * this.timerRate;
 		this.m_MoveVct = Vector3.zero;
 		// Hidden or sleeping objects get no vertical motion; horizontal motion below still applies
 		// to them.
 		if (this.isEnableDisp && !this.m_ElementBase.IsOption(appObjectElement.OPTION_SLEEP))
 		{
-			bool flag = false;
+			bool applyGravity = false;
 			if (this.isGroundMode)
 			{
 				// On the ground gravity applies unless it is ignored. A dead object always falls,
 				// even with gravity ignored.
 				if (this.IsDead() || !this.IsIgnoreGrv())
 				{
-					flag = true;
+					applyGravity = true;
 				}
 			}
 			else
@@ -1416,31 +1416,31 @@ public class appObject : sysMonoBehaviour
 				this.m_AirMoving = false;
 				if (!this.m_AirFlying)
 				{
-					flag = true;
+					applyGravity = true;
 				}
 				else
 				{
 					// A flying object eases toward hover height instead of falling, closing 5% of
 					// the gap each frame. For example, 2 units below gives a 0.1 step. It counts
 					// as moving while the step exceeds 0.025, that is, while the gap is over 0.5.
-					Vector3 a = this.m_ElementBase.GetPos();
+					Vector3 pos = this.m_ElementBase.GetPos();
 					Vector3 airPos = this.GetAirPos();
-					this.m_MoveVct.y = (airPos.y - a.y) * 0.05f;
+					this.m_MoveVct.y = (airPos.y - pos.y) * 0.05f;
 					if (Mathf.Abs(this.m_MoveVct.y) > 0.025f)
 					{
 						this.m_AirMoving = true;
 					}
 				}
 			}
-			if (flag)
+			if (applyGravity)
 			{
 				float gravity = this.GetGravity();
-				float num2 = gravity * num;
+				float gravityStep = gravity * delta;
 				// Rain doubles the gravity step unless the object has the ability that resists
 				// rain.
 				if (this.m_Condition.HasType(appCondition.Type.WEATHER_RAIN) && !this.m_Ability.HasType(appAbility.Type.ANTI_WEATHER_RAIN))
 				{
-					num2 *= 2f;
+					gravityStep *= 2f;
 				}
 				// A vertical speed request overwrites the current speed once and is then consumed.
 				// Zero means "no request".
@@ -1453,11 +1453,11 @@ public class appObject : sysMonoBehaviour
 				}
 				// Worked example at 60 fps with default gravity: vertical speed drops by about
 				// 0.409 per frame, and the position moves by speed / 60.
-				this.m_UpperSpeed += num2;
-				this.m_MoveVct.y = this.m_UpperSpeed * num;
+				this.m_UpperSpeed += gravityStep;
+				this.m_MoveVct.y = this.m_UpperSpeed * delta;
 			}
 		}
-		float num3 = 0f;
+		float forwardSpeed = 0f;
 		if (this.m_ForwardSpeedReq != 0f)
 		{
 			// The request is a magnitude and its sign comes from m_MoveDirc.x. A zero x direction
@@ -1475,23 +1475,23 @@ public class appObject : sysMonoBehaviour
 			// 1.2, then 0. A break of 1 gives no resistance and a constant speed.
 			this.m_MoveResist = this.m_ForwardSpeed * (1f - this.m_MoveVctBreak) * 60f;
 			this.m_ForwardSpeedReq = 0f;
-			num3 = this.m_ForwardSpeed;
+			forwardSpeed = this.m_ForwardSpeed;
 		}
 		else
 		{
-			this.m_ForwardSpeed -= this.m_MoveResist * num;
+			this.m_ForwardSpeed -= this.m_MoveResist * delta;
 			// Clamp to zero once resistance has used up the speed, so the object never drifts
 			// backwards, whichever sign it moves in.
 			if ((this.m_MoveResist > 0f && this.m_ForwardSpeed < 0f) || (this.m_MoveResist < 0f && this.m_ForwardSpeed > 0f))
 			{
 				this.m_ForwardSpeed = 0f;
 			}
-			num3 = this.m_ForwardSpeed;
+			forwardSpeed = this.m_ForwardSpeed;
 		}
-		if (Mathf.Abs(num3) > float.Epsilon)
+		if (Mathf.Abs(forwardSpeed) > float.Epsilon)
 		{
 			this.m_WallFreeze = false;
-			this.m_MoveVct.x = num3 * num;
+			this.m_MoveVct.x = forwardSpeed * delta;
 		}
 		else
 		{
@@ -1603,22 +1603,22 @@ public class appObject : sysMonoBehaviour
 	/// </summary>
 	public virtual float GetAtk()
 	{
-		float num = this.m_Condition.CalcValue(appCondition.Type.ATK, this.m_ElementBase.GetAtk());
-		if (num <= 1f)
+		float atk = this.m_Condition.CalcValue(appCondition.Type.ATK, this.m_ElementBase.GetAtk());
+		if (atk <= 1f)
 		{
-			num = 1f;
+			atk = 1f;
 		}
-		return num;
+		return atk;
 	}
 
 	public virtual float GetAtkGimmick()
 	{
-		float num = this.m_Condition.CalcValue(appCondition.Type.ATK, this.m_ElementBase.GetAtkGimmick());
-		if (num <= 1f)
+		float atk = this.m_Condition.CalcValue(appCondition.Type.ATK, this.m_ElementBase.GetAtkGimmick());
+		if (atk <= 1f)
 		{
-			num = 1f;
+			atk = 1f;
 		}
-		return num;
+		return atk;
 	}
 
 	public float GetDef()
@@ -1643,8 +1643,8 @@ public class appObject : sysMonoBehaviour
 
 	public virtual float GetMoveSpeed()
 	{
-		float num = this.m_Condition.CalcValue(appCondition.Type.MOVE, this.m_ElementBase.GetMoveSpeed());
-		return (!this.m_Ability.HasType(appAbility.Type.ANTI_WEATHER_RAIN)) ? this.m_Condition.CalcValue(appCondition.Type.WEATHER_RAIN, num) : num;
+		float speed = this.m_Condition.CalcValue(appCondition.Type.MOVE, this.m_ElementBase.GetMoveSpeed());
+		return (!this.m_Ability.HasType(appAbility.Type.ANTI_WEATHER_RAIN)) ? this.m_Condition.CalcValue(appCondition.Type.WEATHER_RAIN, speed) : speed;
 	}
 
 	public virtual float GetAnmSpeed(float defaultValue)
@@ -1709,15 +1709,15 @@ public class appObject : sysMonoBehaviour
 		{
 			name = asset.GetObjectName();
 		}
-		int num = dataBase.GetSettingNum();
-		for (int i = 0; i < num; i++)
+		int settingCount = dataBase.GetSettingNum();
+		for (int i = 0; i < settingCount; i++)
 		{
-			IDictionary dictionary = (IDictionary)dataBase.GetSettingData(i);
-			if (MiniJSONUtil.GetSafeString(dictionary, "bhkey") == "Component")
+			IDictionary setting = (IDictionary)dataBase.GetSettingData(i);
+			if (MiniJSONUtil.GetSafeString(setting, "bhkey") == "Component")
 			{
 				if (this.m_LoadRequest != null)
 				{
-					IList safeList = MiniJSONUtil.GetSafeList(dictionary, "obj");
+					IList safeList = MiniJSONUtil.GetSafeList(setting, "obj");
 					if (safeList != null && safeList.Count > 0)
 					{
 						for (int j = 0; j < safeList.Count; j++)
@@ -1735,7 +1735,7 @@ public class appObject : sysMonoBehaviour
 			}
 			else
 			{
-				sysJsonBehaviour.AddComponent(this.m_Model, dictionary);
+				sysJsonBehaviour.AddComponent(this.m_Model, setting);
 			}
 		}
 	}
@@ -1787,7 +1787,7 @@ public class appObject : sysMonoBehaviour
 		{
 			return;
 		}
-		bool flag = false;
+		bool doDrop = false;
 		if (dropType == appCommonParam.DropType.DAMAGE)
 		{
 			// The damage-drop chance is a percentage: a rate of 5 drops on about 5% of hits.
@@ -1795,13 +1795,13 @@ public class appObject : sysMonoBehaviour
 			{
 				return;
 			}
-			flag = true;
+			doDrop = true;
 		}
 		if (dropType == appCommonParam.DropType.DEAD)
 		{
-			flag = true;
+			doDrop = true;
 		}
-		if (flag)
+		if (doDrop)
 		{
 			appObjectData.DropBase.Box[] dropBoxes = appGimmickUtil.GetDropBoxes(this.elementBase, dropType);
 			if (dropBoxes != null && dropBoxes.Length > 0)
@@ -1809,7 +1809,7 @@ public class appObject : sysMonoBehaviour
 				appStageSetting.AreaInfo areaInfo = this.elementBase.GetAreaInfo();
 				if (areaInfo != null)
 				{
-					float num = 0f;
+					float openDelay = 0f;
 					for (int i = 0; i < dropBoxes.Length; i++)
 					{
 						appObjectData.DropBase.Box box = dropBoxes[i];
@@ -1849,12 +1849,12 @@ public class appObject : sysMonoBehaviour
 									{
 										appGimmickTreasureBox.SetAutoPower();
 									}
-									appGimmickTreasureBox.SetAutoOpen(true, num);
+									appGimmickTreasureBox.SetAutoOpen(true, openDelay);
 									appGimmickTreasureBox.SetDrawDepth(this.GetDrawDepth());
 									appCommon.instance.battleInfo.AddDropItemData(dropItem);
 									// Each further box opens 0.1–0.2 s after the previous one.
 									// Boxes from checkpoint objects are not thrown.
-									num += UnityEngine.Random.Range(0.1f, 0.2f);
+									openDelay += UnityEngine.Random.Range(0.1f, 0.2f);
 								}
 							}
 						}
@@ -2051,11 +2051,11 @@ public class appObject : sysMonoBehaviour
 	public Vector3 GetAirPos()
 	{
 		Vector3 pos = this.m_ElementBase.GetPos();
-		Vector3 vector = pos;
-		sysHitObject sysHitObject = this.CheckHitFloorDown(ref vector, pos, -1f, this.GetBodyRadius());
+		Vector3 floorPos = pos;
+		sysHitObject sysHitObject = this.CheckHitFloorDown(ref floorPos, pos, -1f, this.GetBodyRadius());
 		if (sysHitObject != null)
 		{
-			pos.y = vector.y + this.m_ElementBase.GetMoveAirHeight();
+			pos.y = floorPos.y + this.m_ElementBase.GetMoveAirHeight();
 		}
 		return pos;
 	}
@@ -2063,12 +2063,12 @@ public class appObject : sysMonoBehaviour
 	public Vector3 GetGroundPos()
 	{
 		Vector3 pos = this.m_ElementBase.GetPos();
-		Vector3 vector = pos;
+		Vector3 floorPos = pos;
 		// Searches up to 100 units down. With no floor the current height is kept.
-		sysHitObject sysHitObject = this.CheckHitFloor(ref vector, pos, -100f, this.GetBodyRadius());
+		sysHitObject sysHitObject = this.CheckHitFloor(ref floorPos, pos, -100f, this.GetBodyRadius());
 		if (sysHitObject != null)
 		{
-			pos.y = vector.y;
+			pos.y = floorPos.y;
 		}
 		return pos;
 	}
@@ -2076,11 +2076,11 @@ public class appObject : sysMonoBehaviour
 	public Vector3 GetGroundDownPos()
 	{
 		Vector3 pos = this.m_ElementBase.GetPos();
-		Vector3 vector = pos;
-		sysHitObject sysHitObject = this.CheckHitFloorDown(ref vector, pos, -1f, this.GetBodyRadius());
+		Vector3 floorPos = pos;
+		sysHitObject sysHitObject = this.CheckHitFloorDown(ref floorPos, pos, -1f, this.GetBodyRadius());
 		if (sysHitObject != null)
 		{
-			pos.y = vector.y;
+			pos.y = floorPos.y;
 		}
 		return pos;
 	}
@@ -2193,18 +2193,18 @@ public class appObject : sysMonoBehaviour
 					hitWork = new appObject.HitWork();
 					sysHitObject.SetUserObject(hitWork);
 				}
-				string[] array = userData.Split(new char[]
+				string[] tags = userData.Split(new char[]
 				{
 					'|'
 				});
-				for (int j = 0; j < array.Length; j++)
+				for (int j = 0; j < tags.Length; j++)
 				{
-					if (array[j].IndexOf("rate") != -1)
+					if (tags[j].IndexOf("rate") != -1)
 					{
-						string stringPickup = sysHelper.GetStringPickup(array[j], '[', ']');
-						float num = 1f;
-						float.TryParse(stringPickup, out num);
-						hitWork.dmgRate = num;
+						string stringPickup = sysHelper.GetStringPickup(tags[j], '[', ']');
+						float dmgRate = 1f;
+						float.TryParse(stringPickup, out dmgRate);
+						hitWork.dmgRate = dmgRate;
 					}
 				}
 			}
@@ -2289,15 +2289,15 @@ public class appObject : sysMonoBehaviour
 	{
 		if (this.m_DamageHit.hits != null)
 		{
-			List<sysHitObject> list = new List<sysHitObject>();
+			List<sysHitObject> weakHits = new List<sysHitObject>();
 			for (int i = 0; i < this.m_DamageHit.hits.Length; i++)
 			{
 				if (this.m_DamageHit.hits[i].GetUserData().IndexOf("weak") != -1)
 				{
-					list.Add(this.m_DamageHit.hits[i]);
+					weakHits.Add(this.m_DamageHit.hits[i]);
 				}
 			}
-			return list.ToArray();
+			return weakHits.ToArray();
 		}
 		return null;
 	}
@@ -2445,15 +2445,15 @@ public class appObject : sysMonoBehaviour
 			this.m_WallFreeze = false;
 			this.m_FloorFreeze = false;
 		}
-		Vector3 vector = this.m_ElementBase.GetPos();
+		Vector3 pos = this.m_ElementBase.GetPos();
 		if (this.m_HitGeoReceiver != null)
 		{
-			Vector3 intersection = vector;
-			float z = vector.z;
+			Vector3 intersection = pos;
+			float z = pos.z;
 			sysHitObject sysHitObject = null;
 			if (!this.m_WallFreeze)
 			{
-				sysHitObject = this.CheckHitWall(ref intersection, vector, this.m_MoveVct.x, this.GetBodyRadius());
+				sysHitObject = this.CheckHitWall(ref intersection, pos, this.m_MoveVct.x, this.GetBodyRadius());
 				if (sysHitObject != null)
 				{
 					this.m_WallHit = sysHitObject.result;
@@ -2461,27 +2461,27 @@ public class appObject : sysMonoBehaviour
 					// On a wall hit the object advances only 30% of the way to the contact point.
 					// For example, a contact 1 unit away moves it 0.3, so it closes in over
 					// several frames rather than snapping.
-					vector += (intersection - vector) * 0.3f;
+					pos += (intersection - pos) * 0.3f;
 				}
 				else
 				{
 					// With no wall in the way the wall test is frozen. It resumes only when
 					// something clears m_WallFreeze, such as horizontal motion or a SetPos.
 					this.m_WallFreeze = true;
-					vector = intersection;
+					pos = intersection;
 				}
 			}
 			else
 			{
-				vector = intersection;
+				pos = intersection;
 			}
 			if (this.IsIgnoreGrv())
 			{
 				this.m_FloorFreeze = false;
 				this.m_FloorHit.Clear();
-				intersection.x = vector.x;
-				intersection.y = vector.y + this.m_MoveVct.y;
-				intersection.z = vector.z;
+				intersection.x = pos.x;
+				intersection.y = pos.y + this.m_MoveVct.y;
+				intersection.z = pos.z;
 			}
 			else if (this.isGroundMode || !this.m_AirFlying)
 			{
@@ -2493,7 +2493,7 @@ public class appObject : sysMonoBehaviour
 					// below.
 					if (this.m_HitCheckFloor && this.m_MoveVct.y < 0.01f)
 					{
-						sysHitObject = this.CheckHitFloor(ref intersection, vector, this.m_MoveVct.y, this.GetBodyRadius());
+						sysHitObject = this.CheckHitFloor(ref intersection, pos, this.m_MoveVct.y, this.GetBodyRadius());
 						if (sysHitObject != null)
 						{
 							this.m_FloorHit = sysHitObject.result;
@@ -2504,21 +2504,21 @@ public class appObject : sysMonoBehaviour
 						}
 						else
 						{
-							intersection.y = vector.y + this.m_MoveVct.y;
+							intersection.y = pos.y + this.m_MoveVct.y;
 						}
 					}
 					else
 					{
-						intersection.x = vector.x;
-						intersection.y = vector.y + this.m_MoveVct.y;
-						intersection.z = vector.z;
+						intersection.x = pos.x;
+						intersection.y = pos.y + this.m_MoveVct.y;
+						intersection.z = pos.z;
 					}
 				}
 				else if (this.m_HitCheckFloor)
 				{
-					intersection.x = vector.x;
-					intersection.y = vector.y;
-					intersection.z = vector.z;
+					intersection.x = pos.x;
+					intersection.y = pos.y;
+					intersection.z = pos.z;
 					this.ResetUpperMove();
 				}
 			}
@@ -2528,16 +2528,16 @@ public class appObject : sysMonoBehaviour
 				// in CalcMove, so vertical speed is zeroed every frame.
 				this.m_FloorFreeze = false;
 				this.m_FloorHit.Clear();
-				intersection.x = vector.x;
-				intersection.y = vector.y + this.m_MoveVct.y;
-				intersection.z = vector.z;
+				intersection.x = pos.x;
+				intersection.y = pos.y + this.m_MoveVct.y;
+				intersection.z = pos.z;
 				this.ResetUpperMove();
 			}
-			vector = intersection;
+			pos = intersection;
 			// Depth is not changed by collision; z is restored to the value read before the tests.
-			vector.z = z;
+			pos.z = z;
 		}
-		this.m_ElementBase.SetPos(vector);
+		this.m_ElementBase.SetPos(pos);
 		if (this.m_HitGeo != null)
 		{
 			this.m_HitGeo.SetSleep(false);
@@ -2868,11 +2868,11 @@ public class appObject : sysMonoBehaviour
 			{
 				return this.m_Action.Request(actionName, null);
 			}
-			string[] array = actionName.Split(new char[]
+			string[] parts = actionName.Split(new char[]
 			{
 				':'
 			}, StringSplitOptions.RemoveEmptyEntries);
-			return this.m_Action.Request(array[0], array[1]);
+			return this.m_Action.Request(parts[0], parts[1]);
 		}
 		return false;
 	}
@@ -2900,11 +2900,11 @@ public class appObject : sysMonoBehaviour
 			{
 				return this.m_Action.RequestForce(actionName, null);
 			}
-			string[] array = actionName.Split(new char[]
+			string[] parts = actionName.Split(new char[]
 			{
 				':'
 			}, StringSplitOptions.RemoveEmptyEntries);
-			return this.m_Action.RequestForce(array[0], array[1]);
+			return this.m_Action.RequestForce(parts[0], parts[1]);
 		}
 		return false;
 	}
@@ -3131,13 +3131,13 @@ public class appObject : sysMonoBehaviour
 	/// </summary>
 	private void InitializeGambitCoroutine()
 	{
-		bool flag = false;
+		bool needsCoroutine = false;
 		int i = 0;
 		int count = this.m_ElementBase.gambit.List.Count;
 		while (i < count)
 		{
-			this.CheckGambitCoroutine(this.m_ElementBase.gambit.List[i], ref flag);
-			if (flag)
+			this.CheckGambitCoroutine(this.m_ElementBase.gambit.List[i], ref needsCoroutine);
+			if (needsCoroutine)
 			{
 				this.isGambitCoroutine = true;
 				this.m_GambitCoroutine = this.GambitCoroutine();
@@ -3206,10 +3206,10 @@ public class appObject : sysMonoBehaviour
 	public virtual void UpdateGambitForce(appGambitCondition.Type conditionType)
 	{
 		this.m_ElementBase.OnGambitEvent(conditionType);
-		List<appGambitCommand> list = this.m_ElementBase.UpdateGambit(true, conditionType);
-		if (list != null)
+		List<appGambitCommand> commands = this.m_ElementBase.UpdateGambit(true, conditionType);
+		if (commands != null)
 		{
-			foreach (appGambitCommand current in list)
+			foreach (appGambitCommand current in commands)
 			{
 				current.Execute(this.m_ElementBase);
 			}
@@ -3254,43 +3254,43 @@ public class appObject : sysMonoBehaviour
 	/// </summary>
 	protected virtual void _SetDisp(bool sw)
 	{
-		GameObject gameObject = (!(this.m_DrawModel != null)) ? this.m_Model : this.m_DrawModel;
-		if (gameObject != null)
+		GameObject model = (!(this.m_DrawModel != null)) ? this.m_Model : this.m_DrawModel;
+		if (model != null)
 		{
 			if (sw)
 			{
-				MeshRenderer[] componentsInChildren = gameObject.GetComponentsInChildren<MeshRenderer>();
-				for (int i = 0; i < componentsInChildren.Length; i++)
+				MeshRenderer[] meshRenderers = model.GetComponentsInChildren<MeshRenderer>();
+				for (int i = 0; i < meshRenderers.Length; i++)
 				{
-					componentsInChildren[i].enabled = true;
+					meshRenderers[i].enabled = true;
 				}
-				SkinnedMeshRenderer[] componentsInChildren2 = gameObject.GetComponentsInChildren<SkinnedMeshRenderer>();
-				for (int j = 0; j < componentsInChildren2.Length; j++)
+				SkinnedMeshRenderer[] skinnedRenderers = model.GetComponentsInChildren<SkinnedMeshRenderer>();
+				for (int j = 0; j < skinnedRenderers.Length; j++)
 				{
-					componentsInChildren2[j].enabled = true;
+					skinnedRenderers[j].enabled = true;
 				}
-				sysEffectParticle[] componentsInChildren3 = gameObject.GetComponentsInChildren<sysEffectParticle>();
-				for (int k = 0; k < componentsInChildren3.Length; k++)
+				sysEffectParticle[] particles = model.GetComponentsInChildren<sysEffectParticle>();
+				for (int k = 0; k < particles.Length; k++)
 				{
-					componentsInChildren3[k].DrawEnable();
+					particles[k].DrawEnable();
 				}
 			}
 			else
 			{
-				MeshRenderer[] componentsInChildren4 = gameObject.GetComponentsInChildren<MeshRenderer>();
-				for (int l = 0; l < componentsInChildren4.Length; l++)
+				MeshRenderer[] meshRenderers = model.GetComponentsInChildren<MeshRenderer>();
+				for (int l = 0; l < meshRenderers.Length; l++)
 				{
-					componentsInChildren4[l].enabled = false;
+					meshRenderers[l].enabled = false;
 				}
-				SkinnedMeshRenderer[] componentsInChildren5 = gameObject.GetComponentsInChildren<SkinnedMeshRenderer>();
-				for (int m = 0; m < componentsInChildren5.Length; m++)
+				SkinnedMeshRenderer[] skinnedRenderers = model.GetComponentsInChildren<SkinnedMeshRenderer>();
+				for (int m = 0; m < skinnedRenderers.Length; m++)
 				{
-					componentsInChildren5[m].enabled = false;
+					skinnedRenderers[m].enabled = false;
 				}
-				sysEffectParticle[] componentsInChildren6 = gameObject.GetComponentsInChildren<sysEffectParticle>();
-				for (int n = 0; n < componentsInChildren6.Length; n++)
+				sysEffectParticle[] particles = model.GetComponentsInChildren<sysEffectParticle>();
+				for (int n = 0; n < particles.Length; n++)
 				{
-					componentsInChildren6[n].DrawDisable();
+					particles[n].DrawDisable();
 				}
 			}
 		}
@@ -3610,14 +3610,14 @@ public class appObject : sysMonoBehaviour
 		appObjectData.AssetBase asset = this.m_ElementBase.dataBase.GetAsset();
 		if (asset != null)
 		{
-			string[] array = asset.GetDeadModelNames();
-			if (array != null && array.Length > 0)
+			string[] deadModelNames = asset.GetDeadModelNames();
+			if (deadModelNames != null && deadModelNames.Length > 0)
 			{
-				GameObject[] array2 = this.m_DrawModels;
-				for (int i = 0; i < array2.Length; i++)
+				GameObject[] drawModels = this.m_DrawModels;
+				for (int i = 0; i < drawModels.Length; i++)
 				{
-					GameObject gameObject = array2[i];
-					if (gameObject.name == array[n])
+					GameObject drawModel = drawModels[i];
+					if (drawModel.name == deadModelNames[n])
 					{
 						return true;
 					}
@@ -3768,20 +3768,20 @@ public class appObject : sysMonoBehaviour
 		}
 		this.m_Materials.Clear();
 		MeshRenderer[] componentsInChildren = this.m_DrawModel.GetComponentsInChildren<MeshRenderer>();
-		MeshRenderer[] array = componentsInChildren;
-		for (int i = 0; i < array.Length; i++)
+		MeshRenderer[] meshRenderers = componentsInChildren;
+		for (int i = 0; i < meshRenderers.Length; i++)
 		{
-			MeshRenderer meshRenderer = array[i];
+			MeshRenderer meshRenderer = meshRenderers[i];
 			for (int j = 0; j < meshRenderer.materials.Length; j++)
 			{
 				this.m_Materials.Add(meshRenderer.materials[j]);
 			}
 		}
 		SkinnedMeshRenderer[] componentsInChildren2 = this.m_DrawModel.GetComponentsInChildren<SkinnedMeshRenderer>();
-		SkinnedMeshRenderer[] array2 = componentsInChildren2;
-		for (int k = 0; k < array2.Length; k++)
+		SkinnedMeshRenderer[] skinnedRenderers = componentsInChildren2;
+		for (int k = 0; k < skinnedRenderers.Length; k++)
 		{
-			SkinnedMeshRenderer skinnedMeshRenderer = array2[k];
+			SkinnedMeshRenderer skinnedMeshRenderer = skinnedRenderers[k];
 			for (int l = 0; l < skinnedMeshRenderer.materials.Length; l++)
 			{
 				this.m_Materials.Add(skinnedMeshRenderer.materials[l]);
@@ -3807,10 +3807,10 @@ public class appObject : sysMonoBehaviour
 		string result = string.Empty;
 		this.m_Materials.Clear();
 		MeshRenderer[] componentsInChildren = this.m_DrawModel.GetComponentsInChildren<MeshRenderer>();
-		MeshRenderer[] array = componentsInChildren;
-		for (int i = 0; i < array.Length; i++)
+		MeshRenderer[] meshRenderers = componentsInChildren;
+		for (int i = 0; i < meshRenderers.Length; i++)
 		{
-			MeshRenderer meshRenderer = array[i];
+			MeshRenderer meshRenderer = meshRenderers[i];
 			for (int j = 0; j < meshRenderer.materials.Length; j++)
 			{
 				meshRenderer.materials[j].shader = shader;
@@ -3818,10 +3818,10 @@ public class appObject : sysMonoBehaviour
 			}
 		}
 		SkinnedMeshRenderer[] componentsInChildren2 = this.m_DrawModel.GetComponentsInChildren<SkinnedMeshRenderer>();
-		SkinnedMeshRenderer[] array2 = componentsInChildren2;
-		for (int k = 0; k < array2.Length; k++)
+		SkinnedMeshRenderer[] skinnedRenderers = componentsInChildren2;
+		for (int k = 0; k < skinnedRenderers.Length; k++)
 		{
-			SkinnedMeshRenderer skinnedMeshRenderer = array2[k];
+			SkinnedMeshRenderer skinnedMeshRenderer = skinnedRenderers[k];
 			for (int l = 0; l < skinnedMeshRenderer.materials.Length; l++)
 			{
 				skinnedMeshRenderer.materials[l].shader = shader;
@@ -3889,13 +3889,13 @@ public class appObject : sysMonoBehaviour
 		if (info != null)
 		{
 			this.m_CountdownDispTime = (float)info.dispTime;
-			float num = this.CalcAttackInterval();
-			this.m_CountdownStartTime = num - this.m_CountdownDispTime - info.timeOffset;
+			float interval = this.CalcAttackInterval();
+			this.m_CountdownStartTime = interval - this.m_CountdownDispTime - info.timeOffset;
 			this.m_CountdownOffsetTime = info.timeOffset;
 			if (this.m_CountdownStartTime <= 0f)
 			{
 				this.m_CountdownStartTime = 0f;
-				this.m_CountdownDispTime = num - info.timeOffset;
+				this.m_CountdownDispTime = interval - info.timeOffset;
 			}
 			this.m_CountdownElapse = 0f;
 			this.m_CountDownEnabled = true;
@@ -3917,8 +3917,8 @@ public class appObject : sysMonoBehaviour
 	public virtual void UpdateAttackCount()
 	{
 		this.m_CountdownElapse += sysTimerManager.DeltaTime;
-		float num = this.dispTime;
-		this.DispUiAttackCount(0f <= num && num <= this.m_CountdownDispTime, num);
+		float dispTime = this.dispTime;
+		this.DispUiAttackCount(0f <= dispTime && dispTime <= this.m_CountdownDispTime, dispTime);
 	}
 
 	/// <summary>
@@ -4205,14 +4205,14 @@ public class appObject : sysMonoBehaviour
 		string fieldString = valueList.GetFieldString("effect");
 		Vector3 fieldVector = valueList.GetFieldVector3("offset");
 		float fieldFloat = valueList.GetFieldFloat("rot");
-		Transform transform = null;
+		Transform attachTrans = null;
 		if (valueList.HasField("attach"))
 		{
-			string fieldString2 = valueList.GetFieldString("attach", null);
-			GameObject gameObject = NGUIUtil.FindChildAll(base.gameObject, fieldString2);
-			if (gameObject != null)
+			string attachName = valueList.GetFieldString("attach", null);
+			GameObject attachObj = NGUIUtil.FindChildAll(base.gameObject, attachName);
+			if (attachObj != null)
 			{
-				transform = gameObject.transform;
+				attachTrans = attachObj.transform;
 			}
 		}
 		int fieldInt = action.valueList.GetFieldInt("mode");
@@ -4223,34 +4223,34 @@ public class appObject : sysMonoBehaviour
 			switch (effectType)
 			{
 			case appObject.Effect.ATTACK:
-				if (transform != null)
+				if (attachTrans != null)
 				{
-					this.CreateEffect_Attack(fieldString, transform, fieldVector, fieldFloat);
+					this.CreateEffect_Attack(fieldString, attachTrans, fieldVector, fieldFloat);
 				}
 				break;
 			case appObject.Effect.ATTACK_TRAIL:
-				if (transform != null)
+				if (attachTrans != null)
 				{
-					this.CreateEffect_AttackTrail(fieldString, transform, fieldVector, fieldFloat);
+					this.CreateEffect_AttackTrail(fieldString, attachTrans, fieldVector, fieldFloat);
 				}
 				break;
 			case appObject.Effect.FOOT_SMOKE:
 				this.CreateEffect_FootSmoke();
 				break;
 			case appObject.Effect.DASH:
-				if (transform != null)
+				if (attachTrans != null)
 				{
 					Vector3 fieldVector2 = valueList.GetFieldVector3("dirc");
-					this.CreateEffect_Dash(fieldString, transform, fieldVector2);
+					this.CreateEffect_Dash(fieldString, attachTrans, fieldVector2);
 				}
 				break;
 			default:
-				if (transform != null)
+				if (attachTrans != null)
 				{
 					bool fieldBool = valueList.GetFieldBool("syncPos", false);
 					bool fieldBool2 = valueList.GetFieldBool("syncRot", false);
 					bool fieldBool3 = valueList.GetFieldBool("syncDirc", false);
-					sysEffect sysEffect = appEffectFactory.Create(fieldString, transform, fieldBool, fieldBool2);
+					sysEffect sysEffect = appEffectFactory.Create(fieldString, attachTrans, fieldBool, fieldBool2);
 					if (sysEffect != null)
 					{
 						// With syncDirc the offset is authored for facing right. When facing left
@@ -4311,12 +4311,12 @@ public class appObject : sysMonoBehaviour
 				});
 			}
 		}
-		else if (transform != null)
+		else if (attachTrans != null)
 		{
 			bool fieldBool5 = valueList.GetFieldBool("syncPos", false);
 			bool fieldBool6 = valueList.GetFieldBool("syncRot", false);
 			bool fieldBool7 = valueList.GetFieldBool("syncDirc", false);
-			sysEffect sysEffect3 = appEffectFactory.Create(fieldString, transform, fieldBool5, fieldBool6);
+			sysEffect sysEffect3 = appEffectFactory.Create(fieldString, attachTrans, fieldBool5, fieldBool6);
 			if (sysEffect3 != null)
 			{
 				if (fieldBool7 && this.IsDispDircLeft())
@@ -4818,27 +4818,27 @@ public class appObject : sysMonoBehaviour
 		if (attackParam.param.damageProjectile.isValid)
 		{
 			appAttackParam.DamageProjectile damageProjectile = attackParam.param.damageProjectile;
-			Vector3 vector = this.GetPosDrawOffset();
+			Vector3 spawnPos = this.GetPosDrawOffset();
 			Vector3 posOffset = damageProjectile.posOffset;
-			Vector3 vector2 = vector;
+			Vector3 targetPos = spawnPos;
 			Vector3 targetOffset = damageProjectile.targetOffset;
-			GameObject gameObject = null;
+			GameObject attachObj = null;
 			sysHitController.Result result = null;
-			bool flag = false;
-			gameObject = attackParam.attachObj;
-			if (gameObject != null)
+			bool isDirShot = false;
+			attachObj = attackParam.attachObj;
+			if (attachObj != null)
 			{
-				vector = gameObject.transform.position;
+				spawnPos = attachObj.transform.position;
 			}
 			// Spawn offsets are authored for facing right and are mirrored when facing left.
 			if (this.IsDispDircLeft())
 			{
 				posOffset.x *= -1f;
 			}
-			vector += posOffset;
+			spawnPos += posOffset;
 			if (damageProjectile.targetType == appAttackParam.DamageProjectile.TargetType.DIRC_CHARA)
 			{
-				vector2 = vector;
+				targetPos = spawnPos;
 				if (targetOffset == Vector3.zero)
 				{
 					// A zero offset would put the aim point on the spawn point and leave no
@@ -4849,53 +4849,53 @@ public class appObject : sysMonoBehaviour
 				{
 					targetOffset.x *= -1f;
 				}
-				vector2 += targetOffset;
-				flag = true;
+				targetPos += targetOffset;
+				isDirShot = true;
 			}
 			else if (damageProjectile.targetType == appAttackParam.DamageProjectile.TargetType.DIRC_WORLD)
 			{
-				vector2 = vector + targetOffset;
-				flag = true;
+				targetPos = spawnPos + targetOffset;
+				isDirShot = true;
 			}
 			else if (damageProjectile.targetType == appAttackParam.DamageProjectile.TargetType.DIRC_DISP)
 			{
 				// DIRC_DISP aims 0.01 along the facing direction, giving a direction only;
 				// distance plays no part.
-				vector2 = vector + this.GetDispDirc() * 0.01f;
-				flag = true;
+				targetPos = spawnPos + this.GetDispDirc() * 0.01f;
+				isDirShot = true;
 			}
 			else
 			{
-				bool flag2 = false;
+				bool retriedFlipped = false;
 				if (atkInfo.attackHit != null)
 				{
 					result = atkInfo.attackHit.GetResultAi(this.GetPos(), this.IsDispDircRight());
 					if (result != null && appObjectUtil.IsAlive(result))
 					{
-						vector2 = result.result.intersection;
+						targetPos = result.result.intersection;
 					}
 					else
 					{
 						// For boss groups that are flipped or angled, and for the nine-tails boss,
-						// the target search is retried facing the other way. flag2 then also
+						// the target search is retried facing the other way. retriedFlipped then also
 						// inverts the offset mirroring below.
 						appCharaBossActGrp appCharaBossActGrp = this as appCharaBossActGrp;
 						if (appCharaBossActGrp != null)
 						{
 							if (appCharaBossActGrp.BattleModeDispFlipHH || appCharaBossActGrp.BattleModeAngleOffset != 0f)
 							{
-								flag2 = true;
+								retriedFlipped = true;
 							}
 							if (appCharaBossActGrp is appCharaBossNineTails)
 							{
-								flag2 = true;
+								retriedFlipped = true;
 							}
-							if (flag2)
+							if (retriedFlipped)
 							{
 								result = atkInfo.attackHit.GetResultAi(this.GetPos(), !this.IsDispDircRight());
 								if (result != null && appObjectUtil.IsAlive(result))
 								{
-									vector2 = result.result.intersection;
+									targetPos = result.result.intersection;
 								}
 							}
 						}
@@ -4907,67 +4907,67 @@ public class appObject : sysMonoBehaviour
 				{
 					if (atkInfo.attackPos != Vector3.zero)
 					{
-						vector2 = atkInfo.attackPos;
+						targetPos = atkInfo.attackPos;
 					}
 					else if (atkInfo.attackHit != null)
 					{
-						vector2 = atkInfo.attackHit.GetRange(this.GetPosOffset(), this.IsDispDircRight());
-						flag = true;
+						targetPos = atkInfo.attackHit.GetRange(this.GetPosOffset(), this.IsDispDircRight());
+						isDirShot = true;
 					}
 					else
 					{
 						return;
 					}
 				}
-				if (!flag2 && this.IsDispDircLeft())
+				if (!retriedFlipped && this.IsDispDircLeft())
 				{
 					targetOffset.x *= -1f;
 				}
-				else if (flag2 && !this.IsDispDircLeft())
+				else if (retriedFlipped && !this.IsDispDircLeft())
 				{
 					targetOffset.x *= -1f;
 				}
-				vector2 += targetOffset;
+				targetPos += targetOffset;
 				// MINE spawns the projectile at the target and aims it further along the same
 				// line. It is not treated as a direction shot, so floor following is skipped.
 				if (damageProjectile.posType == appAttackParam.DamageProjectile.PosType.MINE)
 				{
-					Vector3 b = vector2 - vector;
-					vector = vector2;
-					vector2 = vector + b;
-					flag = false;
+					Vector3 aimDelta = targetPos - spawnPos;
+					spawnPos = targetPos;
+					targetPos = spawnPos + aimDelta;
+					isDirShot = false;
 				}
 			}
 			// Direction shots that follow the floor are turned to run along the floor line: the
 			// normal rotated 90° toward the facing side. A flat floor normal (0,1) gives (1,0)
 			// facing right and (−1,0) facing left.
-			if (flag && damageProjectile.followFloor)
+			if (isDirShot && damageProjectile.followFloor)
 			{
 				sysHitObject.GeoLine floorHitResultLine = this.GetFloorHitResultLine();
 				if (floorHitResultLine != null)
 				{
 					Vector3 norm = floorHitResultLine.norm;
-					Vector3 vector4 = norm;
+					Vector3 floorDir = norm;
 					if (this.IsDispDircRight())
 					{
-						vector4.x = norm.y;
-						vector4.y = -norm.x;
+						floorDir.x = norm.y;
+						floorDir.y = -norm.x;
 					}
 					else if (this.IsDispDircLeft())
 					{
-						vector4.x = -norm.y;
-						vector4.y = norm.x;
+						floorDir.x = -norm.y;
+						floorDir.y = norm.x;
 					}
-					vector2 = vector + vector4.normalized;
+					targetPos = spawnPos + floorDir.normalized;
 				}
 			}
 			// The attach object is passed on only for ATTACH positioning; other types spawn free
 			// of it.
 			if (damageProjectile.posType != appAttackParam.DamageProjectile.PosType.ATTACH)
 			{
-				gameObject = null;
+				attachObj = null;
 			}
-			this.AttackProjectile(atkInfo.damageType, specialParam, attackParam, gameObject, vector, vector2, result);
+			this.AttackProjectile(atkInfo.damageType, specialParam, attackParam, attachObj, spawnPos, targetPos, result);
 		}
 		else if (atkInfo.attackHit != null && attackParam.param.damage.dmgType == appAttackParam.DamageType.RANGE)
 		{
@@ -5318,17 +5318,17 @@ public class appObject : sysMonoBehaviour
 				this.m_SlowTime = 0f;
 				return false;
 			}
-			float num = 1f;
+			float normalRate = 1f;
 			this.m_TimerSlow = this.m_SlowRate;
 			if (this.m_SlowNowTime < this.m_SlowTime_S)
 			{
 				float t = this.m_SlowNowTime / this.m_SlowTime_S;
-				this.m_TimerSlow = num + (this.m_SlowRate - num) * t;
+				this.m_TimerSlow = normalRate + (this.m_SlowRate - normalRate) * t;
 			}
 			else if (this.m_SlowNowTime > this.m_SlowTime_E)
 			{
 				float t2 = (this.m_SlowNowTime - this.m_SlowTime_E) / (this.m_SlowTime - this.m_SlowTime_E);
-				this.m_TimerSlow = this.m_SlowRate + (num - this.m_SlowRate) * t2;
+				this.m_TimerSlow = this.m_SlowRate + (normalRate - this.m_SlowRate) * t2;
 			}
 		}
 		return false;
@@ -5621,13 +5621,13 @@ public class appObject : sysMonoBehaviour
 
 	protected virtual void OnRecover(List<appObject.RecoverMessage> msgs)
 	{
-		float num = 0f;
+		float recovered = 0f;
 		for (int i = 0; i < msgs.Count; i++)
 		{
-			num = this.OnRecoverImpl(msgs[i]);
-			if (num > 0f)
+			recovered = this.OnRecoverImpl(msgs[i]);
+			if (recovered > 0f)
 			{
-				this.OnRecoverLife(msgs[i], num);
+				this.OnRecoverLife(msgs[i], recovered);
 			}
 			if (!msgs[i].isValid)
 			{
@@ -5646,11 +5646,11 @@ public class appObject : sysMonoBehaviour
 		msg.timer += sysTimerManager.DeltaTime;
 		if (msg.timer >= msg.interval * (float)msg.num)
 		{
-			float num = this.OnRecoverValue(msg) * appObject.RECOVER_RATE;
-			num = this.OnRecoverReaction(msg, num);
+			float amount = this.OnRecoverValue(msg) * appObject.RECOVER_RATE;
+			amount = this.OnRecoverReaction(msg, amount);
 			msg.RecoverEvent();
 			msg.num++;
-			return num;
+			return amount;
 		}
 		return 0f;
 	}
@@ -5721,29 +5721,29 @@ public class appObject : sysMonoBehaviour
 	/// </summary>
 	protected virtual void OnDamage(List<appObject.DamageMessage> msgs)
 	{
-		float num = 0f;
+		float totalDamage = 0f;
 		for (int i = 0; i < msgs.Count; i++)
 		{
 			if (msgs[i] != null)
 			{
-				float num2 = this.OnDamageImpl(msgs[i]);
+				float damage = this.OnDamageImpl(msgs[i]);
 				appCharaBoss appCharaBoss = msgs[i].sender as appCharaBoss;
 				// Damage dealt by a boss is summed for its statistics, split into guarded and
 				// just-guarded amounts when this object is guarding.
 				if (appCharaBoss != null)
 				{
-					appCharaBoss.AddSendDamageSum(num2);
+					appCharaBoss.AddSendDamageSum(damage);
 					appCharaAction_Guard appCharaAction_Guard = this.action.current as appCharaAction_Guard;
 					if (appCharaAction_Guard != null)
 					{
-						appCharaBoss.AddSendGuardDamageSum(num2);
+						appCharaBoss.AddSendGuardDamageSum(damage);
 						if (appCharaAction_Guard.CheckJustGuard())
 						{
-							appCharaBoss.AddSendJustGuardDamageSum(num2);
+							appCharaBoss.AddSendJustGuardDamageSum(damage);
 						}
 					}
 				}
-				num += num2;
+				totalDamage += damage;
 				if (!msgs[i].isValid)
 				{
 					msgs[i].RemoveEvent();
@@ -5757,9 +5757,9 @@ public class appObject : sysMonoBehaviour
 				i--;
 			}
 		}
-		if (num > 0f)
+		if (totalDamage > 0f)
 		{
-			this.OnDamageLifeDown(this.m_DamageMessageReg, num);
+			this.OnDamageLifeDown(this.m_DamageMessageReg, totalDamage);
 		}
 		if (this.m_DamageMessageReg.isValid)
 		{
@@ -5780,8 +5780,8 @@ public class appObject : sysMonoBehaviour
 		if (msg.timer >= current.dmg.interval)
 		{
 			msg.timer -= current.dmg.interval;
-			float num = this.OnDamageValue(msg) * appObject.DAMAGE_RATE;
-			num = this.OnDamageReaction(msg, num);
+			float damage = this.OnDamageValue(msg) * appObject.DAMAGE_RATE;
+			damage = this.OnDamageReaction(msg, damage);
 			msg.DamageEvent(this);
 			current.hitNum++;
 			// After the last hit of the current Param the message moves to the next Param. With a
@@ -5790,7 +5790,7 @@ public class appObject : sysMonoBehaviour
 			{
 				msg.activeNo++;
 			}
-			return num;
+			return damage;
 		}
 		return 0f;
 	}
@@ -5814,9 +5814,9 @@ public class appObject : sysMonoBehaviour
 		float pow = current.pow;
 		float num = 1f;
 		float num2 = 1f;
-		float num3 = 1f;
-		float num4 = 1f;
-		float num5 = 1f;
+		float attrRate = 1f;
+		float killerRate = 1f;
+		float guardRate = 1f;
 		if (msg.sender != null)
 		{
 			appTeamPlayer player = msg.sender.GetPlayer();
@@ -5824,40 +5824,40 @@ public class appObject : sysMonoBehaviour
 			{
 				return 0f;
 			}
-			num3 = appCommonParam.CalcAttrType(this.m_ElementBase.GetAttrType(), msg.current.dmg.attr);
-			num4 = appAbility.CalcKiller(this.m_ElementBase, msg.sender.ability);
+			attrRate = appCommonParam.CalcAttrType(this.m_ElementBase.GetAttrType(), msg.current.dmg.attr);
+			killerRate = appAbility.CalcKiller(this.m_ElementBase, msg.sender.ability);
 		}
-		num5 = appAbility.CalcGuard(this.m_Ability, msg.current);
+		guardRate = appAbility.CalcGuard(this.m_Ability, msg.current);
 		// Order of modifiers: a random bonus of 0–1%, then attribute, then killer ability. Next
 		// come damage cut, the damage-rate condition, and guard. After that, ×3 on a weak point
 		// and the hit box rate. num and num2 stay 1.
 		pow *= UnityEngine.Random.Range(1f, 1.01f);
-		pow *= num3;
-		pow *= num4;
+		pow *= attrRate;
+		pow *= killerRate;
 		pow *= num2;
 		pow *= num;
 		// The strongest damage cut wins and is floored at 0. A cut of 0.3 turns 100 into 70; a cut
 		// of 1 or more zeroes the damage.
-		float num6 = 1f - this.m_Condition.GetValueMax(appCondition.Type.DAMAGE_CUT);
-		if (num6 < 0f)
+		float cutRate = 1f - this.m_Condition.GetValueMax(appCondition.Type.DAMAGE_CUT);
+		if (cutRate < 0f)
 		{
-			num6 = 0f;
+			cutRate = 0f;
 		}
-		pow *= num6;
-		float num7 = this.m_Condition.CalcValue(appCondition.Type.DAMAGE_RATE, 1f);
+		pow *= cutRate;
+		float conditionRate = this.m_Condition.CalcValue(appCondition.Type.DAMAGE_RATE, 1f);
 		// A damage-rate result of zero or below is treated as no change (1).
-		if (num7 <= 0f)
+		if (conditionRate <= 0f)
 		{
-			num7 = 1f;
+			conditionRate = 1f;
 		}
-		pow *= num7;
+		pow *= conditionRate;
 		// A negative running value becomes 1 before guard and weak-point factors. For example, 70
 		// with a weak point hit gives 210.
 		if (pow < 0f)
 		{
 			pow = 1f;
 		}
-		pow *= num5;
+		pow *= guardRate;
 		if (msg.isWeak)
 		{
 			pow *= 3f;
@@ -5885,16 +5885,16 @@ public class appObject : sysMonoBehaviour
 		{
 			this.m_DamageMessageReg.SetMessage(msg, damage);
 		}
-		bool flag = false;
+		bool isGuarding = false;
 		if (this.IsAction(appCharaAction.Type.GUARD))
 		{
-			flag = true;
+			isGuarding = true;
 		}
 		if (this.IsDefaultLayer())
 		{
-			this.OnDamageReactionSe(msg, flag, damage);
+			this.OnDamageReactionSe(msg, isGuarding, damage);
 		}
-		if (flag)
+		if (isGuarding)
 		{
 			this.CreateEffect_Hit(appAttackParam.EffectType.GUARD, msg.pos, msg.vct);
 		}
@@ -5906,12 +5906,12 @@ public class appObject : sysMonoBehaviour
 		{
 			this.CreateEffect_Hit(msg.current.dmg.hitEffect, msg.pos, msg.vct);
 		}
-		bool flag2 = true;
+		bool canReact = true;
 		if (this.m_Ability.HasType(appAbility.Type.ACTION_SUPERARMOR))
 		{
-			flag2 = false;
+			canReact = false;
 		}
-		if (flag2 && !string.IsNullOrEmpty(msg.current.dmg.reaction) && this.RequestAction(msg.current.dmg.reaction))
+		if (canReact && !string.IsNullOrEmpty(msg.current.dmg.reaction) && this.RequestAction(msg.current.dmg.reaction))
 		{
 			this.m_DamageMessageReg.SetMessage(msg, damage);
 		}
@@ -6029,13 +6029,13 @@ public class appObject : sysMonoBehaviour
 			bodyCenter.y += UnityEngine.Random.Range(-bodyRadius, bodyRadius);
 			if (msg != null)
 			{
-				float num = 0.8f;
-				float num2 = 0.8f;
+				float spreadX = 0.8f;
+				float spreadY = 0.8f;
 				// With a message the number is placed near the hit point instead of the body
 				// center: up to 0.8 left or right and 0.1–0.8 above.
 				bodyCenter = msg.pos;
-				bodyCenter.x += UnityEngine.Random.Range(-num, num);
-				bodyCenter.y += UnityEngine.Random.Range(0.1f, num2);
+				bodyCenter.x += UnityEngine.Random.Range(-spreadX, spreadX);
+				bodyCenter.y += UnityEngine.Random.Range(0.1f, spreadY);
 			}
 			appUIDamageCount.SetPos(bodyCenter);
 			appUIDamageCount.SetValue((int)damage);
@@ -6085,14 +6085,14 @@ public class appObject : sysMonoBehaviour
 			float bodyRadius = this.GetBodyRadius();
 			Vector3 pos = this.GetPos();
 			pos.x -= bodyRadius * 0.75f;
-			float num = 1f;
+			float heightRate = 1f;
 			float bodyHeight = this.GetBodyHeight();
 			if (bodyHeight >= 4f)
 			{
-				num = 0.5f;
+				heightRate = 0.5f;
 			}
 			msg.damageRecord.basePos = pos;
-			msg.damageRecord.height = bodyHeight * num;
+			msg.damageRecord.height = bodyHeight * heightRate;
 		}
 	}
 
@@ -6181,10 +6181,10 @@ public class appObject : sysMonoBehaviour
 
 	public sysEffect CreateEffect_Ganerate()
 	{
-		string text = "eff_enemy_appear";
+		string effectName = "eff_enemy_appear";
 		if (this.isAlly)
 		{
-			text = "eff_treasurebox_appear";
+			effectName = "eff_treasurebox_appear";
 			appSoundManager.instance.PlaySE("recoverLife", 0.25f);
 		}
 		else if (this.isLocalObject)
@@ -6195,7 +6195,7 @@ public class appObject : sysMonoBehaviour
 				appSoundManager.instance.PlaySE("sGimicAppear", 1f);
 			}
 		}
-		sysEffect result = appEffectFactory.Create(text, this.GetPosDrawOffset());
+		sysEffect result = appEffectFactory.Create(effectName, this.GetPosDrawOffset());
 		return result;
 	}
 
@@ -6215,10 +6215,10 @@ public class appObject : sysMonoBehaviour
 	{
 		if (transform == null)
 		{
-			GameObject gameObject = NGUIUtil.FindChildAll(base.gameObject, "b_hip");
-			if (gameObject != null)
+			GameObject hip = NGUIUtil.FindChildAll(base.gameObject, "b_hip");
+			if (hip != null)
 			{
-				transform = gameObject.transform;
+				transform = hip.transform;
 			}
 		}
 		// Converts to degrees with x negated, so a direction of (−1, 0) gives 0° and (1, 0) gives
@@ -6238,10 +6238,10 @@ public class appObject : sysMonoBehaviour
 	{
 		if (transform == null)
 		{
-			GameObject gameObject = NGUIUtil.FindChildAll(base.gameObject, "b_hip");
-			if (gameObject != null)
+			GameObject hip = NGUIUtil.FindChildAll(base.gameObject, "b_hip");
+			if (hip != null)
 			{
-				transform = gameObject.transform;
+				transform = hip.transform;
 			}
 		}
 		float z = Mathf.Atan2(dirc.y, -dirc.x) * 57.29578f;
@@ -6259,10 +6259,10 @@ public class appObject : sysMonoBehaviour
 	{
 		if (transform == null)
 		{
-			GameObject gameObject = NGUIUtil.FindChildAll(base.gameObject, "b_hip");
-			if (gameObject != null)
+			GameObject hip = NGUIUtil.FindChildAll(base.gameObject, "b_hip");
+			if (hip != null)
 			{
-				transform = gameObject.transform;
+				transform = hip.transform;
 			}
 		}
 		sysEffect sysEffect = appEffectFactory.Create("Eff_action_justguard_Lvup", transform, true, false);
@@ -6311,10 +6311,10 @@ public class appObject : sysMonoBehaviour
 	{
 		if (transform == null)
 		{
-			GameObject gameObject = NGUIUtil.FindChildAll(base.gameObject, "b_hip");
-			if (gameObject != null)
+			GameObject hip = NGUIUtil.FindChildAll(base.gameObject, "b_hip");
+			if (hip != null)
 			{
-				transform = gameObject.transform;
+				transform = hip.transform;
 			}
 		}
 		float z = Mathf.Atan2(dirc.y, -dirc.x) * 57.29578f;
@@ -6331,10 +6331,10 @@ public class appObject : sysMonoBehaviour
 	{
 		if (transform == null)
 		{
-			GameObject gameObject = NGUIUtil.FindChildAll(base.gameObject, "b_hip");
-			if (gameObject != null)
+			GameObject hip = NGUIUtil.FindChildAll(base.gameObject, "b_hip");
+			if (hip != null)
 			{
-				transform = gameObject.transform;
+				transform = hip.transform;
 			}
 		}
 		sysEffect sysEffect = appEffectFactory.Create(id, transform, true, false);
@@ -6350,10 +6350,10 @@ public class appObject : sysMonoBehaviour
 	{
 		if (transform == null)
 		{
-			GameObject gameObject = NGUIUtil.FindChildAll(base.gameObject, "b_head");
-			if (gameObject != null)
+			GameObject head = NGUIUtil.FindChildAll(base.gameObject, "b_head");
+			if (head != null)
 			{
-				transform = gameObject.transform;
+				transform = head.transform;
 			}
 		}
 		sysEffect sysEffect = appEffectFactory.Create(id, transform, true, false);
@@ -6629,13 +6629,13 @@ public class appObject : sysMonoBehaviour
 		}
 		if (this.m_LoadRequest != null)
 		{
-			AudioClip[] array = this.m_LoadRequest.LoadObjects<AudioClip>();
-			if (array != null && array.Length > 0)
+			AudioClip[] clips = this.m_LoadRequest.LoadObjects<AudioClip>();
+			if (clips != null && clips.Length > 0)
 			{
 				this.m_ClipDict = new Dictionary<string, AudioClip>();
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < clips.Length; i++)
 				{
-					this.m_ClipDict.Add(array[i].name, array[i]);
+					this.m_ClipDict.Add(clips[i].name, clips[i]);
 				}
 			}
 			this.AddAudoiClip(appObject.Sound.VOICE_DMG, this.m_LoadRequest.LoadObject<AudioClip>(sound.GetVoiceDmg() + ".ogg"));
