@@ -4599,14 +4599,14 @@ public class appGameMainView : sysViewBase
 				{
 					if (item_type == appCommonParam.ItemType.EVOLUTION)
 					{
-						appItemParam.EvolutionData evolutionData = appItemParam.GetEvolutionData((long)item.item_id);
+						appItemParam.EvolutionData evolutionData = appItemParam.GetEvolutionData(item.item_id);
 						atlasName = ((evolutionData != null) ? evolutionData.GetUiAtlas() : string.Empty);
 						spriteName = ((evolutionData != null) ? evolutionData.GetUiThumbnail() : string.Empty);
 					}
 				}
 				else
 				{
-					appItemParam.BuildupData buildupData = appItemParam.GetBuildupData((long)item.item_id);
+					appItemParam.BuildupData buildupData = appItemParam.GetBuildupData(item.item_id);
 					atlasName = ((buildupData != null) ? buildupData.GetUiAtlas() : string.Empty);
 					spriteName = ((buildupData != null) ? buildupData.GetUiThumbnail() : string.Empty);
 				}

@@ -3888,7 +3888,7 @@ public class appObject : sysMonoBehaviour
 		appAttackCountParam.Info info = attackCountParam.GetInfo(attackId);
 		if (info != null)
 		{
-			this.m_CountdownDispTime = (float)info.dispTime;
+			this.m_CountdownDispTime = info.dispTime;
 			float interval = this.CalcAttackInterval();
 			this.m_CountdownStartTime = interval - this.m_CountdownDispTime - info.timeOffset;
 			this.m_CountdownOffsetTime = info.timeOffset;
@@ -4656,8 +4656,7 @@ public class appObject : sysMonoBehaviour
 
 	public bool RequestAttackAction()
 	{
-		bool result = this.RequestAttackAction(null);
-		return result;
+		return this.RequestAttackAction(null);
 	}
 
 	public string GetAttackId()
@@ -6158,14 +6157,12 @@ public class appObject : sysMonoBehaviour
 
 	public sysEffect CreateEffect(string id, Vector3 pos, Vector3 dirc)
 	{
-		sysEffect result = appEffectFactory.Create(id, pos, dirc);
-		return result;
+		return appEffectFactory.Create(id, pos, dirc);
 	}
 
 	public sysEffect CreateEffect(string id, Vector3 pos)
 	{
-		sysEffect result = appEffectFactory.Create(id, pos);
-		return result;
+		return appEffectFactory.Create(id, pos);
 	}
 
 	public sysEffect CreateEffect_Heal()
@@ -6195,8 +6192,7 @@ public class appObject : sysMonoBehaviour
 				appSoundManager.instance.PlaySE("sGimicAppear", 1f);
 			}
 		}
-		sysEffect result = appEffectFactory.Create(effectName, this.GetPosDrawOffset());
-		return result;
+		return appEffectFactory.Create(effectName, this.GetPosDrawOffset());
 	}
 
 	public sysEffect CreateEffect_Hit(appAttackParam.EffectType effType, Vector3 pos, Vector3 dirc)
