@@ -313,14 +313,14 @@ public class appCharaPlayer : appChara {
             appTeamPlayer team = GetPlayer();
             if(team != null) {
                 //justガード時
-                bool isGookGuard = false;
+                bool isJustGuard = false;
                 appCharaAction_Guard guard = GetAction(appCharaAction.Type.GUARD) as appCharaAction_Guard;
                 if(guard != null && guard.CheckJustGuard() == true) {
-                    isGookGuard = true;
+                    isJustGuard = true;
                 }
                 //ガードバフ時
                 if(HasGuardBuff() == true) {
-                    if(isGookGuard == true) {
+                    if(isJustGuard == true) {
                         //リクエスト
                         int hitNum = team.RequestJustGuardBuff();
                         

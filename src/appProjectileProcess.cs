@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Unity calls the empty Start and Update, which have no effect on the object.
 /// </summary>
-public class apPProjectileProcess : MonoBehaviour {
+public class appProjectileProcess : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
