@@ -19,7 +19,7 @@ public class BattleJobTests
 		new GameObject("appTeamManager").AddComponent<appTeamManager>().Initialize();
 		appCommon.instance.battleInfo.Initialize();
 		appTeam team = appTeamManager.localTeam;
-		team.SetResource(MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(HomeJobServer.Data, "stages", stage))));
+		team.SetResource(MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(GameServerFixture.Data, "stages", stage))));
 		team.LoadMap(map, false);
 		team.LoadAreaMapAll(false);
 		team.SetupAreaMap();

@@ -6,11 +6,11 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class BattleLoseTests : IClassFixture<HomeJobServer>
+public class BattleLoseTests : IClassFixture<GameServerFixture>
 {
-	readonly HomeJobServer m_Server;
+	readonly GameServerFixture m_Server;
 
-	public BattleLoseTests(HomeJobServer server) { m_Server = server; }
+	public BattleLoseTests(GameServerFixture server) { m_Server = server; }
 
 	static string Label(string path) { GameObject go = Player.Find(path); return go == null ? null : go.GetComponent<UILabel>().text; }
 
@@ -29,7 +29,7 @@ public class BattleLoseTests : IClassFixture<HomeJobServer>
 		int orbs = NetworkTests.Login(NetworkTests.Signup("Player")).totalMoney;
 		// The tables the title downloads: quests, messages, tips.
 		Assert.True(appStageParam.Decode(StageTests.Table("masters", "stages.json")));
-		appMessageParam.Decode((IDictionary)MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(HomeJobServer.Data, "packs", "pack_messages", "message.txt"))));
+		appMessageParam.Decode((IDictionary)MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(GameServerFixture.Data, "packs", "pack_messages", "message.txt"))));
 		Assert.Null(appTipsParam.Decode(StageTests.Table("packs", "pack_tips", "tips.txt")));
 		Assert.False(appCommon.instance.IsBattleClear());
 		appStageParam.QuestData quest = appCommon.instance.battleInfo.questData = appStageParam.GetQuestData("62000101");

@@ -7,11 +7,11 @@ using UnityEngine;
 using Xunit;
 using static appNetworkElement;
 
-public class BattleResultTests : IClassFixture<HomeJobServer>
+public class BattleResultTests : IClassFixture<GameServerFixture>
 {
-	readonly HomeJobServer m_Server;
+	readonly GameServerFixture m_Server;
 
-	public BattleResultTests(HomeJobServer server) { m_Server = server; }
+	public BattleResultTests(GameServerFixture server) { m_Server = server; }
 
 	static IList Table(params string[] path) { return StageTests.Table(path); }
 
@@ -47,7 +47,7 @@ public class BattleResultTests : IClassFixture<HomeJobServer>
 		Assert.Null(appRarityParam.Decode(Table("masters", "rarity_tbl.json")));
 		Assert.Null(appItemParam.DecodeBuildupParam(Table("masters", "buildup_items.json")));
 		Assert.Null(appItemParam.DecodeEvolutionParam(Table("masters", "evolution_items.json")));
-		Assert.Null(appMessageParam.Decode((IDictionary)MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(HomeJobServer.Data, "packs", "pack_messages", "message.txt")))));
+		Assert.Null(appMessageParam.Decode((IDictionary)MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(GameServerFixture.Data, "packs", "pack_messages", "message.txt")))));
 
 		// The quest run as the battle sends it: every box the start rolled picked up, its crystal among them.
 		const uint quest = 61000102;

@@ -10,7 +10,7 @@ public class BattleShotTests
 	internal static void LoadShots()
 	{
 		sysJson table = new sysJson();
-		table.Decode(-1, File.ReadAllText(Path.Combine(HomeJobServer.Data, "packs", "pack_projectile", "projectiles.txt")));
+		table.Decode(-1, File.ReadAllText(Path.Combine(GameServerFixture.Data, "packs", "pack_projectile", "projectiles.txt")));
 		appProjectileParam.Initialize();
 		Assert.Null(appProjectileParam.DecodeParam(table));
 	}

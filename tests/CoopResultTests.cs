@@ -6,11 +6,11 @@ using UnityEngine;
 using Xunit;
 using static appGameParam.BattleInfo;
 
-public class CoopResultTests : IClassFixture<HomeJobServer>
+public class CoopResultTests : IClassFixture<GameServerFixture>
 {
-	readonly HomeJobServer m_Server;
+	readonly GameServerFixture m_Server;
 
-	public CoopResultTests(HomeJobServer server) { m_Server = server; }
+	public CoopResultTests(GameServerFixture server) { m_Server = server; }
 
 	/// <summary>Touches and taps the page's button, as a player does until the page has played, until the next shows.</summary>
 	static void Next(string button, string next, appGameResultWindowView view)
@@ -61,7 +61,7 @@ public class CoopResultTests : IClassFixture<HomeJobServer>
 		Assert.Null(appBossParam.DecodeSetting(StageTests.Table("packs", "pack_bosssettings", "boss_settings.txt")));   // the download cleared them
 		Assert.Null(appBossParam.DecodeParam(StageTests.Table("masters", "bosses.json")));
 		appTeam team = appTeamManager.localTeam;
-		team.SetResource(MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(HomeJobServer.Data, "stages", "610001.json"))));
+		team.SetResource(MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(GameServerFixture.Data, "stages", "610001.json"))));
 		team.LoadMap("69000001", false);
 		team.LoadAreaMapAll(false);
 		team.SetupAreaMap();

@@ -10,15 +10,15 @@ using static appNetworkElement;
 
 /// <summary>One server for the class on a copy of its data whose new user also holds a unit at its last level, a low unit
 /// and three evolution items; its Photon setting names a port of its own.</summary>
-public sealed class HomeJobServer : IDisposable
+public sealed class GameServerFixture : IDisposable
 {
 	public static readonly string Data = Path.Combine(TestUtil.Root, "stubs", "GameServer", "data");
 	public readonly int PhotonPort = TestUtil.FreePort();
 	public readonly JObject Rules = JObject.Parse(File.ReadAllText(Path.Combine(Data, "server.json")));
 	readonly ServerProcess m_Server;
-	readonly string m_Dir = Path.Combine(Path.GetTempPath(), "homejobs-" + Guid.NewGuid().ToString("N"));
+	readonly string m_Dir = Path.Combine(Path.GetTempPath(), "gameserver-" + Guid.NewGuid().ToString("N"));
 
-	public HomeJobServer()
+	public GameServerFixture()
 	{
 		foreach (string f in Directory.GetFiles(Data, "*", SearchOption.AllDirectories))
 		{
@@ -35,11 +35,11 @@ public sealed class HomeJobServer : IDisposable
 	public void Dispose() { m_Server.Dispose(); Directory.Delete(m_Dir, true); }
 }
 
-public class HomeJobTests : IClassFixture<HomeJobServer>
+public class HomeJobTests : IClassFixture<GameServerFixture>
 {
-	readonly HomeJobServer m_Server;
+	readonly GameServerFixture m_Server;
 
-	public HomeJobTests(HomeJobServer server) { m_Server = server; }
+	public HomeJobTests(GameServerFixture server) { m_Server = server; }
 
 	/// <summary>A fresh engine on this server, with no chara table loaded (an earlier test's table, without its downloads,
 	/// would have the game read every unit back as its default character).</summary>
@@ -48,7 +48,7 @@ public class HomeJobTests : IClassFixture<HomeJobServer>
 
 	static T Call<T>(appNetworkElement api) { return TestUtil.Call<T>(api); }
 	static DataChara[] Units() { return Call<appNetElm_CharList.Response>(new appNetElm_CharList()).user_chars; }
-	static JArray Master(string name) { return JArray.Parse(File.ReadAllText(Path.Combine(HomeJobServer.Data, "masters", name + ".json"))); }
+	static JArray Master(string name) { return JArray.Parse(File.ReadAllText(Path.Combine(GameServerFixture.Data, "masters", name + ".json"))); }
 
 	[Fact]
 	public void ReceivedMailHandsOverItsPresent()

@@ -7,16 +7,16 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class ShopGachaJobTests : IClassFixture<HomeJobServer>
+public class ShopGachaJobTests : IClassFixture<GameServerFixture>
 {
 	/// <summary>The message sets these windows are pushed under (the texts themselves are the texts' job).</summary>
 	const string Messages = "{\"Ui\": {\"Shop\": {\"RecoverStamina\": {\"title\": [\"\"]}, \"ExtendBox\": {\"title\": [\"\"], \"success\": [\"<n>\"]},"
 		+ " \"Purchase\": {\"price\": [\"<n> yen\"], \"cancelTitle\": [\"\"]}}}, \"Stage\": {}, \"Chara\": {}, \"Item\": {}, \"Ability\": {}, \"Gimmick\": {}}";
 
-	readonly HomeJobServer m_Server;
+	readonly GameServerFixture m_Server;
 	sysViewController m_Views;
 
-	public ShopGachaJobTests(HomeJobServer server) { m_Server = server; }
+	public ShopGachaJobTests(GameServerFixture server) { m_Server = server; }
 
 	/// <summary>A new player at home as the title leaves one: logged in, the information list and the download list read.</summary>
 	appNetworkElement.DataUser Home()
@@ -60,7 +60,7 @@ public class ShopGachaJobTests : IClassFixture<HomeJobServer>
 		Until(() => Layer() == layer && (!settle || m_Views.GetCurrentView().isInput), name + " did not lead to " + layer);
 	}
 
-	static IList Table(params string[] path) { return (IList)MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(HomeJobServer.Data, Path.Combine(path)))); }
+	static IList Table(params string[] path) { return (IList)MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(GameServerFixture.Data, Path.Combine(path)))); }
 	static string Text(string path) { return Player.Find(path).GetComponent<UILabel>().text; }
 
 	[Fact]

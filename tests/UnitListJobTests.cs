@@ -7,14 +7,14 @@ using UnityEngine;
 using Xunit;
 using static appNetworkElement;
 
-public class UnitListJobTests : IClassFixture<HomeJobServer>
+public class UnitListJobTests : IClassFixture<GameServerFixture>
 {
-	readonly HomeJobServer m_Server;
+	readonly GameServerFixture m_Server;
 	sysScene m_Scene;
 
-	public UnitListJobTests(HomeJobServer server) { m_Server = server; }
+	public UnitListJobTests(GameServerFixture server) { m_Server = server; }
 
-	static IList Table(params string[] path) { return (IList)MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(HomeJobServer.Data, Path.Combine(path)))); }
+	static IList Table(params string[] path) { return (IList)MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(GameServerFixture.Data, Path.Combine(path)))); }
 
 	/// <summary>A new player on the empty scene with the character table loaded and its units read back as the home does.</summary>
 	DataUser NewPlayer()

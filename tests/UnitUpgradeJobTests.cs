@@ -7,15 +7,15 @@ using UnityEngine;
 using Xunit;
 using static appNetworkElement;
 
-public class UnitUpgradeJobTests : IClassFixture<HomeJobServer>
+public class UnitUpgradeJobTests : IClassFixture<GameServerFixture>
 {
-	readonly HomeJobServer m_Server;
+	readonly GameServerFixture m_Server;
 
-	public UnitUpgradeJobTests(HomeJobServer server) { m_Server = server; }
+	public UnitUpgradeJobTests(GameServerFixture server) { m_Server = server; }
 
 	static object Table(params string[] path)
 	{
-		return MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(HomeJobServer.Data, Path.Combine(path))));
+		return MiniJSON.Json.Deserialize(File.ReadAllText(Path.Combine(GameServerFixture.Data, Path.Combine(path))));
 	}
 
 	/// <summary>A new player of the server on a scene, with the tables the home scene loads for these screens, its units and
