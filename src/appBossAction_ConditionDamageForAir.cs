@@ -44,11 +44,6 @@ public class appBossAction_ConditionDamageForAir : appBossAction_ConditionDamage
 
             m_Owner.PlayAnim(ANIM_FALL, 1.0f);
             m_Phase = (int)ProcessPhase.FALL;
-
-            if( boss != null )
-            {
-                boss.ResetDizzy(type);
-            }
         }
     }
 

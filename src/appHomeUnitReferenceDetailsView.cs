@@ -251,10 +251,7 @@ public class appHomeUnitReferenceDetailsView : sysViewBase
 
 		if(m_BtnContainer != null)
 		{
-			if(m_BtnContainer.RootObject != null)
-			{
-				Object.Destroy(m_BtnContainer.RootObject);
-			}
+			m_BtnContainer.Release();
 			m_BtnContainer = null;
 		}
 	}
