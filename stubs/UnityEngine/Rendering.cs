@@ -92,7 +92,7 @@ namespace UnityEngine
 			set { Instance(); if (m_Materials.Length == 0) m_Materials = new Material[1]; m_Materials[0] = value; }
 		}
 
-		// The materials this renderer shares with others (its own copies once material has been read).
+		// The material this renderer shares with others (its own copy once material has been read).
 		public Material sharedMaterial { get { return m_Materials.Length > 0 ? m_Materials[0] : null; } }
 
 		public Material[] materials
