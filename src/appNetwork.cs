@@ -488,16 +488,15 @@ public class appNetwork : sysNetwork
 			}
 		}
 
-		// A message from the server response takes priority over the table. The table's notice
-		// type is applied only when the server sent no message, so a server message always gets a
-		// plain OK dialog.
+		// A message from the server response takes priority over the table's text. The table's
+		// notice type applies either way, so a server message keeps its return to title or retry.
 		if (resultStatusInfo != null)
 		{
 			messages = resultStatusInfo.titleText;
+			errNotice = resultStatusInfo.errorNotice;
 			if (string.IsNullOrEmpty(messagesMinor))
 			{
 				messagesMinor = resultStatusInfo.descText;
-				errNotice = resultStatusInfo.errorNotice;
 			}
 		}
 		else

@@ -1,7 +1,11 @@
 // The game's network code against the game server stand-in: sign-up and login through the appNetwork queue, then one
-// quest prepared, started and finished with the stamina and coins the stage's tables name.
+// quest prepared, started and finished with the stamina and coins the stage's tables name; and an error reply that carries the server's own message.
 using System;
 using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading;
+using UnityEngine;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -68,5 +72,45 @@ public class NetworkTests
 			Assert.Equal((int)quest["exp"], finish.experience);
 			Assert.Equal(1L, finish.user_quest_group.clear_flags & 1);
 		}
+	}
+
+	[Fact]
+	public void ExpiredSessionWithTheServersMessageStillReturnsToTheTitle()
+	{
+		// A server that answers every call with session expired (10003) and a message of its own.
+		string url = "http://127.0.0.1:" + TestUtil.FreePort();
+		HttpListener http = new HttpListener();
+		http.Prefixes.Add(url + "/");
+		http.Start();
+		new Thread(() =>
+		{
+			try
+			{
+				while (true)
+				{
+					HttpListenerContext ctx = http.GetContext();
+					byte[] body = Encoding.UTF8.GetBytes("{\"result\":10003,\"time\":" + DateTimeOffset.UtcNow.ToUnixTimeSeconds()
+						+ ",\"maintenance_count\":0,\"next_maintenance_time\":0,\"notifies\":[],\"message\":\"Your session has expired.\"}");
+					ctx.Response.ContentType = "application/json; charset=utf-8";
+					ctx.Response.OutputStream.Write(body, 0, body.Length);
+					ctx.Response.Close();
+				}
+			}
+			catch (Exception) { }   // the listener stopped
+		}) { IsBackground = true }.Start();
+		try
+		{
+			TestUtil.ResetEngine();
+			appNetwork.ChangeHostApi(url);
+			TestUtil.LoadScene("empty");
+			EngineHost.loadLevel = Player.LoadScene;   // the return to the title builds the title scene as the player does
+			appNetwork.instance.RequestAdd(new appNetElm_UserLogin(new appNetElm_UserLogin.Request { uuid = "u", device_token = "test" }));
+			GameObject ok = null;
+			Assert.True(TestUtil.Frames(() => (ok = Player.Find("OkButton")) != null), Player.Screen());
+			TestUtil.Frames(() => false, 1.5);   // until the window takes input
+			UICamera.Tap(ok);
+			Assert.True(TestUtil.Frames(() => sysSceneManager.instance.current is appTitleScene), Player.Screen());
+		}
+		finally { http.Stop(); EngineHost.loadLevel = null; }
 	}
 }
