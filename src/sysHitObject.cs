@@ -476,9 +476,8 @@ public class sysHitObject
 	//	更新（絶対座標系からの変化をそのまま変換）
 	public virtual void UpdateFixPos(Matrix4x4 m)
 	{
-		// Negates the Y-row Z-column entry, so the Z input no longer adds to Y in the same way.
-		// Because m is passed by value, the caller's matrix is unchanged.
-		m.m13 = -m.m13;		// Z軸反転
+		// Negates the Z translation. Because m is passed by value, the caller's matrix is unchanged.
+		m.m23 = -m.m23;		// Z軸反転
 		
 		// オフセットを変換
 		m_Pos = m.MultiplyPoint3x4(m_Offset);

@@ -56,4 +56,18 @@ public class HitTests
 			sysHitController.Destroy();
 		}
 	}
+
+	// A hit fixed to a transform's matrix: the world's Z is turned over, X and Y are kept.
+	[Fact]
+	public void FixedPositionFromAMatrixTurnsOverZOnly()
+	{
+		TestUtil.ResetEngine();
+		sysHitController.Create();
+		sysHitObject hit = Make("AABB", sysHitController.AddController(), sysHitObject.Category.ENEMY_DAMAGE, sysHitObject.Category.PLAYER_ATTACK, Vector3.zero);
+		GameObject bone = new GameObject("bone");
+		bone.transform.position = new Vector3(1f, 2f, 3f);
+		hit.UpdateFixPos(bone.transform.localToWorldMatrix);
+		Assert.Equal(new Vector3(1f, 2f, -3f), hit.GetPos());
+		sysHitController.Destroy();
+	}
 }
