@@ -538,9 +538,7 @@ public static class sysHelper
 	{
 		float	marginX = (m_GUIScreen.x - m_GUIScreenFix.x) / 2;
 		float	marginY = (m_GUIScreen.y - m_GUIScreenFix.y) / 2;
-		// The margin minus the coordinate, not the coordinate minus the margin. The result is
-		// mirrored and is not the exact inverse of GUIScreenToScreen.
-		return new Vector2(marginX - x, marginY - y);
+		return new Vector2(x - marginX, y - marginY);
 	}
 
 	/// <summary>

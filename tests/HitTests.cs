@@ -70,4 +70,15 @@ public class HitTests
 		Assert.Equal(new Vector3(1f, 2f, -3f), hit.GetPos());
 		sysHitController.Destroy();
 	}
+
+	// A point on the screen taken back to the game's 640x960 layout lands where it was put, as a touch on it would.
+	[Fact]
+	public void MainScreenPointGoesBackToTheGUIPointItCameFrom()
+	{
+		sysHelper.GUIScreen_Begin(640f, 960f);
+		Vector2 main = sysHelper.GUIScreenToMainScreen(100f, 200f);
+		Vector2 gui = sysHelper.MainScreenToGUIScreen(main.x, main.y);
+		Assert.Equal(100f, gui.x, 3);
+		Assert.Equal(200f, gui.y, 3);
+	}
 }
