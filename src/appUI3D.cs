@@ -80,10 +80,10 @@ public class appUI3D : sysMonoBehaviour
 
 	public virtual void Close()
 	{
-		m_OpenCloseCtrl.Close();
-		// The callback is set after Close has run, so when there is no close tween OnClosed has
-		// already fired and this widget's OnClosed does not run for that close.
+		// The callback is set before Close runs, so OnClosed also runs when there is no close
+		// tween and the close ends at once.
 		m_OpenCloseCtrl.ClosedEvent = OnClosed;
+		m_OpenCloseCtrl.Close();
 	}
 
 	/// <summary>

@@ -47,4 +47,17 @@ public class UiTests
 		Assert.Same(button, view.sender);
 		controller.Release();
 	}
+
+	// The tap effect (appUITouchPos) has no close tween: its Open closes it at once, and that close frees it for the UI
+	// root's pool (isRelease), which takes it back on its next update.
+	[Fact]
+	public void TapEffectClosedWithoutATweenIsFreed()
+	{
+		EngineHost.Reset();
+		GameObject root = new GameObject("UI Root");
+		new GameObject("Anchor3D").transform.parent = root.transform;
+		root.AddComponent<appUIRootContainer>();
+		appUITouchPos tap = new GameObject(appUITouchPos.key).AddComponent<appUITouchPos>();   // its Awake opens it
+		Assert.True(tap.isRelease);
+	}
 }
