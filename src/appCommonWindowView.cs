@@ -1171,8 +1171,7 @@ public class appCommonWindowView : appUIWindowViewBase
 				{
 					continue;
 				}
-				// なぜか
-				container.dataIcon.ChangeDispType(appUICharaDataIcon.DispType.LEVEL);
+				container.dataIcon.ChangeDispType(type);
 			}
 		}
 		// InitializeIcon calls this with LEVEL after it builds the icons, so any type set before
