@@ -271,9 +271,10 @@ public class appUiHomeCharaInfo
 	{
 		appNetworkElement.DataChara data;
 		// If the character is not in local data, the whole panel is hidden instead of showing
-		// stale values.
+		// stale values; a known one shows it again.
 		if(appPlayerPrefs.TryGetCharaData(charaDataId, out data))
 		{
+			SetActive(true);
 			Setup(data);
 		}
 		else

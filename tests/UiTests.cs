@@ -60,4 +60,21 @@ public class UiTests
 		appUITouchPos tap = new GameObject(appUITouchPos.key).AddComponent<appUITouchPos>();   // its Awake opens it
 		Assert.True(tap.isRelease);
 	}
+
+	// The unit panel (appUiHomeCharaInfo, the home's Unit_Status) set up by a unit id: an id the player has no unit of hides
+	// it, and the next id, the player's unit, shows it again.
+	[Fact]
+	public void UnitPanelHiddenForAnUnknownUnitShowsAgainForAKnownOne()
+	{
+		TestUtil.ResetEngine();
+		appNetworkElement.DataChara[] units = appPlayerPrefs.charaDatas;
+		appPlayerPrefs.charaDatas = new[] { new appNetworkElement.DataChara { id = 1001, char_id = 10100101, level = 1 } };
+		GameObject panel = new GameObject("Unit_Status");
+		appUiHomeCharaInfo info = new appUiHomeCharaInfo(panel);
+		info.Setup(1002L);
+		Assert.False(panel.activeSelf);
+		info.Setup(1001L);
+		appPlayerPrefs.charaDatas = units;
+		Assert.True(panel.activeSelf);
+	}
 }
