@@ -720,7 +720,7 @@ public class appHomeEventQuestDetailsView : sysViewBase
             {
                 foreach (appUICharaDataIcon uiChara in m_Icons)
                 {
-                    uiChara.Update();
+                    uiChara.Release();
                 }
                 m_Icons = null;
             }
