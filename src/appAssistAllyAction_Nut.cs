@@ -69,7 +69,7 @@ public class appAssistAllyAction_Nut : appCharaAction
 
             if(kobuns == null || kobuns.Length <= 0)
             {
-                m_Owner.RequestAction("erase");
+                m_Owner.RequestAction("dead");
                 return;
             }
         }

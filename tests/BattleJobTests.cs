@@ -102,4 +102,22 @@ public class BattleJobTests
 		Assert.True(TestUtil.Frames(() => !appCommon.instance.battleInfo.isPause), "not resumed; " + Player.Screen());
 		Assert.False(sysPauseProc.Default.isPaused);
 	}
+
+	/// <summary>An assist ally with no followers erases itself as its first action begins.</summary>
+	[Fact]
+	public void AssistAllyWithoutFollowersErasesItself()
+	{
+		appStageSetting stage = LoadHardStage();
+		// An ally of no model (its load is skipped), as the game's assist allies are.
+		Assert.Null(appCharaParam.DecodeSetting((System.Collections.IList)MiniJSON.Json.Deserialize("[{\"id\": 11900001, \"category\": 1, \"base\": {\"class\": \"\", \"gambit\": \"\"}}]")));
+		Assert.Null(appCharaParam.DecodeParam((System.Collections.IList)MiniJSON.Json.Deserialize("[{\"id\": 11900001, \"category\": 1, \"base\": {\"attr\": 1, \"rare\": 1}, "
+			+ "\"levels\": [{\"lv\": 1, \"life\": 60, \"atk\": 10, \"def\": 2, \"heal\": 0, \"spd\": 1.0, \"mov\": 0.8}]}]")));
+		new GameObject("appBattleEvent").AddComponent<appBattleEvent>();   // as the game scene has it
+		appAssistAllyElement ally = new appAssistAllyElement(appCharaParam.GetData("11900001"));
+		ally.Initialize("ally", stage.GetObjectLayer(), appObject.Side.ALLY, 1, "11900001");
+		ally.Setup(stage.GetAreaInfo(0));
+		appObject owner = ally.Instantiate(true);
+		Assert.True(TestUtil.Frames(() => owner.isValid || ally.GetOwner() == null), "ally not set up");
+		Assert.True(TestUtil.Frames(() => ally.GetOwner() == null, 0.5), "ally not erased, action " + owner.GetActionType());   // before it falls out of the stage (about 3 s)
+	}
 }
