@@ -91,8 +91,8 @@ public class appCharaEnemyUndead : appCharaEnemy
 		{
 		//!蘇生.
 		case appGambitCommand.Type.ACTION_1:
-			// A wakeup is accepted only while the current action is DEAD; otherwise the command is
-			// ignored.
+			// A wakeup is accepted only while the current action is DEAD or START; otherwise the
+			// command is ignored.
 			this.RequestWakeup();
 			break;
 		//!蘇生以外はここで処理.
@@ -184,8 +184,9 @@ public class appCharaEnemyUndead : appCharaEnemy
 	// 復帰アクションリクエスト
 	public bool RequestWakeup()
 	{
-		// Assumes m_Action and its current action are set; a request outside DEAD returns false.
-		if (m_Action.current.type == (int)appCharaAction.Type.DEAD)
+		// Assumes m_Action and its current action are set; a request outside DEAD and START (the
+		// collapse and the corpse) returns false.
+		if (m_Action.current.type == (int)appCharaAction.Type.DEAD || m_Action.current.type == (int)appCharaAction.Type.START)
 		{
 			this.m_IsRequestWakeup = true;
 			return true;

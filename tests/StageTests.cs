@@ -94,4 +94,57 @@ public class StageTests
 		info.UpdateClearTarget();
 		Assert.True(appCommon.instance.IsBattleClear());
 	}
+
+	/// <summary>An undead lying as a corpse (its START action) rises on its gambit's ACTION_1; its model is the goblin's, named
+	/// in the game server's download list.</summary>
+	[Fact]
+	public void UndeadCorpseRisesOnItsGambitAction()
+	{
+		using (GameServerFixture server = new GameServerFixture())
+		{
+			LoadBattleTables();
+			appNetwork.ChangeHostApi(server.Url);
+			NetworkTests.Login(NetworkTests.Signup("Player"));
+			appAsset.instance.StartDownloadAll();   // the download list, which names the characters' models
+			TestUtil.Frames(() => false, 0.5);
+			Assert.True(TestUtil.Frames(() => !appAsset.instance.IsBusy(), 30), "no download list");
+			// The goblin as an undead: its setting with that class under a new id, and its record.
+			IDictionary setting = FindId(Table("packs", "pack_settings", "chara_settings.txt"), 11102101);
+			setting["id"] = 11900002L;
+			((IDictionary)setting["base"])["class"] = "Undead";   // appCharaEnemy + class
+			IDictionary record = FindId(Table("masters", "charas.json"), 11102101);
+			record["id"] = 11900002L;
+			Assert.Null(appCharaParam.DecodeSetting(new ArrayList { setting }));
+			Assert.Null(appCharaParam.DecodeParam(new ArrayList { record }));
+			appObjectLayer.Create();
+			new GameObject("appCharaManager").AddComponent<appCharaManager>().Initialize();
+			new GameObject("appTeamManager").AddComponent<appTeamManager>().Initialize();
+			appCommon.instance.battleInfo.Initialize();
+			appTeam team = appTeamManager.localTeam;
+			team.SetResource(MiniJSON.Json.Deserialize(("{'maps':[{'id':'9','areas':[{'id':1,'offset':[0,0,0],'end':[20,0,0],"
+				+ "'geo':[{'name':'ground','enable':true,'static':true,'category':26,'mask':[6,7,12,17,22],'scl':[1,1,1],'floor':[{'attr':0,'st':[-10,0,0],'ed':[40,0,0]}]}],'elements':["
+				+ "{'guid':'u','kind':'chara','id':'11900002','pos':[6,0],'gambit':{'list':[{'enabled':true,'cond':{'type':'NONE'},'cmd':['ACTION_1']}]}}]}]}]}").Replace('\'', '"')));
+			team.LoadMap("9", false);
+			team.LoadAreaMapAll(false);
+			team.SetupAreaMap();
+
+			sysHitBehaviourGeoLine floor = new GameObject("stage").AddComponent<sysHitBehaviourGeoLine>();   // the ground, as its stage (appStage) sets it up
+			floor.Initialize(team.GetObjectLayer().hitController, team.stageSetting.GetAreaInfo(0).hitGeo);
+			floor.Calc(Vector3.zero, Vector3.one, true);
+
+			appObjectElement undead = team.stageSetting.FindElement(0, "u");
+			undead.Instantiate(true);
+			Assert.True(TestUtil.Frames(() => undead.GetOwner() is appCharaEnemyUndead && undead.GetOwner().IsAction(appCharaAction.Type.START)), "no corpse");
+			Assert.False(undead.IsOption(appObjectElement.OPTION_STATE_1));
+			team.stageSetting.CallObject(o => { o.SetActionPause(false); o.SetGambitPause(false); });   // the battle's start (appGameMainView.StateMain_Begin)
+			// Risen (appChara.SetRevive): its revival played and the element marked.
+			Assert.True(TestUtil.Frames(() => undead.IsOption(appObjectElement.OPTION_STATE_1), 3), "still a corpse, action " + undead.GetOwner().GetActionType());
+		}
+	}
+
+	static IDictionary FindId(IList list, long id)
+	{
+		foreach (IDictionary d in list) if (System.Convert.ToInt64(d["id"]) == id) return d;
+		return null;
+	}
 }
