@@ -871,6 +871,7 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 		appNetElm_FriendEstablish.Request param = new appNetElm_FriendEstablish.Request();
 		// This targets the stored invite player, not an entry in m_FriendDatas.
 		param.friend_id = appPlayerPrefs.invitePlayerData.id;
+		m_ApplyTargetFriendId = param.friend_id;
 		
 		appNetElm_FriendEstablish elm = new appNetElm_FriendEstablish(param);
 		if(elm != null)
@@ -976,11 +977,8 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 						win.SetTitle(windowParam.GetString("isApplyTitle"));
 
 						string msg = windowParam.GetString("isApplyMsg");
-						FriendData friend = m_FriendDatas.Find ( (FriendData o) => {
-							return (o.user_id == m_ApplyTargetFriendId);
-						} );
-						if (friend != null) {
-							msg = msg.Replace( "<n>", friend.name);
+						if (appNetworkUtil.IsValidServerId(appPlayerPrefs.invitePlayerData.id)) {
+							msg = msg.Replace( "<n>", appPlayerPrefs.invitePlayerData.name);
 						}
 
 						win.SetMessage(msg);
@@ -1017,8 +1015,8 @@ public partial class appGameResultWindowView : appUIWindowViewBase
 	private void OnReceivedAccept()
 	{
 		appNetElm_FriendAccept.Request param = new appNetElm_FriendAccept.Request();
-		// This accepts the request from the user last targeted by OnFriendRequest. On the
-		// first-friend path, that id is not set there.
+		// This accepts the request from the user last targeted by OnFriendRequest, or on the
+		// first-friend path the invite player set by OnFirstFriendRequest.
 		param.friend_id = m_ApplyTargetFriendId;
 		
 		appNetElm_FriendAccept elm = new appNetElm_FriendAccept(param);
