@@ -393,6 +393,7 @@ public class appHomeOtherInviteView : appUIWindowViewBase {
 							dialog.SetButtonLabel(ms2.GetString("no"), (int)appCommonWindowView.WindowButtons.RIGHT);
 						}
 						dialog.SetOnDoubleLeft(new System.Action(OnReceivedAccept));
+						dialog.SetOnDoubleRight(new System.Action(() => { SetPhase(Phase.FailureBeFirstFriend); }));
 
 						viewController.Push(dialog.GetId(), dialog);
 						
