@@ -395,7 +395,8 @@ public class appBattleEventData_ObjectMultiLife : appBattleEventData.Request
 	public override appBattleEventData.Request Clone(int playerId)
 	{
 		appBattleEventData_ObjectMultiLife data = new appBattleEventData_ObjectMultiLife();
-		// attacker is not copied, so the clone keeps its default value.
+		// The target index is remapped for the receiving player, while attacker is copied unchanged.
+		data.attacker = attacker;
 		data.index = GetCloneIndex(playerId, index);
 		data.value = value;
 		return data;
