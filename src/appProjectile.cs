@@ -919,15 +919,14 @@ public class appProjectile : sysMonoBehaviour
 	public Vector3 GetPos()
 	{
 		// The position is cached. It is recomputed only after an offset setter has raised
-		// m_PosUpdate. Writes that bypass PosOffset or SetPosOffset would leave the cached value
-		// stale.
-		if (!m_PosUpdate) return m_BackupPos;
+		// m_PosUpdate, or on every call while synced to a source transform. Writes that bypass
+		// PosOffset or SetPosOffset would leave the cached value stale.
+		if (!m_PosUpdate && m_SrcTrans == null) return m_BackupPos;
 		m_PosUpdate = false;
 
 		if( m_SrcTrans != null ) {
-			// While synced to a source transform, the position follows that transform each time an
-			// offset changes. A move of the source alone does not refresh the cache until an
-			// offset is written again.
+			// While synced to a source transform, the position follows that transform, also when
+			// only the source moved.
 			m_BackupPos = m_SrcTrans.position + m_SyncOffset + PosOffset + PosOffset2 ;
 			return m_BackupPos;
 		}else{

@@ -61,6 +61,34 @@ public class BattleShotTests
 		Assert.True(TestUtil.Frames(() => shot.IsDead(), 5));   // its timer process ends it after 4 s
 	}
 
+	/// <summary>A stopping shot (action Stop) synced to its attacker's transform (appObject.AttackProjectile's ATTACH shot)
+	/// stays on it while the attacker moves.</summary>
+	[Fact]
+	public void StoppedShotFollowsTheTransformItIsSyncedTo()
+	{
+		appStageSetting stage = LoadHardStageAndShots();
+		sysJson table = new sysJson();
+		table.Decode(-1, "[{\"id\": 59001, \"worldHit\": false, \"reflect\": false, \"bound\": false, \"boundRate\": 0.5, \"hitStop\": false, \"startAction\": 0, " +
+			"\"mainAttr\": 1, \"mainDmgKind\": \"DEFAULT\", \"collider0\": { \"colType\": 1, \"enable\": true }, \"action\": [ { \"type\": 0, \"data\": { " +
+			"\"basicParam\": { \"startVelocity\": 0.0, \"additionalSpeed\": 0.0, \"brakeRate\": 0.0, \"gravityRate\": 0.0 }, \"hit0\": { \"radius\": [1.0, 1.0, 1.0] }, " +
+			"\"attack\": { \"damage\": 1.0, \"rangeAttack\": false } } } ], \"process\": [ { \"type\": 0 }, { \"type\": 0, \"timer\": 4.0 } ] }]");
+		Assert.Null(appProjectileParam.DecodeParam(table));
+		appObjectElement launcher = stage.FindElement(0, "g0003");
+		launcher.Instantiate(true);
+		Assert.True(TestUtil.Frames(() => launcher.GetOwner() != null && launcher.GetOwner().isValid));
+		appObject owner = launcher.GetOwner();
+
+		Transform source = new GameObject("attach").transform;
+		Vector3 from = owner.GetPosDrawOffset();
+		appProjectile shot = new GameObject("59001").AddComponent<appProjectile>();
+		shot.Initialize(owner.GetObjectLayer(), owner.elementBase, from, from + Vector3.left, appProjectileParam.GetData(59001));
+		shot.SetTransform(source, from - source.position);
+		TestUtil.Frames(() => false, 0.2);
+		source.position += Vector3.right * 3f;
+		TestUtil.Frames(() => false, 0.2);
+		Assert.Equal(from.x + 3f, shot.GetPos().x, 2);
+	}
+
 	/// <summary>The bomb, its area entered (appStageSetting.EnterArea unpauses it), counts down and throws its blow (50002), which flies.</summary>
 	[Fact]
 	public void BombCountsDownAndThrowsItsBlow()
