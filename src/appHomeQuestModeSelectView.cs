@@ -84,8 +84,7 @@ public class appHomeQuestModeSelectView : appUIWindowViewBase
 		m_BtnContainer.BindButtonToEvent("Btn_Solo", TouchEvent.SOLO, true);
 		m_BtnContainer.BindButtonToEvent("Btn_Multi", TouchEvent.MULTI, true);
 		m_BtnContainer.BindButtonToEvent("Btn_Around", TouchEvent.AROUND, true);
-		// Line is bound with false while the others pass true; its handler also stays on this
-		// screen instead of opening deck selection.
+		// Line is bound with false while the others pass true, so its button stays disabled.
 		m_BtnContainer.BindButtonToEvent("Btn_Line", TouchEvent.LINE, false);
 	}
 
@@ -160,7 +159,8 @@ public class appHomeQuestModeSelectView : appUIWindowViewBase
     {
         appCommon.instance.valueList.SetField("multi", true);
         appCommon.instance.valueList.SetField("multi_rec", true);
-        // Only sets the flags and plays the sound; the view stays open and nothing is pushed.
+        viewController.Pop();
+        viewController.ClosePush("deckSelect", new appHomeDeckSelectView("deckSelect", appHomeDeckSelectView.ViewMode.MISSION));
         appSoundManager.instance.PlaySE("btnNext", 1.0f);
 
         return false;
