@@ -129,12 +129,16 @@ public static class sysFileUtil
 
             byte[] cipBin = cipher.EncryptRijndael(buf);
 
-            // If encryption returns null, the plain buffer is written and the 0x0002 flag stays
-            // clear, so the output still decodes.
+            // If encryption returns null, null is returned, so the caller learns that the
+            // encryption it asked for did not happen.
             if (cipBin != null)
             {
                 buf = cipBin;
                 header.options |= 0x0002;				// 暗号化済みフラグ
+            }
+            else
+            {
+                return null;
             }
         }
         
@@ -213,11 +217,14 @@ public static class sysFileUtil
 
             byte[] plainBin = cipher.DecryptRijndael(buf, header.offset, header.length);
 
-            // If decryption returns null, buf is still the whole input, header included. The
-            // orgLength check below then works against that buffer.
+            // If decryption returns null, null is returned rather than the still encrypted input.
             if (plainBin != null)
             {
                 buf = plainBin;
+            }
+            else
+            {
+                return null;
             }
 
             // A negative orgLength, or one larger than the decrypted bytes, is rejected before

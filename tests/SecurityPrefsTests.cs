@@ -51,4 +51,12 @@ public class SecurityPrefsTests
 		EngineHost.dataPath = null;
 		Directory.Delete(dir, true);
 	}
+
+	// Encryption asked of sysFileUtil with no shared key fails in sysCipher: the caller gets null, not its data unencrypted.
+	[Fact]
+	public void BinaryEncodeWithoutAKeyDoesNotWritePlainData()
+	{
+		byte[] data = System.Text.Encoding.UTF8.GetBytes("{\"bgm\":0.5}");
+		Assert.Null(sysFileUtil.BinaryEncode(null, null, data, sysFileUtil.Options.ENCRYPT));
+	}
 }
