@@ -55,8 +55,8 @@ public class sysJson
 	public bool isInt		{ get { return type == Type.FLOAT; } }
 	public bool isFloat		{ get { return type == Type.FLOAT; } }
 	/// <summary>
-	/// A FLOAT holds exact digits in s_value only when it came from a long. l and Encode use those
-	/// digits instead of the float.
+	/// A FLOAT holds exact digits in s_value when it came from a long, or from an int or integer
+	/// text beyond MAX_FOAT. i, l and Encode use those digits instead of the float.
 	/// </summary>
 	public bool isLong		{ get { return type == Type.FLOAT && s_value != null; } }
 	public bool isString	{ get { return type == Type.STRING; } }
@@ -81,12 +81,14 @@ public class sysJson
 	public int i
 	{
 		// Truncates toward zero: 2.9 reads as 2, and -2.9 as -2.
-		get { return (int)f_value; }
+		get { return isLong ? (int)l : (int)f_value; }
 		set
 		{
 			if (isInt)
 			{
 				f_value = value;
+				// As in Parse, an int beyond MAX_FOAT keeps its digits, which the float rounds.
+				s_value = (value > MAX_FOAT || value < -MAX_FOAT) ? value.ToString() : null;
 			}
 		}
 	}

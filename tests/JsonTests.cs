@@ -84,4 +84,15 @@ public class JsonTests
 			Thread.CurrentThread.CurrentCulture = culture;
 		}
 	}
+
+	// An int id beyond a float's exact range (16777216) keeps its digits in the printed request and when read back.
+	[Fact]
+	public void LargeIntKeepsItsDigits()
+	{
+		sysJson request = new sysJson();
+		request.AddField("id", 123456789);
+		Assert.Equal("{\"id\":123456789}", request.Print());
+		Assert.Equal(123456789, request.GetFieldInt("id"));
+		Assert.Equal(123456789, new sysJson(request.Print()).GetFieldIntSafe("id"));
+	}
 }
