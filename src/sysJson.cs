@@ -1285,6 +1285,20 @@ public class sysJson
 		Debug.LogWarning("パースできませんでした > " + text);
 	}
 
+	/// <summary>
+	/// Only the backslash and '"' are escaped, so any other string prints as it is. The decoders
+	/// skip the character after a backslash inside quotes and read it back through Unescape.
+	/// </summary>
+	private static string Escape(string text)
+	{
+		return (text != null) ? text.Replace("\\", "\\\\").Replace("\"", "\\\"") : text;
+	}
+
+	private static string Unescape(string text)
+	{
+		return text.Replace("\\\"", "\"").Replace("\\\\", "\\");
+	}
+
 	public string Encode(int depth, int maxDepth, bool autoIndent)
 	{
 		// depth counts the node being printed. A node past maxDepth prints as an empty string, but
@@ -1319,7 +1333,7 @@ public class sysJson
 									}
 								}
 
-								value += "\"" + item.Key + "\":" + (item.Value.Encode(depth, maxDepth, autoIndent)) + ",";
+								value += "\"" + Escape(item.Key) + "\":" + (item.Value.Encode(depth, maxDepth, autoIndent)) + ",";
 
 								if (autoIndent)
 								{
@@ -1411,7 +1425,7 @@ public class sysJson
 				break;
 			case Type.STRING:
 				{
-					value = "\"" + s_value + "\"";
+					value = "\"" + Escape(s_value) + "\"";
 				}
 				break;
 			case Type.FLOAT:
@@ -1514,7 +1528,7 @@ public class sysJson
 					{
 						if (openQuote)
 						{
-							propName = text.Substring(token_st + 1, offset - token_st - 1);
+							propName = Unescape(text.Substring(token_st + 1, offset - token_st - 1));
 							openQuote = false;
 							continue;
 						}
@@ -1525,6 +1539,12 @@ public class sysJson
 					}
 					if (openQuote)
 					{
+						// A backslash takes the next character with it, so an escaped quote does not
+						// end the string.
+						if (c == '\\')
+						{
+							offset++;
+						}
 						token_ed = offset;
 						continue;
 					}
@@ -1545,6 +1565,12 @@ public class sysJson
 					}
 					if (openQuote)
 					{
+						// A backslash takes the next character with it, so an escaped quote does not
+						// end the string.
+						if (c == '\\')
+						{
+							offset++;
+						}
 						token_ed = offset;
 						continue;
 					}
@@ -1724,7 +1750,7 @@ public class sysJson
 						else // Elm = string
 						{
 							child.type = Type.STRING;
-							child.s_value = text.Substring(token_st + 1, token_ed - token_st);
+							child.s_value = Unescape(text.Substring(token_st + 1, token_ed - token_st));
 						}
 					}
 					else
@@ -1741,7 +1767,7 @@ public class sysJson
 						else // Elm = string
 						{
 							child.type = Type.STRING;
-							child.s_value = text.Substring(token_st + 1, token_ed - token_st);
+							child.s_value = Unescape(text.Substring(token_st + 1, token_ed - token_st));
 						}
 					}
 
@@ -1815,7 +1841,7 @@ public class sysJson
 						{
 							// Takes the text between the quotes as the key. For "key" at indexes 0
 							// to 4 this is Substring(1, 3).
-							propName = text.Substring(token_st + 1, offset - token_st - 1);
+							propName = Unescape(text.Substring(token_st + 1, offset - token_st - 1));
 							openQuote = false;
 							continue;
 						}
@@ -1826,6 +1852,12 @@ public class sysJson
 					}
 					if (openQuote)
 					{
+						// A backslash takes the next character with it, so an escaped quote does not
+						// end the string.
+						if (c == '\\')
+						{
+							offset++;
+						}
 						token_ed = offset;
 						continue;
 					}
@@ -1846,6 +1878,12 @@ public class sysJson
 					}
 					if (openQuote)
 					{
+						// A backslash takes the next character with it, so an escaped quote does not
+						// end the string.
+						if (c == '\\')
+						{
+							offset++;
+						}
 						token_ed = offset;
 						continue;
 					}
@@ -1989,7 +2027,7 @@ public class sysJson
 						else // Elm = string
 						{
 							child.type = Type.STRING;
-							child.s_value = text.Substring(token_st + 1, token_ed - token_st);
+							child.s_value = Unescape(text.Substring(token_st + 1, token_ed - token_st));
 						}
 					}
 					else
@@ -2009,7 +2047,7 @@ public class sysJson
 							// indexes 5 to 8, token_st is 5 and token_ed is 7, so the substring is
 							// (6, 2), giving ab.
 							child.type = Type.STRING;
-							child.s_value = text.Substring(token_st + 1, token_ed - token_st);
+							child.s_value = Unescape(text.Substring(token_st + 1, token_ed - token_st));
 						}
 					}
 

@@ -95,4 +95,22 @@ public class JsonTests
 		Assert.Equal(123456789, request.GetFieldInt("id"));
 		Assert.Equal(123456789, new sysJson(request.Print()).GetFieldIntSafe("id"));
 	}
+
+	// A name with a quote or a backslash in it, as a player may type, prints as JSON that reads back the same.
+	[Fact]
+	public void QuoteAndBackslashInStringsReadBack()
+	{
+		const string name = "say \"hi, you\" \\o/";
+		sysJson request = new sysJson();
+		request.AddField("name", name);
+		sysJson names = new sysJson(sysJson.Type.ARRAY);
+		names.Add(name);
+		request.AddField("names", names);
+		request.AddField("count", 3);
+
+		sysJson back = new sysJson(request.Print());
+		Assert.Equal(name, back.GetFieldStringSafe("name"));
+		Assert.Equal(name, back.GetFieldSafe("names")[0].str);
+		Assert.Equal(3, back.GetFieldIntSafe("count"));
+	}
 }
