@@ -935,7 +935,9 @@ public class sysAssetLoader
 
 		string path = sysAsset.GetStreamingAssetPath(req.path);
         long version = (req.download != null) ? req.download.version : 0;
-        if(File.Exists(path) == false) {
+        // Where StreamingAssets are packed in an archive the path is a URL (jar:file://...), which
+        // only the WWW read below can open, so only a plain file path is checked here.
+        if(path.Contains("://") == false && File.Exists(path) == false) {
             req.error = sysError.Code.RESOURCES_FILENOTFOUND;
             req.error.subText = "read error \n " + path;
             yield break;
