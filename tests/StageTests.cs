@@ -33,23 +33,31 @@ public class StageTests
 		Assert.Null(appBossParam.DecodeParam(Table("masters", "bosses.json")));
 	}
 
+	/// <summary>The game scene's start (appGameScene.Initialize) and the battle view's stage load (appGameMainView,
+	/// LOAD_STAGEDATA) of the local team's map of that id from that map text.</summary>
+	static appTeam LoadMap(string text, string mapId)
+	{
+		appObjectLayer.Create();
+		new GameObject("appCharaManager").AddComponent<appCharaManager>().Initialize();
+		new GameObject("appTeamManager").AddComponent<appTeamManager>().Initialize();
+		appCommon.instance.battleInfo.Initialize();
+		appTeam team = appTeamManager.localTeam;
+		team.SetResource(MiniJSON.Json.Deserialize(text));
+		team.LoadMap(mapId, false);
+		team.LoadAreaMapAll(false);
+		team.SetupAreaMap();
+		return team;
+	}
+
 	/// <summary>Two enemies of one area that share their damage with each other (OPTION_DAMAGESHARE, 'dmgsh') each lose a
 	/// hit once.</summary>
 	[Fact]
 	public void SharedDamageLandsOnEachSharerOnce()
 	{
 		LoadBattleTables();
-		appObjectLayer.Create();
-		new GameObject("appCharaManager").AddComponent<appCharaManager>().Initialize();
-		new GameObject("appTeamManager").AddComponent<appTeamManager>().Initialize();
-		appCommon.instance.battleInfo.Initialize();
-		appTeam team = appTeamManager.localTeam;
-		team.SetResource(MiniJSON.Json.Deserialize(("{'maps':[{'id':'8','areas':[{'id':1,'offset':[0,0,0],'end':[20,0,0],'elements':["
+		appTeam team = LoadMap(("{'maps':[{'id':'8','areas':[{'id':1,'offset':[0,0,0],'end':[20,0,0],'elements':["
 			+ "{'guid':'a','kind':'chara','id':'11102101','pos':[6,0],'work':{'life':100,'opt':32,'dmgsh':['b']}},"
-			+ "{'guid':'b','kind':'chara','id':'11102101','pos':[8,0],'work':{'life':100,'opt':32,'dmgsh':['a']}}]}]}]}").Replace('\'', '"')));
-		team.LoadMap("8", false);
-		team.LoadAreaMapAll(false);
-		team.SetupAreaMap();
+			+ "{'guid':'b','kind':'chara','id':'11102101','pos':[8,0],'work':{'life':100,'opt':32,'dmgsh':['a']}}]}]}]}").Replace('\'', '"'), "8");
 
 		sysMonoSingleton<sysSecurityLog>.instance.Initialize();   // as the game scene does
 		appObjectElement a = team.stageSetting.FindElement(0, "a"), b = team.stageSetting.FindElement(0, "b");
@@ -66,18 +74,9 @@ public class StageTests
 	{
 		LoadBattleTables();
 
-		// The game scene's start (appGameScene.Initialize) and the battle view's stage load (appGameMainView, LOAD_STAGEDATA).
-		appObjectLayer.Create();
-		new GameObject("appCharaManager").AddComponent<appCharaManager>().Initialize();
-		new GameObject("appTeamManager").AddComponent<appTeamManager>().Initialize();
-		appGameParam.BattleInfo info = appCommon.instance.battleInfo;
-		info.Initialize();
-		appTeam team = appTeamManager.localTeam;
 		string text = map.EndsWith(".json") ? File.ReadAllText(Path.Combine(TestUtil.Root, "stubs", "GameServer", "data", map)) : map.Replace('\'', '"');
-		team.SetResource(MiniJSON.Json.Deserialize(text));
-		team.LoadMap(mapId, false);
-		team.LoadAreaMapAll(false);
-		team.SetupAreaMap();
+		appTeam team = LoadMap(text, mapId);
+		appGameParam.BattleInfo info = appCommon.instance.battleInfo;
 
 		appStageSetting stage = team.stageSetting;
 		Assert.Equal(2, stage.GetAreaNum());
@@ -116,17 +115,9 @@ public class StageTests
 			record["id"] = 11900002L;
 			Assert.Null(appCharaParam.DecodeSetting(new ArrayList { setting }));
 			Assert.Null(appCharaParam.DecodeParam(new ArrayList { record }));
-			appObjectLayer.Create();
-			new GameObject("appCharaManager").AddComponent<appCharaManager>().Initialize();
-			new GameObject("appTeamManager").AddComponent<appTeamManager>().Initialize();
-			appCommon.instance.battleInfo.Initialize();
-			appTeam team = appTeamManager.localTeam;
-			team.SetResource(MiniJSON.Json.Deserialize(("{'maps':[{'id':'9','areas':[{'id':1,'offset':[0,0,0],'end':[20,0,0],"
+			appTeam team = LoadMap(("{'maps':[{'id':'9','areas':[{'id':1,'offset':[0,0,0],'end':[20,0,0],"
 				+ "'geo':[{'name':'ground','enable':true,'static':true,'category':26,'mask':[6,7,12,17,22],'scl':[1,1,1],'floor':[{'attr':0,'st':[-10,0,0],'ed':[40,0,0]}]}],'elements':["
-				+ "{'guid':'u','kind':'chara','id':'11900002','pos':[6,0],'gambit':{'list':[{'enabled':true,'cond':{'type':'NONE'},'cmd':['ACTION_1']}]}}]}]}]}").Replace('\'', '"')));
-			team.LoadMap("9", false);
-			team.LoadAreaMapAll(false);
-			team.SetupAreaMap();
+				+ "{'guid':'u','kind':'chara','id':'11900002','pos':[6,0],'gambit':{'list':[{'enabled':true,'cond':{'type':'NONE'},'cmd':['ACTION_1']}]}}]}]}]}").Replace('\'', '"'), "9");
 
 			sysHitBehaviourGeoLine floor = new GameObject("stage").AddComponent<sysHitBehaviourGeoLine>();   // the ground, as its stage (appStage) sets it up
 			floor.Initialize(team.GetObjectLayer().hitController, team.stageSetting.GetAreaInfo(0).hitGeo);
